@@ -1,0 +1,26 @@
+using System.Windows;
+using System.Windows.Controls;
+using Alrano.Infrastructure;
+
+namespace Alrano.CanCom
+{
+    /// <summary>
+    /// Interaction logic for PasteError.xaml
+    /// </summary>
+    public partial class PasteError
+    {
+        /// <summary>
+        /// Centers the dialog with CenterOnCorrectScreen after the XAML is loaded, so it opens
+        /// relative to its owner's screen.
+        /// </summary>
+        public PasteError()
+        {
+            InitializeComponent();
+            CenterOnCorrectScreen.CenterOnWindow(this);
+        }
+        void btnOk_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Alrano.Utilities.Enums {
+    /// <summary>
+    /// Empty is first, so a default-initialised field reads as Empty.
+    /// </summary>
+    public enum ArmIdentifier {
+        Empty,
+        CoreCanCom,
+        CanComTAWithHCOutputs,
+        CanComTA
+    }
+}

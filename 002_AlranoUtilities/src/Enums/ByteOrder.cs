@@ -1,0 +1,9 @@
+namespace Alrano.Utilities.Enums {
+    /// <summary>
+    /// Order of multi-byte values when table headers are written out as bytes.
+    /// </summary>
+    public enum ByteOrder {
+        BigEndian,
+        LittleEndian
+    }
+}

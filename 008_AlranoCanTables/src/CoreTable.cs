@@ -1,0 +1,7 @@
+using Alrano.CanTables.Headers;
+using Alrano.IO.Enums;
+using Alrano.WPF;
+
+namespace Alrano.CanTables
+{
+}

@@ -1,0 +1,11 @@
+namespace Alrano.CenCom.Sapphire.Enums
+{
+    /// <summary>
+    /// Member order matches WriteOperation, so both number ConfigurationFile as zero.
+    /// </summary>
+    public enum ReadOperation
+    {
+        ConfigurationFile,
+        FlashPatternTable,
+    }
+}

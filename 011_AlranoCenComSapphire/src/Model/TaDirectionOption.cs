@@ -1,0 +1,24 @@
+using Alrano.CenCom.Sapphire.Enums;
+namespace Alrano.CenCom.Sapphire.Model
+{
+    /// <summary>
+    /// Pairs a display name with a direction operation; both are fixed after construction.
+    /// </summary>
+    public class TaDirectionOption
+    {
+        public string Name { get; private set; }
+        public TaDirectionOperation Operation { get; private set; }
+        public TaDirectionOption(string name, TaDirectionOperation operation)
+        {
+            Name = name;
+            Operation = operation;
+        }
+        public override string ToString()
+        {
+            // A null or empty name shows the type name, so the list entry is never blank.
+            if (!string.IsNullOrEmpty(Name))
+                return Name;
+            return GetType().ToString();
+        }
+    }
+}

@@ -1,0 +1,33 @@
+namespace Alrano.IO.Enums
+{
+    /// <summary>
+    /// Enumeration of the TA direction
+    /// </summary>
+    public enum TADirection
+    {
+        /// <summary>
+        /// Sentinel value
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// LTR TA direction
+        /// </summary>
+        Left,
+
+        /// <summary>
+        /// RTL TA direction
+        /// </summary>
+        Right,
+
+        /// <summary>
+        /// Outside to inside TA direction
+        /// </summary>
+        Split,
+
+        /// <summary>
+        /// All segments TA direction
+        /// </summary>
+        Flash
+    } // end TADirection
+} // end Alrano.IO.Enums namespace
