@@ -145,10 +145,9 @@ namespace Alrano.Infrastructure
             if (theTextBox != null)
             {
                 // Builds the text as it would look after the input, inserting at the caret or
-                // replacing the selection. Replace swaps every match of the selected text, not
-                // just the selected span.
+                // replacing the selection.
                 string newTextDisplayBoxContents = theTextBox.SelectedText.Length == 0 ?
-                    theTextBox.Text.Insert(theTextBox.CaretIndex, e.Text) : theTextBox.Text.Replace(theTextBox.SelectedText, e.Text);
+                    theTextBox.Text.Insert(theTextBox.CaretIndex, e.Text) : theTextBox.Text.Remove(theTextBox.SelectionStart, theTextBox.SelectionLength).Insert(theTextBox.SelectionStart, e.Text);
 
                 if (double.TryParse(newTextDisplayBoxContents, out decimalValue))
                 {
