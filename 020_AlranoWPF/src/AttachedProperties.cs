@@ -62,7 +62,7 @@ namespace Alrano.WPF
         /// <exception cref="System.ArgumentNullException">
         /// The <see cref="DependencyObject"/> is <c>null</c>.
         /// </exception>
-        public static void SetActiveFileName(DependencyObject obj, bool value)
+        public static void SetActiveFileName(DependencyObject obj, string value)
         {
             if (obj == null)
             {
@@ -119,7 +119,7 @@ namespace Alrano.WPF
         /// <exception cref="System.ArgumentNullException">
         /// The <see cref="DependencyObject"/> is <c>null</c>.
         /// </exception>
-        public static void SetActiveFilePath(DependencyObject obj, bool value)
+        public static void SetActiveFilePath(DependencyObject obj, string value)
         {
             if (obj == null)
             {

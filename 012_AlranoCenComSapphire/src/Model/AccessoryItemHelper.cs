@@ -22,7 +22,7 @@ namespace Alrano.CenCom.Sapphire.Model
             {
                 return string.Format(CultureInfo.InvariantCulture, 
                     "{0}{1}", 
-                    Infrastructure.EnumHelper.GetDescription(Id), 
+                    WPF.EnumHelper.GetDescription(Id), 
                     GetDeviceIdDescription());                
             }
         }
@@ -65,7 +65,7 @@ namespace Alrano.CenCom.Sapphire.Model
             // The enum description is used as the format string itself, so a brace inside the
             // description text would throw a FormatException.
             return string.Format(CultureInfo.InvariantCulture,
-                    Infrastructure.EnumHelper.GetDescription(Id));
+                    WPF.EnumHelper.GetDescription(Id));
         }
     }
 }

@@ -2,9 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using Alrano.Infrastructure.Properties;
+using Alrano.WPF.Properties;
 
-namespace Alrano.Infrastructure.Controls
+namespace Alrano.WPF.Controls
 {
     /// <summary>
     /// View model for a dialog with up to three buttons. Each button shows its explicit text if

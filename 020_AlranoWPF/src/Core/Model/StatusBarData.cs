@@ -1,11 +1,11 @@
 using System;
 using System.Reflection;
 using System.Deployment.Application;
-namespace Alrano.CenCom.Sapphire.Model
+namespace Alrano.Core.Model
 {
     /// <summary>
     /// Holds status-bar text and progress; the application details are static and read from the
-    /// executing assembly on every access.
+    /// entry assembly (the program) on every access.
     /// </summary>
     public class StatusBarData
     {
@@ -14,15 +14,15 @@ namespace Alrano.CenCom.Sapphire.Model
         {
             // The cast result is dereferenced directly, so a missing title attribute throws rather
             // than returning null.
-            get { return ((AssemblyTitleAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyTitleAttribute))).Title; }
+            get { return ((AssemblyTitleAttribute)Attribute.GetCustomAttribute(Assembly.GetEntryAssembly(), typeof(AssemblyTitleAttribute))).Title; }
         }
         public static string CompanyName
         {
-            get { return ((AssemblyCompanyAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyCompanyAttribute))).Company; }
+            get { return ((AssemblyCompanyAttribute)Attribute.GetCustomAttribute(Assembly.GetEntryAssembly(), typeof(AssemblyCompanyAttribute))).Company; }
         }
         public static string Copyright
         {
-            get { return ((AssemblyCopyrightAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyCopyrightAttribute))).Copyright; }
+            get { return ((AssemblyCopyrightAttribute)Attribute.GetCustomAttribute(Assembly.GetEntryAssembly(), typeof(AssemblyCopyrightAttribute))).Copyright; }
         }
         public double ProgressBarValue { get; set; }
         public double ProgressBarMaximum { get; set; }
@@ -35,7 +35,7 @@ namespace Alrano.CenCom.Sapphire.Model
                 // assembly version used otherwise.
                 if (ApplicationDeployment.IsNetworkDeployed)
                     return ApplicationDeployment.CurrentDeployment.CurrentVersion.ToString();
-                return Assembly.GetExecutingAssembly().GetName().Version.ToString();
+                return Assembly.GetEntryAssembly().GetName().Version.ToString();
             }
         }
         public StatusBarData() : this(string.Empty, string.Empty) { }

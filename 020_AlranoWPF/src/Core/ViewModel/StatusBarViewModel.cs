@@ -2,9 +2,9 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Text;
 using System.Windows.Media;
-using Alrano.CenCom.Sapphire.Model;
+using Alrano.Core.Model;
 
-namespace Alrano.CenCom.Sapphire.ViewModel
+namespace Alrano.Core.ViewModel
 {
     /// <summary>
     ///	<para>
@@ -161,7 +161,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         public StatusBarViewModel(StatusBarData statusBarInfo)
         {
             _statusBarData = statusBarInfo;
-            DisplayName = Properties.Strings.StatusBarViewModel_DisplayName;
+            DisplayName = Alrano.WPF.Properties.Resources.StatusBarViewModel_DisplayName;
         }
 
         /// <summary>

@@ -1,10 +1,11 @@
-namespace Alrano.CenCom.Sapphire.ViewModel
+namespace Alrano.Core.ViewModel
 {
 	using System;
 	using System.ComponentModel;
 	using System.Diagnostics;
 	using System.Diagnostics.CodeAnalysis;
 	using System.Globalization;
+	using System.Linq.Expressions;
 
 	/// <summary>
 	/// Base implementation of <see cref="INotifyPropertyChanged" /> for view models.
@@ -58,6 +59,14 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
 				handler(this, e);
 			}
+		}
+
+		/// <summary>
+		/// Raises PropertyChanged for the property the expression reads, e.g. OnPropertyChanged(_ => Name).
+		/// </summary>
+		protected void OnPropertyChanged<T>(Expression<Func<object, T>> property)
+		{
+			OnPropertyChanged(((MemberExpression)property.Body).Member.Name);
 		}
 
 		public void Dispose()

@@ -1,10 +1,12 @@
 using System;
 using System.Globalization;
 using System.Windows;
+using System.Windows.Media.Imaging;
 
 using Alrano.Infrastructure.Controls.AlranoWindow;
+using Alrano.WPF.Controls.AlranoWindow;
 
-namespace Alrano.CenCom.Sapphire
+namespace Alrano.WPF.Views
 {
     /// <summary>
     /// Interaction logic for EulaWindow.xaml
@@ -26,6 +28,15 @@ namespace Alrano.CenCom.Sapphire
             // Both handlers are detached again in Dispose(bool).
             Loaded += EulaWindow_Loaded;
             SourceInitialized += new EventHandler(EulaWindow_SourceInitialized);
+        }
+
+        /// <summary>
+        /// Shows the given logo above the agreement.
+        /// </summary>
+        public EulaWindow(Uri logo)
+            : this()
+        {
+            LogoImage.Source = new BitmapImage(logo);
         }
 
         #endregion // Constructor
