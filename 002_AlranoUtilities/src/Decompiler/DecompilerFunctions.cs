@@ -47,7 +47,7 @@ namespace Alrano.Utilities.Decompiler
 		/// </summary>
 		/// <param name="value">The hex string to convert to a real Int32</param>
 		/// <returns>An Int32 value</returns>
-		public static int HexStringToInt32(string value)
+		public static int HexStringToInt32(this string value)
 		{
 			// Loop through the hex string and twidle bits to extract the value
 			bool firstHexChar = true;
@@ -235,10 +235,10 @@ namespace Alrano.Utilities.Decompiler
 		/// Checks a string for the presence of non-hex characters.
 		/// </summary>
 		/// <param name="value">The string to check</param>
-		public static bool IsNotHex(string value)
+		public static bool IsNotHex(this string value)
 		{
 			// Matches anything that is not a hex character
-			System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"[^0-9^a-f^A-F]");
+			System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"[^0-9a-fA-F]");
 			// An empty string has no match and returns false.
 			var match = regex.Match(value);
 			return match.Success;

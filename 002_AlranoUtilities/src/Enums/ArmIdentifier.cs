@@ -6,6 +6,14 @@ namespace Alrano.Utilities.Enums {
         Empty,
         CoreCanCom,
         CanComTAWithHCOutputs,
-        CanComTA
+        CanComTA,
+        None = Empty,
+        NONE = Empty,
+        Core = CoreCanCom,
+        CoreTa = CanComTAWithHCOutputs,
+        Ta = CanComTA,
+        AIOM1 = 4,
+        AIOM2,
+        VAIC
     }
 }

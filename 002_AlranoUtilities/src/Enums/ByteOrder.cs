@@ -4,6 +4,9 @@ namespace Alrano.Utilities.Enums {
     /// </summary>
     public enum ByteOrder {
         BigEndian,
-        LittleEndian
+        LittleEndian,
+        MsbFirst = BigEndian,
+        Motorola = BigEndian,
+        MostSignificantByteFirst = BigEndian
     }
 }

@@ -19,5 +19,10 @@ namespace Alrano.Utilities.Enums {
         Completed,
         None,
         Simulator,
+        SelectHardware = ChooseHardware,
+        Inputs = Buttons,
+        CadenceAndParallelMode = Intensity,
+        Settings = Completed,
+        EndOfPages = None,
     }
 }

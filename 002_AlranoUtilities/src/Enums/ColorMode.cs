@@ -7,5 +7,6 @@ namespace Alrano.Utilities.Enums {
         Dark,
         Green,
         Blue,
+        Default = Light,
     }
 }

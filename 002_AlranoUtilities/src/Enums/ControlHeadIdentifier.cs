@@ -10,6 +10,18 @@ namespace Alrano.Utilities.Enums {
         SixAndSlide,
         SixButton,
         EightButton,
-        Hhs
+        Hhs,
+        None = Empty,
+        NONE = Empty,
+        OneButton = LargeSingleButton,
+        ThreeButton = LargeThreeButton,
+        LargeSlide = LargeSlideSwitch,
+        ThreeInline = LargeSlideSwitch,
+        SlideSwitch3Position = LargeSlideSwitch,
+        SixToggle = SixAndSlide,
+        SlideSwitch6Position = SixAndSlide,
+        HandHeld = Hhs,
+        TrafficAdvisor = 8,
+        V700
     }
 }

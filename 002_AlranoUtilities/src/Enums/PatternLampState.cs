@@ -5,6 +5,12 @@ namespace Alrano.Utilities.Enums {
     public enum PatternLampState {
         On,
         Off,
-        Suspend
+        Suspend,
+        TurnedOn = On,
+        StepOn = On,
+        TurnedOff = Off,
+        Stop = Off,
+        UserNone = 3,
+        UserOff
     }
 }

@@ -8,5 +8,9 @@ namespace Alrano.Utilities.Enums {
         /// </summary>
         Front,
         Rear,
+        Left_F_L,
+        LEFT = Left_F_L,
+        None,
+        TrafficAdvisor8,
     }
 }

@@ -10,6 +10,18 @@ namespace Alrano.Utilities.Enums {
         Left,
         Right,
         Split,
-        Flash
+        Flash,
+        // The mode is also the 1-based index of the TA output (Left, Right, Split, Flash) and the
+        // display direction byte, so the names below take those four values.
+        SingleLeft = Left,
+        SingleRight = Right,
+        RightLeft = Left,
+        LeftRight = Right,
+        ArmArrowInHorizontal = Left,
+        Standard = ArmArrowInHorizontal,
+        ArmArrowOutHorizontal = Right,
+        LightbarTopDownVertical = Split,
+        LightbarBottomUpVertical = Flash,
+        Wig_Wag = Flash
     }
 }

@@ -10,5 +10,8 @@ namespace Alrano.Utilities.Enums {
 		Save,
 		DontSave,
 		Cancel,
+		None = NoOp,
+		Yes = Save,
+		No = DontSave,
 	}
 }

@@ -28,5 +28,14 @@ namespace Alrano.Utilities.Enums {
         [Description("WHT/VIO")] WhiteAndViolet,
         [Description("WHT/YEL")] WhiteAndYellow,
         [Description("YLW")] Yellow,
+        [Description("BLK")] Black,
+        [Description("CIT")] Citation,
+        [Description("LT BLU")] LightBlue,
+        [Description("LT GRN")] LightGreen,
+        [Description("LIME")] Lime,
+        [Description("R/O GRN")] ROGreen,
+        [Description("RUBY")] Ruby,
+        [Description("STB AMB")] StrobeAmber,
+        [Description("STB WHT")] StrobeWhite,
     }
 }

@@ -28,7 +28,7 @@ namespace Alrano.Utilities.Fields
         \retval Field The field found in the collection.
         \retval null The field was not found.
         **********************************************/
-        public static Field GetField(IEnumerable<Field> fields, string fieldName)
+        public static Field GetField(this IEnumerable<Field> fields, string fieldName)
         {
             // Search is depth first, so a top-level field is checked before the subfields of the
             // fields that follow it, and the first match in that order wins.
@@ -60,7 +60,7 @@ namespace Alrano.Utilities.Fields
         \param fieldName The field to change.
         \param newValue The new bytes to apply to the field's Value member.
         **********************************************/
-        public static void UpdateField(IEnumerable<Field> fields, string fieldName, params byte[] newValue)
+        public static void UpdateField(this IEnumerable<Field> fields, string fieldName, params byte[] newValue)
         {
             // GetField returns null for an unknown name, so the next line then throws
             // NullReferenceException.
@@ -75,7 +75,7 @@ namespace Alrano.Utilities.Fields
         \param fieldName The field to change.
         \param newValue The new bytes to apply to the field's Value member.
         **********************************************/
-        public static void UpdateField(IEnumerable<Field> fields, string fieldName, Int16 newValue)
+        public static void UpdateField(this IEnumerable<Field> fields, string fieldName, Int16 newValue)
         {
             var targetField = GetField(fields, fieldName);
             // BitConverter gives host-order bytes, which are little-endian on Windows. For
@@ -94,7 +94,7 @@ namespace Alrano.Utilities.Fields
         \param retrieveValueExternallyMethod The external method to retrieve the new bytes.
         \param retrieveValueImmediately Whether or not to execute the method now.
         **********************************************/
-        public static void UpdateField(IEnumerable<Field> fields, string fieldName,
+        public static void UpdateField(this IEnumerable<Field> fields, string fieldName,
             Func<ObservableCollection<byte>> retrieveValueExternallyMethod, bool retrieveValueImmediately)
         {
             var targetField = GetField(fields, fieldName);

@@ -4,7 +4,9 @@ namespace Alrano.Utilities.USB {
     /// </summary>
     public enum PacketMode {
         Read,
-        Write
+        Write,
+        Upload = Read,
+        Send = Write
     }
 
     /// <summary>
@@ -18,5 +20,6 @@ namespace Alrano.Utilities.USB {
         BufferReadyFalse,
         SendNextTrue,
         SendNextFalse,
+        DirectReadSequence,
     }
 }

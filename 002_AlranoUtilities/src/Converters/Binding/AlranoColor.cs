@@ -267,7 +267,8 @@ namespace Alrano.Utilities.Converters.Binding
             BlueClear = 2 | 4,
             GreenClear = 8 | 4,
             RedAmber = 16 | 1,
-            BlueAmber = 2 | 1
+            BlueAmber = 2 | 1,
+            Off = None
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

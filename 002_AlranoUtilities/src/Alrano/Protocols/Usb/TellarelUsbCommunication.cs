@@ -109,9 +109,7 @@ namespace Alrano.Protocols.Usb
                 usb.Disconnect();
             }
 
-            // loopCount is zero after the third attempt, even when that attempt succeeded, so an
-            // empty array is then returned.
-            if (dataFile != null && loopCount != 0)
+            if (dataFile != null && !loop)
                 return dataFile;
             else
                 return new byte[0];
