@@ -1,4 +1,3 @@
-using Alrano.Utilities.Extensions;
 using Alrano.Utilities.Fields;
 using System.Collections.ObjectModel;
 using Alrano.Utilities.ExtensionMethods;
