@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
@@ -22,7 +23,7 @@ namespace Alrano.Utilities.ExtensionMethods
         /// <summary>
         /// <see cref="GetRange"/> returns a collection containing the requested range of items.
         /// </summary>
-        public static System.Collections.ObjectModel.Collection<T> GetRange<T>(this Collection<T> collection, int startPosition, int length)
+        public static System.Collections.ObjectModel.Collection<T> GetRange<T>(this IList<T> collection, int startPosition, int length)
         {
             Collection<T> result = new Collection<T>();
 
@@ -54,6 +55,45 @@ namespace Alrano.Utilities.ExtensionMethods
             }
             return newCollection;
 
+        }
+
+        /// <summary>
+        /// The same duplicate rule for any sequence.
+        /// </summary>
+        public static Collection<T> RemoveDuplicates<T>(this IEnumerable<T> collection)
+        {
+            return new Collection<T>(new ObservableCollection<T>(collection).RemoveDuplicates());
+        }
+
+        /// <summary>
+        /// A new collection holding the same items.
+        /// </summary>
+        public static Collection<T> Clone<T>(this Collection<T> collection)
+        {
+            return new Collection<T>(new List<T>(collection));
+        }
+
+        /// <summary>
+        /// Packs the bits eight to a byte, bit 0 in the lowest bit of the first byte.
+        /// </summary>
+        public static byte[] ToByteArray(this BitArray bits)
+        {
+            byte[] bytes = new byte[(bits.Count + 7) / 8];
+            bits.CopyTo(bytes, 0);
+            return bytes;
+        }
+
+        /// <summary>
+        /// True when bit bitIndex (0 = lowest) of the byte is set.
+        /// </summary>
+        public static bool GetBitValue(this byte value, int bitIndex)
+        {
+            return ((value >> bitIndex) & 1) == 1;
+        }
+
+        public static bool IsNull(this object value)
+        {
+            return value == null;
         }
 
         /// <summary>
@@ -134,7 +174,7 @@ namespace Alrano.Utilities.ExtensionMethods
             result.ForEach(i => observableCollection.Add(i));
         }
 
-        public static void AddRange<T>(this Collection<T> observableCollection, IEnumerable<T> collection)
+        public static void AddRange<T>(this ICollection<T> observableCollection, IEnumerable<T> collection)
         {
             foreach (T item in collection)
                 observableCollection.Add(item);
