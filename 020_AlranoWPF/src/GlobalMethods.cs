@@ -51,7 +51,7 @@ namespace Alrano.WPF
                 return string.Empty;
             }
 
-            return addSpaces ? GlobalFunctions.HexString(bytes).TrimEnd() : BitConverter.ToString(bytes).Replace("-", string.Empty);
+            return BitConverter.ToString(bytes).Replace("-", addSpaces ? " " : string.Empty);
         }
 
         /// <summary>
