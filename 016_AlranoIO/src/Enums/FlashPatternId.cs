@@ -476,6 +476,18 @@ namespace Alrano.IO.Enums
         [Description("Zigzag 4")]
         Zigzag4 = 142,
         [Description("Zigzag Blast 4")]
-        ZigzagBlast4 = 143
+        ZigzagBlast4 = 143,
+        [Description("Off")]
+        Disabled = Off,
+        [Description("Off")]
+        NoPattern = Off,
+        [Description("None")]
+        Empty = None,
+        [Description("Update TA Display")]
+        UpdateTaDisplay = 64,
+        [Description("No Change")]
+        NoChange = 65,
+        [Description("Rapid")]
+        Rapid = 66
     }
 }

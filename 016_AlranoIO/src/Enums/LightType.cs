@@ -23,6 +23,42 @@ namespace Alrano.IO.Enums
         [Description("Traffic Advisor")]
         DualPortTrafficAdvisor = 6,
         [Description("Area")]
-        DualPortArea = 7
+        DualPortArea = 7,
+        [Description("Color Change")]
+        DualPortColorChange = 8,
+        [Description("Color Change")]
+        TalonII = DualPortColorChange,
+        [Description("Dual Color")]
+        DualPortDualColor = 9,
+        [Description("Dual Color")]
+        TalonIIS = DualPortDualColor,
+        [Description("Primary Color")]
+        DualPortPrimaryColor = 10,
+        [Description("Primary Color")]
+        TalonX = DualPortPrimaryColor,
+        [Description("Brake")]
+        Brake = 11,
+        [Description("Auxiliary")]
+        Auxiliary = 12,
+        [Description("Flood")]
+        Flood = 13,
+        [Description("Speaker")]
+        Speaker = 14,
+        [Description("Standard")]
+        Standard = 15,
+        [Description("Takedown")]
+        Takedown = 16,
+        [Description("Talon R")]
+        TalonR = 17,
+        [Description("Unknown")]
+        Unknown = 18,
+        [Description("Scene")]
+        LightBarScene = 19,
+        [Description("Spot")]
+        LightBarSpot = 20,
+        [Description("Mirror Alley")]
+        MirrorAlley = 21,
+        [Description("Traffic Advisor Arm")]
+        ModTAA = 22
     }
 }

@@ -24,5 +24,6 @@ namespace Alrano.IO.Enums
         GreenClear = Green | Clear,
         RedAmber = Red | Amber,
         BlueAmber = Blue | Amber,
+        NULL = None
     }
 }

@@ -11,6 +11,10 @@ namespace Alrano.IO.Enums
         [Description("equals")]
         Equals = 0x00,
         [Description("is not equal to")]
-        NotEquals = 0x01
+        NotEquals = 0x01,
+        [Description("equals")]
+        EqualTo = Equals,
+        [Description("is not equal to")]
+        NotEqualTo = NotEquals
     }
 }

@@ -31,6 +31,24 @@ namespace Alrano.IO.Enums
         [Description("J2 - High Current Outputs")]
         CenComJ2 = 0x08,
         [Description("Expansion Module Outputs")]
-        ExpansionModule = 0x09
+        ExpansionModule = 0x09,
+        [Description("J1 - High Current Outputs")]
+        J1 = CantrolJ1,
+        [Description("J2 - LED Outputs")]
+        J2 = CantrolJ2,
+        [Description("J4 - LED & LC Outputs")]
+        J4 = CantrolJ4,
+        [Description("J10 - Traffic Advisor Outputs")]
+        J10 = CantrolJ10,
+        [Description("J5 - Main Connector Outputs")]
+        J5 = CenComJ5,
+        [Description("J8 - Traffic Advisor Ouputs")]
+        J8 = CenComJ8,
+        [Description("Power Latch")]
+        PwrLatch = 0x0A,
+        [Description("Main")]
+        M = 0x0B,
+        [Description("Siren")]
+        S = 0x0C
     }
 }

@@ -18,6 +18,34 @@ namespace Alrano.IO.Enums
         [Description("Relay")]
         Relay = 0x04,
         [Description("None")]
-        None = 0x05
+        None = 0x05,
+        [Description("LED")]
+        LED = Led,
+        [Description("LED")]
+        Low = Led,
+        [Description("None")]
+        NotPresent = None,
+        [Description("None")]
+        Undefined = None,
+        [Description("External Flasher")]
+        ExteriorFlashtube = ExternalFlasher,
+        [Description("High")]
+        High = 0x06,
+        [Description("High")]
+        StanardPhase = High,
+        [Description("Flash")]
+        Flash = 0x07,
+        [Description("Flash")]
+        FPOutput = Flash,
+        [Description("Full")]
+        Full = 0x08,
+        [Description("High Side Driver")]
+        HighSideDriver = 0x09,
+        [Description("Lightbar")]
+        Lightbar = 0x0A,
+        [Description("Off")]
+        Off = 0x0B,
+        [Description("Output")]
+        Output = 0x0C
     }
 }

@@ -7,6 +7,8 @@ namespace Alrano.IO.Enums
     {
         On = 0x00,
         Off = 0x01,
-        Suspend = 0x02
+        Suspend = 0x02,
+        Flashing = 0x03,
+        Simulating = 0x04
     }
 }

@@ -13,6 +13,16 @@ namespace Alrano.IO.Enums
         OneEighty = 0x10,
         TwoTwentyFive = 0x20,
         TwoSeventy = 0x40,
-        ThreeFifteen = 0x80
+        ThreeFifteen = 0x80,
+        Wig = None,
+        PhaseA = None,
+        Sync = None,
+        Unknown = None,
+        Standard = Zero,
+        On = Zero,
+        OneHundredEighty = Zero,
+        Simultaneous = Zero,
+        One = Zero,
+        phaseA = Zero
     }
 }

@@ -555,5 +555,12 @@ namespace Alrano.IO.Enums
         /// Fallback type used to interact with device maps used by the XCiteComm Explorer
         /// </summary>
         defaultMapping = 255,
+        Unknown = defaultMapping,
+        UserDefined = BxrMappedSequence,
+        InnerEdge = InnerEdgeTen,
+        Lb16 = 202,
+        BarMapping2 = 210,
+        BarMapping4 = 211,
+        BarMapping6 = 212
     } // end PortMappingTableKey
 } // end Alrano.IO.Enums namespace

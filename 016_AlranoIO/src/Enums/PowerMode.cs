@@ -16,6 +16,14 @@ namespace Alrano.IO.Enums
         /// <summary>
         /// Limited 6V Power
         /// </summary>
-        Low
+        Low,
+        Hi = High,
+        Lo = Low,
+        CoreLowPower = Low,
+        LowPower = Low,
+        Off = None,
+        Disabled = None,
+        NoChange = None,
+        Normal = None
     } // end Powermode
 } // end Alrano.IO.Enums namespace

@@ -28,6 +28,13 @@ namespace Alrano.IO.Enums
         /// <summary>
         /// All segments TA direction
         /// </summary>
-        Flash
+        Flash,
+        Both = Split,
+        Opposites = Split,
+        StartAtRight = Right,
+        Forward = Left,
+        Front = Left,
+        Rearward = Right,
+        Rear = Right
     } // end TADirection
 } // end Alrano.IO.Enums namespace

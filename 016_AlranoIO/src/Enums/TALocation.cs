@@ -53,6 +53,9 @@ namespace Alrano.IO.Enums
         /// <summary>
         /// Expansion Port 2 TA location; applies to Freedom IV
         /// </summary>
-        ExpansionTwo
+        ExpansionTwo,
+        Left = Rear,
+        ExpansionModule0x18 = ExpansionOne,
+        ExpansionModule0x19 = ExpansionTwo
     } // end TALocation
 } // end Alrano.IO.Enums namespace

@@ -136,6 +136,32 @@ namespace Alrano.IO.Enums
         /// Yellow
         /// </summary>
         [Description("YLW")]
-        Yellow
+        Yellow,
+        [Description("AQU")]
+        Aqua = 22,
+        [Description("AZR")]
+        Azure = 23,
+        [Description("DK GRN")]
+        DarkGreen = 24,
+        [Description("DK ORG")]
+        DarkOrange = 25,
+        [Description("FST GRN")]
+        ForestGreen = 26,
+        [Description("MRN")]
+        Maroon = 27,
+        [Description("OLV")]
+        OliveDrab = 28,
+        [Description("PNK")]
+        Pink = 29,
+        [Description("PLM")]
+        Plum = 30,
+        [Description("PUR")]
+        Purple = 31,
+        [Description("TAN")]
+        Tan = 32,
+        [Description("TEL")]
+        Teal = 33,
+        [Description("WHT/BLU STR")]
+        White_BlueStripe = 34
     } // end WireColor
 } // end Alrano.IO.Enums namespace

@@ -11,6 +11,7 @@ using System.Collections;
 using Alrano.IO.Enums;
 using Alrano.WPF;
 using Alrano.IO.Properties;
+using Alrano.Utilities.ExtensionMethods;
 namespace Alrano.IO.FlashPattern
 {
     /// <summary>

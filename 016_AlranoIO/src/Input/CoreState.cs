@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using Alrano.IO.Instructions;
 using Alrano.IO.Properties;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.IO.Input
 {

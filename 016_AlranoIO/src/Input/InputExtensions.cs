@@ -6,6 +6,7 @@ namespace Alrano.IO.Input {
     using Alrano.IO.Enums;
     using Alrano.IO.Properties;
     using Alrano.WPF;
+    using Alrano.Utilities.ExtensionMethods;
 
     public static class InputExtensions {
         #region Methods (7) 

@@ -6,6 +6,7 @@ using System.Linq;
 using Alrano.IO.Interfaces;
 using Alrano.IO.Properties;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 #region Using Directives
 #endregion

@@ -7,6 +7,7 @@ using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
 using Alrano.IO.Properties;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 #region Using Directives
 #endregion

@@ -122,7 +122,7 @@ namespace Alrano.IO.Instructions {
         throw new ArgumentException(Strings.InvalidDeviceIdMessage);
       }
       // The device id is passed as 14, the only value the check above lets through.
-      var instruction = new IfInstruction(bytes[3], (int)bytes[4], 14);
+      var instruction = new IfInstruction(bytes[3], bytes[4], 14);
 
       return instruction;
     }
@@ -135,7 +135,7 @@ namespace Alrano.IO.Instructions {
       if (bytes[1] != 14) {
         throw new ArgumentException(Strings.InvalidDeviceIdMessage);
       }
-      var instruction = new IfNotInstruction(bytes[3], (int)bytes[4]);
+      var instruction = new IfNotInstruction(bytes[3], bytes[4]);
 
       return instruction;
     }

@@ -8,6 +8,7 @@ using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
 using Alrano.IO.Properties;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.IO.Instructions
 {

@@ -7,6 +7,7 @@ using Alrano.IO.Enums;
 using Alrano.IO.Output;
 using Alrano.IO.Properties;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.IO.Instructions
 {

@@ -9,6 +9,7 @@ using Alrano.IO.FlashPattern;
 using Alrano.IO.Output;
 using Alrano.IO.Properties;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.IO.Instructions
 {

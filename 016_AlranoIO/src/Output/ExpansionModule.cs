@@ -8,6 +8,7 @@ using System.Text;
 using Alrano.WPF;
 using Alrano.IO.Enums;
 using Alrano.IO.Interfaces;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.IO.Output
 {

@@ -10,6 +10,7 @@ namespace Alrano.IO.Output {
     using WPF;
     using System.Xml.XPath;
     using System.Xml;
+    using Alrano.Utilities.ExtensionMethods;
 
     public partial class InnerEdge : IAccessory, ILayout {
         #region private member Fields
@@ -93,6 +94,15 @@ namespace Alrano.IO.Output {
         public bool HasRearTrafficAdvisor {
             get {
                 return HasTrafficAdvisor(TALocation.Rear) || HasTrafficAdvisor(TALocation.RearUpper) || HasTrafficAdvisor(TALocation.RearCenter);
+            }
+        }
+
+        /// <summary>
+        /// True when a front or rear traffic advisor has lightheads to turn off while it runs.
+        /// </summary>
+        public bool HasTrafficAdvisorOffGroup {
+            get {
+                return GetTrafficAdvisorCollection(TALocation.Front).Concat(GetTrafficAdvisorCollection(TALocation.Rear)).Any(ta => ta.OffGroupLightheadCollection.Count > 0);
             }
         }
 
@@ -597,6 +607,9 @@ namespace Alrano.IO.Output {
                     retval.Add(new TrafficAdvisor { Location = TALocation.FrontUpper, LightheadCollection = GetLightheadCollection(frontUpperCollection), DeviceId = (byte)DeviceId });
                 }
             }
+            foreach (var trafficAdvisor in retval) {
+                trafficAdvisor.OffGroupLightheadCollection = TrafficAdvisor.GetOffGroup(trafficAdvisor.LightheadCollection, Lightheads);
+            }
             return retval;
         }
 
@@ -700,6 +713,25 @@ namespace Alrano.IO.Output {
                 Left = 524, Top = 14, Width = 50, Height = 30, Angle = 0, Color = LightheadColors.Blue, DualPortIndex = 255,
                 FlashingMaximumDutyCycle = 10, SteadyMaximumDutyCycle = 4, LowPowerDutyCycle = 1, EceLowPowerDutyCycle = 4,
                 TALocation = TALocation.None, LightingGroup = -1, LightType = LightType.Warning });
+        }
+
+        /// <summary>
+        /// Ten TIR3 lamps on the ten-lamp mapping, ports and colours as the low profile bar: red
+        /// warning lamps, two white area lamps, then blue warning lamps, each 50 by 30 at a 56-unit
+        /// pitch.
+        /// </summary>
+        void InitializeInnerEdgeForwardTenLampTirThree()
+        {
+            PortMappingTableKey = PortMappingTableKey.InnerEdgeTen;
+            byte[] bitmaps = { 9, 6, 5, 7, 11, 12, 8, 2, 1, 0 };
+            for (int i = 0; i < bitmaps.Length; i++) {
+                bool area = i == 4 || i == 5;
+                _lightheads.Add(new CoreLighthead(bitmaps[i], OutputType.Led) {
+                    Left = 20 + 56 * i, Top = 14, Width = 50, Height = 30, Angle = 0, DualPortIndex = 255,
+                    Color = area ? LightheadColors.White : i < 4 ? LightheadColors.Red : LightheadColors.Blue,
+                    FlashingMaximumDutyCycle = 10, SteadyMaximumDutyCycle = area ? (byte)10 : (byte)4, LowPowerDutyCycle = area ? (byte)4 : (byte)1, EceLowPowerDutyCycle = 4,
+                    TALocation = TALocation.None, LightingGroup = -1, LightType = area ? LightType.Area : LightType.Warning });
+            }
         }
 
         /// <summary>

@@ -109,6 +109,24 @@ namespace Alrano.IO.Output {
     /// </summary>
     public Collection<CoreLighthead> LightheadCollection { get; set; }
     /// <summary>
+    /// Lightheads outside the traffic advisor that share a lighting group with one of its
+    /// lightheads; they are turned off while the traffic advisor runs.
+    /// </summary>
+    public Collection<CoreLighthead> OffGroupLightheadCollection { get; set; } = new Collection<CoreLighthead>();
+    public Collection<byte> OffGroupCollection {
+      get {
+        return new Collection<byte>(OffGroupLightheadCollection.Select((light) => { return light.BitmapIndex; }).ToList());
+      }
+    }
+    /// <summary>
+    /// The lightheads of allLightheads, other than the traffic advisor's own, whose lighting
+    /// group (not -1) is one of the traffic advisor lightheads' groups.
+    /// </summary>
+    public static Collection<CoreLighthead> GetOffGroup(Collection<CoreLighthead> lightheads, Collection<CoreLighthead> allLightheads) {
+      var groups = lightheads.Where((light) => light.LightingGroup != -1).Select((light) => light.LightingGroup).ToList();
+      return new Collection<CoreLighthead>(allLightheads.Where((light) => groups.Contains(light.LightingGroup) && !lightheads.Any((ta) => ta.BitmapIndex == light.BitmapIndex)).ToList());
+    }
+    /// <summary>
     /// Gets or sets the TrafficLocation.
     /// </summary>
     public TALocation Location { get; set; }

@@ -9,6 +9,7 @@ using System.Xml;
 using System.Xml.XPath;
 using Alrano.IO.Properties;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.IO.Siren
 {
