@@ -142,5 +142,31 @@ namespace Alrano.IO
         /// The siren tone index block size
         /// </summary>
         public const int SIREN_TONE_INDEX_BLOCK_SIZE = 30;
+
+        /// <summary>
+        /// Names of the view model properties raised in property change notifications.
+        /// </summary>
+        public static class Properties
+        {
+            public const string ActiveBacklightIntensity = "ActiveBacklightIntensity";
+            public const string ActiveCruiseIntensity = "ActiveCruiseIntensity";
+            public const string ActiveIndicatorIntensity = "ActiveIndicatorIntensity";
+            public const string ActiveInputViewModel = "ActiveInputViewModel";
+            public const string AnalogVisibility = "AnalogVisibility";
+            public const string BacklightOrbOpacity = "BacklightOrbOpacity";
+            public const string CruiseOrbOpacity = "CruiseOrbOpacity";
+            public const string ElectricalConnectionVisibility = "ElectricalConnectionVisibility";
+            public const string HasBacklightIntensityRule = "HasBacklightIntensityRule";
+            public const string HasCruiseIntensityRule = "HasCruiseIntensityRule";
+            public const string HasCustomBacklightIntensity = "HasCustomBacklightIntensity";
+            public const string HasCustomCruiseIntensity = "HasCustomCruiseIntensity";
+            public const string HasCustomIndicatorIntensity = "HasCustomIndicatorIntensity";
+            public const string HasIndicatorIntensityRule = "HasIndicatorIntensityRule";
+            public const string ImageLabelSelectionEnabled = "ImageLabelSelectionEnabled";
+            public const string IndicatorOrbOpacity = "IndicatorOrbOpacity";
+            public const string NameChangeEnabled = "NameChangeEnabled";
+            public const string NonAnalogInputModesVisibility = "NonAnalogInputModesVisibility";
+            public const string SwitchTypesEnabled = "SwitchTypesEnabled";
+        }
     }
 }

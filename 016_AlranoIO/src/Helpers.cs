@@ -55,7 +55,7 @@ namespace Alrano.IO
         /// </summary>
         /// <param name="phase">Index of the phase.</param>
         /// <returns>Index representation of the phase.</returns>
-        public static string GetPhase(byte phase)
+        public static string GetPhase(this byte phase)
         {
             // Each single-bit flag maps to a 45-degree step, for example 8 (bit 3) gives 135.
             switch (phase)

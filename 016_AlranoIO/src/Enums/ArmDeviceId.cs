@@ -1,10 +1,10 @@
 namespace Alrano.IO.Enums
 {
     /// <summary>
-    /// Device identifiers on the ARM board.
+    /// USB product ids of the ARM board (0x15: the generation 2 board).
     /// </summary>
     public enum ArmDeviceId : byte
     {
-        GuiVcc = 0x0E
+        GuiVcc = 0x15
     }
 }

@@ -1,11 +1,11 @@
 namespace Alrano.IO.Enums
 {
     /// <summary>
-    /// How global rules are combined.
+    /// How rules set for a whole state join the state's instructions; the value is the byte count
+    /// the rules' closing jump covers (0x04: on to the next instruction).
     /// </summary>
-    public enum GlobalRulesRelationship
+    public static class GlobalRulesRelationship
     {
-        And = 0,
-        Or = 1
+        public const byte Or = 0x04;
     }
 }

@@ -7,6 +7,8 @@ namespace Alrano.IO.Enums
     {
         None = 0,
         CANport = 1,
-        Expansion = 2
+        Expansion = 2,
+        CanModule = CANport,
+        Auxiliary = Expansion
     }
 }

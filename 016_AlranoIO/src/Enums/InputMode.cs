@@ -35,6 +35,10 @@ namespace Alrano.IO.Enums
         Sync = PassThru,
         ManualSilenceAncillary = 14,
         AnalogToGround = ManualSilenceAncillary,
-        IlluminationMainEdge = ManualSilenceAncillary
+        IlluminationMainEdge = ManualSilenceAncillary,
+        Momentary = PressOnReleaseOff,
+        Latching = PressOnPressOff,
+        EightSecond = SecurityTimer,
+        Continuous = PressOnHoldOff
     }
 }

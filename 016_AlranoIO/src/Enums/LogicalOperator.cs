@@ -12,6 +12,10 @@ namespace Alrano.IO.Enums
         [Description("AND")]
         And = 0x01,
         [Description("OR")]
-        Or = 0x02
+        Or = 0x02,
+        [Description("")]
+        EmptyItemDefault = None,
+        [Description("THEN")]
+        Then = 0x03
     }
 }

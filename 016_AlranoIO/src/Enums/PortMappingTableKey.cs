@@ -561,6 +561,9 @@ namespace Alrano.IO.Enums
         Lb16 = 202,
         BarMapping2 = 210,
         BarMapping4 = 211,
-        BarMapping6 = 212
+        BarMapping6 = 212,
+        BarTrioUpperPorts = BarMapping2,
+        BarTrioMiddlePorts = BarMapping4,
+        BarTrioLowerPorts = BarMapping6
     } // end PortMappingTableKey
 } // end Alrano.IO.Enums namespace

@@ -492,7 +492,7 @@ namespace Alrano.IO.FlashPattern
         {
             // Cast<byte> unboxes each value as byte. This works only while the Phase enum's
             // underlying type is byte; any other type throws InvalidCastException.
-            List<byte> phases = Enum.GetValues(typeof(Phase)).Cast<byte>().ToList();
+            List<byte> phases = Enum.GetValues(typeof(Phase)).Cast<byte>().Distinct().ToList();
 
             foreach (byte phase in phases)
             {

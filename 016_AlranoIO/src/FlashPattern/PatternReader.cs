@@ -315,7 +315,7 @@ namespace Alrano.IO.FlashPattern
             }
 
             XmlNodeList list = xmlDocument.GetElementsByTagName(Strings.ValueTag);
-            var listPhases = Enum.GetValues(typeof(Phase)).Cast<Phase>().ToList();
+            var listPhases = Enum.GetValues(typeof(Phase)).Cast<Phase>().Distinct().ToList();
             foreach (XmlNode valueNode in list)
             {
                 // A value reads "name" or "name, phaseIndex". Spaces are removed before splitting,
@@ -529,7 +529,7 @@ namespace Alrano.IO.FlashPattern
                         // the requested one. If none matches, nothing is added for this
                         // definition, so the result can be shorter than the input and lose its
                         // positional link to it.
-                        foreach (var phase in Enum.GetValues(typeof(Phase)).Cast<Phase>().Where(phase => (byte)phase != (byte)0 && phase != Phase.Zero))
+                        foreach (var phase in Enum.GetValues(typeof(Phase)).Cast<Phase>().Distinct().Where(phase => (byte)phase != (byte)0 && phase != Phase.Zero))
                         {
                             shiftClone.RootPhase = phase;
                             if (string.Compare(shiftClone.Elements[0].MaskBits, rootPatternDefinition.Elements[0].MaskBits) == 0)

@@ -57,6 +57,11 @@ namespace Alrano.IO.Input
 		/// </summary>
 		public bool Enabled { get; set; }
 
+		/// <summary>
+		/// The siren tones of this input are switched off.
+		/// </summary>
+		public bool TonesDisabled { get; set; }
+
 		public byte HardActivationTarget { get; set; }
 		
 		public int HoldTime { get; set; }

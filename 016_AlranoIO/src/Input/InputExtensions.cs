@@ -1,9 +1,13 @@
 namespace Alrano.IO.Input {
     using System;
+    using System.Collections;
+    using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.ComponentModel;
     using System.Linq;
     using Alrano.IO.Enums;
+    using Alrano.IO.Instructions;
+    using Alrano.IO.Output;
     using Alrano.IO.Properties;
     using Alrano.WPF;
     using Alrano.Utilities.ExtensionMethods;
@@ -193,6 +197,95 @@ namespace Alrano.IO.Input {
             }
 
             return bytes;
+        }
+
+        /// <summary>
+        /// False for the inputs a control head hides (its Constants.HIDDEN_* list).
+        /// </summary>
+        public static bool IsVisibleInput( this CoreInput input, ControlHeadIdentifier controlHeadIdentifier ) {
+            Collection<byte> hiddenInputs;
+            switch ( controlHeadIdentifier ) {
+                case ControlHeadIdentifier.Hhs:
+                    hiddenInputs = Constants.HIDDEN_HHS_INPUTS;
+                    break;
+                case ControlHeadIdentifier.LargeSingleButton:
+                    hiddenInputs = Constants.HIDDEN_LARGE_SINGLE_BUTTON_INPUTS;
+                    break;
+                case ControlHeadIdentifier.LargeSlideSwitch:
+                    hiddenInputs = Constants.HIDDEN_LARGE_SLIDE_SWITCH_INPUTS;
+                    break;
+                case ControlHeadIdentifier.LargeThreeButton:
+                    hiddenInputs = Constants.HIDDEN_LARGE_TRIPLE_BUTTON_INPUTS;
+                    break;
+                case ControlHeadIdentifier.SixAndSlide:
+                    hiddenInputs = Constants.HIDDEN_SIX_AND_SLIDE_INPUTS;
+                    break;
+                case ControlHeadIdentifier.KnobSlideSwitch:
+                    hiddenInputs = Constants.HIDDEN_KNOB_SLIDE_SWITCH_INPUTS;
+                    break;
+                case ControlHeadIdentifier.TwentyOneButtonAndSlide:
+                    hiddenInputs = Constants.HIDDEN_TWENTY_ONE_SLIDE_INPUTS;
+                    break;
+                case ControlHeadIdentifier.FifteenButton:
+                    hiddenInputs = Constants.HIDDEN_FIFTEEN_BUTTON_HANDHELD_INPUTS;
+                    break;
+                default:
+                    return true;
+            }
+            return !hiddenInputs.Contains( input.PhysicalId );
+        }
+
+        /// <summary>
+        /// The abbreviations of the visible inputs this input activates, comma separated.
+        /// </summary>
+        public static string GetInputOnAbbreviations( this CoreInput input, Collection<CoreInput> inputs, ControlHeadIdentifier controlHeadIdentifier ) {
+            return GetInputAbbreviations( inputs, controlHeadIdentifier, input.States.SelectMany( state => state.Instructions.OfType<ActivateInstruction>() ).Select( instruction => instruction.InputNumber ) );
+        }
+
+        /// <summary>
+        /// The abbreviations of the visible inputs this input deactivates, comma separated.
+        /// </summary>
+        public static string GetInputOffAbbreviations( this CoreInput input, Collection<CoreInput> inputs, ControlHeadIdentifier controlHeadIdentifier ) {
+            return GetInputAbbreviations( inputs, controlHeadIdentifier, input.States.SelectMany( state => state.Instructions.OfType<DeactivateInstruction>() ).Select( instruction => instruction.InputNumber ) );
+        }
+
+        /// <summary>
+        /// The descriptions of the outputs this input's on instructions turn on, comma separated.
+        /// </summary>
+        public static string GetOutputOnDescriptions( this CoreInput input, Collection<CoreOutput> outputs ) {
+            return GetOutputDescriptions( outputs, input.States.SelectMany( state => state.Instructions.OfType<OnInstruction>() ).Select( instruction => instruction.Bitmap ) );
+        }
+
+        /// <summary>
+        /// The descriptions of the outputs this input's off instructions turn off, comma separated.
+        /// </summary>
+        public static string GetOutputOffDescriptions( this CoreInput input, Collection<CoreOutput> outputs ) {
+            return GetOutputDescriptions( outputs, input.States.SelectMany( state => state.Instructions.OfType<OffInstruction>() ).Select( instruction => instruction.Bitmap ) );
+        }
+
+        /// <summary>
+        /// True when one of the input's instructions addresses the lightbar.
+        /// </summary>
+        public static bool AffectsLightbar( this CoreInput input, byte lightbarDeviceId ) {
+            return input.States.Any( state => state.Instructions.Any( instruction => instruction.DeviceId == lightbarDeviceId ) );
+        }
+
+        /// <summary>
+        /// True when one of the input's states drives a traffic advisor (TA display or TA page
+        /// helper instruction).
+        /// </summary>
+        public static bool AffectsTrafficAdvisor( this CoreInput input ) {
+            return input.States.Any( state => state.Instructions.Any( instruction => instruction is TaDisplayInstruction || instruction is GuiTaHelperInstruction ) );
+        }
+
+        private static string GetInputAbbreviations( Collection<CoreInput> inputs, ControlHeadIdentifier controlHeadIdentifier, IEnumerable<byte> inputNumbers ) {
+            return string.Join( ", ", inputNumbers.Distinct().Select( number => inputs.FirstOrDefault( other => other.PhysicalId == number ) )
+                .Where( other => other != null && other.IsVisibleInput( controlHeadIdentifier ) ).Select( other => other.Abbreviation ) );
+        }
+
+        private static string GetOutputDescriptions( Collection<CoreOutput> outputs, IEnumerable<Collection<byte>> bitmaps ) {
+            var bits = bitmaps.Select( bitmap => new BitArray( bitmap.ToArray() ) ).ToList();
+            return string.Join( ", ", outputs.Where( output => bits.Any( bitArray => output.BitmapIndex < bitArray.Length && bitArray[ output.BitmapIndex ] ) ).Select( output => output.Description ) );
         }
 
         public static Macro GetMacro( this CoreInput input ) {

@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Alrano.IO.Enums;
 using Alrano.IO.Instructions;
+using Alrano.IO.Output;
 using Alrano.IO.Properties;
 using Alrano.WPF;
 using Alrano.Utilities.ExtensionMethods;
@@ -1639,6 +1640,169 @@ namespace Alrano.IO.Input
       Collection<Byte> bitmap = new Collection<byte>(bitArray.ToByteArray());
       state.Instructions.Add(new OnInstruction(deviceId, bitmap));
       state.Instructions.Add(PatternMaskInstruction.CreateRelayOnInstruction(deviceId, bitmap));
+    }
+
+    /// <summary>
+    /// The CenCom controller's device id, taken by the overloads that name no device.
+    /// </summary>
+    private const Byte CenComDeviceId = 0x0B;
+
+    public static void AddActivateInstruction(this CoreState state, Byte inputNumber)
+    {
+      AddActivateInstruction(state, inputNumber, CenComDeviceId);
+    }
+
+    /// <summary>
+    /// Adds an activity tone for the control head (device 0x42).
+    /// </summary>
+    public static void AddActivityToneInstruction(this CoreState state, Int32 toneDelayInMilliseconds)
+    {
+      AddActivityToneInstruction(state, toneDelayInMilliseconds, 0x42);
+    }
+
+    public static void AddOverrideToneInstruction(this CoreState state, Byte toneIndex)
+    {
+      AddOverrideToneInstruction(state, toneIndex, CenComDeviceId);
+    }
+
+    public static void AddSetInstruction(this CoreState state, Byte inputNumber, Byte stateNumber)
+    {
+      AddSetInstruction(state, inputNumber, stateNumber, CenComDeviceId);
+    }
+
+    public static void AddToneInstruction(this CoreState state, Byte toneIndex)
+    {
+      AddToneInstruction(state, toneIndex, CenComDeviceId);
+    }
+
+    public static Byte GetOverrideToneInstructionIndex(this CoreState state)
+    {
+      return GetOverrideToneInstructionIndex(state, CenComDeviceId);
+    }
+
+    public static Byte GetToneInstructionIndex(this CoreState state)
+    {
+      return GetToneInstructionIndex(state, CenComDeviceId);
+    }
+
+    public static void UpdateOverrideToneInstruction(this CoreState state, Byte toneIndex)
+    {
+      UpdateOverrideToneInstruction(state, toneIndex, CenComDeviceId);
+    }
+
+    public static void UpdateToneInstruction(this CoreState state, Byte toneIndex)
+    {
+      UpdateToneInstruction(state, toneIndex, CenComDeviceId);
+    }
+
+    /// <summary>
+    /// Removes the tone instruction the input of the given macro put in this state; a state holds
+    /// at most one, on the CenCom controller.
+    /// </summary>
+    public static void RemoveToneInstruction(this CoreState state, Macro macro)
+    {
+      RemoveToneInstruction(state, CenComDeviceId);
+    }
+
+    public static void RemoveOverrideToneInstruction(this CoreState state, Macro macro)
+    {
+      RemoveOverrideToneInstruction(state, CenComDeviceId);
+    }
+
+    /// <summary>
+    /// Sets (value true) or clears the bits of an off instruction for the device, as
+    /// UpdateOnInstruction does for the on instruction.
+    /// </summary>
+    /// <exception cref="System.ArgumentNullException">One or more of the parameters are null.</exception>
+    public static void UpdateOffInstruction(this CoreState state, Byte deviceId, Boolean value, Collection<Byte> bitmapCollection)
+    {
+      if (null == state)
+        throw new ArgumentNullException(Strings.StateParameter);
+      if (null == bitmapCollection)
+        throw new ArgumentNullException(Strings.BitmapIndicesParameter);
+      OffInstruction instruction = state.Instructions.OfType<OffInstruction>().FirstOrDefault(off => off.DeviceId == deviceId);
+      if (instruction == null && !value)
+        return;
+      BitArray bitArray = instruction != null ? new BitArray(instruction.Bitmap.ToArray()) : new BitArray(64, false);
+      foreach (Byte bitmapIndex in bitmapCollection)
+      {
+        bitArray.Set(bitmapIndex, value);
+      }
+      if (instruction == null)
+        state.Instructions.Add(new OffInstruction(deviceId, new Collection<byte>(bitArray.ToByteArray())));
+      else if (bitArray.Cast<Boolean>().Contains(true))
+        instruction.SetBitmap(new Collection<byte>(bitArray.ToByteArray()));
+      else
+        RemoveOffInstruction(state, deviceId);
+    }
+
+    /// <summary>
+    /// Removes the TA display instructions once the state holds no single byte pattern (traffic
+    /// advisor) instruction.
+    /// </summary>
+    public static void RemoveTADisplayInstruction(this CoreState state)
+    {
+      if (null == state)
+        throw new ArgumentNullException(Strings.StateParameter);
+      if (!state.Instructions.OfType<SingleBytePatternInstruction>().Any())
+        RemoveTADisplayInstructions(state);
+    }
+
+    public static void RemoveTADisplayInstructionWithoutSingleBytePatternCheck(this CoreState state)
+    {
+      RemoveTADisplayInstructions(state);
+    }
+
+    /// <summary>
+    /// The direction the state's TA display instruction shows; None without one.
+    /// </summary>
+    public static TADirection GetTADisplayDirection(this CoreState state)
+    {
+      if (null == state)
+        throw new ArgumentNullException(Strings.StateParameter);
+      TaDisplayInstruction instruction = state.Instructions.OfType<TaDisplayInstruction>().FirstOrDefault();
+      return instruction != null && Enum.IsDefined(typeof(TADirection), (int)instruction.Pattern) ? (TADirection)instruction.Pattern : TADirection.None;
+    }
+
+    /// <exception cref="System.ArgumentNullException">One or more of the parameters are null.</exception>
+    public static void RemoveIfInstruction(this CoreState state, Byte inputNumber, Byte stateNumber)
+    {
+      if (null == state)
+        throw new ArgumentNullException(Strings.StateParameter);
+      IfInstruction instruction = state.Instructions.OfType<IfInstruction>().FirstOrDefault(ifInstruction => ifInstruction.InputNumber == inputNumber && ifInstruction.StateNumber == stateNumber);
+      if (instruction != null)
+      {
+        RemoveRules(state, state.Instructions.IndexOf(instruction));
+        state.Instructions.Remove(instruction);
+      }
+    }
+
+    /// <summary>
+    /// Removes every pattern mask instruction of the device with the flash pattern.
+    /// </summary>
+    public static void RemovePatternMaskInstructions(this CoreState state, Byte deviceId, FlashPatternId id)
+    {
+      if (null == state)
+        throw new ArgumentNullException(Strings.StateParameter);
+      foreach (var instruction in state.Instructions.OfType<PatternMaskInstruction>().Where(instruction => instruction.DeviceId == deviceId && instruction.Pattern == (short)id).ToList())
+      {
+        state.Instructions.Remove(instruction);
+      }
+    }
+
+    /// <summary>
+    /// Sets (value true) or clears the Off pattern of each lighthead of an off group: phase 1,
+    /// delay 0, the flashing maximum and low power duty cycles packed into one byte.
+    /// </summary>
+    public static void UpdateGroupedLightsOffPattern(this CoreState state, Collection<CoreLighthead> lightheads, Boolean value, Byte deviceId)
+    {
+      if (null == lightheads)
+        throw new ArgumentNullException(Strings.OutputParameter);
+      foreach (var lighthead in lightheads)
+      {
+        var dutyCycle = (byte)(lighthead.FlashingMaximumDutyCycle << 4 | lighthead.LowPowerDutyCycle);
+        UpdatePatternMaskInstruction(state, deviceId, lighthead.BitmapIndex, value, FlashPatternId.Off, 1, 0, dutyCycle);
+      }
     }
   }
 }

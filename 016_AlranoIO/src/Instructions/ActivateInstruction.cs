@@ -35,7 +35,7 @@ namespace Alrano.IO.Instructions
         public ActivateInstruction(byte deviceId, byte inputNumber)
         {
             // The device ID is checked before anything is stored, so a rejected ID throws and no
-            // partly built instance escapes. Only 0x0E passes here.
+            // partly built instance escapes. Only 0x0E and 0x0B pass here.
             if (!EligibleDeviceIds.Contains(deviceId))
             {
                 throw new ArgumentException(Strings.InvalidDeviceIdMessage);
@@ -104,7 +104,7 @@ namespace Alrano.IO.Instructions
             {
                 // A new collection is built on every call. Callers can change what they get back
                 // without affecting later eligibility checks.
-                return new Collection<byte> { 0x0E };
+                return new Collection<byte> { 0x0B, 0x0E };
             }
         }
 

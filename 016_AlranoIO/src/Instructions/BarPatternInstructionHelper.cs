@@ -43,7 +43,7 @@ namespace Alrano.IO.Instructions {
 
       // Takes the Phase value at position index + 1 in Enum.GetValues, which sorts by underlying
       // value. A bitmap not in the list gives index -1 and so the first value.
-      return (Phase)System.Enum.GetValues(typeof(Phase)).GetValue(filteredHead.IndexOf(bitmap) + 1);
+      return System.Enum.GetValues(typeof(Phase)).Cast<Phase>().Distinct().ElementAt(filteredHead.IndexOf(bitmap) + 1);
     }
 
     /// <summary>

@@ -162,7 +162,7 @@ namespace Alrano.IO.Instructions
             get
             {
                 // TA2 DMS and TA2 SB are not eligible because they both use a fixed Cruise/Flash intensity.
-                return new Collection<byte> { 0x0E, 0x10, 0x12, 0x18, 0x19};
+                return new Collection<byte> { 0x0B, 0x0E, 0x10, 0x12, 0x18, 0x19};
             }
         }
 

@@ -111,7 +111,7 @@ namespace Alrano.IO.Instructions
             {
                 // The eligible IDs are the lightbar ID range plus 0x0E, 0x18 and 0x19. They are
                 // rebuilt on every call.
-                return new Collection<byte>(Lightbar.LightbarDeviceIdRange) { 0x0E, 0x18, 0x19 };
+                return new Collection<byte>(Lightbar.LightbarDeviceIdRange) { 0x0B, 0x0E, 0x18, 0x19 };
             }
         }
 

@@ -108,7 +108,7 @@ namespace Alrano.IO.Instructions
             {
                 // Unlike CruiseOff and HighPower, this list does not include the lightbar range.
                 // Only these five IDs pass.
-                return new Collection<byte> { 0x0E, 0x10, 0x12, 0x18, 0x19 };
+                return new Collection<byte> { 0x0B, 0x0E, 0x10, 0x12, 0x18, 0x19 };
             }
         }
 

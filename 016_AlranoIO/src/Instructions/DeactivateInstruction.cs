@@ -33,7 +33,7 @@ namespace Alrano.IO.Instructions
         /// <param name="inputNumber">The input number.</param>
         public DeactivateInstruction(byte deviceId, byte inputNumber)
         {
-            // The device ID is checked before any field is assigned. Only 0x0E is accepted.
+            // The device ID is checked before any field is assigned. Only 0x0E and 0x0B are accepted.
             if (!EligibleDeviceIds.Contains(deviceId))
             {
                 throw new ArgumentException(Strings.InvalidDeviceIdMessage);
@@ -89,7 +89,7 @@ namespace Alrano.IO.Instructions
             get
             {
                 // A fresh collection is returned on every call.
-                return new Collection<byte> { 0x0E };
+                return new Collection<byte> { 0x0B, 0x0E };
             }
         }
 

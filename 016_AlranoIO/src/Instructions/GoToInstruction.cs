@@ -31,7 +31,7 @@ namespace Alrano.IO.Instructions
         /// <param name="addressOffset">The address offset (i.e. the page to jump to)</param>
         public GoToInstruction(byte addressOffset)
         {
-            // The device ID is fixed at 0x0E, the only eligible ID, so no check is needed here.
+            // The device ID is fixed at 0x0E, an eligible ID, so no check is needed here.
             DeviceId = 0x0E;
             // The offset is not range-checked. The whole byte range can be sent.
             AddressOffset = addressOffset;
@@ -77,7 +77,7 @@ namespace Alrano.IO.Instructions
         /// <value>The eligible device ids.</value>
         public override Collection<byte> EligibleDeviceIds
         {
-            get { return new Collection<byte> { 0x0E }; }
+            get { return new Collection<byte> { 0x0B, 0x0E }; }
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Alrano.IO.Instructions
         /// <param name="directionHelper">The direction.</param>
         public GuiTaHelperInstruction(byte deviceId, byte helper, TADirection directionHelper)
         {
-            // The device ID is checked first. Only 0x0E is accepted.
+            // The device ID is checked first. Only 0x0E and 0x0B are accepted.
             if (!EligibleDeviceIds.Contains(deviceId))
             {
                 throw new ArgumentException(Strings.InvalidDeviceIdMessage);
@@ -210,6 +210,29 @@ namespace Alrano.IO.Instructions
 
         #region Methods
         /// <summary>
+        /// Sets the lamp count of the integrated ARM traffic advisor (4 to 8).
+        /// </summary>
+        public void UpdateArmIntegratedLampCount(int lampCount)
+        {
+            LampCount = lampCount;
+        }
+
+        public void UpdateArmIntegratedInvertStatus(bool value)
+        {
+            ArmIntegratedInvertStatus = value;
+        }
+
+        public void UpdateFrontInvertStatus(bool value)
+        {
+            FrontInvertStatus = value;
+        }
+
+        public void UpdateRearInvertStatus(bool value)
+        {
+            RearInvertStatus = value;
+        }
+
+        /// <summary>
         /// Updates the direction.
         /// </summary>
         /// <param name="direction">The direction.</param>
@@ -278,7 +301,7 @@ namespace Alrano.IO.Instructions
         {
             get
             {
-                return new Collection<byte> { 0x0E};
+                return new Collection<byte> { 0x0B, 0x0E};
             }
         }
 

@@ -108,7 +108,7 @@ namespace Alrano.IO.Instructions
             {
                 // The eligible IDs are the lightbar ID range plus 0x0E, 0x18 and 0x19, the same
                 // list as CruiseOff.
-                return new Collection<byte>(Lightbar.LightbarDeviceIdRange) { 0x0E, 0x18, 0x19 };
+                return new Collection<byte>(Lightbar.LightbarDeviceIdRange) { 0x0B, 0x0E, 0x18, 0x19 };
             }
         }
 

@@ -115,7 +115,7 @@ namespace Alrano.IO.Instructions
             {
                 // This list is reported through the interface, but the constructor does not
                 // consult it.
-                return new Collection<byte> { 0x0E };
+                return new Collection<byte> { 0x0B, 0x0E };
             }
         }
 

@@ -97,7 +97,7 @@ namespace Alrano.IO.Instructions
         {
             get
             {
-                return new Collection<byte> { 0x0E };
+                return new Collection<byte> { 0x0B, 0x0E };
             }
         }
 

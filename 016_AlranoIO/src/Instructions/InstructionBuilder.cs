@@ -88,8 +88,8 @@ namespace Alrano.IO.Instructions {
     /// <param name="bytes">Bytes used to build instruction.</param>
     /// <returns>GoTo instruction.</returns>
     private static GoToInstruction BuildGoToInstruction(Collection<byte> bytes) {
-      // Flow-control and TA display instructions accept only device id 14 and throw on any other.
-      if (bytes[1] != 14) {
+      // Flow-control and TA display instructions accept only device ids 14 and 0x0B and throw on any other.
+      if (bytes[1] != 14 && bytes[1] != 0x0B) {
         throw new ArgumentException(Strings.InvalidDeviceIdMessage);
       }
       var instruction = new GoToInstruction(bytes[3]);
@@ -118,11 +118,11 @@ namespace Alrano.IO.Instructions {
     /// <param name="bytes">Bytes used to build instruction.</param>
     /// <returns>If Instruction.</returns>
     private static IfInstruction BuildIfInstruction(Collection<byte> bytes) {
-      if (bytes[1] != 14) {
+      if (bytes[1] != 14 && bytes[1] != 0x0B) {
         throw new ArgumentException(Strings.InvalidDeviceIdMessage);
       }
-      // The device id is passed as 14, the only value the check above lets through.
-      var instruction = new IfInstruction(bytes[3], bytes[4], 14);
+      // The device id is passed on: 14 for the Cantrol ARM, 0x0B for the CenCom controller.
+      var instruction = new IfInstruction(bytes[3], bytes[4], bytes[1]);
 
       return instruction;
     }
@@ -132,7 +132,7 @@ namespace Alrano.IO.Instructions {
     /// <param name="bytes">Bytes used to build instruction.</param>
     /// <returns>IfNot Instruction.</returns>
     private static IfNotInstruction BuildIfNotInstruction(Collection<byte> bytes) {
-      if (bytes[1] != 14) {
+      if (bytes[1] != 14 && bytes[1] != 0x0B) {
         throw new ArgumentException(Strings.InvalidDeviceIdMessage);
       }
       var instruction = new IfNotInstruction(bytes[3], bytes[4]);
@@ -211,7 +211,7 @@ namespace Alrano.IO.Instructions {
     /// <param name="bytes">Bytes used to build instruction.</param>
     /// <returns>TaDisplay instruction.</returns>
     private static TaDisplayInstruction BuildTaDisplayInstruction(Collection<byte> bytes) {
-      if (bytes[1] != 14) {
+      if (bytes[1] != 14 && bytes[1] != 0x0B) {
         throw new ArgumentException(Strings.InvalidDeviceIdMessage);
       }
       var instruction = new TaDisplayInstruction(bytes[3]);

@@ -115,7 +115,7 @@ namespace Alrano.IO.Instructions
                 // list.
                 return new Collection<byte>(Lightbar.LightbarDeviceIdRange)
                 {
-                    14, 
+                    0x0B, 14, 
                     24, 
                     25,
                 };

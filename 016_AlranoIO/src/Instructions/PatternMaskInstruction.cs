@@ -358,7 +358,7 @@ namespace Alrano.IO.Instructions
             {
                 return new Collection<byte>(Lightbar.LightbarDeviceIdRange)
                 {
-                    14, 
+                    0x0B, 14, 
                     24, 
                     25,
                 };

@@ -118,7 +118,7 @@ namespace Alrano.IO.Instructions
                 // The only eligible device is 14.
                 return new Collection<byte>
                 {
-                    14,
+                    0x0B, 14,
                 };
             }
         }

@@ -81,7 +81,7 @@ namespace Alrano.IO.Instructions
             {
                 return new Collection<byte>
                 {
-                    14,
+                    0x0B, 14,
                 };
             }
         }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using Alrano.IO.Enums;
 using Alrano.IO.FlashPattern;
+using Alrano.IO.Input;
 using Alrano.IO.Output;
 using Alrano.IO.Properties;
 using Alrano.WPF;
@@ -401,6 +402,49 @@ namespace Alrano.IO.Instructions
         }
 
         /// <summary>
+        /// Gets the ARM bitmap for a lamp count in the left (forward) order; null for a count
+        /// outside 4 to 8.
+        /// </summary>
+        public static Collection<byte> GetBitmap(int lampCount)
+        {
+            if (lampCount < 4 || lampCount > 8)
+            {
+                return null;
+            }
+
+            return GetBitmap(lampCount, TADirection.Left);
+        }
+
+        /// <summary>
+        /// Gets the state one TA flash instructions for a traffic advisor of a lightbar or
+        /// accessory: the ARM state one groups, on the traffic advisor's device and outputs.
+        /// </summary>
+        public static Collection<InstructionBase> GetTaFlashInstructionsForStateOne(TrafficAdvisor trafficAdvisor, TALocation location)
+        {
+            return GetTaFlashInstructions(trafficAdvisor, GetArmTaFlashInstructionsForStateOne(trafficAdvisor.LightheadCollection.Count, OutputType.Led));
+        }
+
+        public static Collection<InstructionBase> GetTaFlashInstructionsForStateTwo(TrafficAdvisor trafficAdvisor, TALocation location)
+        {
+            return GetTaFlashInstructions(trafficAdvisor, GetArmTaFlashInstructionsForStateTwo(trafficAdvisor.LightheadCollection.Count, OutputType.Led));
+        }
+
+        public static Collection<InstructionBase> GetTaFlashInstructionsForStateThree(TrafficAdvisor trafficAdvisor, TALocation location)
+        {
+            return GetTaFlashInstructions(trafficAdvisor, GetArmTaFlashInstructionsForStateThree(trafficAdvisor.LightheadCollection.Count, OutputType.Led));
+        }
+
+        /// <summary>
+        /// Turns the off pattern of the traffic advisor's off group on (value true) or off in a
+        /// state: one Off pattern mask per lighthead, with its flashing maximum and low power duty
+        /// cycles packed into one byte.
+        /// </summary>
+        public static void UpdateGroupedLightsOffPattern(CoreState state, Collection<CoreLighthead> offGroupCollection, bool value, byte deviceId)
+        {
+            state.UpdateGroupedLightsOffPattern(offGroupCollection, value, deviceId);
+        }
+
+        /// <summary>
         /// Gets the bitmap for the indexed lightheads.
         /// </summary>
         /// <param name="lampCount">The lamp count.</param>
@@ -771,6 +815,31 @@ namespace Alrano.IO.Instructions
             }
 
             return instructionBases;
+        }
+
+        /// <summary>
+        /// Moves ARM TA flash instructions onto a traffic advisor: lamp n of the ARM order becomes
+        /// the traffic advisor's n-th lighthead, on the traffic advisor's device.
+        /// </summary>
+        private static Collection<InstructionBase> GetTaFlashInstructions(TrafficAdvisor trafficAdvisor, Collection<InstructionBase> armInstructions)
+        {
+            var armBitmap = GetBitmap(trafficAdvisor.LightheadCollection.Count, TADirection.Left);
+            var bitmaps = trafficAdvisor.BitmapCollection;
+            var instructions = new Collection<InstructionBase>();
+            foreach (var armInstruction in armInstructions.OfType<PatternMaskInstruction>())
+            {
+                var armBits = new BitArray(armInstruction.Bitmap.ToArray());
+                var bitArray = new BitArray(64);
+                for (int i = 0; i < armBitmap.Count; i++)
+                {
+                    if (armBits[armBitmap[i]])
+                    {
+                        bitArray.Set(bitmaps[i], true);
+                    }
+                }
+                instructions.Add(new PatternMaskInstruction(trafficAdvisor.DeviceId, armInstruction.Pattern, armInstruction.Delay, armInstruction.Phase, armInstruction.MaxOnTimeLowPowerDutyCycle, new Collection<byte>(bitArray.ToByteArray())));
+            }
+            return instructions;
         }
 
         /// <summary>

@@ -90,7 +90,7 @@ namespace Alrano.IO.Instructions
             {
                 return new Collection<byte>
                 {
-                    14, 
+                    0x0B, 14, 
                     48,
                 };
             }

@@ -1,5 +1,6 @@
 namespace Alrano.IO.Output {
     using Enums;
+    using Interfaces;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -12,7 +13,7 @@ namespace Alrano.IO.Output {
     /// (lightheads and their bar sections) is held in an InnerEdge, which reads the same layout
     /// XML and writes the same 22-byte lighthead records.
     /// </summary>
-    public class Lightbar {
+    public class Lightbar : ILayout {
         #region private member Fields
 
         private InnerEdge _layout = new InnerEdge(new Collection<byte>());
@@ -64,6 +65,12 @@ namespace Alrano.IO.Output {
         public int Left { get; set; }
 
         public int Top { get; set; }
+
+        public double Angle { get; set; }
+
+        public int Height { get; set; }
+
+        public int Width { get; set; }
 
         /// <summary>
         /// True when the lighthead records carry their bar location and sequence bytes (22 bytes).
