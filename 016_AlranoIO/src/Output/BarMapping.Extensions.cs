@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
+using System.Xml;
 using Alrano.IO.Enums;
 
 namespace Alrano.IO.Output
@@ -14,7 +16,51 @@ namespace Alrano.IO.Output
         /// <summary>
         /// The port mapping groups.
         /// </summary>
-        public static Collection<PortMappingGroup> MappingGroups;
+        public static Collection<PortMappingGroup> MappingGroups = ReadMappingGroups();
+
+        /// <summary>
+        /// Reads the port mapping groups shipped in the PortMappingGroups resource: one element per
+        /// group (MappingId attribute), each child named as the group field it fills: a comma list
+        /// of ports, one corner port, or Phase/Delay pairs "port:value".
+        /// </summary>
+        private static Collection<PortMappingGroup> ReadMappingGroups()
+        {
+            var groups = new Collection<PortMappingGroup>();
+            var document = new XmlDocument();
+            using (var stream = typeof(BarMapping).Assembly.GetManifestResourceStream("Alrano.IO.Resources.PortMappingGroups.xml"))
+            {
+                document.Load(stream);
+            }
+
+            foreach (XmlElement groupElement in document.DocumentElement.ChildNodes.OfType<XmlElement>())
+            {
+                var group = new PortMappingGroup
+                {
+                    MappingId = (PortMappingTableKey)Enum.Parse(typeof(PortMappingTableKey), groupElement.GetAttribute("MappingId")),
+                    Phase = new Dictionary<byte, Phase>(),
+                    Delay = new Dictionary<byte, Delay>()
+                };
+                foreach (XmlElement element in groupElement.ChildNodes.OfType<XmlElement>())
+                {
+                    var values = element.InnerText.Split(',').Select(value => value.Trim().Split(':')).ToList();
+                    var field = typeof(PortMappingGroup).GetField(element.Name);
+                    foreach (var value in values)
+                    {
+                        byte port = byte.Parse(value[0], CultureInfo.InvariantCulture);
+                        if (element.Name == "Phase")
+                            group.Phase[port] = (Phase)byte.Parse(value[1], CultureInfo.InvariantCulture);
+                        else if (element.Name == "Delay")
+                            group.Delay[port] = (Delay)int.Parse(value[1], CultureInfo.InvariantCulture);
+                        else if (field.FieldType == typeof(byte))
+                            field.SetValue(group, port);
+                        else
+                            ((Collection<byte>)field.GetValue(group)).Add(port);
+                    }
+                }
+                groups.Add(group);
+            }
+            return groups;
+        }
 
         /// <summary>
         /// Returns the port bytes for one bar location of the group whose MappingId matches; an
