@@ -1,0 +1,142 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Alrano.IO.Enums;
+using Alrano.IO.FlashPattern;
+using Alrano.IO.Input;
+using Alrano.IO.Instructions;
+using Alrano.IO.Output;
+using Alrano.IO.Siren;
+using Xunit;
+
+namespace Alrano.Tests.AlranoIO
+{
+    /// <summary>
+    /// The device model jobs of Cantrol and Sapphire that load without PresentationCore.
+    /// </summary>
+    public class AlranoIOTests
+    {
+        static Collection<byte> Bytes(params byte[] bytes)
+        {
+            return new Collection<byte>(bytes);
+        }
+
+        [Fact]
+        public void CenComInstructionStreamReadsBackToTheSameBytes()
+        {
+            // If, Set, On and Tone of the CenCom controller (0x0B), a GoTo and the terminator.
+            var stream = Bytes(
+                0x05, 0x0B, 0x84, 0x03, 0x01,
+                0x05, 0x0B, 0x82, 0x07, 0x01,
+                0x0B, 0x0B, 0x01, 0x05, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00,
+                0x04, 0x0B, 0x10, 0x02,
+                0x04, 0x0E, 0x86, 0x04,
+                0x03, 0x00, 0x00);
+
+            var instructions = InstructionBuilder.BuildInstructionSet(stream);
+
+            Assert.Equal(new[] { typeof(IfInstruction), typeof(SetInstruction), typeof(OnInstruction), typeof(ToneInstruction), typeof(GoToInstruction), typeof(TerminatorInstruction) },
+                instructions.Select(instruction => instruction.GetType()));
+            Assert.Equal(0x0B, instructions[0].DeviceId);
+            Assert.Equal(stream, instructions.SelectMany(instruction => instruction.Bytes()));
+        }
+
+        [Theory]
+        [InlineData(0x19)]
+        [InlineData(0x30)]
+        public void IfInstructionOfAnotherDeviceIsRefused(byte deviceId)
+        {
+            Assert.Throws<ArgumentException>(() => InstructionBuilder.BuildInstructionSet(Bytes(0x05, deviceId, 0x84, 0x03, 0x01)));
+        }
+
+        [Fact]
+        public void RemovingAToneTakesItsRulesAlong()
+        {
+            var state = new CoreState(1);
+            state.AddSetInstruction(7, 1);
+            state.AddIfInstruction(3, 1);
+            state.Instructions.Add(new GoToInstruction(4));
+            state.AddToneInstruction(2);
+
+            Assert.Equal(2, state.GetToneInstructionIndex());
+            state.RemoveToneInstruction(Macro.Wail);
+
+            Assert.Equal(new[] { typeof(SetInstruction) }, state.Instructions.Select(instruction => instruction.GetType()));
+            Assert.Equal(0x0B, state.Instructions[0].DeviceId);
+        }
+
+        [Fact]
+        public void DefaultSirenSequencesComeFromTheEmbeddedTones()
+        {
+            var names = SirenToneCollection.DefaultSirenSequences.Select(sequence => sequence.Name).ToList();
+
+            Assert.Equal(new[] { "PA", "Piercer", "Radio", "Wail", "Yelp" }, names.OrderBy(name => name));
+            Assert.All(SirenToneCollection.DefaultSirenSequences, sequence => Assert.NotNull(sequence.WavFileStream));
+            Assert.Equal(5, SirenToneCollection.DefaultSirenSequences.Select(sequence => string.Join(",", sequence.UniqueIndex)).Distinct().Count());
+            Assert.NotEmpty(SirenToneCollection.DefaultConstantTones.ToByteCollection());
+        }
+
+        [Fact]
+        public void InnerEdgePortTablesComeFromTheEmbeddedMapping()
+        {
+            // Corners are left out unless asked for; the phase of a port comes from the table.
+            Assert.Equal(new byte[] { 6, 5, 7, 8, 2, 1 }, BarMapping.GetBarMapping(PortMappingTableKey.InnerEdgeTen, BarLocation.Front, false));
+            Assert.Equal(new byte[] { 9, 0 }, BarMapping.GetCornerMapping(PortMappingTableKey.InnerEdgeTen));
+            Assert.Equal(Phase.OneEighty, BarMapping.GetPhaseByLocation(PortMappingTableKey.InnerEdgeTen, 8));
+            Assert.Equal(BarLocation.FrontUpper, BarMapping.GetLightheadLocation(PortMappingTableKey.InnerEdgeDuo, 13));
+            Assert.Empty(BarMapping.GetBarMapping(PortMappingTableKey.LibertyIIWC48, BarLocation.Front, true));
+        }
+
+        [Fact]
+        public void ArmTaFlashPairsTheOuterAndInnerLamps()
+        {
+            var groups = TaInstructionHelper.GetArmTaFlashInstructionsForStateOne(4, OutputType.Led).Cast<PatternMaskInstruction>().ToList();
+
+            Assert.Equal(new[] { 0, 6 }, Outputs(groups[0]));
+            Assert.Equal(new[] { 1, 7 }, Outputs(groups[1]));
+            Assert.All(groups, group => Assert.Equal(14, group.DeviceId));
+            Assert.Throws<ArgumentException>(() => TaInstructionHelper.GetArmTaFlashInstructionsForStateOne(9, OutputType.Led));
+        }
+
+        static int[] Outputs(PatternMaskInstruction instruction)
+        {
+            var bits = new System.Collections.BitArray(instruction.Bitmap.ToArray());
+            return Enumerable.Range(0, bits.Length).Where(i => bits[i]).ToArray();
+        }
+
+        [Theory]
+        [InlineData(3)]
+        [InlineData(9)]
+        public void ArmBitmapIsNullOutsideFourToEightLamps(int lampCount)
+        {
+            Assert.Null(TaInstructionHelper.GetBitmap(lampCount));
+        }
+
+        [Theory]
+        [InlineData(PortMappingTableKey.LibertyIIWC48, -1, BarLocation.FrontUpper, 4, BarPatternStyle.Universal)]
+        [InlineData(PortMappingTableKey.LibertyIIWC48, -1, BarLocation.Front, 1, BarPatternStyle.DuoUniversal)]
+        [InlineData(PortMappingTableKey.LibertyIIWCDyad48, -1, BarLocation.FrontUpper, 4, BarPatternStyle.UpperPattern)]
+        [InlineData(PortMappingTableKey.LibertyIIWCDyad48, 2, BarLocation.Rear, 4, BarPatternStyle.LowerPattern)]
+        public void BarPatternStyleFollowsTheBarRows(PortMappingTableKey key, int lightingGroup, BarLocation location, int lampCount, BarPatternStyle style)
+        {
+            Assert.Equal(style, BarPatternInstructionHelper.GetBarPatternStyle(key, lightingGroup, location, lampCount));
+        }
+
+        [Fact]
+        public void RootPatternPhaseRotatesTheMasksItWritesOut()
+        {
+            var root = new RootPattern { Name = "r" };
+            root.Elements.Add(new MaskAndPeriod(RootPattern.ConvertToBitArray("10000000"), 75));
+            root.Elements.Add(new MaskAndPeriod(RootPattern.ConvertToBitArray("00000000"), 0));
+            Assert.Equal(new byte[] { 0x80, 75, 0x00, 0 }, root.FlashBytes);
+
+            var shifted = (RootPattern)root.Clone();
+            shifted.RootPhase = Phase.Ninety;
+            Assert.Equal("00100000", shifted.Elements[0].MaskBits);
+            shifted.RootPhase = Phase.Zero;
+            Assert.Equal("10000000", shifted.Elements[0].MaskBits);
+            Assert.Equal("10000000", root.Elements[0].MaskBits);
+        }
+
+    }
+}
