@@ -7,6 +7,7 @@ using Alrano.IO.Input;
 using Alrano.IO.Instructions;
 using Alrano.IO.Output;
 using Alrano.IO.Siren;
+using Alrano.WPF;
 using Xunit;
 
 namespace Alrano.Tests.AlranoIO
@@ -63,6 +64,40 @@ namespace Alrano.Tests.AlranoIO
 
             Assert.Equal(new[] { typeof(SetInstruction) }, state.Instructions.Select(instruction => instruction.GetType()));
             Assert.Equal(0x0B, state.Instructions[0].DeviceId);
+        }
+
+        [Fact]
+        public void InputTableRowPacksModeActivationAndTimes()
+        {
+            var input = CoreInput.CreateInput("T1", "Toggle", 3, 3);
+            input.InputMode = InputMode.Toggle;
+            input.ActivationType = ActivationType.Level;
+            input.Enabled = true;
+            input.Wrapping = false;
+            input.DoubleClickTime = 0x0506;
+            input.HoldTime = 0x0102;
+
+            var row = input.BuildConfiguration(0x0304).Bytes(ByteOrder.LittleEndian);
+
+            Assert.Equal(new byte[] { 0x02 | 0x10 | 0x80, 0x00, (byte)(input.States.Count - 1), 0x06, 0x05, 0x02, 0x01, 0x04, 0x03 }, row);
+        }
+
+        [Fact]
+        public void CustomerInformationFillsItsFixedFields()
+        {
+            var customer = new CustomerInfo
+            {
+                BillingAddress = new Address { CompanyName = "Fleet", FirstName = "Ann", LastName = "Lee" },
+                PhoneNumber = "555",
+                PhoneNumberExtension = "12",
+                EmailAddress = "a@b"
+            };
+
+            var bytes = customer.Bytes();
+
+            Assert.Equal(113, bytes.Count);
+            Assert.Equal("Fleet", System.Text.Encoding.ASCII.GetString(bytes.Take(30).ToArray()).TrimEnd());
+            Assert.Equal("12   ", System.Text.Encoding.ASCII.GetString(bytes.Skip(78).Take(5).ToArray()));
         }
 
         [Fact]
