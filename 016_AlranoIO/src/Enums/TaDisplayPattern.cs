@@ -1,10 +1,10 @@
 namespace Alrano.IO.Enums
 {
     /// <summary>
-    /// Patterns shown on the control head's traffic advisor display.
+    /// Patterns of the control head traffic advisor display instruction (UpdateControlHead: the update-display pattern, FlashPatternId.UpdateTaDisplay).
     /// </summary>
     public enum TaDisplayPattern : byte
     {
-        UpdateControlHead = 0xFE
+        UpdateControlHead = 0x40
     }
 }
