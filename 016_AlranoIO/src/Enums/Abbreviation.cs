@@ -7,13 +7,13 @@ namespace Alrano.IO.Enums
     /// </summary>
     public enum Abbreviation
     {
-        [Description("Air Horn Override")]
+        [Description("AirHorn Override")]
         AirHornOverride = 0,
         [Description("Bus Voltage")]
         BUS_V = 1,
         [Description("Backlight")]
         Backlight = 2,
-        [Description("Backlight Override")]
+        [Description("Backlight Ovrd")]
         BacklightOverride = 3,
         [Description("Identifier Zero")]
         IdentifierZero = 4,
@@ -27,11 +27,11 @@ namespace Alrano.IO.Enums
         SFTY = 8,
         [Description("Slide Buffer")]
         SlideBuff = 9,
-        [Description("Slide Switch One")]
+        [Description("Slide Switch 1")]
         SlideSwitchOne = 10,
-        [Description("Slide Switch Two")]
+        [Description("Slide Switch 2")]
         SlideSwitchTwo = 11,
-        [Description("Slide Switch Three")]
+        [Description("Slide Switch 3")]
         SlideSwitchThree = 12,
         [Description("Slide Switch Buf")]
         SlideSwitch_Buffer = 13,
