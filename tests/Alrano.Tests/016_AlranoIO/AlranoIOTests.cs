@@ -85,13 +85,10 @@ namespace Alrano.Tests.AlranoIO
         [Fact]
         public void CustomerInformationFillsItsFixedFields()
         {
-            var customer = new CustomerInfo
-            {
-                BillingAddress = new Address { CompanyName = "Fleet", FirstName = "Ann", LastName = "Lee" },
-                PhoneNumber = "555",
-                PhoneNumberExtension = "12",
-                EmailAddress = "a@b"
-            };
+            var customer = new CustomerInfo { PhoneNumber = "555", PhoneNumberExtension = "12", EmailAddress = "a@b" };
+            customer.BillingAddress.CompanyName = "Fleet";
+            customer.BillingAddress.FirstName = "Ann";
+            customer.BillingAddress.LastName = "Lee";
 
             var bytes = customer.Bytes();
 
