@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 
-using Alrano.Controllers.Pilot;
-using Alrano.Controllers.Viper;
 
 using Alrano.CenCom.Sapphire.Properties;
 

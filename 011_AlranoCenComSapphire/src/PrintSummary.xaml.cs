@@ -6,6 +6,7 @@ namespace Alrano.CenCom.Sapphire
 	using Alrano.Infrastructure;
 	using Alrano.Infrastructure.Controls.AlranoWindow;
     using System.Globalization;
+    using Alrano.WPF.Controls.AlranoWindow;
 
 	public partial class PrintSummary : Window, IDisposable
 	{

@@ -12,6 +12,10 @@ using Alrano.Infrastructure.Controls.AlranoWindow;
 
 using Alrano.CenCom.Sapphire.Model;
 using Alrano.CenCom.Sapphire.Properties;
+using Alrano.WPF;
+using Alrano.WPF.Controls;
+using Alrano.WPF.Controls.AlranoWindow;
+using Alrano.Core.Model;
 
 namespace Alrano.CenCom.Sapphire
 {

@@ -27,6 +27,13 @@ using Alrano.IO.Enums;
 using Alrano.IO.Input;
 using Alrano.IO.Output;
 using Alrano.TransferManagers.Usb;
+using Alrano.WPF.Views;
+using Alrano.WPF;
+using Alrano.WPF.Controls;
+using Alrano.WPF.Controls.AlranoWindow;
+using Alrano.WPF.Themes;
+using Alrano.Core.ViewModel;
+using Alrano.Core.Model;
 using TitleBar = Alrano.Infrastructure.Controls.AlranoWindow.TitleBar;
 
 namespace Alrano.CenCom.Sapphire

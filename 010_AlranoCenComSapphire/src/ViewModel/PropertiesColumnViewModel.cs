@@ -7,6 +7,8 @@ using Alrano.CenCom.Sapphire.Properties;
 using Alrano.Controllers;
 using Alrano.IO.Enums;
 using Alrano.IO.Input;
+using Alrano.Core.ViewModel;
+using Alrano.CenCom.Sapphire.Enums;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {
@@ -574,7 +576,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 ActiveInputViewModel.ActiveStateViewModel.State.RemoveSetInstruction(loc, 0);
             }
 
-            _owner.ButtonsColumnViewModel.ParseSetInstructions();
+            _owner.ButtonsColumnViewModel.ParseInstructions();
         }
 
         /// <summary>
@@ -598,7 +600,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 ActiveInputViewModel.ActiveStateViewModel.State.RemoveSetInstruction(loc, 0);
             }
 
-            _owner.ButtonsColumnViewModel.ParseSetInstructions();
+            _owner.ButtonsColumnViewModel.ParseInstructions();
         }
 
         private void UpdateFlashOptionInstructions(string option)
@@ -619,7 +621,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             // nothing set, the same as None.
             if (String.Equals(option, Strings.FlashOptionNone, StringComparison.OrdinalIgnoreCase))
             {
-                _owner.ButtonsColumnViewModel.ParseSetInstructions();
+                _owner.ButtonsColumnViewModel.ParseInstructions();
                 return;
             }
 
@@ -636,7 +638,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 ActiveInputViewModel.ActiveStateViewModel.State.AddSetInstruction(loc, 3);
             }
 
-            _owner.ButtonsColumnViewModel.ParseSetInstructions();
+            _owner.ButtonsColumnViewModel.ParseInstructions();
         }
 
         /// <summary>
@@ -667,7 +669,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 ActiveInputViewModel.Input.States[1].RemoveSetInstruction(tone3Location, 0);
                 ActiveInputViewModel.Input.States[1].RemoveSetInstruction(manualLocation, 0);
 
-                _owner.ButtonsColumnViewModel.ParseSetInstructions();
+                _owner.ButtonsColumnViewModel.ParseInstructions();
                 return;
             }
 

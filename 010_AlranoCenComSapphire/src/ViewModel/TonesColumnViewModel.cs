@@ -12,6 +12,7 @@ using Alrano.CenCom.Sapphire.Enums;
 using Alrano.CenCom.Sapphire.Model;
 using Alrano.CenCom.Sapphire.Properties;
 using Alrano.Controllers;
+using Alrano.Core.ViewModel;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {

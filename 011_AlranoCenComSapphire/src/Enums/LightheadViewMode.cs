@@ -9,5 +9,6 @@ namespace Alrano.CenCom.Sapphire.Enums
         Pattern,
         Power,
         OutputType,
+        None,
     }
 }

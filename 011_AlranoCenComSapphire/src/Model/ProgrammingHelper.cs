@@ -957,13 +957,16 @@ namespace Alrano.CenCom.Sapphire.Model
         /// <summary>
         /// Gives every other light in the selected light's group the off pattern with phase 1 and
         /// delay 0, or clears its pattern when the selected light has none. Bar patterns with a
-        /// style other than None leave the group alone.
+        /// style other than None leave the group alone. A caller that has just cleared the
+        /// selected light's pattern passes it as clearedFlashPattern; its style and id are then
+        /// read in place of the (now empty) pattern of the light.
         /// </summary>
-        static void UpdateGroupedLightheadOffPattern(
+        public static void UpdateGroupedLightheadOffPattern(
             InputViewModel activeInputViewModel,
             byte deviceId,
             IOutputViewModel selectedOutputViewModel,
-            ObservableCollection<IOutputViewModel> lightheadViewModels)
+            ObservableCollection<IOutputViewModel> lightheadViewModels,
+            CoreFlashPattern clearedFlashPattern = null)
         {
             var selectedLightViewModel = selectedOutputViewModel as LightheadViewModel;
             if (selectedLightViewModel == null)
@@ -971,8 +974,9 @@ namespace Alrano.CenCom.Sapphire.Model
                 return;
             }
 
+            var selectedFlashPattern = clearedFlashPattern ?? selectedLightViewModel.FlashPattern;
             var offFlashPattern = PatternReader.GetFlashPatternCloneById(FlashPatternId.NoPattern) as CoreFlashPattern;
-            var barPattern = selectedLightViewModel.FlashPattern as BarPattern;
+            var barPattern = selectedFlashPattern as BarPattern;
 
             // Do nothing if the selected light has a nonsolid style flash pattern applied
             if (barPattern != null && barPattern.Style != BarPatternStyle.None)
@@ -982,9 +986,9 @@ namespace Alrano.CenCom.Sapphire.Model
 
             // Pattern id 255 on the selected light is used itself as the off pattern for the
             // group, in place of NoPattern.
-            if (selectedLightViewModel.FlashPattern != null && (int)selectedLightViewModel.FlashPattern.Id == 255)
+            if (selectedFlashPattern != null && (int)selectedFlashPattern.Id == 255)
             {
-                offFlashPattern = selectedLightViewModel.FlashPattern;
+                offFlashPattern = selectedFlashPattern;
             }
 
             var associatedLightheadViewModels =
@@ -1268,6 +1272,7 @@ namespace Alrano.CenCom.Sapphire.Model
         /// quadrant bars get a per-lamp pattern with Phase.On.
         /// </summary>
         public static void UpdateBarPatternInstructions(
+            CenComConfiguration configuration,
             InputViewModel activeInputViewModel,
             byte deviceId,
             ObservableCollection<IOutputViewModel> selectedLightheads,

@@ -2,6 +2,7 @@ using System.Windows.Media;
 using System.Windows;
 using Alrano.CenCom.Sapphire.Enums;
 using Alrano.CenCom.Sapphire.ViewModel;
+using Alrano.Core.ViewModel;
 namespace Alrano.CenCom.Sapphire.Model
 {
     /// <summary>

@@ -852,6 +852,146 @@ namespace Alrano.CenCom.Sapphire.Properties {
         /// <summary>
         ///   Looks up a localized resource of type System.Byte[].
         /// </summary>
+        internal static byte[] RTX_DUO_10_Sedan_Lower {
+            get {
+                object obj = ResourceManager.GetObject("RTX_DUO_10_Sedan_Lower", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_DUO_6_6_Sedan_Lower {
+            get {
+                object obj = ResourceManager.GetObject("RTX_DUO_6_6_Sedan_Lower", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_DUO_6_6_SUV_Upper {
+            get {
+                object obj = ResourceManager.GetObject("RTX_DUO_6_6_SUV_Upper", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_DUO_8_6_Sedan_Lower {
+            get {
+                object obj = ResourceManager.GetObject("RTX_DUO_8_6_Sedan_Lower", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_DUO_8_6_SUV_Upper {
+            get {
+                object obj = ResourceManager.GetObject("RTX_DUO_8_6_SUV_Upper", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_DUO_8_8_Sedan_Lower {
+            get {
+                object obj = ResourceManager.GetObject("RTX_DUO_8_8_Sedan_Lower", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_DUO_8_8_SUV_Upper {
+            get {
+                object obj = ResourceManager.GetObject("RTX_DUO_8_8_SUV_Upper", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_SOLO_10_Sedan_Lower {
+            get {
+                object obj = ResourceManager.GetObject("RTX_SOLO_10_Sedan_Lower", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_SOLO_6_6_Sedan_Lower {
+            get {
+                object obj = ResourceManager.GetObject("RTX_SOLO_6_6_Sedan_Lower", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_SOLO_6_6_SUV_Upper {
+            get {
+                object obj = ResourceManager.GetObject("RTX_SOLO_6_6_SUV_Upper", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_SOLO_8_6_Sedan_Lower {
+            get {
+                object obj = ResourceManager.GetObject("RTX_SOLO_8_6_Sedan_Lower", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_SOLO_8_6_SUV_Upper {
+            get {
+                object obj = ResourceManager.GetObject("RTX_SOLO_8_6_SUV_Upper", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_SOLO_8_8_Sedan_Lower {
+            get {
+                object obj = ResourceManager.GetObject("RTX_SOLO_8_8_Sedan_Lower", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] RTX_SOLO_8_8_SUV_Upper {
+            get {
+                object obj = ResourceManager.GetObject("RTX_SOLO_8_8_SUV_Upper", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
         internal static byte[] SixAndSlide_NoLightbar_NoExpansion_NoTA {
             get {
                 object obj = ResourceManager.GetObject("SixAndSlide_NoLightbar_NoExpansion_NoTA", resourceCulture);
@@ -965,6 +1105,26 @@ namespace Alrano.CenCom.Sapphire.Properties {
         internal static byte[] SixAndSlide_YesSolo_YesExpansion_FullTA {
             get {
                 object obj = ResourceManager.GetObject("SixAndSlide_YesSolo_YesExpansion_FullTA", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] XLP_DUO_12 {
+            get {
+                object obj = ResourceManager.GetObject("XLP_DUO_12", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] XLP_DUO_6P {
+            get {
+                object obj = ResourceManager.GetObject("XLP_DUO_6P", resourceCulture);
                 return ((byte[])(obj));
             }
         }

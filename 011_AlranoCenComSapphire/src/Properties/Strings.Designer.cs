@@ -71,6 +71,18 @@ namespace Alrano.CenCom.Sapphire.Properties {
             }
         }
         
+        internal static string ConfigurationBuildErrorHeader {
+            get {
+                return ResourceManager.GetString("ConfigurationBuildErrorHeader", resourceCulture);
+            }
+        }
+        
+        internal static string ConfigurationBuildErrorMessage {
+            get {
+                return ResourceManager.GetString("ConfigurationBuildErrorMessage", resourceCulture);
+            }
+        }
+        
         internal static string ConfigurationParameter {
             get {
                 return ResourceManager.GetString("ConfigurationParameter", resourceCulture);
@@ -155,6 +167,12 @@ namespace Alrano.CenCom.Sapphire.Properties {
             }
         }
         
+        internal static string FlashOptionNone {
+            get {
+                return ResourceManager.GetString("FlashOptionNone", resourceCulture);
+            }
+        }
+        
         internal static string FlashOptionOne {
             get {
                 return ResourceManager.GetString("FlashOptionOne", resourceCulture);
@@ -230,6 +248,12 @@ namespace Alrano.CenCom.Sapphire.Properties {
         internal static string InvalidAccessoriesCount {
             get {
                 return ResourceManager.GetString("InvalidAccessoriesCount", resourceCulture);
+            }
+        }
+        
+        internal static string InvalidAccessoryMessage {
+            get {
+                return ResourceManager.GetString("InvalidAccessoryMessage", resourceCulture);
             }
         }
         

@@ -11,6 +11,8 @@ using Alrano.IO.Enums;
 using Alrano.IO.FlashPattern;
 using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
+using Alrano.Core.ViewModel;
+using Alrano.WPF;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {
@@ -66,6 +68,17 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// <param name="driversSideCable">Lighthead is on the drivers' side of the vehicle</param>
         public LightheadViewModel(CoreLighthead lighthead, bool driversSideCable)
             : this(lighthead, 0x10, driversSideCable)
+        {
+        }
+
+        /// <summary>
+        /// Creates a new instance of the Lighthead class for a lighthead that is not on the
+        /// driver's side cable bundle (accessory lightheads).
+        /// </summary>
+        /// <param name="lighthead">Lighthead to use.  Cannot be null.</param>
+        /// <param name="deviceId">Id of where the lightead resides</param>
+        public LightheadViewModel(CoreLighthead lighthead, byte deviceId)
+            : this(lighthead, deviceId, false)
         {
         }
 

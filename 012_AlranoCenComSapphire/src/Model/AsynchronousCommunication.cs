@@ -12,13 +12,14 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using Alrano.CanTables.Headers;
-using Alrano.CenCom.Sapphire.Controls;
 using Alrano.CenCom.Sapphire.Enums;
-using Alrano.CenCom.Sapphire.LightbarDesigner.ViewModel;
 using Alrano.CenCom.Sapphire.ViewModel;
 using Alrano.Infrastructure.Controls;
 using Alrano.TransferManagers;
 using Alrano.TransferManagers.Usb;
+using Alrano.Core.ViewModel;
+using Alrano.WPF.Controls;
+using Alrano.Core.Model;
 
 #endregion
 

@@ -10,6 +10,8 @@ using Alrano.ControlHeads.Model;
 using Alrano.IO.Enums;
 using Alrano.Infrastructure;
 using Alrano.Infrastructure.Controls;
+using Alrano.WPF.Controls;
+using Alrano.Core.Model;
 
 namespace Alrano.CenCom.Sapphire.Model
 {

@@ -8,6 +8,7 @@ namespace Alrano.CenCom.Sapphire.View
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
     using Alrano.Infrastructure.Controls.AlranoWindow;
+    using Alrano.WPF.Controls.AlranoWindow;
 
     #endregion Using Directives
 

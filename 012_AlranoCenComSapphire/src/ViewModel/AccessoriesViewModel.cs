@@ -20,6 +20,8 @@ using Alrano.IO.FlashPattern;
 using Alrano.IO.Instructions;
 using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
+using Alrano.Core.ViewModel;
+using Alrano.WPF;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {

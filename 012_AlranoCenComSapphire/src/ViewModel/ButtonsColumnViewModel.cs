@@ -14,6 +14,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
     using Alrano.Infrastructure;
     using Alrano.IO.Enums;
     using Alrano.IO.Input;
+    using Alrano.Core.ViewModel;
+    using Alrano.WPF;
 
     #endregion
 

@@ -4,6 +4,7 @@ using System;
 using Alrano.CenCom.Sapphire.Enums;
 using Alrano.CenCom.Sapphire.Model;
 using Alrano.IO.Enums;
+using Alrano.Core.ViewModel;
 
 #endregion
 

@@ -14,6 +14,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
     using System.Windows.Data;
     using System.Windows.Input;
     using Alrano.IO.Output;
+    using Alrano.Core.ViewModel;
+    using Alrano.WPF;
     #endregion Namespaces
 
     /// <summary>

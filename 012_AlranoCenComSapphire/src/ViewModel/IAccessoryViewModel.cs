@@ -16,6 +16,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
     using System.Linq;
     using System.Runtime.CompilerServices;
     using System.Windows.Input;
+    using Alrano.Core.ViewModel;
     #endregion Namespaces
 
     /// <summary>

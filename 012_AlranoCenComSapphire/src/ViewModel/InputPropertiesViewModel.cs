@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using Alrano.CenCom.Sapphire.Properties;
+using Alrano.Core.ViewModel;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {

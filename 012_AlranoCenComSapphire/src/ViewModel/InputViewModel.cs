@@ -13,6 +13,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
     using System;
     using System.Globalization;
     using System.Windows.Input;
+    using Alrano.Core.ViewModel;
+    using Alrano.WPF;
 
     #endregion Namespaces
 

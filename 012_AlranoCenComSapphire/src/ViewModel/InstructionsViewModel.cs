@@ -13,6 +13,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
     using System.Windows.Controls;
     using System.Windows.Documents;
     using System.Windows.Input;
+    using Alrano.Core.ViewModel;
+    using Alrano.WPF;
     using SysControl = System.Windows.Controls;
 
     #endregion Namespaces

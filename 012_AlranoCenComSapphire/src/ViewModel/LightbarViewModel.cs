@@ -14,7 +14,6 @@ using System.Xml;
 using System.Xml.XPath;
 using Microsoft.Win32;
 using Alrano.CenCom.Sapphire.Enums;
-using Alrano.CenCom.Sapphire.Helpers;
 using Alrano.CenCom.Sapphire.Model;
 using Alrano.CenCom.Sapphire.Properties;
 using Alrano.Controllers;
@@ -30,6 +29,10 @@ using Alrano.LightbarDesigner.Interfaces;
 using Alrano.LightbarDesigner.ViewModels;
 using Alrano.LightbarDesigner.Views;
 using System.IO;
+using Alrano.Core.ViewModel;
+using Alrano.WPF;
+using Alrano.WPF.Controls;
+using Alrano.Core.Model;
 
 #endregion Namespace Imports
 
@@ -1365,9 +1368,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 _statusBarViewModel.UpdateStatusBar(Strings.LightbarFileLoadError, ex);
                 return null;
             }
-            // Only a comparison result of exactly 1 rejects the document. Any other non-zero
-            // result lets the document through to the caller.
-            if (String.Compare(xmlDoc.DocumentElement.Name, Strings.LightbarFileRootXmlName, StringComparison.Ordinal) == 1)
+            if (String.Compare(xmlDoc.DocumentElement.Name, Strings.LightbarFileRootXmlName, StringComparison.Ordinal) != 0)
             {
                 _statusBarViewModel.UpdateStatusBar(Strings.LightbarFileLoadError, Strings.LightbarFileInvalidRootElemenError);
                 return null;

@@ -12,6 +12,7 @@ using Alrano.Infrastructure;
 using Alrano.IO.Enums;
 using Alrano.IO.FlashPattern;
 using Alrano.IO.Output;
+using Alrano.Core.ViewModel;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {

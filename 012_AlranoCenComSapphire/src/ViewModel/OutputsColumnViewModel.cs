@@ -9,6 +9,9 @@ using Alrano.CenCom.Sapphire.Properties;
 using Alrano.IO.Enums;
 using Alrano.IO.Input;
 using Alrano.Infrastructure;
+using Alrano.Core.ViewModel;
+using Alrano.WPF;
+using Alrano.CenCom.Sapphire.Enums;
 
 
 namespace Alrano.CenCom.Sapphire.ViewModel

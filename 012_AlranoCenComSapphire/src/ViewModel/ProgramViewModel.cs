@@ -24,6 +24,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
     using Alrano.IO.Instructions;
     using Alrano.IO.Output;
     using Alrano.LightbarDesigner;
+    using Alrano.Core.ViewModel;
+    using Alrano.WPF;
 
     /// <summary>
     /// Contains the logic to handle application requests from the user.

@@ -12,6 +12,11 @@ using Alrano.CenCom.Sapphire.Properties;
 using Alrano.CenCom.Sapphire.View;
 using Alrano.Infrastructure;
 using Alrano.Infrastructure.Controls;
+using Alrano.Core.Model;
+using Alrano.Core.ViewModel;
+using Alrano.Utilities.Checksums;
+using Alrano.WPF;
+using Alrano.WPF.Controls;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {

@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using Alrano.CenCom.Sapphire.Properties;
 using Alrano.IO.Input;
 using Alrano.IO.Instructions;
+using Alrano.Core.ViewModel;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {

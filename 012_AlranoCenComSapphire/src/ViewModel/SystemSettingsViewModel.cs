@@ -7,6 +7,7 @@ using Alrano.IO.Enums;
 using Alrano.IO.Input;
 using Alrano.IO.Instructions;
 using Alrano.Infrastructure;
+using Alrano.Core.ViewModel;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {
@@ -98,8 +99,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// </summary>
         private void AddSystemBacklightIntensity(byte intensity)
         {
-            _configuration.Controller.ClearInput(52, Alrano.Infrastructure.EnumHelper.GetDescription(Abbreviation.IdentifierZero), Abbreviation.IdentifierZero.ToString());
-            _configuration.Controller.Inputs[52].Name = Alrano.Infrastructure.EnumHelper.GetDescription(Abbreviation.IdentifierZero);
+            _configuration.Controller.ClearInput(52, Alrano.WPF.EnumHelper.GetDescription(Abbreviation.IdentifierZero), Abbreviation.IdentifierZero.ToString());
+            _configuration.Controller.Inputs[52].Name = Alrano.WPF.EnumHelper.GetDescription(Abbreviation.IdentifierZero);
             _configuration.Controller.Inputs[52].Abbreviation = Abbreviation.IdentifierZero.ToString();
             _configuration.Controller.Inputs[52].InputMode = InputMode.IlluminationMainEdge;
             _configuration.Controller.Inputs[52].States[0].Instructions.Add(new BacklightIntensityInstruction((byte)_configuration.Controller.ControlHeadDeviceIdentifier, 0));
@@ -291,7 +292,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             }
             else
             {
-                _configuration.Controller.ClearInput(52, Alrano.Infrastructure.EnumHelper.GetDescription(Abbreviation.IdentifierZero), Abbreviation.IdentifierZero.ToString());
+                _configuration.Controller.ClearInput(52, Alrano.WPF.EnumHelper.GetDescription(Abbreviation.IdentifierZero), Abbreviation.IdentifierZero.ToString());
                 _configuration.Controller.LoadBacklightAlrano(52);
                 _owner.InputViewModels[52].InitializeStateViewModels();
                 // Resets the stored intensity to the default for the head type: 20 for Edge and

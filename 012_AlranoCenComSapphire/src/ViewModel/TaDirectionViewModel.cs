@@ -14,6 +14,8 @@ using Alrano.IO.Instructions;
 using Alrano.IO.Input;
 using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
+using Alrano.Core.ViewModel;
+using Alrano.WPF;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {

@@ -12,11 +12,10 @@ using Alrano.IO.Enums;
 using Alrano.IO.Input;
 using Alrano.IO.Instructions;
 using Alrano.IO.Interfaces;
-using Alrano.IO.LogicTable;
 using Alrano.IO.Output;
-using Alrano.IO.Util;
 using Alrano.Infrastructure;
 using Alrano.Controllers;
+using Alrano.Core.ViewModel;
 
 #endregion
 

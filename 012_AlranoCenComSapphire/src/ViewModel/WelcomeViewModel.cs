@@ -2,6 +2,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 {
     using Alrano.CenCom.Sapphire.Properties;
     using Alrano.Infrastructure;
+    using Alrano.Core.ViewModel;
+    using Alrano.WPF;
 
     #region ViewModel: WelcomeViewModel
 
