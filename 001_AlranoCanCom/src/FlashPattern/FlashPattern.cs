@@ -17,7 +17,10 @@ namespace Alrano.CanCom.FlashPattern
         Reset,
         Start,
         Stop,
-        Suspend
+        Suspend,
+
+        PlayPreview = Start,
+        StopSimulation = Stop
     }
 
     /// <summary>
@@ -27,6 +30,12 @@ namespace Alrano.CanCom.FlashPattern
     {
         ArmTAPattern,
         RearLightbarTAPattern,
-        FrontLightbarTAPattern
+        FrontLightbarTAPattern,
+        NoFlash,
+        Off,
+
+        ARM_WARNING = ArmTAPattern,
+        LIGHTBAR_FRONT_WARNING = FrontLightbarTAPattern,
+        LIGHTBAR_REAR_WARNING = RearLightbarTAPattern
     }
 }

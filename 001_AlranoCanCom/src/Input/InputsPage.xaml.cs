@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Alrano.CanCom.Constraint;
 using Alrano.CanCom.Input.Enums;
+using Alrano.Inputs.Enums;
 using Alrano.Infrastructure;
 using Alrano.Utilities.Enums;
 using ListBox = System.Windows.Controls.ListBox;

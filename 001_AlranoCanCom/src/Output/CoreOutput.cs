@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Text;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Alrano.CanCom.Input;
 using Alrano.CanCom.FlashPattern;
@@ -57,6 +58,7 @@ namespace Alrano.CanCom.Output
 			this.LayoutRectangle = new Rectangle (0,0,30,30);
 			this.CruiseMode = new ConstrainedPrimitiveType<CruiseMode>("Cruise Mode");
 			this.PowerMode = new ConstrainedPrimitiveType<PowerMode>("Power Mode");
+			this.InputReferenceObjects = new ObservableCollection<Object> ();
 		}
 
 		/// <summary>
@@ -110,6 +112,8 @@ namespace Alrano.CanCom.Output
 		/// Gets or sets the engineering designator.
 		/// </summary>
 		public string EngineeringDesignator { get; set; }
+
+		public ObservableCollection<Object> InputReferenceObjects { get; set; }
 
 		/// <summary>
 		/// Gets or sets the flashing maximum duty cycle.

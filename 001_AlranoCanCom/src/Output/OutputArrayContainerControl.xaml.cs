@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Alrano.CanCom.Output.ExtensionMethods;
 using System.Windows.Shapes;
 using System.Windows.Media;
 using Alrano.Utilities.Converters.Binding;

@@ -14,7 +14,7 @@ using System.Xml;
 using Alrano.Utilities;
 using Alrano.Utilities.Checksums;
 using Alrano.Utilities.Enums;
-using Alrano.Utilities.ExtensionMethods.MicrosoftObjectsExtensions;
+using Alrano.Utilities.ExtensionMethods;
 
 #endregion
 

@@ -11,7 +11,9 @@ namespace Alrano.CanCom.Input.Enums
         ActiveLow,
         Analog,
 
-        Unknown = 0xFF 
+        Unknown = 0xFF,
+
+        Positive = ActiveHigh
     }
 
     public enum InputHostType
@@ -19,7 +21,11 @@ namespace Alrano.CanCom.Input.Enums
         LogicInput,
         PushToTalk,
         ControlHead,
-        VirtualInput
+        VirtualInput,
+
+        LogicInputs = LogicInput,
+        Ptt = PushToTalk,
+        VirtualInputs = VirtualInput
     }
 
     /// <summary>
@@ -36,7 +42,16 @@ namespace Alrano.CanCom.Input.Enums
         MomentaryAutoOff = 12,
         DoubleAutoOff,
         HoldLatch,
-        Analog
+        Analog,
+
+        // Further modes take the free codes below 16, so they stay in the low nibble.
+        NormallyClosed = 1,
+        Simple = 5,
+        ConstantOnly,
+        Gps,
+        Timer,
+
+        Latching = Latch
     }
 
     public enum Interaction

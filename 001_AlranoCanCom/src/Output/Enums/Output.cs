@@ -10,7 +10,12 @@ namespace Alrano.CanCom.Output.Enums
     {
         None,
         Off,
-        On
+        On,
+
+        DoNothing = None,
+        Unknown = None,
+        OFF = Off,
+        ON = On
     }
 
     public enum OutputHostType
@@ -18,7 +23,12 @@ namespace Alrano.CanCom.Output.Enums
         LedOutput1To16,
         LedOutput17To32,
         TAOutputs,
-        HighCurrentOutputs
+        HighCurrentOutputs,
+
+        LedOutputHost = LedOutput1To16,
+        Led2OutputHost = LedOutput17To32,
+        TaPortOutputHost = TAOutputs,
+        HighCurrentOutputHost = HighCurrentOutputs
     }   
 
     public enum PositionedItemType 
@@ -36,6 +46,11 @@ namespace Alrano.CanCom.Output.Enums
     {
         None,
         High,
-        Low
+        Low,
+
+        Unknown = None,
+        // The power window's On and Off buttons choose high and low power.
+        On = High,
+        Off = Low
     }
 }

@@ -1,7 +1,5 @@
 using Alrano.CanCom.Input;
 using Alrano.CanCom.Output;
-using Alrano.Infrastructure.Devices.Base;
-using Alrano.Infrastructure.Devices.Lightbar;
 
 namespace Alrano.Inputs.Enums
 {
@@ -14,6 +12,13 @@ namespace Alrano.Inputs.Enums
         Activate,
         Deactivate,
         Pause,
-        SetState
+        SetState,
+
+        None = DoNothing,
+        Unknown = DoNothing,
+        Blank = DoNothing,
+        ArmToNone = DoNothing,
+        Disabled = DoNothing,
+        ArmState = SetState
     }
 }
