@@ -137,7 +137,7 @@ namespace Alrano.CanCom.FlashPattern
         }
 
         /// <summary>
-        /// Defaults give a None pattern on Phase1 with no Delay and an empty definition list.
+        /// Defaults give a None pattern on Phase0 with no Delay and an empty definition list.
         /// Starting playback in this state throws until definitions are supplied.
         /// </summary>
         public CoreFlashPattern()
@@ -147,7 +147,7 @@ namespace Alrano.CanCom.FlashPattern
             this.PatternDefinitions = new Collection<PatternDefinition>();
             this.TargetOutputType = TargetOutputType.LampMask32;
 
-            this.Phase = PatternPhase.Phase1;
+            this.Phase = PatternPhase.Phase0;
 
             this.Delay = 0;
 

@@ -391,11 +391,11 @@ namespace Alrano.CanCom.Output
                 // output's pattern object through UserPattern.
                 UserPattern = pattern.Clone() as CoreFlashPattern;
 
-                if (pattern.Phase == PatternPhase.Async)
+                if (pattern.Phase == PatternPhase.Phase0)
                 {
                     rbAsyncronous.IsChecked = true;
                 }
-                else if (pattern.Phase == PatternPhase.Sync)
+                else if (pattern.Phase == PatternPhase.Phase180)
                 {
                     rbSyncronous.IsChecked = true;
                 }
