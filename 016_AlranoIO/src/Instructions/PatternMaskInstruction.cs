@@ -7,6 +7,7 @@ using Alrano.IO.Enums;
 using Alrano.IO.Output;
 using Alrano.IO.Properties;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.IO.Instructions
 {
@@ -357,7 +358,7 @@ namespace Alrano.IO.Instructions
             {
                 return new Collection<byte>(Lightbar.LightbarDeviceIdRange)
                 {
-                    14, 
+                    0x0B, 14, 
                     24, 
                     25,
                 };
