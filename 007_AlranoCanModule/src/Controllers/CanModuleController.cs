@@ -96,7 +96,7 @@ namespace Alrano.CanModule.Controllers
 
     internal void CanSignalCollectionUpdated(IList<byte> ids)
     {
-      InputNamesChanged?.Invoke(this, new IO.Interfaces.InputEventArgs()
+      InputNamesChanged?.Invoke(this, new Alrano.IO.Interfaces.InputEventArgs()
       {
         PhysicalIds = new System.Collections.ObjectModel.Collection<byte>(ids),
       });

@@ -8,6 +8,7 @@ using Alrano.CanModule.Localization;
 using Alrano.CanModule.Models;
 using Alrano.Comm.WinUSB;
 using Alrano.Core.Model;
+using Alrano.Utilities.ExtensionMethods;
 using Alrano.Utilities.Helpers;
 using Alrano.WPF;
 

@@ -5,6 +5,7 @@ using System.Linq;
 using Alrano.CanModule.Helpers;
 using Alrano.CanModule.Models;
 using Alrano.CanModule.Statics;
+using Alrano.Utilities.ExtensionMethods;
 using Alrano.WPF;
 
 namespace Alrano.CanModule.Factories
@@ -98,6 +99,8 @@ namespace Alrano.CanModule.Factories
             }
             //do the ghosting here. 
             var canSignals = signals.Where(i => i != null).ToList();
+            // A chosen signal is an input, not a ghost, even if an earlier build flagged it as one.
+            canSignals.ForEach(i => i.Flags.IsGhost = false);
             // Dependencies and analog outputs are added before any table is built, so they get
             // message indices and offsets too.
             canSignals = AddMissingDependencies(canSignals, vehicle).ToList();

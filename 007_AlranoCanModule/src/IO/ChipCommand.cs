@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alrano.CanModule.Statics;
+using Alrano.Utilities.ExtensionMethods;
 using Alrano.WPF;
 
 namespace Alrano.CanModule.IO
@@ -58,12 +59,12 @@ namespace Alrano.CanModule.IO
 
         private static IList<byte> AppendDeviceId(IList<byte> current)
         {
-            return Append(current, Chip.Settings.DEVICE_ID);
+            return Append(current, Statics.Chip.Settings.DEVICE_ID);
         }
 
         private static IList<byte> AppendMemoryAddress(IList<byte> current)
         {
-            return Append(current, Chip.Settings.MEMORY_ADDRESS);
+            return Append(current, Statics.Chip.Settings.MEMORY_ADDRESS);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 using Alrano.IO.Enums;
+using Alrano.Utilities.Checksums;
 
 using Alrano.WPF;
 
