@@ -145,6 +145,9 @@ namespace Alrano.Updater.ClickOnce {
          DownloadApplicationCompletedEventArgs e) {
          if(e != null && e.Error == null && !e.Cancelled && _autoLaunchApplication) {
             try {
+               // The launch attempt is its own function: a return ends only the attempt, and completion below is
+               // still reported.
+               void LaunchNewVersion() {
                // Do we have a launch location?
                if(!string.IsNullOrWhiteSpace(this.ApplicationLaunchLocation)) {
                   Log?.Info(
@@ -216,6 +219,9 @@ namespace Alrano.Updater.ClickOnce {
                      Log?.Error("Failed to automatically launch newly installed application.");
                   }
                }
+               }
+
+               LaunchNewVersion();
             } catch(Exception ex) {
                Log?.Error("Failed to automatically launch newly installed application.", ex);
             }
@@ -260,7 +266,7 @@ namespace Alrano.Updater.ClickOnce {
          this.OnUpdateAvailableCheckProgressChanged(this,
             new System.ComponentModel.ProgressChangedEventArgs(100, userState: null));
          this.OnUpdateAvailableCheckCompleted(this,
-            new UpdateAvailableCheckCompletedEventArgs(false, UpdateAvailableCached.Value, PerformManualUninstall));
+            new UpdateAvailableCheckCompletedEventArgs(UpdateAvailableCached.Value, false, PerformManualUninstall));
       }
    }
 }

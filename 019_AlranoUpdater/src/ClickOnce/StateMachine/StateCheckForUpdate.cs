@@ -3,7 +3,6 @@ using System.Threading;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Alrano.Updater.ClickOnce.View;
-using Alrano.WPF.ViewModel;
 using Application = System.Windows.Application;
 
 

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
+using Alrano.Core.ViewModel;
 using Alrano.WPF;
 
 namespace Alrano.Updater.ClickOnce.ViewModel {

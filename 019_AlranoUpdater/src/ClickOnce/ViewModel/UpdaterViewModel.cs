@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Input;
 using System.Windows.Media;
+using Alrano.Core.ViewModel;
 using Alrano.WPF;
 
 namespace Alrano.Updater.ClickOnce.ViewModel {
