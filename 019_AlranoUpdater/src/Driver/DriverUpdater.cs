@@ -119,11 +119,11 @@ namespace Alrano.Updater.Driver
       {
         return false;
       }
-      System.Version.TryParse( package.Version ?? string.Empty, out System.Version packageVersion );
+      Version.TryParse( package.Version ?? string.Empty, out Version packageVersion );
 
       // Win32_PnPSignedDriver holds the driver of each device present: its most specific hardware ID and its
       // device instance ID (hardware ID\instance).
-      System.Version installedVersion = null;
+      Version installedVersion = null;
       using ( var searcher = new ManagementObjectSearcher( new SelectQuery( "Win32_PnPSignedDriver" ) ) )
       using ( ManagementObjectCollection drivers = searcher.Get() )
       {
@@ -136,8 +136,7 @@ namespace Alrano.Updater.Driver
           string deviceId         = driver.GetPropertyValue( "DeviceID" ) as string ?? string.Empty;
           if ( hardwareIds.Any( id => string.Equals( id, driverHardwareId, StringComparison.OrdinalIgnoreCase ) ||
                                       deviceId.StartsWith( id + "\\", StringComparison.OrdinalIgnoreCase ) ) &&
-               System.Version.TryParse( driver.GetPropertyValue( "DriverVersion" ) as string ?? string.Empty,
-                                        out System.Version version ) &&
+               Version.TryParse( driver.GetPropertyValue( "DriverVersion" ) as string ?? string.Empty, out Version version ) &&
                ( installedVersion == null || version > installedVersion ) )
           {
             installedVersion = version;
