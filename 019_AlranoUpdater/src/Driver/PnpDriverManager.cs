@@ -4,6 +4,7 @@ using System.Linq;
 using System.Management;
 using System.Threading;
 using Alrano.Logging.Log4Net;
+using Alrano.Utilities.ExtensionMethods;
 using Alrano.WPF;
 
 namespace Alrano.Updater.Driver
