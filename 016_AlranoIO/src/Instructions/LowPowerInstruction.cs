@@ -8,6 +8,7 @@ using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
 using Alrano.IO.Properties;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.IO.Instructions
 {
@@ -114,7 +115,7 @@ namespace Alrano.IO.Instructions
                 // list.
                 return new Collection<byte>(Lightbar.LightbarDeviceIdRange)
                 {
-                    14, 
+                    0x0B, 14, 
                     24, 
                     25,
                 };

@@ -4,6 +4,7 @@ using System.Globalization;
 using Alrano.IO.Output;
 using Alrano.IO.Properties;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.IO.Instructions
 {
@@ -122,7 +123,7 @@ namespace Alrano.IO.Instructions
             {
                 return new Collection<byte>(Lightbar.LightbarDeviceIdRange)
                 {
-                    14, 
+                    0x0B, 14, 
                     24, 
                     25,
                 };
