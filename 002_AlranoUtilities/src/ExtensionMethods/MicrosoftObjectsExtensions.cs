@@ -96,6 +96,11 @@ namespace Alrano.Utilities.ExtensionMethods
             return value == null;
         }
 
+        public static bool IsNotNull(this object value)
+        {
+            return value != null;
+        }
+
         /// <summary>
         /// <see cref="Reverse"/> returns a collection in reverse order of the original.
         /// </summary>
