@@ -12,6 +12,7 @@ using Alrano.IO.FlashPattern;
 using Alrano.IO.Input;
 using Alrano.IO.Instructions;
 using Alrano.IO.Output;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.CenCom.Sapphire.Model
 {

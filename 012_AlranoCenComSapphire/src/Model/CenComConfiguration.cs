@@ -12,6 +12,7 @@ using Alrano.Infrastructure;
 using Alrano.Infrastructure.Controls;
 using Alrano.WPF.Controls;
 using Alrano.Core.Model;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.CenCom.Sapphire.Model
 {

@@ -22,6 +22,7 @@ using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
 using Alrano.Core.ViewModel;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {
@@ -1052,7 +1053,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// </summary>
         private void SetSelectedDuplicateBitmapLights(IOutputViewModel iOutputViewModel, bool value)
         {
-            List<IOutputViewModel> iOutputViewModels = AccessoryViewModel?.IOutputViewModels.ToList() ?? new List<IOutputViewModel>();
+            List<IOutputViewModel> iOutputViewModels = AccessoryViewModel?.IOutputViewModels.AsEnumerable().ToList() ?? new List<IOutputViewModel>();
             IEnumerable<IOutputViewModel> outputsToConfigure = iOutputViewModels.Where(outputViewModel => outputViewModel.BitmapIndex == iOutputViewModel.BitmapIndex && outputViewModel.IsChecked != iOutputViewModel.IsChecked);
 
             foreach (IOutputViewModel outputViewModel in outputsToConfigure) { outputViewModel.IsChecked = value; }

@@ -17,6 +17,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
     using System.Runtime.CompilerServices;
     using System.Windows.Input;
     using Alrano.Core.ViewModel;
+    using Alrano.WPF;
     #endregion Namespaces
 
     /// <summary>

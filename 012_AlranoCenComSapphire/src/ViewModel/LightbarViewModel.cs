@@ -33,6 +33,7 @@ using Alrano.Core.ViewModel;
 using Alrano.WPF;
 using Alrano.WPF.Controls;
 using Alrano.Core.Model;
+using Alrano.Utilities.ExtensionMethods;
 
 #endregion Namespace Imports
 
@@ -2101,7 +2102,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         private void SetSelectedDuplicateBitmapLights(IOutputViewModel iOutputViewModel, bool value)
         {
             var list = new List<IOutputViewModel>();
-            list = LightheadViewModels.ToList();
+            list = LightheadViewModels.AsEnumerable().ToList();
             // Only lightheads sharing the bitmap index whose checked state differs are changed.
             // This keeps setting IsChecked from re-raising selection events for lights already in
             // step.

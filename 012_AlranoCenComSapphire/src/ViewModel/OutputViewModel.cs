@@ -13,6 +13,7 @@ using Alrano.IO.Enums;
 using Alrano.IO.FlashPattern;
 using Alrano.IO.Output;
 using Alrano.Core.ViewModel;
+using Alrano.WPF;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {

@@ -26,6 +26,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
     using Alrano.LightbarDesigner;
     using Alrano.Core.ViewModel;
     using Alrano.WPF;
+    using Alrano.Utilities.ExtensionMethods;
 
     /// <summary>
     /// Contains the logic to handle application requests from the user.

@@ -16,6 +16,7 @@ using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
 using Alrano.Core.ViewModel;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {

@@ -16,6 +16,7 @@ using Alrano.IO.Output;
 using Alrano.Infrastructure;
 using Alrano.Controllers;
 using Alrano.Core.ViewModel;
+using Alrano.Utilities.ExtensionMethods;
 
 #endregion
 
