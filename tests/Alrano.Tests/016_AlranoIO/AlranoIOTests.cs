@@ -102,9 +102,9 @@ namespace Alrano.Tests.AlranoIO
         {
             var names = SirenToneCollection.DefaultSirenSequences.Select(sequence => sequence.Name).ToList();
 
-            Assert.Equal(new[] { "PA", "Piercer", "Radio", "Wail", "Yelp" }, names.OrderBy(name => name));
+            Assert.Equal(new[] { "Airhorn", "Manual", "PA", "Piercer", "Radio", "Tone 2", "Tone 3", "Tone 4", "Tone 6", "Tone 7", "Tone 8", "Tone 9", "Wail", "Yelp" }, names.OrderBy(name => name));
             Assert.All(SirenToneCollection.DefaultSirenSequences, sequence => Assert.NotNull(sequence.WavFileStream));
-            Assert.Equal(5, SirenToneCollection.DefaultSirenSequences.Select(sequence => string.Join(",", sequence.UniqueIndex)).Distinct().Count());
+            Assert.Equal(14, SirenToneCollection.DefaultSirenSequences.Select(sequence => string.Join(",", sequence.UniqueIndex)).Distinct().Count());
             Assert.NotEmpty(SirenToneCollection.DefaultConstantTones.ToByteCollection());
         }
 
