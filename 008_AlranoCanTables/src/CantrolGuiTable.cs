@@ -7,6 +7,8 @@ namespace Alrano.CanTables
     using Alrano.CanTables.Interfaces;
     using Alrano.IO.Enums;
     using Alrano.WPF;
+    using Alrano.Utilities.Checksums;
+    using Alrano.Utilities.ExtensionMethods;
 
     /// <summary>
     /// Gui Table Description

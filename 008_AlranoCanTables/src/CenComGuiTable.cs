@@ -5,6 +5,8 @@ using Alrano.CanTables.Interfaces;
 using Alrano.CanTables.Properties;
 using Alrano.IO.Enums;
 using Alrano.WPF;
+using Alrano.Utilities.Checksums;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.CanTables
 {
@@ -22,6 +24,8 @@ namespace Alrano.CanTables
         ///   The control head style of the CenCom. This parameter can be ignored if this value is not equal to 1, since there are no other args defined.
         /// </summary>
         public Byte ControlHeadStyle { get; set; }
+
+        public Byte Expansion { get; set; }
 
         /// <summary>
         ///   Defines the CAN bus command input abbreviations of the configuration file loaded into the CenCom.
@@ -114,9 +118,12 @@ namespace Alrano.CanTables
             header.LightbarOffset = (bytes[11] << 8) + bytes[10];
             header.ControlHeadStyle = bytes[12];
             header.ArmStyle = bytes[13];
+            // Tables written before the expansion byte have a 14-byte header.
+            header.Expansion = header.InputAbbreviationsOffset > 14 ? bytes[14] : (Byte)0;
 
             this.ArmStyle = header.ArmStyle;
             this.ControlHeadStyle = header.ControlHeadStyle;
+            this.Expansion = header.Expansion;
 
             this.InputAbbreviations = bytes.GetRange(header.InputAbbreviationsOffset, header.InputNamesOffset - header.InputAbbreviationsOffset) as Collection<Byte>;
             this.InputNames = bytes.GetRange(header.InputNamesOffset, header.LightbarOffset - header.InputNamesOffset) as Collection<Byte>;
@@ -139,6 +146,7 @@ namespace Alrano.CanTables
             
             header.ArmStyle = ArmStyle;
             header.ControlHeadStyle = ControlHeadStyle;
+            header.Expansion = Expansion;
             header.InputAbbreviationsOffset = Header.Size;
             header.InputNamesOffset = header.InputAbbreviationsOffset + InputAbbreviations.Count;
             header.LightbarOffset = header.InputNamesOffset + InputNames.Count;

@@ -9,6 +9,8 @@ using Alrano.IO.Enums;
 using Alrano.IO.Input;
 using Alrano.IO.Instructions;
 using Alrano.WPF;
+using Alrano.Utilities.Checksums;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.CanTables
 {

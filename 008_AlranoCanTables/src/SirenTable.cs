@@ -5,6 +5,8 @@ using Alrano.CanTables.Headers;
 using Alrano.IO.Siren;
 using Alrano.IO.Enums;
 using Alrano.WPF;
+using Alrano.Utilities.Checksums;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.CanTables
 {

@@ -30,7 +30,7 @@ namespace Alrano.Controllers
             // Assumes the input already holds states 0 and 1, because states 2 to 12 are added
             // below and state 12 is indexed later, making 13 states in all.
             this.Inputs[physicalId].Name = EnumHelper.GetDescription(Abbreviation.BacklightOverride);
-            this.Inputs[physicalId].Abbreviation = Abbreviation.BacklightOverride.ToString();
+            this.Inputs[physicalId].Abbreviation = GetAbbreviationText(Abbreviation.BacklightOverride);
             this.Inputs[physicalId].InputMode = InputMode.AnalogVariable;
             this.Inputs[physicalId].States.Add(new CoreState(2));
             this.Inputs[physicalId].States.Add(new CoreState(3));
@@ -424,51 +424,6 @@ namespace Alrano.Controllers
                     {
                         state.RemoveRules(state.Instructions.IndexOf(referencedSetInstruction));
                         state.Instructions.Remove(referencedSetInstruction);
-                    }
-                }
-            }
-        }
-
-        /// <summary>
-        /// Goes through the entire controller and removes instructions referencing the input
-        /// </summary>
-        /// <param name="physicalId">The physical id</param>
-        public void RemoveInstructionsReferencingInput(byte physicalId)
-        {
-            foreach (var input in this.Inputs)
-            {
-                foreach (var state in input.States)
-                {
-                    // Activate, Deactivate and Set references are removed only when exactly one
-                    // matches in a state. With none or several, the state keeps them.
-                    var activateInstructions = state.Instructions.OfType<ActivateInstruction>().Where(instruction => instruction.InputNumber.Equals(physicalId));
-                    if (activateInstructions.Count() == 1)
-                    {
-                        state.RemoveRulesAndInstruction(state.Instructions.IndexOf(activateInstructions.ElementAt(0)));
-                    }
-
-                    var deactivateInstructions = state.Instructions.OfType<DeactivateInstruction>().Where(instruction => instruction.InputNumber.Equals(physicalId));
-                    if (deactivateInstructions.Count() == 1)
-                    {
-                        state.RemoveRulesAndInstruction(state.Instructions.IndexOf(deactivateInstructions.ElementAt(0)));
-                    }
-
-                    var setInstructions = state.Instructions.OfType<SetInstruction>().Where(instruction => instruction.InputNumber.Equals(physicalId));
-                    if (setInstructions.Count() == 1)
-                    {
-                        state.RemoveRulesAndInstruction(state.Instructions.IndexOf(setInstructions.ElementAt(0)));
-                    }
-
-                    // If and IfNot blocks are removed one by one from a snapshot, with indexes
-                    // looked up fresh after each removal.
-                    foreach (var ifInstruction in state.Instructions.OfType<IfInstruction>().Where(instruction => instruction.InputNumber.Equals(physicalId)).ToList())
-                    {
-                        state.RemoveRuleBlock(state.Instructions.IndexOf(ifInstruction));
-                    }
-
-                    foreach (var ifNotInstruction in state.Instructions.OfType<IfNotInstruction>().Where(instruction => instruction.InputNumber.Equals(physicalId)).ToList())
-                    {
-                        state.RemoveRuleBlock(state.Instructions.IndexOf(ifNotInstruction));
                     }
                 }
             }

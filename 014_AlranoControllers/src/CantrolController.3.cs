@@ -9,14 +9,13 @@ namespace Alrano.Controllers
 
     using Alrano.Controllers.Properties;
     using Alrano.IO;
-    using Alrano.IO.Base;
     using Alrano.IO.Enums;
     using Alrano.IO.Instructions;
     using Alrano.IO.Input;
     using Alrano.IO.Output;
     using Alrano.IO.Siren;
-    using Alrano.IO.Utility;
     using Alrano.WPF;
+    using Alrano.Utilities.ExtensionMethods;
 
     #endregion
 

@@ -188,7 +188,7 @@ namespace Alrano.Controllers
             // The name, mode and hold time are set before the head type is checked, so an
             // unsupported head throws after this input is already partly changed.
             Inputs[slideBufferId].Name = Abbreviation.SloBuffer.GetDescription();
-            Inputs[slideBufferId].Abbreviation = Abbreviation.SloBuffer.ToString();
+            Inputs[slideBufferId].Abbreviation = GetAbbreviationText(Abbreviation.SloBuffer);
             Inputs[slideBufferId].InputMode = InputMode.AccessoryLatching;
             Inputs[slideBufferId].HoldTime = 2;
 
@@ -479,26 +479,6 @@ namespace Alrano.Controllers
             // The query is deferred, so each Count and ElementAt call re-enumerates Inputs.
             var macroList = Inputs.Where(input => input.GetMacro() == macro).Select(input => input.PhysicalId);
             
-            if (macroList.Count() > 1)
-            {
-                throw new InvalidOperationException(Properties.Strings.DuplicateMacroMessage);
-            }
-
-            if (macroList.Count() <= 0)
-            {
-                return byte.MaxValue; // We want an invalid location (ID)
-            }
-
-            return macroList.ElementAt(0);
-        }
-
-        /// <summary>
-        /// Get the physical ID of the macro using the macro description (name) instead of the macro itself.
-        /// </summary>
-        public byte GetMacroLocationByName(string description)
-        {
-            var macroList = Inputs.Where(input => input.Name == description).Select(input => input.PhysicalId);
-
             if (macroList.Count() > 1)
             {
                 throw new InvalidOperationException(Properties.Strings.DuplicateMacroMessage);

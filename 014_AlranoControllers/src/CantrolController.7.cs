@@ -12,19 +12,10 @@ using Alrano.IO.Instructions;
 
 namespace Alrano.Controllers
 {
-    public class CantrolController : CoreController
+    public partial class CantrolController : CoreController
     {
         private short _productId = (short)ArmDeviceId.GuiVcc;
         private ArmIdentifier _armIdentifier = IO.Enums.ArmIdentifier.Gui1;
-
-        #region Properties
-
-        public static  Tuple<string, ArmIdentifier, byte>[] ValidUsbProductIdCollection
-        {
-            get {return null;}
-        }
-        
-        #endregion
 
         #region Methods
 
@@ -336,8 +327,8 @@ namespace Alrano.Controllers
         public override short ProductId => _productId;
 
         /// <summary>
-        /// Setting the identifier also recomputes the product id. With ValidUsbProductIdCollection
-        /// returning null, the lookup always falls back to 21. Until the setter runs, ProductId
+        /// Setting the identifier also recomputes the product id from ValidUsbProductIdCollection;
+        /// an identifier it does not list falls back to 21. Until the setter runs, ProductId
         /// keeps the GuiVcc value from the field initializer.
         /// </summary>
         public override ArmIdentifier ArmIdentifier { get => _armIdentifier;
@@ -372,7 +363,7 @@ namespace Alrano.Controllers
                 if (input19?.States == null) return;
 
                 input19.Name = Abbreviation.SlideBuff.GetDescription();
-                input19.Abbreviation = Abbreviation.SlideBuff.ToString();
+                input19.Abbreviation = GetAbbreviationText(Abbreviation.SlideBuff);
 
                 // The buffer program is loaded only when state 0 is still empty, so running
                 // Upgrade again does not overwrite a buffer that is already set up or edited.

@@ -1,5 +1,4 @@
 using Alrano.CanTables;
-using Alrano.CanTables.Common;
 using Alrano.IO;
 using Alrano.IO.Enums;
 using Alrano.IO.FlashPattern;
@@ -7,7 +6,6 @@ using Alrano.IO.Input;
 using Alrano.IO.Instructions;
 using Alrano.IO.Output;
 using Alrano.IO.Siren;
-using Alrano.WPF.Common;
 
 namespace Alrano.Controllers
 {

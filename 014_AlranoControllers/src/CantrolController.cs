@@ -15,6 +15,8 @@ using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
 using Alrano.IO.Siren;
 using Alrano.WPF;
+using Alrano.Utilities.Checksums;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.Controllers {
     public partial class CantrolController : CoreController {
@@ -37,10 +39,6 @@ namespace Alrano.Controllers {
         }
 
         #region Properties
-
-        private short _productId;
-
-        private ArmIdentifier _armIdentifier;
 
         /// <summary>
         /// A new list is built on every read. The position in this list gives the expansion input
@@ -69,112 +67,14 @@ namespace Alrano.Controllers {
             }
         }
 
-        public bool HasExternalSiren { get; set; }
+        /// <summary>
+        /// Gets the device id of the accessory in slot one.
+        /// </summary>
+        public byte DeviceIdentifier => (byte)DeviceId.HeaderInnerEdgeExpansionModuleOne;
+
         #endregion
 
         #region Generation Methods
-
-        public List<byte> BuildFlashPatternTable(List<CoreFlashPattern> patternCollection) {
-            var sendBytes = new List<byte>();
-            var flashHeader = new FlashHeader();
-            var sequenceBytes = new List<byte>();
-            var sequencePointers = new List<int>();
-            var rootSequenceBytes = new List<byte>();
-            var rootSequencePointers = new List<int>();
-            var rootPatternBytes = new List<byte>();
-            var rootPatternList = new List<RootPattern>();
-            // The header's own byte count is the offset of the sequence pointer table, so every
-            // pointer below is measured from the start of the header, not from the start of the
-            // data.
-            int sequencePointerTableSize = flashHeader.Bytes( ByteOrder.LittleEndian ).Count;
-
-            // manually add an "off" pattern so that we have the first pointer reference it.
-            var offPattern = ( PatternReader.RootPatterns.Find( pattern => pattern.Name == "off" ) ).Clone() as RootPattern;
-            // The renamed copy is added first so it always sits at index 0. A sequence entry of 0
-            // therefore selects this off pattern, and any pattern reference that cannot be
-            // resolved also falls back to it.
-            offPattern.Name = string.Format( "null{0}", offPattern.Name );
-            rootPatternList.Add( offPattern );
-            foreach ( var sequence in patternCollection ) {
-                foreach ( var rootPattern in sequence.RootPatterns ) {
-                    // Root patterns are de-duplicated by name and phase together. Two patterns
-                    // with the same name but different phases each get their own slot.
-                    if ( !rootPatternList.Any<RootPattern>( i => i.Name.Equals( rootPattern.Name ) && i.RootPhase.Equals( rootPattern.RootPhase ) ) ) {
-                        rootPatternList.Add( rootPattern );
-                    }
-                }
-            }
-
-            // These first offsets count from the start of the root pointer table, which holds two
-            // bytes per root pattern. With 3 root patterns, the first body starts at 6 and the
-            // next at 6 plus the first pattern's byte count. They are rebased further down.
-            int count = rootPatternList.Count * 2;
-            foreach ( var rootPattern in rootPatternList ) {
-                rootSequencePointers.Add( count );
-                rootSequenceBytes.AddRange( rootPattern.FlashBytes );
-                count += rootPattern.FlashBytes.Count;
-            }
-
-            // Sequence pointers start after the header and the two-byte-per-sequence pointer
-            // table. For a 10-byte header and 2 sequences, the first sequence starts at 14, and
-            // the second at 14 plus the first sequence's length.
-            count = sequencePointerTableSize + patternCollection.Count * 2;
-            foreach ( var coreFlashPattern in patternCollection ) {
-                sequencePointers.Add( count + rootPatternBytes.Count );
-                foreach ( var rootPattern in coreFlashPattern.RootPatterns ) {
-                    IEnumerable<RootPattern> expression = rootPatternList.Where( find => ( find.Name == rootPattern.Name ) && ( find.RootPhase == rootPattern.RootPhase ) );
-                    // Only an exact single match is stored as an index. No match, or a duplicate
-                    // left in the list, writes 0, which is the off pattern. The index is cast to a
-                    // byte, so only 256 distinct root patterns can be addressed.
-                    if ( expression.Count() == 1 ) {
-                        // need to know index within rootPatternList, not search
-                        rootPatternBytes.Add( (byte)rootPatternList.IndexOf( expression.ElementAt( 0 ) ) );
-                    }
-                    else {
-                        rootPatternBytes.Add( (byte)0 );
-                    }
-                }
-
-                // Each sequence is its root indexes, a 0 terminator, the loopback index, and then
-                // the firmware name, one byte per char. No length or end marker follows the name,
-                // so its boundary comes only from the next pointer.
-                rootPatternBytes.Add( (byte)0 );
-                rootPatternBytes.Add( coreFlashPattern.LoopbackIndex );
-                rootPatternBytes.AddRange( from ch in (IEnumerable<char>)coreFlashPattern.FirmwareName select (byte)ch );
-            }
-
-            // Rebase the root pointers past the header, the sequence pointer table and all
-            // sequence bodies, so they share the same origin as the sequence pointers.
-            for ( int i = 0; i < rootSequencePointers.Count; i++ ) {
-                rootSequencePointers[ i ] += sequencePointerTableSize + ( sequencePointers.Count * 2 ) + rootPatternBytes.Count;
-            }
-
-            // The order of these four blocks must match the offsets worked out above. Pointers
-            // keep only their low 16 bits.
-            sequenceBytes.AddRange( IntListToByteList( sequencePointers, ByteOrder.LittleEndian ) );
-            sequenceBytes.AddRange( rootPatternBytes );
-            sequenceBytes.AddRange( IntListToByteList( rootSequencePointers, ByteOrder.LittleEndian ) );
-            sequenceBytes.AddRange( rootSequenceBytes );
-            sendBytes.AddRange( sequenceBytes );
-            flashHeader.SequencePointersStart = sequencePointerTableSize;
-            // Size, the start offsets and the checksum must all be set before the header bytes are
-            // produced. The checksum is computed over the header's other fields, so they have to
-            // be final first.
-            flashHeader.Size = sequenceBytes.Count + flashHeader.SequencePointersStart;
-            flashHeader.SequencesStart = flashHeader.SequencePointersStart + sequencePointers.Count * 2;
-            flashHeader.RootPatternsStart = flashHeader.SequencesStart + rootPatternBytes.Count;
-
-            // put the dummy header bytes at the beginning since they're required for checksum calculation, then 
-            // replace the dummy bytes afterwards with the actual sector list bytes.
-            sendBytes.InsertRange( 0, flashHeader.HeaderFreeBytes( ByteOrder.LittleEndian ) );
-            // The checksum covers the header without its checksum field plus all table data. The
-            // list is then rebuilt with the complete header in front of the same data.
-            flashHeader.Checksum = CumulativeCrc16.CalculateCrc( sendBytes );
-            sendBytes.Clear();
-            sendBytes.AddRange( flashHeader.Bytes( ByteOrder.LittleEndian ) );
-            sendBytes.AddRange( sequenceBytes );
-            return sendBytes;
-        }
 
         private IEnumerable<byte> BuildPatternListBytes() {
             List<CoreFlashPattern> patternCollection = GetProgrammedFlashPatternCollection();
@@ -486,24 +386,6 @@ namespace Alrano.Controllers {
 
         private void InitializeCustomerInformation() {
             CustomerInfo = new Alrano.WPF.CustomerInfo { BillingAddress = { CompanyName = string.Empty, FirstName = string.Empty, LastName = string.Empty }, PhoneNumber = string.Empty, PhoneNumberExtension = string.Empty, EmailAddress = string.Empty };
-        }
-
-        private List<byte> IntListToByteList( List<int> intList, ByteOrder byteOrder ) {
-            var byteList = new List<byte>();
-            for ( var i = 0; i < intList.Count; i++ ) {
-                if ( byteOrder == ByteOrder.LittleEndian ) {
-                    byteList.Add( (byte)( intList[ i ] & 0xff ) );
-                    // Only the low 16 bits of each value are written. Higher bits are dropped
-                    // without error.
-                    byteList.Add( (byte)( intList[ i ] >> 8 ) );
-                    continue;
-                }
-
-                byteList.Add( (byte)( intList[ i ] >> 8 ) );
-                byteList.Add( (byte)( intList[ i ] & 0xff ) );
-            }
-
-            return byteList;
         }
 
         public bool IsInputAccessory( byte physicalId ) {

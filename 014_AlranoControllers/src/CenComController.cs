@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Alrano.CanTables;
-using Alrano.CanTables.Helpers;
-using Alrano.CanTables.Tables;
 using Alrano.IO.Enums;
 using Alrano.IO.FlashPattern;
 using Alrano.IO.Input;
 using Alrano.IO.Instructions;
 using Alrano.IO.Output;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.Controllers {
     /// <summary>
@@ -21,6 +20,11 @@ namespace Alrano.Controllers {
         /// Gets whether a standby input controls the activation of siren.
         /// </summary>
         public bool StandbyMute { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether the lightbar's photocell instructions are built (the program view's check box).
+        /// </summary>
+        public bool BuildLightbarPhotocellInstructions { get; set; }
 
         #region Constructors
         /// <summary>
@@ -229,7 +233,7 @@ namespace Alrano.Controllers {
         /// Updates the instructions for the hands free input in the CenCom.
         /// </summary>
         /// <param name="physicalId">Hands free input's location.</param>
-        public void UpdateSirenInstructionsForHandsfreeActivation(Byte physicalId) {
+        public void UpdateSirenInstructionsForHandsFreeActivation(Byte physicalId) {
             Byte radioLocation = GetMacroLocation(Macro.RadioSwitch);
             Byte wailLocation = GetMacroLocation(Macro.Wail);
             Byte yelpLocation = GetMacroLocation(Macro.Yelp);
@@ -354,7 +358,7 @@ namespace Alrano.Controllers {
         public void LoadBacklight(Byte physicalId) {
             LoadDefault(physicalId);
             Inputs[physicalId].Name = Abbreviation.Backlight.GetDescription();
-            Inputs[physicalId].Abbreviation = Abbreviation.Backlight.ToString();
+            Inputs[physicalId].Abbreviation = GetAbbreviationText(Abbreviation.Backlight);
             // The backlight intensity is 0 in state 0 and 70 in state 1.
             Inputs[physicalId].States[0].Instructions.Add(new BacklightIntensityInstruction(66, 0));
             Inputs[physicalId].States[1].Instructions.Add(new BacklightIntensityInstruction(66, 70));
@@ -508,7 +512,7 @@ namespace Alrano.Controllers {
         /// Loads the default to the Horn_Ring macro.
         /// </summary>
         /// <param name="physicalId"><see cref="Byte"/> that identifies the physical input to load defaults into.</param>
-        private void LoadHornRing(Byte physicalId) {
+        public void LoadHornRing(Byte physicalId) {
             Inputs[physicalId].InputMode = InputMode.Instantaneous;
 
             Byte wailSwitchInputLocation = GetMacroLocation(Macro.Wail);
@@ -760,7 +764,7 @@ namespace Alrano.Controllers {
         /// <param name="slideThreePhysicalId">Slide switch three input physical id.</param>
         public void LoadSlideSwitchBuffer(Byte physicalId, Byte slideOffPhysicalId, Byte slideOnePhysicalId, Byte slideTwoPhysicalId, Byte slideThreePhysicalId) {
             Inputs[physicalId].Name = Abbreviation.SlideSwitch_Buffer.GetDescription();
-            Inputs[physicalId].Abbreviation = Abbreviation.SlideSwitch_Buffer.ToString();
+            Inputs[physicalId].Abbreviation = GetAbbreviationText(Abbreviation.SlideSwitch_Buffer);
             Inputs[physicalId].InputMode = InputMode.MaintainedWithConstraint;
             // A HoldTime of 2 is used on both the buffer and slide off inputs.
             Inputs[physicalId].HoldTime = 2;
@@ -913,7 +917,8 @@ namespace Alrano.Controllers {
         /// Loads the default to the TA_Direction macro.
         /// </summary>
         /// <param name="physicalId"><see cref="Byte"/> that identifies the physical input to load defaults into.</param>
-        public void LoadTaDirection(Byte physicalId) {
+        /// <param name="lampCount">The arm's TA lamp count, 4 to 8; 0 when the arm has no TA lamps.</param>
+        public void LoadTaDirection(Byte physicalId, Int32 lampCount = 8) {
             LoadDefault(physicalId);
             Inputs[physicalId].Name = Macro.TA_Direction.ToString();
             Inputs[physicalId].Abbreviation = EnumHelper.GetDescription(Macro.TA_Direction);
@@ -923,27 +928,33 @@ namespace Alrano.Controllers {
             // pattern, and a display update.
             Inputs[physicalId].States.Add(new CoreState(2));
             Inputs[physicalId].States.Add(new CoreState(3));
-            Collection<Byte> bitmap = TaInstructionHelper.GetBitmap(8, TADirection.Left);
+            // Without arm TA lamps the states get no arm instructions, only the GUI helper.
+            if (lampCount == 0) {
+                Inputs[physicalId].States[1].Instructions.Add(new GuiTaHelperInstruction(11, 8, TADirection.Left));
+                return;
+            }
+
+            Collection<Byte> bitmap = TaInstructionHelper.GetBitmap(lampCount, TADirection.Left);
             Inputs[physicalId].States[1].UpdateOnInstruction(11, true, bitmap);
-            Collection<InstructionBase> ol = TaInstructionHelper.GetArmTaInstructions(PatternReader.UniqueTAPatterns[0], 8, TADirection.Left, OutputType.LED);
+            Collection<InstructionBase> ol = TaInstructionHelper.GetArmTaInstructions(PatternReader.UniqueTAPatterns[0], lampCount, TADirection.Left, OutputType.LED);
             Inputs[physicalId].States[1].Instructions.AddRange(ol);
             Inputs[physicalId].States[1].UpdateTADisplay(TADirection.Left);
 
-            bitmap = TaInstructionHelper.GetBitmap(8, TADirection.Right);
+            bitmap = TaInstructionHelper.GetBitmap(lampCount, TADirection.Right);
             Inputs[physicalId].States[2].UpdateOnInstruction(11, true, bitmap);
-            ol = TaInstructionHelper.GetArmTaInstructions(PatternReader.UniqueTAPatterns[0], 8, TADirection.Right, OutputType.LED);
+            ol = TaInstructionHelper.GetArmTaInstructions(PatternReader.UniqueTAPatterns[0], lampCount, TADirection.Right, OutputType.LED);
             Inputs[physicalId].States[2].Instructions.AddRange(ol);
             Inputs[physicalId].States[2].UpdateTADisplay(TADirection.Right);
 
-            bitmap = TaInstructionHelper.GetBitmap(8, TADirection.Opposites);
+            bitmap = TaInstructionHelper.GetBitmap(lampCount, TADirection.Opposites);
             Inputs[physicalId].States[3].UpdateOnInstruction(11, true, bitmap);
-            ol = TaInstructionHelper.GetArmTaInstructions(PatternReader.UniqueTAPatterns[0], 8, TADirection.Opposites, OutputType.LED);
+            ol = TaInstructionHelper.GetArmTaInstructions(PatternReader.UniqueTAPatterns[0], lampCount, TADirection.Opposites, OutputType.LED);
             Inputs[physicalId].States[3].Instructions.AddRange(ol);
             Inputs[physicalId].States[3].UpdateTADisplay(TADirection.Opposites);
 
             // The GUI helper instruction is added only to state 1, after the left-direction
-            // instructions.
-            Inputs[physicalId].States[1].Instructions.Add(new GuiTaHelperInstruction(11, 136, TADirection.Left));
+            // instructions. It keeps the lamp count in its upper four bits (8 lamps: 136).
+            Inputs[physicalId].States[1].Instructions.Add(new GuiTaHelperInstruction(11, (Byte)(lampCount << 4 | 8), TADirection.Left));
         }
 
         /// <summary>
@@ -957,6 +968,26 @@ namespace Alrano.Controllers {
             // TA flash gets states 2 and 3 with no instructions.
             Inputs[physicalId].States.Add(new CoreState(2));
             Inputs[physicalId].States.Add(new CoreState(3));
+        }
+
+        /// <summary>
+        /// Loads the TA_Flash macro with the arm's TA lamps flashing in states 1 to 3, laid out as
+        /// the TA flash view lays them out, and the GUI helper that keeps the lamp count.
+        /// </summary>
+        /// <param name="physicalId"><see cref="Byte"/> that identifies the physical input to load defaults into.</param>
+        /// <param name="lampCount">The arm's TA lamp count, 4 to 8; 0 when the arm has no TA lamps.</param>
+        public void LoadTaFlash(Byte physicalId, Int32 lampCount) {
+            LoadTaFlash(physicalId);
+            if (lampCount != 0) {
+                Inputs[physicalId].States[1].UpdateOnInstruction(11, false, true, TaInstructionHelper.GetBitmap(lampCount, TADirection.Forward));
+                Inputs[physicalId].States[1].Instructions.AddRange(TaInstructionHelper.GetArmTaFlashInstructionsForStateOne(lampCount, OutputType.LED));
+                Inputs[physicalId].States[2].UpdateOnInstruction(11, false, true, TaInstructionHelper.GetBitmap(lampCount, TADirection.Forward));
+                Inputs[physicalId].States[2].Instructions.AddRange(TaInstructionHelper.GetArmTaFlashInstructionsForStateTwo(lampCount, OutputType.LED));
+                Inputs[physicalId].States[3].UpdateOnInstruction(11, false, true, TaInstructionHelper.GetBitmap(lampCount, TADirection.Forward));
+                Inputs[physicalId].States[3].Instructions.AddRange(TaInstructionHelper.GetArmTaFlashInstructionsForStateThree(lampCount, OutputType.LED));
+            }
+
+            Inputs[physicalId].States[1].Instructions.Add(new GuiTaHelperInstruction(11, (Byte)(lampCount << 4 | 8)));
         }
 
         /// <summary>
@@ -1051,7 +1082,7 @@ namespace Alrano.Controllers {
         /// <param name="physicalId"><see cref="Byte"/> that identifies the physical input to load defaults into.</param>
         private void LoadWailOverride(Byte physicalId) {
             Inputs[physicalId].Name = Abbreviation.Wail_O.GetDescription();
-            Inputs[physicalId].Abbreviation = Abbreviation.Wail_O.ToString();
+            Inputs[physicalId].Abbreviation = GetAbbreviationText(Abbreviation.Wail_O);
             // The wail override plays tone 12.
             Inputs[physicalId].States[1].Instructions.Add(new ToneInstruction(11, 12));
         }
@@ -1099,9 +1130,125 @@ namespace Alrano.Controllers {
         /// <param name="physicalId"><see cref="Byte"/> that identifies the physical input to load defaults into.</param>
         private void LoadYelpOverride(Byte physicalId) {
             Inputs[physicalId].Name = Abbreviation.Yelp_O.GetDescription();
-            Inputs[physicalId].Abbreviation = Abbreviation.Yelp_O.ToString();
+            Inputs[physicalId].Abbreviation = GetAbbreviationText(Abbreviation.Yelp_O);
             // The yelp override plays tone 10.
             Inputs[physicalId].States[1].Instructions.Add(new ToneInstruction(11, 10));
+        }
+
+        /// <summary>
+        /// Loads an input with a macro's name and abbreviation and no instructions of its own.
+        /// </summary>
+        private void LoadNamedDefault(Byte physicalId, Macro macro, String name) {
+            LoadDefault(physicalId);
+            Inputs[physicalId].Name = name;
+            Inputs[physicalId].Abbreviation = EnumHelper.GetDescription(macro);
+        }
+
+        public void LoadParkKill(Byte physicalId) {
+            LoadNamedDefault(physicalId, Macro.ParkKill, Macro.ParkKill.ToString());
+        }
+
+        /// <summary>
+        /// The knob slide switch head's park kill: the same input as LoadParkKill.
+        /// </summary>
+        public void LoadKnobSlideSwitchParkKillOffInstructions(Byte physicalId) {
+            LoadParkKill(physicalId);
+        }
+
+        public void LoadT1(Byte physicalId) {
+            LoadNamedDefault(physicalId, Macro.T1, Macro.T1.ToString());
+        }
+
+        public void LoadT2(Byte physicalId) {
+            LoadNamedDefault(physicalId, Macro.T2, Macro.T2.ToString());
+        }
+
+        public void LoadVirtualSlideOne(Byte physicalId) {
+            LoadNamedDefault(physicalId, Macro.VirtualSlideOne, Macro.VirtualSlideOne.ToString());
+        }
+
+        public void LoadVirtualSlideTwo(Byte physicalId) {
+            LoadNamedDefault(physicalId, Macro.VirtualSlideTwo, Macro.VirtualSlideTwo.ToString());
+        }
+
+        public void LoadVirtualSlideThree(Byte physicalId) {
+            LoadNamedDefault(physicalId, Macro.VirtualSlideThree, "Virtual Slide 3");
+        }
+
+        public void LoadBacklightAlrano(Byte physicalId) {
+            LoadNamedDefault(physicalId, Macro.BacklightSwitch, Macro.BacklightSwitch.ToString());
+        }
+
+        public void LoadBackLightIntensitySwitch(Byte physicalId) {
+            LoadNamedDefault(physicalId, Macro.BackLightIntensitySwitch, "BL Intensity");
+        }
+
+        /// <summary>
+        /// Loads the knob slide switch's TA direction left (driver rear) position; the arm's lamps
+        /// sweep left in state 1 as LoadTaDirection lays them out.
+        /// </summary>
+        public void LoadKnobSlideSwitchTaDirectionLeft(Byte physicalId, Int32 lampCount) {
+            LoadNamedDefault(physicalId, Macro.RotarySwitchTADriverRear, "TA Driver Rear");
+            LoadKnobSlideSwitchTaState(physicalId, lampCount, TADirection.Left);
+        }
+
+        /// <summary>
+        /// Loads the knob slide switch's TA direction right (driver front) position.
+        /// </summary>
+        public void LoadKnobSlideSwitchTaDirectionRight(Byte physicalId, Int32 lampCount) {
+            LoadNamedDefault(physicalId, Macro.RotarySwitchTADriverFront, "TA Driver Front");
+            LoadKnobSlideSwitchTaState(physicalId, lampCount, TADirection.Right);
+        }
+
+        /// <summary>
+        /// Loads the knob slide switch's TA split position (both directions).
+        /// </summary>
+        public void LoadKnobSlideSwitchTaSplitMacro(Byte physicalId, Int32 lampCount) {
+            LoadNamedDefault(physicalId, Macro.RotaryBarTASplitOnly, "TA Split Only");
+            LoadKnobSlideSwitchTaState(physicalId, lampCount, TADirection.Both);
+        }
+
+        private void LoadKnobSlideSwitchTaState(Byte physicalId, Int32 lampCount, TADirection direction) {
+            if (lampCount != 0) {
+                Inputs[physicalId].States[1].UpdateOnInstruction(11, true, TaInstructionHelper.GetBitmap(lampCount, direction));
+                Inputs[physicalId].States[1].Instructions.AddRange(TaInstructionHelper.GetArmTaInstructions(PatternReader.UniqueTAPatterns[0], lampCount, direction, OutputType.LED));
+                Inputs[physicalId].States[1].UpdateTADisplay(direction);
+            }
+
+            Inputs[physicalId].States[1].Instructions.Add(new GuiTaHelperInstruction(11, (Byte)(lampCount << 4 | 8), direction));
+        }
+
+        /// <summary>
+        /// Turning the first input on turns the second one off: the knob slide switch's TA
+        /// positions exclude each other.
+        /// </summary>
+        public void AddKnobSlideSwitchTaSplitMacroReference(Byte physicalId, Byte referencedPhysicalId) {
+            Inputs[physicalId].States[1].AddSetInstruction(referencedPhysicalId, 0, 11);
+        }
+
+        /// <summary>
+        /// Removes the set-off instructions AddKnobSlideSwitchTaSplitMacroReference gave the knob
+        /// slide switch's TA direction inputs.
+        /// </summary>
+        public void RemoveComplimentaryTaSplitOffInstructions() {
+            foreach (Byte location in new[] { GetMacroLocation(Macro.RotarySwitchTADriverRear), GetMacroLocation(Macro.RotarySwitchTADriverFront) }.Where(location => location != Byte.MaxValue)) {
+                foreach (SetInstruction instruction in Inputs[location].States[1].Instructions.OfType<SetInstruction>().Where(instruction => instruction.StateNumber == 0).ToList()) {
+                    Inputs[location].States[1].Instructions.Remove(instruction);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Removes the lightbar's instructions from the TA direction and TA flash inputs only.
+        /// </summary>
+        public void ClearLightbarInstructionsOnTaDirectionAndTaFlashInputs() {
+            foreach (Byte location in new[] { GetMacroLocation(Macro.TaDirection), GetMacroLocation(Macro.TaFlash) }.Where(location => location != Byte.MaxValue)) {
+                foreach (CoreState state in Inputs[location].States) {
+                    foreach (InstructionBase instruction in state.Instructions.Where(instruction => instruction.DeviceId == Lightbar.DeviceId).ToList()) {
+                        state.Instructions.Remove(instruction);
+                    }
+                }
+            }
         }
         #endregion
 
@@ -1415,6 +1562,15 @@ namespace Alrano.Controllers {
         }
 
         /// <summary>
+        /// Removes any references of the specified location, as RemoveReferencedInstructions(location) does.
+        /// </summary>
+        /// <param name="location">Location of input to reference on activation.</param>
+        /// <param name="isNewMacro">Whether the macro held no other location before; the references go either way.</param>
+        public Collection<Byte> RemoveReferencedInstructions(Byte location, Boolean isNewMacro) {
+            return RemoveReferencedInstructions(location);
+        }
+
+        /// <summary>
         /// Identifies references pointing the the old location and updates them accordingly.
         /// </summary>
         /// <param name="oldLocation">Old location to be updated.</param>
@@ -1615,9 +1771,14 @@ namespace Alrano.Controllers {
                     returnValue.Insert(0, physicalIds.ElementAt(0));
             }
 
-            // Every input must match exactly one priority entry. Otherwise the table length
-            // differs from Inputs.Count and building fails; for example, two inputs with the same
-            // abbreviation make the count one short.
+            // Inputs whose abbreviation the list does not hold (macros and default names it
+            // predates) follow at the lowest priority, in physical id order.
+            foreach (CoreInput input in Inputs.Where(input => !_priorities.Contains(input.Abbreviation)))
+                returnValue.Add(input.PhysicalId);
+
+            // Every listed abbreviation must be held by one input at most. Otherwise the table
+            // length differs from Inputs.Count and building fails; for example, two inputs with
+            // the same abbreviation make the count one short.
             if (returnValue.Count != Inputs.Count)
                 throw new ArgumentOutOfRangeException(Controllers.Properties.Strings.PrioritiesCountParameter, Controllers.Properties.Strings.PrioritiesCountErrorMessage);
 
@@ -1678,6 +1839,7 @@ namespace Alrano.Controllers {
 
             table.GuiTable.ArmStyle = (Byte)ArmIdentifier;
             table.GuiTable.ControlHeadStyle = (Byte)ControlHeadIdentifier;
+            table.GuiTable.Expansion = (Byte)(HasExpansionOption ? 1 : 0);
 
             return table;
         }
@@ -1692,7 +1854,7 @@ namespace Alrano.Controllers {
 
             // Switches
 
-            Inputs.Add(CoreInput.CreateInput(Abbreviation.UntilRelease.ToString(), Abbreviation.UntilRelease.GetDescription(), 23, Byte.MaxValue));
+            Inputs.Add(CoreInput.CreateInput(GetAbbreviationText(Abbreviation.UntilRelease), Abbreviation.UntilRelease.GetDescription(), 23, Byte.MaxValue));
 
             // Inputs are added in ascending physical id order, 0 to 55, so Inputs[n] matches
             // physical id n, which the fixed numbers elsewhere rely on.
@@ -1710,7 +1872,7 @@ namespace Alrano.Controllers {
             // Switches
 
             Inputs.Add(CoreInput.CreateLogicInput(Abbreviation.SFTY.ToString(), Abbreviation.SFTY.GetDescription(), 39, Byte.MaxValue));
-            Inputs.Add(CoreInput.CreateLogicInput(Abbreviation.Backlight.ToString(), Abbreviation.Backlight.GetDescription(), 40, Byte.MaxValue));
+            Inputs.Add(CoreInput.CreateLogicInput(GetAbbreviationText(Abbreviation.Backlight), Abbreviation.Backlight.GetDescription(), 40, Byte.MaxValue));
 
             CreateSoftwareInputsRange(41, 50, 12);
 
@@ -1786,8 +1948,8 @@ namespace Alrano.Controllers {
                                                             EnumHelper.GetDescription(Macro.StandbySwitch),
                                                             EnumHelper.GetDescription(Macro.HandsFree),
                                                             EnumHelper.GetDescription(Macro.HornRing),
-                                                            Abbreviation.Wail_O.ToString(),
-                                                            Abbreviation.Yelp_O.ToString(),
+                                                            GetAbbreviationText(Abbreviation.Wail_O),
+                                                            GetAbbreviationText(Abbreviation.Yelp_O),
                                                             Abbreviation.T3_O.ToString(),
                                                             EnumHelper.GetDescription(Macro.Wail),
                                                             EnumHelper.GetDescription(Macro.Yelp),
@@ -1795,33 +1957,38 @@ namespace Alrano.Controllers {
                                                             EnumHelper.GetDescription(Macro.Manual),
                                                             EnumHelper.GetDescription(Macro.AuxOne),
                                                             EnumHelper.GetDescription(Macro.AuxTwo),
-                                                            Abbreviation.Output9.ToString(),
-                                                            Abbreviation.Output10.ToString(),
-                                                            Abbreviation.Output11.ToString(),
-                                                            Abbreviation.Output12.ToString(),
-                                                            Abbreviation.Output13.ToString(),
-                                                            Abbreviation.Output14.ToString(),
-                                                            Abbreviation.Output15.ToString(),
-                                                            Abbreviation.Output16.ToString(),
-                                                            Abbreviation.Output17.ToString(),
-                                                            Abbreviation.Output18.ToString(),
-                                                            Abbreviation.Output19.ToString(),
-                                                            Abbreviation.Output20.ToString(),
-                                                            Abbreviation.Output21.ToString(),
-                                                            Abbreviation.Output22.ToString(),
-                                                            Abbreviation.Output23.ToString(),
-                                                            Abbreviation.Output24.ToString(),
-                                                            Abbreviation.Output25.ToString(),
-                                                            Abbreviation.Output26.ToString(),
-                                                            Abbreviation.Output27.ToString(),
+                                                            "VI1",
+                                                            "VI2",
+                                                            "VI3",
+                                                            "VI4",
+                                                            "VI5",
+                                                            "VI6",
+                                                            "VI7",
+                                                            "VI8",
+                                                            "VI9",
+                                                            "VI10",
+                                                            "VI11",
+                                                            "VI12",
+                                                            "VI13",
+                                                            "VI14",
+                                                            "VI15",
+                                                            "VI16",
+                                                            "VI17",
+                                                            "VI18",
+                                                            "VI19",
+                                                            "VI20",
+                                                            "VI21",
+                                                            "VI22",
+                                                            "VI23",
+                                                            "VI24",
                                                             EnumHelper.GetDescription(Macro.SlideSwitchOne),
                                                             EnumHelper.GetDescription(Macro.SlideSwitchTwo),
                                                             EnumHelper.GetDescription(Macro.SlideSwitchThree),
                                                             EnumHelper.GetDescription(Macro.SlideSwitchOff),
                                                             EnumHelper.GetDescription(Macro.RemoteInput1),
                                                             EnumHelper.GetDescription(Macro.RemoteInput2),
-                                                            Abbreviation.UntilRelease.ToString(),
-                                                            Abbreviation.SlideSwitch_Buffer.ToString(),
+                                                            GetAbbreviationText(Abbreviation.UntilRelease),
+                                                            GetAbbreviationText(Abbreviation.SlideSwitch_Buffer),
                                                             EnumHelper.GetDescription(Macro.LowPowerLightning),
                                                             EnumHelper.GetDescription(Macro.Gunlock),
                                                             EnumHelper.GetDescription(Macro.PressGunlockArm),
@@ -1830,33 +1997,33 @@ namespace Alrano.Controllers {
                                                             EnumHelper.GetDescription(Macro.SirenInterrupt),
                                                             EnumHelper.GetDescription(Macro.RadioSwitch),
                                                             EnumHelper.GetDescription(Macro.AirHorn),
-                                                            Abbreviation.Backlight.ToString(),
+                                                            GetAbbreviationText(Abbreviation.Backlight),
                                                             Abbreviation.BUS_V.ToString(),
-                                                            Abbreviation.Switch1.ToString(),
-                                                            Abbreviation.Switch2.ToString(),
-                                                            Abbreviation.Switch3.ToString(),
-                                                            Abbreviation.Switch4.ToString(),
-                                                            Abbreviation.Switch5.ToString(),
-                                                            Abbreviation.Switch6.ToString(),
-                                                            Abbreviation.Switch7.ToString(),
-                                                            Abbreviation.Switch8.ToString(),
-                                                            Abbreviation.Switch9.ToString(),
-                                                            Abbreviation.Switch10.ToString(),
-                                                            Abbreviation.Switch11.ToString(),
-                                                            Abbreviation.Switch12.ToString(),
-                                                            Abbreviation.Switch13.ToString(),
-                                                            Abbreviation.Switch14.ToString(),
-                                                            Abbreviation.Switch15.ToString(),
-                                                            Abbreviation.Switch16.ToString(),
-                                                            Abbreviation.Switch17.ToString(),
-                                                            Abbreviation.Switch18.ToString(),
-                                                            Abbreviation.Switch19.ToString(),
-                                                            Abbreviation.Switch20.ToString(),
-                                                            Abbreviation.Switch21.ToString(),
-                                                            Abbreviation.Switch22.ToString(),
-                                                            Abbreviation.Switch23.ToString(),
-                                                            Abbreviation.Switch24.ToString(),
-                                                            Abbreviation.Switch25.ToString(),
+                                                            "SW1",
+                                                            "SW2",
+                                                            "SW3",
+                                                            "SW4",
+                                                            "SW5",
+                                                            "SW6",
+                                                            "SW7",
+                                                            "SW8",
+                                                            "SW9",
+                                                            "SW10",
+                                                            "SW11",
+                                                            "SW12",
+                                                            "SW13",
+                                                            "SW14",
+                                                            "SW15",
+                                                            "SW16",
+                                                            "SW17",
+                                                            "SW18",
+                                                            "SW19",
+                                                            "SW20",
+                                                            "SW21",
+                                                            "SW22",
+                                                            "SW23",
+                                                            "SW24",
+                                                            "SW25",
                                                             Abbreviation.Leds5.ToString(),
                                                         };
         #endregion

@@ -13,6 +13,7 @@ namespace Alrano.Controllers
         #region Privates
 
         private ControlHeadIdentifier _controlHeadIdentifier;
+        private bool _expansionOutputOption;
         
         #endregion
 
@@ -21,6 +22,15 @@ namespace Alrano.Controllers
         public CenComControllerFactory(ControlHeadIdentifier controlHeadIdentifier)
         {
             _controlHeadIdentifier = controlHeadIdentifier;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="CenComControllerFactory"/> class for a controller with or without the expansion outputs.
+        /// </summary>
+        public CenComControllerFactory(ControlHeadIdentifier controlHeadIdentifier, bool expansionOutputOption)
+            : this(controlHeadIdentifier)
+        {
+            _expansionOutputOption = expansionOutputOption;
         }
 
         #endregion
@@ -33,7 +43,10 @@ namespace Alrano.Controllers
         /// </summary>
         public override CoreController BuildCoreController()
         {
-            var controller = new CenComController(_controlHeadIdentifier);
+            var controller = new CenComController(_controlHeadIdentifier)
+                {
+                    HasExpansionOption = _expansionOutputOption,
+                };
             
             // Load configuration defaults.
             controller.LoadDefaultSirenSequences();
@@ -65,7 +78,10 @@ namespace Alrano.Controllers
 
             var guiTable = table.GuiTable as CenComGuiTable;
 
-            var controller = new CenComController(_controlHeadIdentifier);
+            var controller = new CenComController(_controlHeadIdentifier)
+                {
+                    HasExpansionOption = _expansionOutputOption,
+                };
 
             // Create IO objects.
             controller.CreateInputs();

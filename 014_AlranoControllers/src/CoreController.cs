@@ -9,6 +9,8 @@ using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
 using Alrano.IO.Siren;
 using Alrano.WPF;
+using Alrano.WPF.Enums;
+using Alrano.Utilities.ExtensionMethods;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -23,7 +25,7 @@ namespace Alrano.Controllers
     /// <summary>
     /// Represents the core controller.
     /// </summary>
-    public abstract class CoreController : IDisposable
+    public abstract partial class CoreController : IDisposable
     {
         #region Constructor
 
@@ -61,6 +63,11 @@ namespace Alrano.Controllers
         /// Gets the accessory two interface.
         /// </summary>
         public IAccessory AccessoryTwo { get; set; }
+
+        /// <summary>
+        /// Gets the accessories fitted to this controller.
+        /// </summary>
+        public Collection<IAccessory> Accessories { get; } = new Collection<IAccessory>();
 
         /// <summary>
         /// Gets or sets the arm identifier.
@@ -164,6 +171,11 @@ namespace Alrano.Controllers
         /// Gets the traffic advisor.
         /// </summary>
         public TrafficAdvisor TrafficAdvisor { get; set; }
+
+        /// <summary>
+        /// Gets or sets the project type; Challenger instructions keep their own bitmap size.
+        /// </summary>
+        public ProjectType ProjectType { get; set; }
 
         #endregion
 
@@ -585,6 +597,52 @@ namespace Alrano.Controllers
         /// <param name="updateCrc">Updates the CRC if set to <c>true</c>.</param>
         /// <param name="updateSoftwareVersion">Updates the software version if set to <c>true</c>.</param>
         public abstract Collection<byte> Build(ByteOrder byteOrder, bool updateCrc, bool updateSoftwareVersion);
+
+        /// <summary>
+        /// Gets the abbreviation an input takes from an <see cref="Abbreviation"/> member: its name cut
+        /// to the five characters an input abbreviation (and its slot in the GUI table) holds.
+        /// </summary>
+        /// <param name="abbreviation">The abbreviation member.</param>
+        public static string GetAbbreviationText(Abbreviation abbreviation)
+        {
+            string text = abbreviation.ToString();
+            return text.Length > 5 ? text.Substring(0, 5) : text;
+        }
+
+        /// <summary>
+        /// Builds the binary image, keeping the stored software version.
+        /// </summary>
+        /// <param name="byteOrder">The byte order.</param>
+        /// <param name="updateCrc">Updates the CRC if set to <c>true</c>.</param>
+        public Collection<byte> Build(ByteOrder byteOrder, bool updateCrc = true)
+        {
+            return Build(byteOrder, updateCrc, false);
+        }
+
+        /// <summary>
+        /// Gets the outputs of one device: the controller's own, an accessory's or the lightbar's lightheads.
+        /// </summary>
+        /// <param name="deviceId">The device id.</param>
+        public List<CoreOutput> GetOutputsListForDeviceId(byte deviceId)
+        {
+            if (deviceId == (byte)ControllerId)
+            {
+                return new List<CoreOutput>(Outputs);
+            }
+
+            IAccessory accessory = Accessories.Concat(new[] { AccessoryOne, AccessoryTwo }).FirstOrDefault(item => item != null && (byte)item.DeviceId == deviceId);
+            if (accessory is ExpansionModule expansionModule)
+            {
+                return expansionModule.Outputs.ToList();
+            }
+
+            if (accessory is InnerEdge innerEdge)
+            {
+                return innerEdge.Lightheads.Cast<CoreOutput>().ToList();
+            }
+
+            return Lightbar != null && Lightbar.DeviceId == deviceId ? Lightbar.Lightheads.Cast<CoreOutput>().ToList() : new List<CoreOutput>();
+        }
 
         #endregion
 

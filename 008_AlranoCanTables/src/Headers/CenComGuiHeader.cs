@@ -44,13 +44,17 @@ namespace Alrano.CanTables.Headers
 		// <8><GC_ArmStyle><0 = Universal Arm, 1 = K1/K2 Arm>
 		public byte ArmStyle { get; set; }
 
+		// <8><GC_Expansion><1 = expansion outputs fitted>
+		public byte Expansion { get; set; }
+
 		/// <summary>
 		/// Initializes a new instance of the CenComGuiHeader class and initializes the Size property with a default value.
 		/// </summary>
 		public CenComGuiHeader()
 		{
-			// 14 matches the bytes written by Bytes: six two-byte words plus the two style bytes.
-			Size = 14;
+			// 15 matches the bytes written by Bytes: six two-byte words plus the two style bytes
+			// and the expansion byte.
+			Size = 15;
 		}
 		
 		/// <summary>
@@ -76,7 +80,8 @@ namespace Alrano.CanTables.Headers
 				(byteOrder == ByteOrder.BigEndian) ? (byte)(LightbarOffset >> 8) : (byte)(LightbarOffset & 255),
 				(byteOrder == ByteOrder.BigEndian) ? (byte)(LightbarOffset & 255) : (byte)(LightbarOffset >> 8),
 				ControlHeadStyle,
-				ArmStyle
+				ArmStyle,
+				Expansion
 			};
 
 			return result;

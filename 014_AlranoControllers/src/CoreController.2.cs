@@ -5,27 +5,25 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Timers;
-using System.Windows.Input;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using System.Xml.Xsl;
 using Alrano.CanTables;
-using Alrano.CanTables.Core;
-using Alrano.CanTables.Tables;
-using Alrano.CanTables.Tables.Tables102to149;
-using Alrano.CanTables.Tables.Tables50to101;
+using Alrano.CanTables.Headers;
 using Alrano.IO;
 using Alrano.IO.Enums;
+using Alrano.IO.FlashPattern;
 using Alrano.IO.Input;
 using Alrano.IO.Instructions;
 using Alrano.IO.Output;
-using Alrano.IO.Patterns;
 using Alrano.IO.Siren;
+using Alrano.Utilities.Checksums;
+using Alrano.Utilities.ExtensionMethods;
 using Alrano.WPF;
 using Alrano.WPF.Enums;
 
 namespace Alrano.Controllers {
-    public partial class CantrolController : CoreController {
+    public abstract partial class CoreController {
 
         #region Public Methods
 
@@ -433,6 +431,264 @@ namespace Alrano.Controllers {
             RemoveInstructionsReferencingInput(physicalId);
         }
 
+
+        public bool HasExternalSiren { get; set; }
+
+        private List<byte> IntListToByteList( List<int> intList, ByteOrder byteOrder ) {
+            var byteList = new List<byte>();
+            for ( var i = 0; i < intList.Count; i++ ) {
+                if ( byteOrder == ByteOrder.LittleEndian ) {
+                    byteList.Add( (byte)( intList[ i ] & 0xff ) );
+                    // Only the low 16 bits of each value are written. Higher bits are dropped
+                    // without error.
+                    byteList.Add( (byte)( intList[ i ] >> 8 ) );
+                    continue;
+                }
+
+                byteList.Add( (byte)( intList[ i ] >> 8 ) );
+                byteList.Add( (byte)( intList[ i ] & 0xff ) );
+            }
+
+            return byteList;
+        }
+
+        public List<byte> BuildFlashPatternTable(List<CoreFlashPattern> patternCollection) {
+            var sendBytes = new List<byte>();
+            var flashHeader = new FlashHeader();
+            var sequenceBytes = new List<byte>();
+            var sequencePointers = new List<int>();
+            var rootSequenceBytes = new List<byte>();
+            var rootSequencePointers = new List<int>();
+            var rootPatternBytes = new List<byte>();
+            var rootPatternList = new List<RootPattern>();
+            // The header's own byte count is the offset of the sequence pointer table, so every
+            // pointer below is measured from the start of the header, not from the start of the
+            // data.
+            int sequencePointerTableSize = flashHeader.Bytes( ByteOrder.LittleEndian ).Count;
+
+            // manually add an "off" pattern so that we have the first pointer reference it.
+            var offPattern = ( PatternReader.RootPatterns.Find( pattern => pattern.Name == "off" ) ).Clone() as RootPattern;
+            // The renamed copy is added first so it always sits at index 0. A sequence entry of 0
+            // therefore selects this off pattern, and any pattern reference that cannot be
+            // resolved also falls back to it.
+            offPattern.Name = string.Format( "null{0}", offPattern.Name );
+            rootPatternList.Add( offPattern );
+            foreach ( var sequence in patternCollection ) {
+                foreach ( var rootPattern in sequence.RootPatterns ) {
+                    // Root patterns are de-duplicated by name and phase together. Two patterns
+                    // with the same name but different phases each get their own slot.
+                    if ( !rootPatternList.Any<RootPattern>( i => i.Name.Equals( rootPattern.Name ) && i.RootPhase.Equals( rootPattern.RootPhase ) ) ) {
+                        rootPatternList.Add( rootPattern );
+                    }
+                }
+            }
+
+            // These first offsets count from the start of the root pointer table, which holds two
+            // bytes per root pattern. With 3 root patterns, the first body starts at 6 and the
+            // next at 6 plus the first pattern's byte count. They are rebased further down.
+            int count = rootPatternList.Count * 2;
+            foreach ( var rootPattern in rootPatternList ) {
+                rootSequencePointers.Add( count );
+                rootSequenceBytes.AddRange( rootPattern.FlashBytes );
+                count += rootPattern.FlashBytes.Count;
+            }
+
+            // Sequence pointers start after the header and the two-byte-per-sequence pointer
+            // table. For a 10-byte header and 2 sequences, the first sequence starts at 14, and
+            // the second at 14 plus the first sequence's length.
+            count = sequencePointerTableSize + patternCollection.Count * 2;
+            foreach ( var coreFlashPattern in patternCollection ) {
+                sequencePointers.Add( count + rootPatternBytes.Count );
+                foreach ( var rootPattern in coreFlashPattern.RootPatterns ) {
+                    IEnumerable<RootPattern> expression = rootPatternList.Where( find => ( find.Name == rootPattern.Name ) && ( find.RootPhase == rootPattern.RootPhase ) );
+                    // Only an exact single match is stored as an index. No match, or a duplicate
+                    // left in the list, writes 0, which is the off pattern. The index is cast to a
+                    // byte, so only 256 distinct root patterns can be addressed.
+                    if ( expression.Count() == 1 ) {
+                        // need to know index within rootPatternList, not search
+                        rootPatternBytes.Add( (byte)rootPatternList.IndexOf( expression.ElementAt( 0 ) ) );
+                    }
+                    else {
+                        rootPatternBytes.Add( (byte)0 );
+                    }
+                }
+
+                // Each sequence is its root indexes, a 0 terminator, the loopback index, and then
+                // the firmware name, one byte per char. No length or end marker follows the name,
+                // so its boundary comes only from the next pointer.
+                rootPatternBytes.Add( (byte)0 );
+                rootPatternBytes.Add( coreFlashPattern.LoopbackIndex );
+                rootPatternBytes.AddRange( from ch in (IEnumerable<char>)coreFlashPattern.FirmwareName select (byte)ch );
+            }
+
+            // Rebase the root pointers past the header, the sequence pointer table and all
+            // sequence bodies, so they share the same origin as the sequence pointers.
+            for ( int i = 0; i < rootSequencePointers.Count; i++ ) {
+                rootSequencePointers[ i ] += sequencePointerTableSize + ( sequencePointers.Count * 2 ) + rootPatternBytes.Count;
+            }
+
+            // The order of these four blocks must match the offsets worked out above. Pointers
+            // keep only their low 16 bits.
+            sequenceBytes.AddRange( IntListToByteList( sequencePointers, ByteOrder.LittleEndian ) );
+            sequenceBytes.AddRange( rootPatternBytes );
+            sequenceBytes.AddRange( IntListToByteList( rootSequencePointers, ByteOrder.LittleEndian ) );
+            sequenceBytes.AddRange( rootSequenceBytes );
+            sendBytes.AddRange( sequenceBytes );
+            flashHeader.SequencePointersStart = sequencePointerTableSize;
+            // Size, the start offsets and the checksum must all be set before the header bytes are
+            // produced. The checksum is computed over the header's other fields, so they have to
+            // be final first.
+            flashHeader.Size = sequenceBytes.Count + flashHeader.SequencePointersStart;
+            flashHeader.SequencesStart = flashHeader.SequencePointersStart + sequencePointers.Count * 2;
+            flashHeader.RootPatternsStart = flashHeader.SequencesStart + rootPatternBytes.Count;
+
+            // put the dummy header bytes at the beginning since they're required for checksum calculation, then 
+            // replace the dummy bytes afterwards with the actual sector list bytes.
+            sendBytes.InsertRange( 0, flashHeader.HeaderFreeBytes( ByteOrder.LittleEndian ) );
+            // The checksum covers the header without its checksum field plus all table data. The
+            // list is then rebuilt with the complete header in front of the same data.
+            flashHeader.Checksum = CumulativeCrc16.CalculateCrc( sendBytes );
+            sendBytes.Clear();
+            sendBytes.AddRange( flashHeader.Bytes( ByteOrder.LittleEndian ) );
+            sendBytes.AddRange( sequenceBytes );
+            return sendBytes;
+        }
+
+        /// <summary>
+        /// Goes through the entire controller and removes instructions referencing the input
+        /// </summary>
+        /// <param name="physicalId">The physical id</param>
+        public void RemoveInstructionsReferencingInput(byte physicalId)
+        {
+            foreach (var input in this.Inputs)
+            {
+                foreach (var state in input.States)
+                {
+                    // Activate, Deactivate and Set references are removed only when exactly one
+                    // matches in a state. With none or several, the state keeps them.
+                    var activateInstructions = state.Instructions.OfType<ActivateInstruction>().Where(instruction => instruction.InputNumber.Equals(physicalId));
+                    if (activateInstructions.Count() == 1)
+                    {
+                        state.RemoveRulesAndInstruction(state.Instructions.IndexOf(activateInstructions.ElementAt(0)));
+                    }
+
+                    var deactivateInstructions = state.Instructions.OfType<DeactivateInstruction>().Where(instruction => instruction.InputNumber.Equals(physicalId));
+                    if (deactivateInstructions.Count() == 1)
+                    {
+                        state.RemoveRulesAndInstruction(state.Instructions.IndexOf(deactivateInstructions.ElementAt(0)));
+                    }
+
+                    var setInstructions = state.Instructions.OfType<SetInstruction>().Where(instruction => instruction.InputNumber.Equals(physicalId));
+                    if (setInstructions.Count() == 1)
+                    {
+                        state.RemoveRulesAndInstruction(state.Instructions.IndexOf(setInstructions.ElementAt(0)));
+                    }
+
+                    // If and IfNot blocks are removed one by one from a snapshot, with indexes
+                    // looked up fresh after each removal.
+                    foreach (var ifInstruction in state.Instructions.OfType<IfInstruction>().Where(instruction => instruction.InputNumber.Equals(physicalId)).ToList())
+                    {
+                        state.RemoveRuleBlock(state.Instructions.IndexOf(ifInstruction));
+                    }
+
+                    foreach (var ifNotInstruction in state.Instructions.OfType<IfNotInstruction>().Where(instruction => instruction.InputNumber.Equals(physicalId)).ToList())
+                    {
+                        state.RemoveRuleBlock(state.Instructions.IndexOf(ifNotInstruction));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Get the physical ID of the macro using the macro description (name) instead of the macro itself.
+        /// </summary>
+        public byte GetMacroLocationByName(string description)
+        {
+            var macroList = Inputs.Where(input => input.Name == description).Select(input => input.PhysicalId);
+
+            if (macroList.Count() > 1)
+            {
+                throw new InvalidOperationException(Properties.Strings.DuplicateMacroMessage);
+            }
+
+            if (macroList.Count() <= 0)
+            {
+                return byte.MaxValue; // We want an invalid location (ID)
+            }
+
+            return macroList.ElementAt(0);
+        }
+
+        /// <summary>
+        /// Returns a display label for a device id, or an empty string when the id is not
+        /// recognised. Ids 0x18 and 0x19 map to accessory slots one and two and are named by their
+        /// fitted accessory.
+        /// </summary>
+        private string GetDeviceName(byte deviceId)
+        {
+
+            switch (deviceId)
+            {
+				case 0x18:
+					return GetExpansionDeviceName(AccessoryOne.AccessoryId);
+				case 0x19:
+					return GetExpansionDeviceName(AccessoryTwo.AccessoryId);
+				// The external siren id is named only when one is present, so the label disappears
+				// once HasExternalSiren is false.
+				case 0x30:
+					if (HasExternalSiren) {
+						return string.Format("[External Siren] Id={0} ", deviceId.ToString("X2"));
+					}
+					return string.Empty;
+				default:
+					// Any id that is not one of the fixed ids is named as a lightbar only if it
+					// falls inside the lightbar id range. For example, 0x30 never reaches this
+					// check.
+					if (Alrano.IO.Output.Lightbar.LightbarDeviceIdRange.Contains(deviceId)) {
+						// The trailing space in each label, and the two-digit hex id, let callers
+						// append text straight after the label. For example, id 0x05 gives
+						// "[Lightbar] Id=05 ".
+						return string.Format("[Lightbar] Id={0} ", deviceId.ToString("X2"));
+					}
+					return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Groups accessory models into the expansion module label or the inner edge label. Any
+        /// model not listed here gets an empty string, so GetDeviceName returns nothing for it.
+        /// </summary>
+        private string GetExpansionDeviceName(AccessoryId id)
+        {
+            switch (id)
+            {
+                case AccessoryId.LightbarExpansionModule:
+                case AccessoryId.BlitzExpansionModule:
+                    return "[Expansion Module] ";
+                case AccessoryId.TriView:
+                case AccessoryId.Viper:
+                case AccessoryId.PowerView:
+                case AccessoryId.ViperGrande:
+                case AccessoryId.VersaView2:
+                case AccessoryId.VersaView1:
+                case AccessoryId.VenomEE:
+                case AccessoryId.Venom:
+                case AccessoryId.VForce45E:
+                case AccessoryId.VForce45:
+                case AccessoryId.VertexBeacon:
+                case AccessoryId.TriFire:
+                case AccessoryId.MaxView:
+                case AccessoryId.NovaView2:
+                case AccessoryId.RanexSC:
+                case AccessoryId.MaxNova:
+                case AccessoryId.VertexNova:
+                case AccessoryId.SmallVsplit:
+                case AccessoryId.NovaView1:
+                    return "[Inner Edge] ";
+                default:
+                    return string.Empty;
+            }
+        }
         #endregion
     }
 }
