@@ -194,7 +194,7 @@ namespace Alrano.IO.Output {
             DeviceId = (byte)layout.DeviceId;
             PortMappingTableKey = layout.PortMappingTableKey;
             Length = attributes[enXMLNodeName.Length.ToString()] != null ? int.Parse(attributes[enXMLNodeName.Length.ToString()].Value, CultureInfo.InvariantCulture) : 0;
-            AutoHighLow = attributes[enXMLNodeName.AutoHighLow.ToString()] != null && bool.Parse(attributes[enXMLNodeName.AutoHighLow.ToString()].Value);
+            AutoHighLow = attributes[enXMLNodeName.AutoHighLow.ToString()] != null && int.Parse(attributes[enXMLNodeName.AutoHighLow.ToString()].Value, CultureInfo.InvariantCulture) != 0;
             DriversSideCable = attributes[enXMLNodeName.DriversSideCable.ToString()] != null && bool.Parse(attributes[enXMLNodeName.DriversSideCable.ToString()].Value);
             InternalSequenceSupported = true;
         }
