@@ -486,6 +486,9 @@ namespace Alrano.Controllers
                     this.AccessoryOne.UpdateProperties(bytes);
                     break;
                 case AccessoryId.IonEdge:
+                case AccessoryId.DataPort:
+                case AccessoryId.ArrowLightFirmwareOnly:
+                case AccessoryId.DataPortFirmwareOnly:
                     this.AccessoryOne = new InnerEdge(accessoryId, (DeviceId)this.DeviceIdentifier);
                     this.AccessoryOne.UpdateProperties(bytes);
                     break;

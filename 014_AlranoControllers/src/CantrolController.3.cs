@@ -83,7 +83,19 @@ namespace Alrano.Controllers
                 accessoryId == AccessoryId.TriSplitLowProfile ||
                 accessoryId == AccessoryId.TriSplitLowProfileWithFlasher ||
                 accessoryId == AccessoryId.TriSplitStandard ||
-                accessoryId == AccessoryId.TriSplitStandardWithFlasher)
+                accessoryId == AccessoryId.TriSplitStandardWithFlasher ||
+                accessoryId == AccessoryId.ArrowLight ||
+                accessoryId == AccessoryId.Broadcaster ||
+                accessoryId == AccessoryId.BroadcasterLite ||
+                accessoryId == AccessoryId.Lancer ||
+                accessoryId == AccessoryId.FourInputDataPort ||
+                accessoryId == AccessoryId.FourInputDataPortFirmwareOnly ||
+                accessoryId == AccessoryId.FourInputNonDataPort ||
+                accessoryId == AccessoryId.FourInputNonDataPortFirmwareOnly ||
+                accessoryId == AccessoryId.FiveInputDataPort ||
+                accessoryId == AccessoryId.FiveInputDataPortFirmwareOnly ||
+                accessoryId == AccessoryId.FiveInputNonDataPort ||
+                accessoryId == AccessoryId.FiveInputNonDataPortFirmwareOnly)
             {
                 AccessoryTwo = new InnerEdge(bytes);
             }

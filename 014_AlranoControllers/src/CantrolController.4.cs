@@ -297,7 +297,7 @@ namespace Alrano.Controllers
             LoadDefault(physicalId);
 
             // Set base settings
-            Inputs[physicalId].Name = Macro.ManualSirenActivation.ToString();
+            Inputs[physicalId].Name = nameof(Macro.ManualMode);
             Inputs[physicalId].Abbreviation = Macro.ManualSirenActivation.GetDescription();
             Inputs[physicalId].InputMode = InputMode.PassThru;
 
@@ -358,9 +358,10 @@ namespace Alrano.Controllers
                 Inputs[physicalId].States[1].AddSetInstruction(third_airhorn_macro_loc, 0, 14);
             }
 
+            // Wail, yelp and piercer, as the knob head's T1, T2 and T3 play them (2, 3 and 1).
             Inputs[physicalId].States[1].Instructions.Add(new ToneInstruction(14, 2));
-            Inputs[physicalId].States[2].Instructions.Add(new ToneInstruction(14, 12));
-            Inputs[physicalId].States[3].Instructions.Add(new ToneInstruction(14, 10));
+            Inputs[physicalId].States[2].Instructions.Add(new ToneInstruction(14, 3));
+            Inputs[physicalId].States[3].Instructions.Add(new ToneInstruction(14, 1));
         }
 
         /// <summary>

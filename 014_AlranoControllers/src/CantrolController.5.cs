@@ -22,7 +22,7 @@ namespace Alrano.Controllers
             // built on a freshly loaded input. Because the instructions are added with Add,
             // leaving it out would stack them onto whatever the input already held.
             LoadDefault(physicalId);
-            Inputs[physicalId].Name = Macro.KnobSlideSwitchT2.ToString();
+            Inputs[physicalId].Name = nameof(Macro.T2);
             Inputs[physicalId].Abbreviation = Macro.KnobSlideSwitchT2.GetDescription();
 
             // Get physical input numbers of the slide switches.
@@ -72,7 +72,7 @@ namespace Alrano.Controllers
         public void LoadKnobSlideSwitchT3(byte physicalId)
         {
             LoadDefault(physicalId);
-            Inputs[physicalId].Name = Macro.KnobSlideSwitchT3.ToString();
+            Inputs[physicalId].Name = nameof(Macro.T3);
             Inputs[physicalId].Abbreviation = Macro.KnobSlideSwitchT3.GetDescription();
 
             // Get physical input numbers of the slide switches.

@@ -578,7 +578,7 @@ namespace Alrano.Controllers {
         /// <param name="physicalId"><see cref="Byte"/> that identifies the physical input to load defaults into.</param>
         public void LoadLowPower(Byte physicalId) {
             LoadDefault(physicalId);
-            Inputs[physicalId].Name = Macro.LowPowerLightning.ToString();
+            Inputs[physicalId].Name = nameof(Macro.LowPower);
             Inputs[physicalId].Abbreviation = EnumHelper.GetDescription(Macro.LowPowerLightning);
             Inputs[physicalId].States[1].TurnOnOutput(9, 11);
             // The low-power output uses an 8-lamp left-direction bitmap from TaInstructionHelper.
@@ -677,7 +677,7 @@ namespace Alrano.Controllers {
             Inputs[11].Name = Macro.AuxTwo.ToString();
             Inputs[11].Abbreviation = EnumHelper.GetDescription(Macro.AuxTwo);
 
-            Inputs[12].Name = Macro.LowPowerLightning.ToString();
+            Inputs[12].Name = nameof(Macro.LowPower);
             Inputs[12].Abbreviation = EnumHelper.GetDescription(Macro.LowPowerLightning);
         }
 
@@ -1929,10 +1929,10 @@ namespace Alrano.Controllers {
         }
 
         /// <summary>
-        /// Gets the product ID constant value.
+        /// Gets the product ID constant value: the one Sapphire reads the device with (20).
         /// </summary>
         public override Int16 ProductId {
-            get { return 19; }
+            get { return 20; }
         }
         #endregion
 
