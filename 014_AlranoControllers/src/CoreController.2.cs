@@ -630,9 +630,9 @@ namespace Alrano.Controllers {
             switch (deviceId)
             {
 				case 0x18:
-					return GetExpansionDeviceName(AccessoryOne.AccessoryId);
+					return GetExpansionDeviceName(GetAccessory(deviceId).AccessoryId);
 				case 0x19:
-					return GetExpansionDeviceName(AccessoryTwo.AccessoryId);
+					return GetExpansionDeviceName(GetAccessory(deviceId).AccessoryId);
 				// The external siren id is named only when one is present, so the label disappears
 				// once HasExternalSiren is false.
 				case 0x30:

@@ -620,6 +620,14 @@ namespace Alrano.Controllers
         }
 
         /// <summary>
+        /// Gets the fitted accessory with this device id: Cantrol's slot one or two, or one of Sapphire's accessories.
+        /// </summary>
+        private IAccessory GetAccessory(byte deviceId)
+        {
+            return Accessories.Concat(new[] { AccessoryOne, AccessoryTwo }).FirstOrDefault(item => item != null && (byte)item.DeviceId == deviceId);
+        }
+
+        /// <summary>
         /// Gets the outputs of one device: the controller's own, an accessory's or the lightbar's lightheads.
         /// </summary>
         /// <param name="deviceId">The device id.</param>
@@ -630,7 +638,7 @@ namespace Alrano.Controllers
                 return new List<CoreOutput>(Outputs);
             }
 
-            IAccessory accessory = Accessories.Concat(new[] { AccessoryOne, AccessoryTwo }).FirstOrDefault(item => item != null && (byte)item.DeviceId == deviceId);
+            IAccessory accessory = GetAccessory(deviceId);
             if (accessory is ExpansionModule expansionModule)
             {
                 return expansionModule.Outputs.ToList();
