@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Alrano.CanCom.Main;
 using Alrano.Utilities.Enums;
 
 namespace Alrano.CanCom

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Alrano.CanCom.Main;
 using Alrano.Utilities.Enums;
 
 namespace Alrano.CanCom
@@ -59,8 +58,8 @@ namespace Alrano.CanCom
         public Navigator()
         {
             // The constructor goes through the property rather than the field, so PreviousPage and
-            // NextPage are filled from the start: Main gives None and ControlHead.
-            CurrentPage = CanComPage.Main;
+            // NextPage are filled from the start: EndOfPages gives EndOfPages both ways.
+            CurrentPage = CanComPage.EndOfPages;
             IsNewConfiguration = false;
             PreviousButtonActionsPage = CanComPage.None;
         }
@@ -75,19 +74,16 @@ namespace Alrano.CanCom
         /// <returns>True if on a Button Action Page</returns>
         public Boolean CurrentPageIsButtonActionPage()
         {
-            // PanelPatterns counts as a button action page here but is left out of
-            // UpdatePreviousButtonActionsPage, so landing on it never changes
-            // PreviousButtonActionsPage.
+            // The same pages as UpdatePreviousButtonActionsPage lists.
             switch(CurrentPage)
             {
-                case CanComPage.Flashing:
-                case CanComPage.Rotating:
-                case CanComPage.Steady:
-                case CanComPage.Traveling:
-                case CanComPage.Dimming:
-                case CanComPage.Alternating:
-                case CanComPage.SelectUnitType:
-                case CanComPage.PanelPatterns:
+                case CanComPage.Inputs:
+                case CanComPage.Outputs:
+                case CanComPage.Tones:
+                case CanComPage.Lightbar:
+                case CanComPage.TrafficAdvisor:
+                case CanComPage.CadenceAndParallelMode:
+                case CanComPage.ActivityTone:
                     return true;
                 default:
                     return false;
@@ -101,46 +97,50 @@ namespace Alrano.CanCom
         /// <param name="currentPage">Page to determine the next page</param>
         public CanComPage UpdateNextPage(CanComPage currentPage)
         {
-            // The forward chain runs Navigation, Flashing, Rotating, Steady, Traveling, Dimming,
-            // Alternating, SelectUnitType, Summary, Preview. Main is the only other entry and
-            // jumps to ControlHead.
+            // The forward chain runs SelectHardware, SelectInput, ButtonProperties, ButtonActions
+            // (which opens the last button-action page, Inputs at first), then Inputs, Outputs,
+            // Tones, Lightbar, TrafficAdvisor, CadenceAndParallelMode, ActivityTone, Priorities,
+            // Settings.
             CanComPage nextPage;
 
             switch (currentPage)
             {
-                case CanComPage.Main:
-                    nextPage = CanComPage.ControlHead;
+                case CanComPage.SelectHardware:
+                    nextPage = CanComPage.SelectInput;
                     break;
-                case CanComPage.Navigation:
-                    nextPage = CanComPage.Flashing;
+                case CanComPage.SelectInput:
+                    nextPage = CanComPage.ButtonProperties;
                     break;
-                case CanComPage.Flashing:
-                    nextPage = CanComPage.Rotating;
+                case CanComPage.ButtonProperties:
+                    nextPage = CanComPage.ButtonActions;
                     break;
-                case CanComPage.Rotating:
-                    nextPage = CanComPage.Steady;
+                case CanComPage.Inputs:
+                    nextPage = CanComPage.Outputs;
                     break;
-                case CanComPage.Steady:
-                    nextPage = CanComPage.Traveling;
+                case CanComPage.Outputs:
+                    nextPage = CanComPage.Tones;
                     break;
-                case CanComPage.Traveling:
-                    nextPage = CanComPage.Dimming;
+                case CanComPage.Tones:
+                    nextPage = CanComPage.Lightbar;
                     break;
-                case CanComPage.Dimming:
-                    nextPage = CanComPage.Alternating;
+                case CanComPage.Lightbar:
+                    nextPage = CanComPage.TrafficAdvisor;
                     break;
-                case CanComPage.Alternating:
-                    nextPage = CanComPage.SelectUnitType;
+                case CanComPage.TrafficAdvisor:
+                    nextPage = CanComPage.CadenceAndParallelMode;
                     break;
-                case CanComPage.SelectUnitType:
-                    nextPage = CanComPage.Summary;
+                case CanComPage.CadenceAndParallelMode:
+                    nextPage = CanComPage.ActivityTone;
                     break;
-                case CanComPage.Summary:
-                    nextPage = CanComPage.Preview;
+                case CanComPage.ActivityTone:
+                    nextPage = CanComPage.Priorities;
                     break;
-                // Preview, ControlHead and every other page have no forward step and give None.
+                case CanComPage.Priorities:
+                    nextPage = CanComPage.Settings;
+                    break;
+                // Settings and every other page have no forward step and give EndOfPages.
                 default:
-                    nextPage = CanComPage.None;
+                    nextPage = CanComPage.EndOfPages;
                     break;
             }
 
@@ -154,43 +154,47 @@ namespace Alrano.CanCom
         /// <param name="currentPage">Page to determine the previous page</param>
         public CanComPage UpdatePreviousPage(CanComPage currentPage)
         {
-            // This must stay the exact reverse of UpdateNextPage for the Navigation to Preview
-            // chain. Main, Navigation and ControlHead have no back step.
+            // This must stay the reverse of UpdateNextPage: Inputs goes back to ButtonProperties,
+            // Priorities to ButtonActions (the last button-action page). SelectHardware and
+            // SelectInput have no back step: the hardware is fixed once inputs are chosen.
             CanComPage previousPage;
 
             switch (currentPage)
             {
-                case CanComPage.Flashing:
-                    previousPage = CanComPage.Navigation;
+                case CanComPage.ButtonProperties:
+                    previousPage = CanComPage.SelectInput;
                     break;
-                case CanComPage.Rotating:
-                    previousPage = CanComPage.Flashing;
+                case CanComPage.Inputs:
+                    previousPage = CanComPage.ButtonProperties;
                     break;
-                case CanComPage.Steady:
-                    previousPage = CanComPage.Rotating;
+                case CanComPage.Outputs:
+                    previousPage = CanComPage.Inputs;
                     break;
-                case CanComPage.Traveling:
-                    previousPage = CanComPage.Steady;
+                case CanComPage.Tones:
+                    previousPage = CanComPage.Outputs;
                     break;
-                case CanComPage.Dimming:
-                    previousPage = CanComPage.Traveling;
+                case CanComPage.Lightbar:
+                    previousPage = CanComPage.Tones;
                     break;
-                case CanComPage.Alternating:
-                    previousPage = CanComPage.Dimming;
+                case CanComPage.TrafficAdvisor:
+                    previousPage = CanComPage.Lightbar;
                     break;
-                case CanComPage.SelectUnitType:
-                    previousPage = CanComPage.Alternating;
+                case CanComPage.CadenceAndParallelMode:
+                    previousPage = CanComPage.TrafficAdvisor;
                     break;
-                case CanComPage.Summary:
-                    previousPage = CanComPage.SelectUnitType;
+                case CanComPage.ActivityTone:
+                    previousPage = CanComPage.CadenceAndParallelMode;
                     break;
-                case CanComPage.Preview:
-                    previousPage = CanComPage.Summary;
+                case CanComPage.Priorities:
+                    previousPage = CanComPage.ButtonActions;
                     break;
-                // None is what the back navigation converter turns into false, which disables or
-                // hides the back step.
+                case CanComPage.Settings:
+                    previousPage = CanComPage.Priorities;
+                    break;
+                // EndOfPages (None) is what the back navigation converter turns into false, which
+                // disables or hides the back step.
                 default:
-                    previousPage = CanComPage.None;
+                    previousPage = CanComPage.EndOfPages;
                     break;
             }
 
@@ -207,13 +211,13 @@ namespace Alrano.CanCom
             // pointing at the last action page visited.
             switch (oldPage)
             {
-                case CanComPage.Flashing:
-                case CanComPage.Rotating:
-                case CanComPage.Steady:
-                case CanComPage.Traveling:
-                case CanComPage.Dimming:
-                case CanComPage.Alternating:
-                case CanComPage.SelectUnitType:
+                case CanComPage.Inputs:
+                case CanComPage.Outputs:
+                case CanComPage.Tones:
+                case CanComPage.Lightbar:
+                case CanComPage.TrafficAdvisor:
+                case CanComPage.CadenceAndParallelMode:
+                case CanComPage.ActivityTone:
                     PreviousButtonActionsPage = oldPage;
                     break;
             }

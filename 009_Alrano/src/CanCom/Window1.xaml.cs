@@ -36,6 +36,7 @@ using Alrano.Software.Activation;
 using Alrano.Utilities;
 using Alrano.Utilities.Enums;
 using Alrano.Utilities.USB;
+using Alrano.WPF.Themes;
 
 namespace Alrano.CanCom
 {
