@@ -9,7 +9,7 @@ namespace Alrano.CanCom.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources {
+    public class Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -152,7 +152,7 @@ namespace Alrano.CanCom.Properties {
             }
         }
         
-        internal static string activateSoftware {
+        public static string activateSoftware {
             get {
                 return ResourceManager.GetString("activateSoftware", resourceCulture);
             }
@@ -164,7 +164,7 @@ namespace Alrano.CanCom.Properties {
             }
         }
         
-        internal static string Back {
+        public static string Back {
             get {
                 return ResourceManager.GetString("Back", resourceCulture);
             }
@@ -220,7 +220,7 @@ namespace Alrano.CanCom.Properties {
             }
         }
         
-        internal static string deactivateSoftware {
+        public static string deactivateSoftware {
             get {
                 return ResourceManager.GetString("deactivateSoftware", resourceCulture);
             }
@@ -302,7 +302,7 @@ namespace Alrano.CanCom.Properties {
             }
         }
         
-        internal static string Next {
+        public static string Next {
             get {
                 return ResourceManager.GetString("Next", resourceCulture);
             }
