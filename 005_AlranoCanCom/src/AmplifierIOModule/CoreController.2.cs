@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.Remoting.Messaging;
 using Alrano.CanCom.ControlHead;
-using Alrano.CanCom.DTO;
 using Alrano.CanCom.Input;
 using Alrano.CanCom.Input.Enums;
 using Alrano.CanCom.Output;

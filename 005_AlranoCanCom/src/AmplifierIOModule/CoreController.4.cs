@@ -3,31 +3,19 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO.Ports;
 using System.Collections.ObjectModel;
-using Alrano.CanCom.Builder;
-using Alrano.CanCom.Borders;
-using Alrano.CanCom.Environment;
 using Alrano.CanCom.Input;
 using Alrano.CanCom.Instructions;
 using Alrano.CanCom.Constraint;
 using Alrano.CanCom.Output;
 using Alrano.CanCom.Output.Enums;
 using Alrano.CanCom.State;
-using Alrano.CanCom.TriggerConstraints;
-using Alrano.CanCom.Validation;
 using Alrano.CanCom.Properties;
-using Alrano.CanCom.Condition;
-using Alrano.CanCom.ReferenceObjects;
-using Alrano.CanCom.SetProperties;
-using Alrano.CanCom.Condition.Constraints;
-using Alrano.CanCom.Favorite;
 using System.Collections;
 using System.Xml;
 using Alrano.CanCom.FlashPattern;
+using Alrano.CanCom.FlashPattern.Enums;
 using Alrano.Inputs.Enums;
 using Alrano.Utilities.ExtensionMethods;
-using Alrano.Utilities.SwitchState;
-using Alrano.CanCom.InputOutput;
-using Alrano.CanCom.Validators;
 using Alrano.Utilities;
 using System.ComponentModel;
 
@@ -35,7 +23,6 @@ namespace Alrano.CanCom.AmplifierIOModule
 {
     public partial class CoreController : IDisposable, INotifyPropertyChanged
     {
-        public ObservableCollection<CoreInput> Inputs { get; set; }
 
         private ObservableCollection<CoreFindReference> FindAllReferences(string propertyName)
         {
@@ -207,7 +194,7 @@ namespace Alrano.CanCom.AmplifierIOModule
         private static void AddOutputReferences(CoreState searchState, CoreOutput foundOutput)
         {
             // add pattern to referencelist if it represents a pattern
-            if (foundOutput.OutputPattern.FlashPatternId != 0xFF)
+            if (foundOutput.OutputPattern.FlashPatternId != FlashPatternTellarelId.None)
             {
                 searchState.InputReferenceObjects.Add(foundOutput.OutputPattern);
             }

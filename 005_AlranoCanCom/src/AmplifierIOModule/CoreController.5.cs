@@ -63,9 +63,9 @@ namespace Alrano.CanCom.AmplifierIOModule
             // already sees the right arm type.
             coreController.ArmIdentifier = armType;
 
-            if (bj != null)
+            if (NewArmEvent != null)
             {
-                bj(coreController, new EventArgs());
+                NewArmEvent(coreController, new EventArgs());
             }
 
             // The shared CoreState and CoreConstraint lists are rebuilt from this new controller's
@@ -77,15 +77,15 @@ namespace Alrano.CanCom.AmplifierIOModule
             // empty until something fills CoreState.LightbarOutputs again.
             CoreState.LightbarOutputs.Clear();
 
-            if (bk != null)
+            if (UpdateLightbarNonEditablePropertyEvent != null)
             {
-                bk(null, null);
+                UpdateLightbarNonEditablePropertyEvent(null, null);
             }
 
-            if (bo != null)
+            if (ControlHeadDeviceIdEvent != null)
             {
                 var controlHeadEventArgs = new ControlHeadEventArgs();
-                bo(coreController, controlHeadEventArgs);
+                ControlHeadDeviceIdEvent(coreController, controlHeadEventArgs);
 
                 // The module id reported through the event args is added to the module list, and
                 // ModuleTable later goes into the image.
@@ -172,8 +172,8 @@ namespace Alrano.CanCom.AmplifierIOModule
                     Build_MessageEvent(this, new MessagedProgressChangedEventArgs(percentComplete, currentInput) { Message = "Adding " + currentInput + "'s state data." });
                 }
 
-                // A copy of operationList is handed in, so entries added to that copy never reach
-                // the operation table that gets written.
+                // The Collection wraps operationList (it does not copy it), so this input's state
+                // operations are appended to the operation table that gets written.
                 inputStateList.AddRange(currentInput.BuildInputStateOffset(new Collection<byte>(operationList), ByteOrder).ToArray());
 
                 // Build GUI data.
@@ -212,15 +212,15 @@ namespace Alrano.CanCom.AmplifierIOModule
             sirenTable = SirenToneCollection.CreateSirenTableForBuildBytes(ByteOrder);
 
             var guiEvent = new ControlHeadEventArgs();
-            if (bm != null)
+            if (QueryControlHeadIdentifierEvent != null)
             {
-                bm(this, guiEvent);
+                QueryControlHeadIdentifierEvent(this, guiEvent);
             }
 
             var activationKeyEventArgs = new ActivationKeyEventArgs();
-            if (bq != null)
+            if (ActivationKeyEvent != null)
             {
-                bq(this, activationKeyEventArgs);
+                ActivationKeyEvent(this, activationKeyEventArgs);
             }
 
             // Will ultimately hold all data in between GUI block and customer info.
@@ -509,9 +509,9 @@ namespace Alrano.CanCom.AmplifierIOModule
             var coreInputsList = new ObservableCollection<CoreInput>();
 
             var controlHeadInputEvent = new ControlHeadEventArgs();
-            if (bp != null)
+            if (ControlHeadInputsEvent != null)
             {
-                bp(null, controlHeadInputEvent);
+                ControlHeadInputsEvent(null, controlHeadInputEvent);
             }
 
             foreach (var inputHost in controlHeadInputEvent.InputHosts)
@@ -592,10 +592,10 @@ namespace Alrano.CanCom.AmplifierIOModule
             var controlHeadEvent = new ControlHeadEventArgs();
             // The XML is written only when both handlers are attached. Otherwise no file is
             // produced.
-            if (bm != null && bp != null)
+            if (QueryControlHeadIdentifierEvent != null && ControlHeadInputsEvent != null)
             {
-                bp(this, controlHeadEvent);
-                bm(this, controlHeadEvent);
+                ControlHeadInputsEvent(this, controlHeadEvent);
+                QueryControlHeadIdentifierEvent(this, controlHeadEvent);
 
                 var memoryStream = new MemoryStream();
                 XmlTextWriter xmlWriter = null;

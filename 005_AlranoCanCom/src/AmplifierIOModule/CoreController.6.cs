@@ -8,7 +8,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using Alrano.CanCom.ControlHead;
-using Alrano.CanCom.Exception;
 using Alrano.CanCom.Input;
 using Alrano.CanCom.Instructions;
 using Alrano.CanCom.Properties;
@@ -197,9 +196,9 @@ namespace Alrano.CanCom.AmplifierIOModule
                
                 UpdateInputsCollectionFromFileOpen(megaController, openArgs);
 
-                if (bn != null)
+                if (RefreshPrioritiesEvent != null)
                 {
-                    bn(null, new EventArgs());
+                    RefreshPrioritiesEvent(null, new EventArgs());
                 }
             }
         }
@@ -596,7 +595,7 @@ namespace Alrano.CanCom.AmplifierIOModule
 
                             while (tempOff == 0 && index2 < stateOffsets.Count - Constants.ONE)
                             {
-                                tempOff = stateOffsets[index2]; index2++;
+                                index2++; tempOff = stateOffsets[index2];
                             }
 
                             if (tempOff == Constants.ZERO)
@@ -810,8 +809,8 @@ namespace Alrano.CanCom.AmplifierIOModule
         /// <returns>true if the is the constraint type, false if it is not</returns>
         private static bool IsConstraintCommand(InstructionMaster instruction)
         {
-            return instruction.InstructionType == InstructionTypes.InputLess ||
-                        instruction.InstructionType == InstructionTypes.InputGreater;
+            return instruction.InstructionType == InstructionTypes.ArmIf ||
+                        instruction.InstructionType == InstructionTypes.ArmIfNot;
         }
 
         /// <summary>
@@ -825,9 +824,9 @@ namespace Alrano.CanCom.AmplifierIOModule
         {
             Constraint.CoreConstraint constraint = new Constraint.CoreConstraint()
             {
-                EqualityOperator = instruction.InstructionType == InstructionTypes.InputLess ? 
-                Constraint.EqualityOperator.InputLess : instruction.InstructionType == InstructionTypes.InputGreater ? 
-                Constraint.EqualityOperator.InputGreater : Constraint.EqualityOperator.InputIsSet
+                EqualityOperator = instruction.InstructionType == InstructionTypes.ArmIf ? 
+                Constraint.EqualityOperator.Equals : instruction.InstructionType == InstructionTypes.ArmIfNot ? 
+                Constraint.EqualityOperator.NotEquals : Constraint.EqualityOperator.None
             };
 
             var selectedInput = from foundInput in controller.Inputs 

@@ -16,12 +16,9 @@ using Alrano.CanCom.State;
 using Alrano.CanCom.Siren;
 using Alrano.CanCom.Instructions;
 using Alrano.CanCom.Constraint;
-using Alrano.CanCom.InputOutput;
 using Alrano.Utilities;
 using Alrano.Utilities.Converters.Binding;
-using Alrano.Utilities.Converters.Interfaces;
 using Alrano.Utilities.ExtensionMethods;
-using Alrano.Utilities.Threads;
 using Alrano.Utilities.Enums;
 using Alrano.Infrastructure;
 using System.Windows;
@@ -38,7 +35,7 @@ namespace Alrano.CanCom.AmplifierIOModule
         {
             var outputs = new List<CoreOutput>();
 
-            if (cmdType == InstructionTypes.SinglePattern)
+            if (cmdType == InstructionTypes.ArmSingleBytePattern)
             {
                 // parameters[4] is the bitmap index, and it is searched in every output group in
                 // turn, so one instruction can update outputs in several groups. A group is
@@ -51,7 +48,7 @@ namespace Alrano.CanCom.AmplifierIOModule
                     // pattern instance; the Delay, Phase and Constraint set below would otherwise
                     // leak across outputs.
                     var flashReference = PatternReader.GetFlashPatternCloneById((FlashPatternTellarelId)parameters[0]);
-                    if (flashReference.FlashPatternId != FlashPatternTellarelId.CANCELED_PATTERN_ID) //not canceled
+                    if (flashReference.FlashPatternId != FlashPatternTellarelId.None) //not canceled
                     {
                         outputs.ElementAt(0).OutputPattern = flashReference;
                         outputs.ElementAt(0).OutputPattern.Delay = parameters[1];
@@ -70,7 +67,7 @@ namespace Alrano.CanCom.AmplifierIOModule
                 if (outputs.Count() == 1)
                 {
                     var flashReference = PatternReader.GetFlashPatternCloneById((FlashPatternTellarelId)parameters[0]);
-                    if (flashReference.FlashPatternId != FlashPatternTellarelId.CANCELED_PATTERN_ID) //not canceled
+                    if (flashReference.FlashPatternId != FlashPatternTellarelId.None) //not canceled
                     {
                         outputs.ElementAt(0).OutputPattern = flashReference;
                         outputs.ElementAt(0).OutputPattern.Delay = parameters[1];
@@ -86,7 +83,7 @@ namespace Alrano.CanCom.AmplifierIOModule
                 if (outputs.Count() == 1)
                 {
                     var flashReference = PatternReader.GetFlashPatternCloneById((FlashPatternTellarelId)parameters[0]);
-                    if (flashReference.FlashPatternId != FlashPatternTellarelId.CANCELED_PATTERN_ID) //not canceled
+                    if (flashReference.FlashPatternId != FlashPatternTellarelId.None) //not canceled
                     {
                         outputs.ElementAt(0).OutputPattern = flashReference;
                         outputs.ElementAt(0).OutputPattern.Delay = parameters[1];
@@ -102,7 +99,7 @@ namespace Alrano.CanCom.AmplifierIOModule
                 if (outputs.Count() == 1)
                 {
                     var flashReference = PatternReader.GetFlashPatternCloneById((FlashPatternTellarelId)parameters[0]);
-                    if (flashReference.FlashPatternId != FlashPatternTellarelId.CANCELED_PATTERN_ID) //not canceled
+                    if (flashReference.FlashPatternId != FlashPatternTellarelId.None) //not canceled
                     {
                         outputs.ElementAt(0).OutputPattern = flashReference;
                         outputs.ElementAt(0).OutputPattern.Delay = parameters[1];
@@ -145,13 +142,13 @@ namespace Alrano.CanCom.AmplifierIOModule
                     }
                 }
             }
-            else if (cmdType == InstructionTypes.Lightbar)
+            else if (cmdType == InstructionTypes.LbSingleBytePattern)
             {
                 var outputsE = coreState.LightbarPatterns.Where(output => output.BitmapIndex == parameters[4]).ToList();
                 if (outputsE.Count() == 1)
                 {
                     var flashReference = PatternReader.GetFlashPatternCloneById((FlashPatternTellarelId)parameters[0]);
-                    if (flashReference.FlashPatternId != FlashPatternTellarelId.CANCELED_PATTERN_ID) //not canceled
+                    if (flashReference.FlashPatternId != FlashPatternTellarelId.None) //not canceled
                     {
                         outputsE.ElementAt(0).OutputPattern = flashReference;
                         outputsE.ElementAt(0).OutputPattern.Delay = parameters[1];
@@ -264,9 +261,9 @@ namespace Alrano.CanCom.AmplifierIOModule
             // exception mid-parse leaves the old outputs in place.
             CoreState.LightbarOutputs.Clear();
             CoreState.LightbarOutputs.AddRange(lightbarOutputs);
-            if (bl != null)
+            if (LightbarAddedFromFileOpenEvent != null)
             {
-                bl(null, new LightbarEventArgs { AutoHighLow = _autoHighLow,  LightbarLength = _lightbarLength });
+                LightbarAddedFromFileOpenEvent(null, new LightbarEventArgs { AutoHighLow = _autoHighLow,  LightbarLength = _lightbarLength });
             }
         }
 
@@ -358,21 +355,22 @@ namespace Alrano.CanCom.AmplifierIOModule
                                 }
                                 switch (previousInstruction.InstructionType)
                                 {
-                                    // A combine marker after a constraint is consumed here. If
-                                    // another combine marker follows, the constraint is ORed with
-                                    // the next one; otherwise it is ANDed. Peek throws if the
-                                    // marker was the last instruction.
-                                    case InstructionTypes.NextSame_CombineConstraint:
+                                    // A goto after a constraint is consumed here. The writer
+                                    // (ConstraintExtensions) follows an And constraint with two
+                                    // gotos and an Or constraint with one, so a second goto means
+                                    // And; otherwise it is Or. Peek throws if the goto was the
+                                    // last instruction.
+                                    case InstructionTypes.ArmGoTo:
                                         stackOfInstructions.Pop();
                                         previousInstruction = stackOfInstructions.Peek();
                                         if (tempConstraint != null)
                                         {
-                                            tempConstraint.LogicalOperator = (previousInstruction.InstructionType == InstructionTypes.NextSame_CombineConstraint) ? LogicalOperator.Or : LogicalOperator.And;
+                                            tempConstraint.LogicalOperator = (previousInstruction.InstructionType == InstructionTypes.ArmGoTo) ? LogicalOperator.And : LogicalOperator.Or;
                                         }
-                                        // A second combine marker, Duration or Repeat is also
+                                        // A second goto, Duration or Repeat is also
                                         // consumed, so it is not processed as a standalone
                                         // instruction.
-                                        if (previousInstruction.InstructionType == InstructionTypes.NextSame_CombineConstraint || previousInstruction.InstructionType == InstructionTypes.Duration || previousInstruction.InstructionType == InstructionTypes.Repeat)
+                                        if (previousInstruction.InstructionType == InstructionTypes.ArmGoTo || previousInstruction.InstructionType == InstructionTypes.Duration || previousInstruction.InstructionType == InstructionTypes.Repeat)
                                         {
                                             stackOfInstructions.Pop();
                                         }

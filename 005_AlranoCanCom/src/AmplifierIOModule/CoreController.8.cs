@@ -102,15 +102,15 @@ namespace Alrano.CanCom.AmplifierIOModule
           // ArgumentOutOfRangeException is thrown.
           switch (cmdType)
           {
-            case InstructionTypes.ComAActivate:
+            case InstructionTypes.ArmActivate:
               PerformArmActivateDeactivateUpdates(coreState, 
                 parameters, 
                 InputAction.Activate, constraint);
               break;
-            case InstructionTypes.ComABacklight:
-            case InstructionTypes.ComAInputBackLight:
-            case InstructionTypes.ComBInputBackLight:
-            case InstructionTypes.ComBBacklight:
+            case InstructionTypes.ArmBacklightIntensity:
+            case InstructionTypes.HhchBacklightIntensity:
+            case InstructionTypes.LchBacklightIntensity:
+            case InstructionTypes.SasBacklightIntensity:
                     // The enable flag and the constraint are set before the value, so the GUI
                     // shows the option as selected and marks it as modified through the constraint
                     // tree.
@@ -118,61 +118,61 @@ namespace Alrano.CanCom.AmplifierIOModule
                     coreState.EnableControlHeadBacklightIntensity.Constraint = constraint;
                     coreState.BacklightIntensity = parameters[0];
               break;
-            case InstructionTypes.ComACruise1:
+            case InstructionTypes.ArmCruiseOn:
               PerformCruiseUpdates(coreState, parameters, 
-                CruiseMode.Cruise1, 
+                CruiseMode.On, 
                 cmdType, constraint);
               break;
-            case InstructionTypes.ComACruise2:
+            case InstructionTypes.ArmCruiseOff:
               PerformCruiseUpdates(coreState, parameters, 
-                CruiseMode.Cruise2, 
+                CruiseMode.Off, 
                 cmdType, constraint);
               break;
-            case InstructionTypes.ComADeactivate:
+            case InstructionTypes.ArmDeactivate:
               PerformArmActivateDeactivateUpdates(coreState, 
                 parameters, 
                 InputAction.Deactivate, constraint);
               break;
-            case InstructionTypes.ComAHighPower:
+            case InstructionTypes.ArmHighPower:
               PerformPowerUpdates(coreState, 
                 parameters, 
                 PowerMode.High, 
                 cmdType, constraint);
               break;
-            case InstructionTypes.ComAIndicator:
-            case InstructionTypes.ComAInputIndicatorLamps:
-            case InstructionTypes.ComBInputIndicatorLamps:
-            case InstructionTypes.ComBIndicator:
+            case InstructionTypes.ArmIndicatorIntensity:
+            case InstructionTypes.HhchIndicatorIntensity:
+            case InstructionTypes.LchIndicatorIntensity:
+            case InstructionTypes.SasIndicatorIntensity:
                     coreState.EnableControlHeadIndicatorIntensity.Property = true;
                     coreState.EnableControlHeadIndicatorIntensity.Constraint = constraint;
                     coreState.IndicatorIntensity = parameters[0];
               break;
-            case InstructionTypes.ComALowPower:
+            case InstructionTypes.ArmLowPower:
               PerformPowerUpdates(coreState, 
                 parameters, 
                 PowerMode.Low, 
                 cmdType, constraint);
               break;
-            case InstructionTypes.ComASirenA:
+            case InstructionTypes.ArmOverrideTone:
               PerformArmToneCommandUpdates(coreInput, 
                 coreState, 
                 parameters, sirenSequences, constraint, true);
               break;
-            case InstructionTypes.ComASpecial:
+            case InstructionTypes.ArmPatternMask:
               PerformPatternMaskUpdates(coreState, parameters, 
                 cmdType, constraint);
               break;
-            case InstructionTypes.ComAState:
+            case InstructionTypes.ArmSet:
               PerformArmSetUpdates(controller, coreState, 
                 parameters, constraint);
              
               break;
-            case InstructionTypes.ComATAFlashPattern:
+            case InstructionTypes.ArmSingleBytePattern:
               PerformSingleBytePatternUpdates(coreState, 
                 parameters, 
                 cmdType, constraint);
               break;
-            case InstructionTypes.ComATAFlashAll:
+            case InstructionTypes.ArmTaDisplay:
               // An operating mode of None is ignored and leaves the current Operation unchanged,
               // instead of clearing it.
               if (((TAOperatingMode)parameters[0]) 
@@ -180,61 +180,61 @@ namespace Alrano.CanCom.AmplifierIOModule
                 break;
               coreState.ArmTAFlashPattern.Operation = (TAOperatingMode)parameters[0];
               break;
-            case InstructionTypes.ComBSirenA:
+            case InstructionTypes.ArmTone:
               PerformArmToneCommandUpdates(coreInput, coreState, parameters, sirenSequences, constraint, false);
               break;
-            case InstructionTypes.ComBTAPattern:
+            case InstructionTypes.GuiTaPageHelper:
               PerformGuiTaInversionUpdates(coreState, 
                 parameters, constraint);
               break;
-            case InstructionTypes.ComABeep:
-            case InstructionTypes.ComAInputActivityAudio:
-            case InstructionTypes.ComBInputActivityAudio:
-            case InstructionTypes.ComBBeep:
+                        case InstructionTypes.HhchActivityTone:
+            case InstructionTypes.LchActivityTone:
+            case InstructionTypes.SasActivityTone:
                     coreState.EnableActivityTone.Property = true;
                     coreState.EnableActivityTone.Constraint = constraint;
               break;
-            case InstructionTypes.ComALightLevel:
+            case InstructionTypes.ArmCruiseIntensity:
+            case InstructionTypes.LbCruiseIntensity:
                     coreState.EnableCruiseLightIntensity.Property = true;
                     coreState.EnableCruiseLightIntensity.Constraint = constraint;
                     coreState.CruiseLightIntensity = parameters[0];
               break;
-            case InstructionTypes.ComBCruise1:
+            case InstructionTypes.LbCruiseOn:
               PerformCruiseUpdates(coreState, parameters, 
-                CruiseMode.Cruise1, 
+                CruiseMode.On, 
                 cmdType, constraint);
               break;
-            case InstructionTypes.ComBCruise2:
+            case InstructionTypes.LbCruiseOff:
               PerformCruiseUpdates(coreState, parameters, 
-                CruiseMode.Cruise2, 
+                CruiseMode.Off, 
                 cmdType, constraint);
               break;
-            case InstructionTypes.ComBHighPower:
+            case InstructionTypes.LbHighPower:
               PerformPowerUpdates(coreState, parameters, 
                 PowerMode.High, 
                 cmdType, constraint);
               break;
-            case InstructionTypes.ComBLowPower:
+            case InstructionTypes.LbLowPower:
               PerformPowerUpdates(coreState, 
                 parameters, PowerMode.Low, 
                 cmdType, constraint);
               break;
-            case InstructionTypes.ComBSpecial:
+            case InstructionTypes.LbPatternMask:
                 PerformPatternMaskUpdates(coreState, parameters, 
                     cmdType, constraint);
                 break;
-            case InstructionTypes.ComBTAFlashPattern:
+            case InstructionTypes.LbSingleBytePattern:
               PerformSingleBytePatternUpdates(coreState, 
                 parameters, cmdType, constraint);
               break;
             // These types are recognised but change nothing in the state. They are listed here so
             // that they do not fall through to the invalid instruction dialog.
-            case InstructionTypes.ComATagActivate:
-            case InstructionTypes.ComATagDeactivate:
-            case InstructionTypes.ComAToggle:
-            case InstructionTypes.ComBToggle:
-            case InstructionTypes.ComBTagActivate:
-            case InstructionTypes.ComBTagDeactivate:
+            case InstructionTypes.ArmOn:
+            case InstructionTypes.ArmOff:
+            case InstructionTypes.LbOn:
+            case InstructionTypes.LbOff:
+            case InstructionTypes.Terminator000:
+            case InstructionTypes.Terminator300:
             case InstructionTypes.Hybrid:
             case InstructionTypes.Hybrid2:
               //Do Nothing!

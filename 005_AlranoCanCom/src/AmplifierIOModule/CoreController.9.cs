@@ -7,11 +7,7 @@ using System.Linq;
 using Alrano.CanCom.ControlHead;
 using Alrano.CanCom.Input;
 using Alrano.CanCom.Instructions;
-using Alrano.CanCom.Instructions.RelayControl;
-using Alrano.CanCom.Instructions.ThinLineEvolutionPrologics;
-using Alrano.CanCom.Instructions.TrafficAdvisor;
 using Alrano.CanCom.Lightbar;
-using Alrano.CanCom.Messages;
 using Alrano.CanCom.Output;
 using Alrano.CanCom.State;
 using Alrano.CanCom.Constraint;
@@ -172,7 +168,6 @@ namespace Alrano.CanCom.AmplifierIOModule {
 
 		#region Protected Members
 		protected delegate void BuildAndSendWorker();
-		protected delegate ReadOnlyCollection<Byte> ExtractAndCreateWorker();
 		#endregion Protected Members
 
 		#region Static Methods

@@ -5,56 +5,20 @@ using System.ComponentModel;
 using System.Deployment.Application;
 using System.Linq;
 using System.Windows.Threading;
-using Alrano.CanCom.AudioFiles;
-using Alrano.CanCom.Constants;
 using Alrano.CanCom.Constraint;
-using Alrano.CanCom.Constants.Enums;
 using Alrano.CanCom.FlashPattern;
 using Alrano.CanCom.FlashPattern.Enums;
 using Alrano.CanCom.Input;
 using Alrano.CanCom.Instructions;
-using Alrano.CanCom.Instructions.Modules.Core.Carc.Enums;
-using Alrano.CanCom.Instructions.Modules.Core.Carc.HeadUnit;
-using Alrano.CanCom.Instructions.Modules.Core.Carc.ModuleInCallHeadUnit;
-using Alrano.CanCom.Instructions.Modules.Core.Cf;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.Enums;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.Interfaces;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.InteractionCore;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.ManualOperation;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.ManualOperation.Enums;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.Messagebank;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.Messagebank.Enums;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.Messages;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.Messages.Enums;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.Pa;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.Pa.Enums;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.Response;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.Response.Enums;
-using Alrano.CanCom.Instructions.Modules.Core.Cf.SelectCommand;
-using Alrano.CanCom.Instructions.Modules.Core.Cm.Enums;
-using Alrano.CanCom.Instructions.Modules.Core.Cm.SelectCommand;
-using Alrano.CanCom.Instructions.Modules.Core.Ig;
-using Alrano.CanCom.Instructions.Modules.Core.Ig.Enums;
-using Alrano.CanCom.Instructions.Modules.Core.Ig.LightSolutionControlStatus;
-using Alrano.CanCom.InternalStorage;
 using Alrano.CanCom.Output;
 using Alrano.CanCom.Output.Enums;
 using Alrano.CanCom.Siren;
 using Alrano.CanCom.State;
-using Alrano.CanCom.Strings;
-using Alrano.CanCom.Strings.Extensions;
-using Alrano.Infrastructure.Global;
 using Alrano.Inputs.Enums;
-using Alrano.Strings.Globalization;
-using Alrano.Strings.Globalization.Dialogs;
 using Alrano.Utilities;
-using Alrano.Utilities.DataStructures;
 using Alrano.Utilities.Enums;
-using Alrano.Utilities.Extensions;
 using Alrano.Utilities.Helpers;
 using Alrano.Utilities.Interfaces;
-using Alrano.Utilities.Logger;
-using Alrano.Utilities.Observables;
 
 namespace Alrano.CanCom.AmplifierIOModule
 {
@@ -116,8 +80,8 @@ namespace Alrano.CanCom.AmplifierIOModule
 
 			// Pattern-mask commands update the LED, high-current and TA groups; lightbar commands
 			// update only the lightbar group, and other types do nothing.
-			if ((cmdType == InstructionTypes.PatternMaskCruiseChange) ||
-				(cmdType == InstructionTypes.MessageblockPatternMaskCruiseChange))
+			if ((cmdType == InstructionTypes.ArmCruiseOn) ||
+				(cmdType == InstructionTypes.ArmCruiseOff))
 			{
 				foreach (var coreOutput in coreState.LedOutput1To16Patterns)
 				{
@@ -159,8 +123,8 @@ namespace Alrano.CanCom.AmplifierIOModule
 					}
 				}
 			}
-			else if ((cmdType == InstructionTypes.LightbarCruiseControl) ||
-					 (cmdType == InstructionTypes.LightbarCruiseControlExtended))
+			else if ((cmdType == InstructionTypes.LbCruiseOn) ||
+					 (cmdType == InstructionTypes.LbCruiseOff))
 			{
 				foreach (var coreOutput in coreState.LightbarPatterns)
 				{
@@ -206,7 +170,7 @@ namespace Alrano.CanCom.AmplifierIOModule
 
 			// Only PatternMask and MessageblockPatternMask change anything; any other command type
 			// leaves the state untouched.
-			if (cmdType == InstructionTypes.PatternMask)
+			if (cmdType == InstructionTypes.ArmPatternMask)
 			{
 				foreach (var coreOutput in coreState.LedOutput1To16Patterns)
 				{
@@ -318,7 +282,7 @@ namespace Alrano.CanCom.AmplifierIOModule
 					}
 				}
 			}
-			else if (cmdType == InstructionTypes.MessageblockPatternMask)
+			else if (cmdType == InstructionTypes.LbPatternMask)
 			{
 				foreach (var coreOutput in coreState.LightbarPatterns)
 				{
@@ -349,8 +313,8 @@ namespace Alrano.CanCom.AmplifierIOModule
 
 			// Same mask layout and group split as the cruise update, applied to power mode
 			// instead.
-			if ((cmdType == InstructionTypes.PatternMaskPowerChange) ||
-				(cmdType == InstructionTypes.MessageblockPatternMaskPowerChange))
+			if ((cmdType == InstructionTypes.ArmHighPower) ||
+				(cmdType == InstructionTypes.ArmLowPower))
 			{
 				foreach (var coreOutput in coreState.LedOutput1To16Patterns)
 				{
@@ -390,8 +354,8 @@ namespace Alrano.CanCom.AmplifierIOModule
 					}
 				}
 			}
-			else if ((cmdType == InstructionTypes.LightbarPowerModeControl) ||
-					 (cmdType == InstructionTypes.LightbarPowerModeControlExtended))
+			else if ((cmdType == InstructionTypes.LbHighPower) ||
+					 (cmdType == InstructionTypes.LbLowPower))
 			{
 				foreach (var coreOutput in coreState.LightbarPatterns)
 				{

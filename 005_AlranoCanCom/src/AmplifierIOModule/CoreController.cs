@@ -9,19 +9,13 @@ using System.Security.Cryptography;
 using System.Windows.Threading;
 using Alrano.CanCom.Constraint;
 using Alrano.CanCom.ControlHead;
-using Alrano.CanCom.CorePacket;
 using Alrano.CanCom.Input;
 using Alrano.CanCom.Instructions;
 using Alrano.CanCom.Lightbar;
 using Alrano.CanCom.Output;
-using Alrano.CanCom.Parser;
 using Alrano.CanCom.Properties;
-using Alrano.CanCom.TableEditor;
-using Alrano.Infrastructure.IO;
-using Alrano.Infrastructure.IO.XML;
 using Alrano.Protocols.Usb;
 using Alrano.Utilities;
-using Alrano.Utilities.Converter;
 using Alrano.Utilities.Enums;
 using Alrano.Utilities.Interfaces;
 using Alrano.Utilities.USB;
@@ -348,6 +342,14 @@ namespace Alrano.CanCom.AmplifierIOModule
             if (BuildProgressChanged != null)
             {
                 BuildProgressChanged(null, e);
+            }
+        }
+
+        private static void OnShouldGetControlHeadInformation(ControlHeadEventArgs e)
+        {
+            if (QueryControlHeadIdentifierEvent != null)
+            {
+                QueryControlHeadIdentifierEvent(null, e);
             }
         }
 

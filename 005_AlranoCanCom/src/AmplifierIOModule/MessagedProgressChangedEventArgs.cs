@@ -12,6 +12,11 @@ namespace Alrano.CanCom.AmplifierIOModule
         {
         }
 
+        public MessagedProgressChangedEventArgs(int percentage)
+            : this(percentage, null)
+        {
+        }
+
         /// <summary>
         /// Only this assembly or derived classes can set the message, so subscribers read it but
         /// cannot change it.

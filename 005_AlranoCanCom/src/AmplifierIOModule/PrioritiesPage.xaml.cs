@@ -4,14 +4,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using Alrano.CanCom.Input;
-using Alrano.CanCom.AmplifierInput;
 using Alrano.CanCom.ControlHead;
-using Alrano.CanCom.Factories;
-using Alrano.CanCom.InputOutput;
 using Alrano.CanCom.Output;
-using Alrano.CanCom.Output.Messages;
 using Alrano.CanCom.State;
-using Alrano.CanCom.Utilities;
 
 namespace Alrano.CanCom.AmplifierIOModule {
     /// <summary>

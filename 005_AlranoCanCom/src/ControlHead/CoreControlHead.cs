@@ -10,7 +10,6 @@ namespace Alrano.CanCom.ControlHead
 	using Input;
 	using Input.Enums;
 	using Utilities.Enums;
-	using Utilities.Messaging;
 	using State;
 
 	//Intended to be an interface but since it needs static methods needs be a class. I am open to suggestions

@@ -4,7 +4,6 @@ using System.Windows.Threading;
 using Alrano.CanCom.Input;
 using Alrano.CanCom.Output;
 using Alrano.CanCom.State;
-using Alrano.CanCom.Utilities;
 using Alrano.CanCom.FlashPattern;
 using Alrano.CanCom.Constraint;
 

@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using Alrano.CanCom.FlashPattern;
 using Alrano.CanCom.Input;
-using Alrano.CanCom.InputOutput;
 using Alrano.CanCom.Output;
 using Alrano.Utilities.Enums;
 using System.Collections.ObjectModel;

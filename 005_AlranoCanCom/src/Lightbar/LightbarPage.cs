@@ -19,6 +19,7 @@ using System.Xml;
 using Alrano.CanCom.AmplifierIOModule;
 using Alrano.CanCom.Constraint;
 using Alrano.CanCom.FlashPattern;
+using Alrano.CanCom.FlashPattern.Enums;
 using Alrano.CanCom.Input;
 using Alrano.CanCom.Output;
 using Alrano.CanCom.Properties;
@@ -389,11 +390,11 @@ namespace Alrano.CanCom.Lightbar
                 // UpdateSelectedPatterns.
                 UserPattern = pattern.Clone() as CoreFlashPattern;
 
-                if (pattern.Phase == PatternPhase.Asynchronous)
+                if (pattern.Phase == PatternPhase.Phase0)
                 {
                     this.rbAsyncronous.IsChecked = true;
                 }
-                else if (pattern.Phase == PatternPhase.Synchronous)
+                else if (pattern.Phase == PatternPhase.Phase180)
                 {
                     this.rbSyncronous.IsChecked = true;
                 }
@@ -439,7 +440,7 @@ namespace Alrano.CanCom.Lightbar
                 output.OutputPattern = updatedPattern.Clone() as CoreFlashPattern;
 
                 //if the pattern is not a don't care pattern restore the constraint of the original pattern the user pattern contains a helper constraint
-                if (output.OutputPattern.FlashPatternId != 0xFF)
+                if (output.OutputPattern.FlashPatternId != FlashPatternTellarelId.None)
                 {
                     output.OutputPattern.Constraint = constraint;
                 }
