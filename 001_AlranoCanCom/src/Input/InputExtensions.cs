@@ -83,10 +83,9 @@ namespace Alrano.CanCom.Input
 
             // Switch Values
             byte[] switchValues = input.SwitchValues.ToArray();
-            // Every 16-bit field is written high byte first when ByteOrder is LittleEndian and low
-            // byte first otherwise; this matches the switch values, where index 1 goes out first
-            // under LittleEndian. All fields must follow the same rule.
-            if (byteOrder == ByteOrder.LittleEndian)
+            // Under LittleEndian the mode byte and each 16-bit field's low byte go out first, as the
+            // headers and the file-open parser have them.
+            if (byteOrder == ByteOrder.BigEndian)
             {
                 configuration.Add(switchValues[1]);
                 configuration.Add(switchValues[0]);
@@ -99,7 +98,7 @@ namespace Alrano.CanCom.Input
             // Number of States
             configuration.Add((byte)(input.NumberOfStates - 1));
             // Double Click Time
-            if (byteOrder == ByteOrder.LittleEndian)
+            if (byteOrder == ByteOrder.BigEndian)
             {
                 configuration.Add((byte)(input.DoubleClickTime >> 8));
                 configuration.Add((byte)(input.DoubleClickTime & 0xff));
@@ -110,7 +109,7 @@ namespace Alrano.CanCom.Input
                 configuration.Add((byte)(input.DoubleClickTime >> 8));
             }
 
-            if (byteOrder == ByteOrder.LittleEndian)
+            if (byteOrder == ByteOrder.BigEndian)
             {
                 // Hold Time
                 if (input.SwitchValues.InputMode != InputOperation.MomentaryHoldOff)
@@ -141,7 +140,7 @@ namespace Alrano.CanCom.Input
             }
 
             // Offsets
-            if (byteOrder == ByteOrder.LittleEndian)
+            if (byteOrder == ByteOrder.BigEndian)
             {
                 // Only the low 16 bits of the offset are written; offsets above 65535 lose their
                 // high bits.
@@ -179,7 +178,7 @@ namespace Alrano.CanCom.Input
                 else
                 {
                     // Set current offset in bytes to get to beginning of this state
-                    if (byteOrder == ByteOrder.LittleEndian)
+                    if (byteOrder == ByteOrder.BigEndian)
                     {
                         // The offset is the operation table's length before this state is added.
                         // For example, if earlier states added 10 bytes, this state's offset is
