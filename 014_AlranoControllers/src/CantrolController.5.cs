@@ -22,7 +22,7 @@ namespace Alrano.Controllers
             // built on a freshly loaded input. Because the instructions are added with Add,
             // leaving it out would stack them onto whatever the input already held.
             LoadDefault(physicalId);
-            Inputs[physicalId].Name = Macro.KnobSlideSwitchT2.ToString();
+            Inputs[physicalId].Name = nameof(Macro.T2);
             Inputs[physicalId].Abbreviation = Macro.KnobSlideSwitchT2.GetDescription();
 
             // Get physical input numbers of the slide switches.
@@ -72,7 +72,7 @@ namespace Alrano.Controllers
         public void LoadKnobSlideSwitchT3(byte physicalId)
         {
             LoadDefault(physicalId);
-            Inputs[physicalId].Name = Macro.KnobSlideSwitchT3.ToString();
+            Inputs[physicalId].Name = nameof(Macro.T3);
             Inputs[physicalId].Abbreviation = Macro.KnobSlideSwitchT3.GetDescription();
 
             // Get physical input numbers of the slide switches.
@@ -453,77 +453,6 @@ namespace Alrano.Controllers
             }
 			return results;
         }
-        /// <summary>
-        /// Returns a display label for a device id, or an empty string when the id is not
-        /// recognised. Ids 0x18 and 0x19 map to accessory slots one and two and are named by their
-        /// fitted accessory.
-        /// </summary>
-        private string GetDeviceName(byte deviceId)
-        {
-
-            switch (deviceId)
-            {
-				case 0x18:
-					return GetExpansionDeviceName(AccessoryOne.AccessoryId);
-				case 0x19:
-					return GetExpansionDeviceName(AccessoryTwo.AccessoryId);
-				// The external siren id is named only when one is present, so the label disappears
-				// once HasExternalSiren is false.
-				case 0x30:
-					if (HasExternalSiren) {
-						return string.Format("[External Siren] Id={0} ", deviceId.ToString("X2"));
-					}
-					return string.Empty;
-				default:
-					// Any id that is not one of the fixed ids is named as a lightbar only if it
-					// falls inside the lightbar id range. For example, 0x30 never reaches this
-					// check.
-					if (Alrano.IO.Output.Lightbar.LightbarDeviceIdRange.Contains(deviceId)) {
-						// The trailing space in each label, and the two-digit hex id, let callers
-						// append text straight after the label. For example, id 0x05 gives
-						// "[Lightbar] Id=05 ".
-						return string.Format("[Lightbar] Id={0} ", deviceId.ToString("X2"));
-					}
-					return string.Empty;
-            }
-        }
-
-        /// <summary>
-        /// Groups accessory models into the expansion module label or the inner edge label. Any
-        /// model not listed here gets an empty string, so GetDeviceName returns nothing for it.
-        /// </summary>
-        private string GetExpansionDeviceName(AccessoryId id)
-        {
-            switch (id)
-            {
-                case AccessoryId.LightbarExpansionModule:
-                case AccessoryId.BlitzExpansionModule:
-                    return "[Expansion Module] ";
-                case AccessoryId.TriView:
-                case AccessoryId.Viper:
-                case AccessoryId.PowerView:
-                case AccessoryId.ViperGrande:
-                case AccessoryId.VersaView2:
-                case AccessoryId.VersaView1:
-                case AccessoryId.VenomEE:
-                case AccessoryId.Venom:
-                case AccessoryId.VForce45E:
-                case AccessoryId.VForce45:
-                case AccessoryId.VertexBeacon:
-                case AccessoryId.TriFire:
-                case AccessoryId.MaxView:
-                case AccessoryId.NovaView2:
-                case AccessoryId.RanexSC:
-                case AccessoryId.MaxNova:
-                case AccessoryId.VertexNova:
-                case AccessoryId.SmallVsplit:
-                case AccessoryId.NovaView1:
-                    return "[Inner Edge] ";
-                default:
-                    return string.Empty;
-            }
-        }
-
         #endregion Methods
 	}
 }
