@@ -14,6 +14,7 @@ using Alrano.Utilities;
 using Alrano.WPF;
 using Alrano.WPF.Controls;
 using Alrano.WPF.Controls.AlranoWindow;
+using Alrano.Infrastructure.Controls.AlranoWindow;
 using log4net;
 
 namespace Alrano.Cantrol

@@ -11,7 +11,6 @@ using Alrano.Controllers;
 using Alrano.Core.Model;
 using Alrano.Logging.Log4Net;
 using Alrano.Utilities;
-using Alrano.WPF.Controls.AlranoSimpleTimeline;
 using Alrano.Cantrol.StaticHelper;
 using Alrano.Updater;
 using Alrano.Updater.Driver;
@@ -73,7 +72,7 @@ namespace Alrano.Cantrol
 
       // The match is a lowercase substring test on the whole path, not only the extension. Any
       // other file yields an empty path.
-      if (!filePath.ToLower().Contains(Properties.Strings.CantrolFileExtension))
+      if (!filePath.ToLower().Contains(Alrano.Cantrol.Properties.Strings.CantrolFileExtension))
       {
         return string.Empty;
       }

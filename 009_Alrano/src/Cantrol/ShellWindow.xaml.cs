@@ -20,7 +20,6 @@ namespace Alrano.Cantrol
     using Alrano.IO.Enums;
     using Alrano.IO.Instructions;
     using Alrano.IO.Output;
-    using Alrano.IO.Variable;
     using Alrano.Controllers;
     using Alrano.Logging;
     using Alrano.Cantrol.Interfaces;
@@ -29,6 +28,7 @@ namespace Alrano.Cantrol
     using Alrano.WPF;
     using Alrano.WPF.Controls;
     using Alrano.WPF.Controls.AlranoWindow;
+    using Alrano.Infrastructure.Controls.AlranoWindow;
     using Alrano.WPF.Views;
     using Alrano.CanTables.Headers;
 
@@ -190,7 +190,7 @@ namespace Alrano.Cantrol
         #region Methods
         #region Public Methods
 
-        public void DeviceConnected(bool initializing)
+        public void DeviceConnected(bool initializing = false)
         {
             viewModel?.DeviceConnected(initializing);
         }

@@ -1,5 +1,4 @@
 using System.Globalization;
-using Alrano.IO.Accessories;
 using Alrano.IO.Enums;
 using Alrano.WPF;
 

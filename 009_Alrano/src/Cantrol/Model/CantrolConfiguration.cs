@@ -9,6 +9,7 @@ using Alrano.Core.Model;
 using Alrano.IO.Enums;
 using Alrano.WPF;
 using Alrano.WPF.Controls;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.Cantrol.Model
 {

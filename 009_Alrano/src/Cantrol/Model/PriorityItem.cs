@@ -1,4 +1,3 @@
-using Alrano.Cantrol.Model.Fields;
 using System.Globalization;
 
 namespace Alrano.Cantrol.Model

@@ -15,6 +15,7 @@ using System.Linq;
 using System;
 using Alrano.IO.FlashPattern;
 using Alrano.Cantrol.Enums;
+using Alrano.Utilities.ExtensionMethods;
 using System.Windows;
 
 namespace Alrano.Cantrol.Model
@@ -926,16 +927,16 @@ namespace Alrano.Cantrol.Model
             {
                 return configuration.Controller.Lightbar.GetBitmapIndexCollection(location, includeBitmapIndexesWithoutOutputs: true).RemoveDuplicates().ToList();
             }
-            else if ((configuration.Controller.AccessoryOne != null) && ((configuration.Controller.AccessoryOne.DeviceId) == deviceId))
+            else if ((configuration.Controller.AccessoryOne != null) && (((byte)configuration.Controller.AccessoryOne.DeviceId) == deviceId))
             {
                 return configuration.Controller.AccessoryOne.GetBitmapIndexCollection(location).RemoveDuplicates().ToList();
             }
-            else if ((configuration.Controller.AccessoryTwo != null) && ((configuration.Controller.AccessoryTwo.DeviceId) == deviceId))
+            else if ((configuration.Controller.AccessoryTwo != null) && (((byte)configuration.Controller.AccessoryTwo.DeviceId) == deviceId))
             {
                 return configuration.Controller.AccessoryTwo.GetBitmapIndexCollection(location).RemoveDuplicates().ToList();
             }
 
-            return BarMapping.GetBarMapping(mappingKey, location, includeBitmapIndexesWithoutOutputs: true).ToList();
+            return BarMapping.GetBarMapping(mappingKey, location, withCorners: true).ToList();
         }
 
         private static int GetCruiseInstructionIndex(InputViewModel activeInputViewModel, IOutputViewModel iOutputViewModel)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Alrano.Cantrol.Logic;
 using Alrano.Cantrol.ViewModel;
 using Alrano.Core.ViewModel;
 using Alrano.IO.Enums;

@@ -624,6 +624,15 @@ namespace Alrano.Cantrol.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to IOutputViewModels.
+        /// </summary>
+        internal static string Property_IOutputViewModels {
+            get {
+                return ResourceManager.GetString("Property_IOutputViewModels", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Querying....
         /// </summary>
         internal static string QueryingEllipsis {

@@ -12,7 +12,6 @@ using Alrano.Cantrol.Enums;
 using Alrano.Cantrol.Interfaces;
 using Alrano.Cantrol.Model;
 using Alrano.Cantrol.Properties;
-using Alrano.Cantrol.Views;
 using Alrano.Controllers;
 using Alrano.Core.ViewModel;
 using Alrano.IO;
@@ -23,6 +22,7 @@ using Alrano.IO.Instructions;
 using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 using TrafficAdvisor = Alrano.IO.Output.TrafficAdvisor;
 
 namespace Alrano.Cantrol.ViewModel
@@ -1538,7 +1538,7 @@ namespace Alrano.Cantrol.ViewModel
         {
             // The list is copied because setting IsChecked can raise selection events that modify
             // collections during the loop.
-            foreach (IOutputViewModel outputViewModel in (ActiveAccessoryView == AccessoryView.One ? AccessoryOneViewModel : AccessoryTwoViewModel)?.IOutputViewModels?.ToList() ?? new List<IOutputViewModel>())
+            foreach (IOutputViewModel outputViewModel in (ActiveAccessoryView == AccessoryView.One ? AccessoryOneViewModel : AccessoryTwoViewModel)?.IOutputViewModels?.ToList() ?? new ObservableCollection<IOutputViewModel>())
             {
                 // The IsChecked inequality check stops the mirroring from re-setting outputs that
                 // already match, which would otherwise raise selection events again.

@@ -180,7 +180,7 @@ namespace Alrano.Cantrol.ViewModel
                         return false;
                     }
                     break;
-                case ControlHeadIdentifier.Six:
+                case ControlHeadIdentifier.LargeSlideSwitch:
                     if (Alrano.IO.Constants.HIDDEN_LARGE_SLIDE_SWITCH_INPUTS.Contains(buttonViewModel.InputViewModel.PhysicalId))
                     {
                         return false;

@@ -19,6 +19,7 @@ namespace Alrano.Cantrol.ViewModel
     using Properties;
     using WPF;
     using WPF.Controls;
+    using Utilities.ExtensionMethods;
 
     public class InputViewModel : ViewModelBase, IDisposable
     {

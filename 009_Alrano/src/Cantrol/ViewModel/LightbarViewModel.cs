@@ -24,10 +24,12 @@ using Alrano.LightbarDesigner.ViewModels;
 using Alrano.LightbarDesigner.Views;
 using Alrano.WPF;
 using Alrano.WPF.Controls;
+using Alrano.Utilities.ExtensionMethods;
 using IOutputViewModel = Alrano.Cantrol.Interfaces.IOutputViewModel;
 using RelayCommand = Alrano.WPF.RelayCommand;
 using Strings = Alrano.Cantrol.Properties.Strings;
 using ViewModelBase = Alrano.Core.ViewModel.ViewModelBase;
+using Input = Alrano.IO.Enums.GeneralInput;
 
 namespace Alrano.Cantrol.ViewModel
 {
@@ -1065,7 +1067,7 @@ namespace Alrano.Cantrol.ViewModel
 
             // The extension test is a case-insensitive substring match on the file name only, not
             // an exact suffix match.
-            if (fileName == null || !fileName.ToLowerInvariant().Contains(Strings.LightbarExtension))
+            if (fileName == null || !fileName.ToLowerInvariant().Contains(Strings.LightbarExtension.ToLowerInvariant()))
             {
                 _statusBarViewModel.UpdateStatusBar(Strings.LightbarFileLoadError,
                                                     Strings.LightbarFileExtensionMismatchError);

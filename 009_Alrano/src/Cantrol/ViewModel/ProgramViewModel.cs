@@ -26,6 +26,8 @@ using Alrano.IO.Input;
 using Alrano.IO.Instructions;
 using Alrano.WPF;
 using Alrano.WPF.Controls;
+using InputMode = Alrano.IO.Enums.InputMode;
+using AddRemove = Alrano.Utilities.Enums.AddOrRemove;
 
 
 namespace Alrano.Cantrol.ViewModel

@@ -11,10 +11,12 @@ using Alrano.Cantrol.Properties;
 using Alrano.Cantrol.View;
 using Alrano.Controllers;
 using Alrano.Core.ViewModel;
+using Alrano.IO;
 using Alrano.IO.Enums;
 using Alrano.IO.Input;
 using Alrano.IO.Instructions;
 using Alrano.WPF;
+using InputMode = Alrano.IO.Enums.InputMode;
 
 namespace Alrano.Cantrol.ViewModel
 {

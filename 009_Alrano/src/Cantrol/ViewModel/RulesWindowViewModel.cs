@@ -13,7 +13,7 @@ using Alrano.Core.ViewModel;
 using Alrano.IO.Enums;
 using Alrano.IO.Input;
 using Alrano.IO.Instructions;
-using Alrano.IO.Output.Lightbar;
+using static Alrano.IO.Output.Lightbar;
 using Alrano.WPF;
 
 #endregion //Using Directives

@@ -13,6 +13,7 @@ using Alrano.Controllers;
 using Alrano.Core.Model;
 using Alrano.Core.ViewModel;
 using Alrano.IO.Enums;
+using Alrano.Utilities.Checksums;
 using Alrano.WPF;
 using Alrano.WPF.Controls;
 

@@ -17,7 +17,6 @@ using Alrano.Cantrol.Model;
 using Alrano.Cantrol.Properties;
 using Alrano.Cantrol.View;
 using Alrano.Controllers;
-using Alrano.CanModule.Arbitrator;
 using Alrano.Core.ViewModel;
 using Alrano.WPF;
 using Alrano.WPF.Controls;

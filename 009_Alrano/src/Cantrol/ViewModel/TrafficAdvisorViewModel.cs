@@ -21,6 +21,7 @@ using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
 using Alrano.Logging.Log4Net;
 using Alrano.WPF;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.Cantrol.ViewModel
 {

@@ -3,17 +3,19 @@ using System.Collections.ObjectModel;
 using System.Text;
 using System.Windows;
 using System.Windows.Media;
-using Alrano.CenCom.Sapphire.Model;
-using Alrano.CenCom.Sapphire.Properties;
+using Alrano.Cantrol.Interfaces;
+using Alrano.Cantrol.Model;
+using Alrano.Cantrol.Properties;
+using Alrano.Core.ViewModel;
 using Alrano.IO;
 using Alrano.IO.Enums;
 using Alrano.IO.FlashPattern;
 using Alrano.IO.Input;
 using Alrano.IO.Interfaces;
 using Alrano.IO.Output;
-using Alrano.Infrastructure;
+using Alrano.WPF;
 
-namespace Alrano.CenCom.Sapphire.ViewModel
+namespace Alrano.Cantrol.ViewModel
 {
     /// <summary>
     /// View model representation of the lighthead for ListBox display.
@@ -44,6 +46,11 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// Stores whether the lighthead is enabled.
         /// </summary>
         private bool _isEnabled;
+
+        private bool _flashPatternOverrideIsChecked;
+        private bool _hasCruiseRule;
+        private bool _hasPatternRule;
+        private bool _hasPowerRule;
 
         #region Events
 
@@ -109,7 +116,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// <summary>
         /// Gets the potential max on time low power duty cycle based on a specified flash pattern id.
         /// </summary>
-        public byte GetPotentialMaxOnTimLowPowerDutyCycle(FlashPatternId futureFlashPatternId)
+        public byte GetPotentialMaxOnTimeLowPowerDutyCycle(FlashPatternId futureFlashPatternId)
         {
             // This asks about a pattern id that need not be assigned yet, so limits can be checked
             // before the user commits to a change.
@@ -227,6 +234,81 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                         return new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, Colors.Red.R, Colors.Red.G, Colors.Red.B));
                 }
             }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the flash pattern override is checked.
+        /// </summary>
+        public bool FlashPatternOverrideIsChecked
+        {
+            get { return _flashPatternOverrideIsChecked; }
+            set
+            {
+                _flashPatternOverrideIsChecked = value;
+                OnPropertyChanged(nameof(FlashPatternOverrideIsChecked));
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether a rule covers the lighthead's cruise mode.
+        /// </summary>
+        public bool HasCruiseRule
+        {
+            get { return _hasCruiseRule; }
+            set
+            {
+                if (value == _hasCruiseRule)
+                {
+                    return;
+                }
+
+                _hasCruiseRule = value;
+                OnPropertyChanged(nameof(HasCruiseRule));
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether a rule covers the lighthead's pattern.
+        /// </summary>
+        public bool HasPatternRule
+        {
+            get { return _hasPatternRule; }
+            set
+            {
+                if (value == _hasPatternRule)
+                {
+                    return;
+                }
+
+                _hasPatternRule = value;
+                OnPropertyChanged(nameof(HasPatternRule));
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether a rule covers the lighthead's power mode.
+        /// </summary>
+        public bool HasPowerRule
+        {
+            get { return _hasPowerRule; }
+            set
+            {
+                if (value == _hasPowerRule)
+                {
+                    return;
+                }
+
+                _hasPowerRule = value;
+                OnPropertyChanged(nameof(HasPowerRule));
+            }
+        }
+
+        /// <summary>
+        /// Gets the lighthead's name in the rules window's list of selected items.
+        /// </summary>
+        public string RuleDescription
+        {
+            get { return ToString(); }
         }
 
         /// <summary>
@@ -397,7 +479,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// <summary>
         /// Initialiazes a new instance of LightheadViewModel
         /// </summary>
-        public LightheadViewModel(CoreLighthead lighthead, bool driversSideCable) : this(lighthead, 16, driversSideCable) { }
+        public LightheadViewModel(CoreLighthead lighthead, byte deviceId) : this(lighthead, deviceId, false) { }
 
         /// <summary>
         /// Initialiazes a new instance of LightheadViewModel
@@ -407,6 +489,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             if (lighthead == null) { throw new ArgumentNullException(Strings.LightheadParameter); }
 
             _lighthead = lighthead;
+            DeviceId = deviceId;
             _driversSideCable = driversSideCable;
             // A lighthead whose colour is LightheadColors.NULL starts disabled; this is only
             // evaluated here, so later colour edits do not re-enable it.
