@@ -9,14 +9,13 @@ namespace Alrano.Controllers
 
     using Alrano.Controllers.Properties;
     using Alrano.IO;
-    using Alrano.IO.Base;
     using Alrano.IO.Enums;
     using Alrano.IO.Instructions;
     using Alrano.IO.Input;
     using Alrano.IO.Output;
     using Alrano.IO.Siren;
-    using Alrano.IO.Utility;
     using Alrano.WPF;
+    using Alrano.Utilities.ExtensionMethods;
 
     #endregion
 
@@ -84,7 +83,19 @@ namespace Alrano.Controllers
                 accessoryId == AccessoryId.TriSplitLowProfile ||
                 accessoryId == AccessoryId.TriSplitLowProfileWithFlasher ||
                 accessoryId == AccessoryId.TriSplitStandard ||
-                accessoryId == AccessoryId.TriSplitStandardWithFlasher)
+                accessoryId == AccessoryId.TriSplitStandardWithFlasher ||
+                accessoryId == AccessoryId.ArrowLight ||
+                accessoryId == AccessoryId.Broadcaster ||
+                accessoryId == AccessoryId.BroadcasterLite ||
+                accessoryId == AccessoryId.Lancer ||
+                accessoryId == AccessoryId.FourInputDataPort ||
+                accessoryId == AccessoryId.FourInputDataPortFirmwareOnly ||
+                accessoryId == AccessoryId.FourInputNonDataPort ||
+                accessoryId == AccessoryId.FourInputNonDataPortFirmwareOnly ||
+                accessoryId == AccessoryId.FiveInputDataPort ||
+                accessoryId == AccessoryId.FiveInputDataPortFirmwareOnly ||
+                accessoryId == AccessoryId.FiveInputNonDataPort ||
+                accessoryId == AccessoryId.FiveInputNonDataPortFirmwareOnly)
             {
                 AccessoryTwo = new InnerEdge(bytes);
             }
