@@ -188,7 +188,7 @@ namespace Alrano.Controllers
             // The name, mode and hold time are set before the head type is checked, so an
             // unsupported head throws after this input is already partly changed.
             Inputs[slideBufferId].Name = Abbreviation.SloBuffer.GetDescription();
-            Inputs[slideBufferId].Abbreviation = Abbreviation.SloBuffer.ToString();
+            Inputs[slideBufferId].Abbreviation = GetAbbreviationText(Abbreviation.SloBuffer);
             Inputs[slideBufferId].InputMode = InputMode.AccessoryLatching;
             Inputs[slideBufferId].HoldTime = 2;
 
@@ -297,7 +297,7 @@ namespace Alrano.Controllers
             LoadDefault(physicalId);
 
             // Set base settings
-            Inputs[physicalId].Name = Macro.ManualSirenActivation.ToString();
+            Inputs[physicalId].Name = nameof(Macro.ManualMode);
             Inputs[physicalId].Abbreviation = Macro.ManualSirenActivation.GetDescription();
             Inputs[physicalId].InputMode = InputMode.PassThru;
 
@@ -358,9 +358,10 @@ namespace Alrano.Controllers
                 Inputs[physicalId].States[1].AddSetInstruction(third_airhorn_macro_loc, 0, 14);
             }
 
+            // Wail, yelp and piercer, as the knob head's T1, T2 and T3 play them (2, 3 and 1).
             Inputs[physicalId].States[1].Instructions.Add(new ToneInstruction(14, 2));
-            Inputs[physicalId].States[2].Instructions.Add(new ToneInstruction(14, 12));
-            Inputs[physicalId].States[3].Instructions.Add(new ToneInstruction(14, 10));
+            Inputs[physicalId].States[2].Instructions.Add(new ToneInstruction(14, 3));
+            Inputs[physicalId].States[3].Instructions.Add(new ToneInstruction(14, 1));
         }
 
         /// <summary>
@@ -479,26 +480,6 @@ namespace Alrano.Controllers
             // The query is deferred, so each Count and ElementAt call re-enumerates Inputs.
             var macroList = Inputs.Where(input => input.GetMacro() == macro).Select(input => input.PhysicalId);
             
-            if (macroList.Count() > 1)
-            {
-                throw new InvalidOperationException(Properties.Strings.DuplicateMacroMessage);
-            }
-
-            if (macroList.Count() <= 0)
-            {
-                return byte.MaxValue; // We want an invalid location (ID)
-            }
-
-            return macroList.ElementAt(0);
-        }
-
-        /// <summary>
-        /// Get the physical ID of the macro using the macro description (name) instead of the macro itself.
-        /// </summary>
-        public byte GetMacroLocationByName(string description)
-        {
-            var macroList = Inputs.Where(input => input.Name == description).Select(input => input.PhysicalId);
-
             if (macroList.Count() > 1)
             {
                 throw new InvalidOperationException(Properties.Strings.DuplicateMacroMessage);
