@@ -10,6 +10,9 @@ using Alrano.ControlHeads.Model;
 using Alrano.IO.Enums;
 using Alrano.Infrastructure;
 using Alrano.Infrastructure.Controls;
+using Alrano.WPF.Controls;
+using Alrano.Core.Model;
+using Alrano.Utilities.ExtensionMethods;
 
 namespace Alrano.CenCom.Sapphire.Model
 {

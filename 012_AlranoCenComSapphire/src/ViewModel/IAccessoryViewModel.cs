@@ -16,6 +16,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
     using System.Linq;
     using System.Runtime.CompilerServices;
     using System.Windows.Input;
+    using Alrano.Core.ViewModel;
+    using Alrano.WPF;
     #endregion Namespaces
 
     /// <summary>

@@ -14,7 +14,6 @@ using System.Xml;
 using System.Xml.XPath;
 using Microsoft.Win32;
 using Alrano.CenCom.Sapphire.Enums;
-using Alrano.CenCom.Sapphire.Helpers;
 using Alrano.CenCom.Sapphire.Model;
 using Alrano.CenCom.Sapphire.Properties;
 using Alrano.Controllers;
@@ -30,6 +29,11 @@ using Alrano.LightbarDesigner.Interfaces;
 using Alrano.LightbarDesigner.ViewModels;
 using Alrano.LightbarDesigner.Views;
 using System.IO;
+using Alrano.Core.ViewModel;
+using Alrano.WPF;
+using Alrano.WPF.Controls;
+using Alrano.Core.Model;
+using Alrano.Utilities.ExtensionMethods;
 
 #endregion Namespace Imports
 
@@ -1365,9 +1369,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 _statusBarViewModel.UpdateStatusBar(Strings.LightbarFileLoadError, ex);
                 return null;
             }
-            // Only a comparison result of exactly 1 rejects the document. Any other non-zero
-            // result lets the document through to the caller.
-            if (String.Compare(xmlDoc.DocumentElement.Name, Strings.LightbarFileRootXmlName, StringComparison.Ordinal) == 1)
+            if (String.Compare(xmlDoc.DocumentElement.Name, Strings.LightbarFileRootXmlName, StringComparison.Ordinal) != 0)
             {
                 _statusBarViewModel.UpdateStatusBar(Strings.LightbarFileLoadError, Strings.LightbarFileInvalidRootElemenError);
                 return null;
@@ -2100,7 +2102,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         private void SetSelectedDuplicateBitmapLights(IOutputViewModel iOutputViewModel, bool value)
         {
             var list = new List<IOutputViewModel>();
-            list = LightheadViewModels.ToList();
+            list = LightheadViewModels.AsEnumerable().ToList();
             // Only lightheads sharing the bitmap index whose checked state differs are changed.
             // This keeps setting IsChecked from re-raising selection events for lights already in
             // step.

@@ -12,6 +12,8 @@ using Alrano.Infrastructure;
 using Alrano.IO.Enums;
 using Alrano.IO.FlashPattern;
 using Alrano.IO.Output;
+using Alrano.Core.ViewModel;
+using Alrano.WPF;
 
 namespace Alrano.CenCom.Sapphire.ViewModel
 {
