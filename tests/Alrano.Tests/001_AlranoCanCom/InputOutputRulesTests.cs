@@ -1,9 +1,15 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using Alrano.CanCom.Constraint;
 using Alrano.CanCom.FlashPattern;
 using Alrano.CanCom.Input;
 using Alrano.CanCom.Input.Enums;
+using Alrano.CanCom.Instructions;
+using Alrano.CanCom.State;
+using Alrano.Utilities.Fields;
+using TAOperatingMode = Alrano.Utilities.Enums.TAOperatingMode;
 using Xunit;
 
 namespace Alrano.Tests.InputOutput
@@ -78,6 +84,46 @@ namespace Alrano.Tests.InputOutput
             Assert.Same(clone, child.Parent);
             Assert.Equal(EqualityOperator.NotEquals, child.EqualityOperator);
             Assert.Equal(LogicalOperator.Or, clone.LogicalOperator);
+        }
+
+        [Fact]
+        public void RuledTaGroupIsSkippedWholeWhenItsRuleFails()
+        {
+            // TA page: the arm arrow of a state under the rule "input 3 is in its state 1". This needs
+            // CoreInput and CoreState, which load with the test-only PresentationCore stand-in.
+            var input = new CoreInput(3);
+            var state = new CoreState();
+            state.ArmTAFlashPattern.DisplayName = "Two Lamp Sequence";
+            state.ArmTAFlashPattern.LampCount = 6;
+            state.ArmTAFlashPattern.Operation = TAOperatingMode.Left;
+            state.ArmTAFlashPattern.Constraint.Add(new CoreConstraint { SelectedInput = input, SelectedState = input.States[1], EqualityOperator = EqualityOperator.Equals, Parent = state.ArmTAFlashPattern.Constraint });
+
+            var bytes = state.AddTaCommandBytes().ToArray();
+
+            // If the rule holds, the first GoTo steps over the second, which would skip the group.
+            byte arm = TellarelInstruction.DeviceId(DeviceNames.CanComArm);
+            var rule = TellarelInstruction.MakePrototypeIfStatement(3, 1, arm).Fields.CumulativeBytes()
+                .Concat(TellarelInstruction.MakePrototypeGotoStatement(4, arm).Fields.CumulativeBytes()).ToArray();
+            Assert.Equal(rule, bytes.Take(rule.Length));
+            int groupLength = bytes[rule.Length + 3];
+            var group = Instructions(bytes.Skip(rule.Length + 4).Take(groupLength).ToArray());
+            var comment = bytes.Skip(rule.Length + 4 + groupLength).ToArray();
+
+            // The group: six single-byte pattern masks of the library's pattern, then the head's TA display.
+            var pattern = (byte)StateExtensions.FetchTAFlashPattern("Two Lamp Sequence", 6, TAOperatingMode.Left).FlashPatternId;
+            Assert.Equal(6, group.Count(instruction => instruction[2] == 0x06 && instruction[3] == pattern));
+            Assert.Equal(new byte[] { 4, arm, 0x18, (byte)TAOperatingMode.Left }, group.Last());
+            // The TA page comment that closes it carries the lamp count in its high nibble.
+            Assert.Equal(TellarelInstruction.MakePrototypeComment(InstructionNames.GuiTaPageHelper, comment[3]).Fields.CumulativeBytes(), comment);
+            Assert.Equal(6, comment[3] >> 4);
+        }
+
+        static List<byte[]> Instructions(byte[] bytes)
+        {
+            var instructions = new List<byte[]>();
+            for (var index = 0; index < bytes.Length; index += bytes[index])
+                instructions.Add(bytes.Skip(index).Take(bytes[index]).ToArray());
+            return instructions;
         }
     }
 }

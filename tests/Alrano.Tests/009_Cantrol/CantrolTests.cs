@@ -14,7 +14,7 @@ using Xunit;
 namespace Alrano.Tests.Cantrol
 {
     /// <summary>
-    /// The Cantrol jobs whose types load without PresentationCore (the controller itself holds WPF colours).
+    /// The Cantrol jobs of its templates, view models and helpers (the controller's round trip is in CantrolConfigurationTests).
     /// </summary>
     public class CantrolTests
     {

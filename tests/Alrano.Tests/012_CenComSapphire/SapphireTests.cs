@@ -9,7 +9,7 @@ using Xunit;
 namespace Alrano.Tests.CenComSapphire
 {
     /// <summary>
-    /// The CenCom Sapphire jobs whose types load without PresentationCore (the controller itself holds WPF colours).
+    /// The CenCom Sapphire jobs of its templates and helpers (the controller's round trip is in CenComConfigurationTests).
     /// </summary>
     public class SapphireTests
     {

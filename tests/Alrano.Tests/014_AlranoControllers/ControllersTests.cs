@@ -1,16 +1,20 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Alrano.CanTables;
 using Alrano.Controllers;
 using Alrano.IO.Enums;
+using Alrano.IO.Input;
+using Alrano.IO.Instructions;
+using Alrano.Utilities.Checksums;
 using Alrano.Utilities.ExtensionMethods;
 using Xunit;
 
 namespace Alrano.Tests.AlranoControllers
 {
     /// <summary>
-    /// The controllers themselves hold a Lightbar, whose lightheads hold WPF colours, so they do not
-    /// load under Mono; what loads is the assembler's and the factories' check of the table.
+    /// The controllers hold a Lightbar, whose lightheads hold WPF colours: they load with the test-only
+    /// PresentationCore stand-in.
     /// </summary>
     public class ControllersTests
     {
@@ -23,6 +27,70 @@ namespace Alrano.Tests.AlranoControllers
             Assert.Throws<ArgumentException>(() => CoreControllerAssembler.AssembleCoreController(new CantrolControllerFactory(ArmIdentifier.Cantrol4Gen3, ControlHeadIdentifier.LargeThreeButton, false, ExtraInputsIdentifier.None, 0), cenComFile));
             Assert.Throws<ArgumentException>(() => CoreControllerAssembler.AssembleCoreController(new CenComControllerFactory(ControlHeadIdentifier.LargeThreeButton, false), cantrolFile));
             Assert.Throws<ArgumentNullException>(() => CoreControllerAssembler.AssembleCoreController<CenComGuiTable>(new CenComControllerFactory(ControlHeadIdentifier.LargeThreeButton, false), null));
+        }
+
+        [Fact]
+        public void PastedInputDrivesTheSameOutputsUntilItIsCleared()
+        {
+            var controller = NewCantrolController();
+            // VirtualInput16 flashes core output 27 in each of its press states.
+            var source = controller.Inputs[49];
+            var mask = source.States[1].Instructions.OfType<PatternMaskInstruction>().Single();
+
+            // ProgramViewModel: copy it, paste it on Switch1 under the name the rename window gives.
+            controller.CopyPasteInput(49, 0, "Takedown", "TD");
+            var pasted = controller.Inputs[0];
+            Assert.Equal("Takedown", pasted.Name);
+            Assert.Equal(source.States.Count, pasted.States.Count);
+            Assert.NotSame(mask, pasted.States[1].Instructions.OfType<PatternMaskInstruction>().Single());
+
+            // Find references on the output lists the states of both inputs.
+            var references = controller.FindOutputReferences(mask.DeviceId, 27);
+            Assert.Equal(new[] { pasted, source }, references.Select(reference => reference.Input).Distinct());
+            Assert.Equal(controller.Outputs.Single(output => output.BitmapIndex == 27).Description, controller.GetFindReferencesElementName(mask.DeviceId, 27));
+
+            controller.ClearInput(0, "Switch1", "SW1");
+            Assert.Equal(2, pasted.States.Count);
+            Assert.All(controller.FindOutputReferences(mask.DeviceId, 27), reference => Assert.Same(source, reference.Input));
+        }
+
+        [Fact]
+        public void FlashPatternTableLeadsEachPatternToItsRootPatterns()
+        {
+            var controller = NewCantrolController();
+            var mask = controller.Inputs[49].States[1].Instructions.OfType<PatternMaskInstruction>().Single();
+            controller.Inputs[0].States[1].UpdatePatternMaskInstruction(mask.DeviceId, 25, true, FlashPatternId.DoubleFlash75, 1, 0, mask.MaxOnTimeLowPowerDutyCycle);
+
+            // Transfer (ShellWindow): the table of the programmed patterns, in the order their ids are given.
+            var patterns = controller.GetProgrammedFlashPatternCollection();
+            var table = controller.BuildFlashPatternTable(patterns);
+
+            Assert.Equal(new List<FlashPatternId> { FlashPatternId.Off, FlashPatternId.On, FlashPatternId.DoubleFlash75 }, patterns.Select(pattern => pattern.Id));
+            Assert.Equal(table.Count, Word(table, 4));
+            Assert.Equal(Word(table, 2), CumulativeCrc16.CalculateCrc(table, 6));
+            int rootPointers = Word(table, 10);
+            for (var i = 0; i < patterns.Count; i++)
+            {
+                int step = Word(table, Word(table, 6) + 2 * i);
+                foreach (var rootPattern in patterns[i].RootPatterns)
+                {
+                    int root = Word(table, rootPointers + 2 * table[step++]);
+                    Assert.Equal(rootPattern.FlashBytes, table.Skip(root).Take(rootPattern.FlashBytes.Count));
+                }
+                Assert.Equal(0, table[step]);
+                Assert.Equal(patterns[i].LoopbackIndex, table[step + 1]);
+                Assert.Equal(patterns[i].FirmwareName, new string(table.Skip(step + 2).Take(patterns[i].FirmwareName.Length).Select(b => (char)b).ToArray()));
+            }
+        }
+
+        static int Word(List<byte> bytes, int index)
+        {
+            return bytes[index] + (bytes[index + 1] << 8);
+        }
+
+        static CantrolController NewCantrolController()
+        {
+            return (CantrolController)CoreControllerAssembler.AssembleCoreController(new CantrolControllerFactory(ArmIdentifier.Cantrol4Gen3, ControlHeadIdentifier.LargeThreeButton, false, ExtraInputsIdentifier.None, 0));
         }
 
         static byte[] EmptyCantrolFile()

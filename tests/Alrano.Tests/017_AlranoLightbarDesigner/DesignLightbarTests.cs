@@ -1,11 +1,15 @@
+using System.Linq;
+using Alrano.CanTables;
+using Alrano.Controllers;
+using Alrano.IO.Enums;
 using Alrano.LightbarDesigner.ViewModels;
 using Xunit;
 
 namespace Alrano.Tests.AlranoLightbarDesigner
 {
     /// <summary>
-    /// The designer offers the lightbar templates of its resources. Loading one needs Lightbar,
-    /// whose lightheads hold WPF colours: that part does not load under Mono.
+    /// The designer offers the lightbar templates of its resources. Loading one needs Lightbar, whose
+    /// lightheads hold WPF colours: that part loads with the test-only PresentationCore stand-in.
     /// </summary>
     public class DesignLightbarTests
     {
@@ -16,6 +20,22 @@ namespace Alrano.Tests.AlranoLightbarDesigner
 
             Assert.Equal(44, names.Count);
             Assert.Contains("Legacy54TADriversSideCable", names);
+        }
+
+        [Fact]
+        public void ChosenTemplateIsSavedAndReopenedAsTheSameLightbar()
+        {
+            var controller = CoreControllerAssembler.AssembleCoreController(new CenComControllerFactory(ControlHeadIdentifier.CenComSapphireLargeThreeButtonCc, false));
+            new DesignLightbarViewModel(controller.Lightbar) { SelectedLightbarName = "Justice44TA" }.ChooseLightbar();
+            Assert.Equal(8, controller.Lightbar.Lightheads.Count);
+
+            // Save, then open as CenComConfiguration.AssembleSystem(byte[]) assembles a file.
+            controller.SetFlashPatternId();
+            var table = new ConfigurationTable<CenComGuiTable>(controller.Build(ByteOrder.IntelMsb0, true).ToArray());
+            var reopened = CoreControllerAssembler.AssembleCoreController(new CenComControllerFactory(ControlHeadIdentifier.CenComSapphireLargeThreeButtonCc, false), table);
+
+            Assert.Equal(controller.Lightbar.Bytes(), reopened.Lightbar.Bytes());
+            Assert.Equal(PortMappingTableKey.J144, reopened.Lightbar.PortMappingTableKey);
         }
     }
 }
