@@ -40,6 +40,21 @@ namespace Alrano.Tests.Cantrol
             Assert.Equal(saved, Save(reopened));
         }
 
+        [Fact]
+        public void NewConfigurationTemplateSavesAsTheFactoryNewConfiguration()
+        {
+            // File > New, siren on the top row, no lightbar: the template opened as AssembleSystem(byte[]) opens it
+            // saves as the factory's new configuration of that hardware (its patterns, not Off).
+            var table = new ConfigurationTable<CantrolGuiTable>((byte[])Resources.GetObject("LargeThreeButton_SirenTopRow_NoLightbar"));
+            var arm = (ArmIdentifier)table.GuiTable.ArmStyle;
+            var opened = CoreControllerAssembler.AssembleCoreController(
+                new CantrolControllerFactory(arm, ControlHeadIdentifier.LargeThreeButton, false, ExtraInputsIdentifier.None, 0), table);
+            var configuration = new CantrolConfiguration(arm, ControlHeadIdentifier.LargeThreeButton, false, ExtraInputsIdentifier.None);
+            configuration.AssembleSystem();
+
+            Assert.Equal(Save(configuration.Controller), Save(opened));
+        }
+
         /// <summary>
         /// ShellWindow.SaveFileAs: bars that take an uploaded pattern table number the patterns by their place in
         /// it, the others by their id; then the file is built.

@@ -67,6 +67,17 @@ namespace Alrano.Tests.CenComSapphire
             Assert.Equal(transferred, extracted.Build(ByteOrder.IntelMsb0, false, true).ToArray());
         }
 
+        [Fact]
+        public void NewConfigurationTemplateSavesAsTheFactoryNewConfiguration()
+        {
+            // File > New without a lightbar, with the TA: the template opened as AssembleSystem(byte[]) opens it saves
+            // as the factory's new configuration of that head (its patterns, not Off).
+            var configuration = new CenComConfiguration(ControlHeadIdentifier.CenComSapphireLargeThreeButtonCc, false);
+            configuration.AssembleSystem();
+
+            Assert.Equal(Save(configuration.Controller), Save(Open((byte[])Resources.GetObject("LargeThreeButton_NoLightbar_NoExpansion_YesTA"))));
+        }
+
         static CoreController Open(byte[] file)
         {
             var table = new ConfigurationTable<CenComGuiTable>(file);
