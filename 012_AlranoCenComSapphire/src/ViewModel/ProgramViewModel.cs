@@ -1382,7 +1382,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// <returns>The collection of <see cref="Subpage"/>s controlling the <see cref="ShellWindowViewModel.CurrentPage"/> views.</returns>
         private ObservableCollection<Subpage> InitializeNavigationSubpages()
         {
-            ResourceDictionary resourceDictionary = new ResourceDictionary { Source = new Uri("pack://application:,,,/Alrano.CenCom.LantaLix;component/View/SubNavigationMenuViewResourceDictionary.xaml", UriKind.Absolute) };
+            ResourceDictionary resourceDictionary = new ResourceDictionary { Source = new Uri("pack://application:,,,/View/SubNavigationMenuViewResourceDictionary.xaml", UriKind.Absolute) };
 
             _subpages = new ObservableCollection<Subpage>();
             _subpages.Add(new Subpage(SubNavigationPage.Properties, "Properties", "Properties", resourceDictionary["Properties"] as Brush));
