@@ -45,7 +45,7 @@ namespace Alrano.CanCom.Output
 
 
                 if (itemType == PositionedItemType.None)
-                    return 0;
+                    return 0d;
 
                 // Calling ToString on a null parameter throws here.
                 bool horizontal = parameter.ToString().Equals("X");
@@ -56,25 +56,25 @@ namespace Alrano.CanCom.Output
                         #region Output
 
                         // BitmapIndex must be a valid index into OutputPositions.
-                        return horizontal ? SimulatorItemsPositions.OutputPositions[output.BitmapIndex].X : SimulatorItemsPositions.OutputPositions[output.BitmapIndex].Y;
+                        return (double)(horizontal ? SimulatorItemsPositions.OutputPositions[output.BitmapIndex].X : SimulatorItemsPositions.OutputPositions[output.BitmapIndex].Y);
 
                         #endregion
                     case PositionedItemType.Lightbar:
                         #region Lightbar
 
-                        return horizontal ? SimulatorItemsPositions.LightbarPosition.X : SimulatorItemsPositions.LightbarPosition.Y;
+                        return (double)(horizontal ? SimulatorItemsPositions.LightbarPosition.X : SimulatorItemsPositions.LightbarPosition.Y);
 
                         #endregion
                     case PositionedItemType.TrafficAdvisor:
                         #region Traffic Advisor
 
-                        return horizontal ? SimulatorItemsPositions.TrafficAdvisorPosition.X : SimulatorItemsPositions.TrafficAdvisorPosition.Y;
+                        return (double)(horizontal ? SimulatorItemsPositions.TrafficAdvisorPosition.X : SimulatorItemsPositions.TrafficAdvisorPosition.Y);
 
                     #endregion
                 }
             }
 
-            return 0;
+            return 0d;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

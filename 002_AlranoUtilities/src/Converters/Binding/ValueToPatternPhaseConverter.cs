@@ -15,14 +15,14 @@ namespace Alrano.Utilities.Converters.Binding
 			var val = (PatternPhase)value;
 			switch (val)
 			{
-				case PatternPhase.Phase45: return 45;
-				case PatternPhase.Phase90: return 90;
-				case PatternPhase.Phase135: return 135;
-				case PatternPhase.Phase180: return 180;
-				case PatternPhase.Phase225: return 225;
-				case PatternPhase.Phase270: return 270;
-				case PatternPhase.Phase315: return 315;
-				default: return 0;
+				case PatternPhase.Phase45: return 45d;
+				case PatternPhase.Phase90: return 90d;
+				case PatternPhase.Phase135: return 135d;
+				case PatternPhase.Phase180: return 180d;
+				case PatternPhase.Phase225: return 225d;
+				case PatternPhase.Phase270: return 270d;
+				case PatternPhase.Phase315: return 315d;
+				default: return 0d;
 			}
 		}
 
