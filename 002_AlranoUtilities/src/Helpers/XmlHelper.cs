@@ -24,10 +24,7 @@ namespace Alrano.Utilities.Helpers
 			if (digits.Length % 2 != 0)
 				digits = "0" + digits;
 
-			var bytes = new byte[digits.Length / 2];
-			for (int i = 0; i < bytes.Length; i++)
-				bytes[i] = Convert.ToByte(digits.Substring(2 * i, 2), 16);
-			return bytes;
+			return GlobalFunctions.HexStringToByteArray(digits);
 		}
 
 		public static byte HexToByte(string text)
