@@ -42,25 +42,25 @@ namespace Alrano.CanCom.AmplifierIOModule
                     // adds nothing, and the method returns an empty collection.
                     switch (propertyName)
                     {
-                        case "EnableActivityTone":
+                        case "Enable Activity Tone":
                             if (state.EnableActivityTone.Property == true)
                             {
                                 state.InputReferenceObjects.Add(state.EnableActivityTone);
                             }
                             break;
-                        case "searchState.EnableControlHeadBacklightIntensity":
+                        case "Enable Control Head Backlight Intensity":
                             if (state.EnableControlHeadBacklightIntensity.Property == true)
                             {
                                 state.InputReferenceObjects.Add(state.EnableControlHeadBacklightIntensity);
                             }
                             break;
-                        case "searchState.EnableControlHeadIndicatorIntensity":
+                        case "Enable Control Head Indicator Intensity":
                             if (state.EnableControlHeadIndicatorIntensity.Property == true)
                             {
                                 state.InputReferenceObjects.Add(state.EnableControlHeadIndicatorIntensity);
                             }
                             break;
-                        case "searchState.EnableCruiseLightIntensity":
+                        case "Enable Cruise Light Intensity":
                             if (state.EnableCruiseLightIntensity.Property == true)
                             {
                                 state.InputReferenceObjects.Add(state.EnableCruiseLightIntensity);

@@ -226,19 +226,19 @@ namespace Alrano.CanCom
             {
                 switch (property.PropertyName)
                 {
-                    case "EnableActivityTone":
+                    case "Enable Activity Tone":
                         state.EnableActivityTone.Property = false;
                         state.EnableActivityTone.Constraint.Children.Clear();
                         break;
-                    case "searchState.EnableControlHeadBacklightIntensity":
+                    case "Enable Control Head Backlight Intensity":
                         state.EnableControlHeadBacklightIntensity.Property = false;
                         state.EnableControlHeadBacklightIntensity.Constraint.Children.Clear();
                         break;
-                    case "searchState.EnableControlHeadIndicatorIntensity":
+                    case "Enable Control Head Indicator Intensity":
                         state.EnableControlHeadIndicatorIntensity.Property = false;
                         state.EnableControlHeadIndicatorIntensity.Constraint.Children.Clear();
                         break;
-                    case "searchState.EnableCruiseLightIntensity":
+                    case "Enable Cruise Light Intensity":
                         state.EnableCruiseLightIntensity.Property = false;
                         state.EnableCruiseLightIntensity.Constraint.Children.Clear();
                         break;
