@@ -11,9 +11,7 @@ using Xunit;
 namespace Alrano.Tests.Cantrol
 {
     /// <summary>
-    /// The controller loads with the test-only PresentationCore stand-in. Opening a file goes through
-    /// CantrolConfiguration.AssembleSystem(byte[]), whose refusal path needs WPF's Mouse, so the test opens
-    /// the file the way that method assembles it.
+    /// The controller loads with the test-only PresentationCore stand-in.
     /// </summary>
     public class CantrolConfigurationTests
     {
@@ -32,27 +30,30 @@ namespace Alrano.Tests.Cantrol
                 FlashPatternId.DoubleFlash75, 1, 0, lighthead.GetMaxOnTimeLowPowerDutyCycle(FlashPatternId.DoubleFlash75));
 
             var saved = Save(configuration.Controller);
-            var table = new ConfigurationTable<CantrolGuiTable>(saved);
-            var reopened = CoreControllerAssembler.AssembleCoreController(
-                new CantrolControllerFactory((ArmIdentifier)table.GuiTable.ArmStyle, (ControlHeadIdentifier)table.GuiTable.ControlHeadStyle,
-                    table.GuiTable.Expansion == 1, ExtraInputsIdentifier.OutputExtensionWithoutExternalInputs, 0), table);
 
-            Assert.Equal(saved, Save(reopened));
+            Assert.Equal(saved, Save(Open(saved).Controller));
         }
 
         [Fact]
         public void NewConfigurationTemplateSavesAsTheFactoryNewConfiguration()
         {
-            // File > New, siren on the top row, no lightbar: the template opened as AssembleSystem(byte[]) opens it
-            // saves as the factory's new configuration of that hardware (its patterns, not Off).
-            var table = new ConfigurationTable<CantrolGuiTable>((byte[])Resources.GetObject("LargeThreeButton_SirenTopRow_NoLightbar"));
-            var arm = (ArmIdentifier)table.GuiTable.ArmStyle;
-            var opened = CoreControllerAssembler.AssembleCoreController(
-                new CantrolControllerFactory(arm, ControlHeadIdentifier.LargeThreeButton, false, ExtraInputsIdentifier.None, 0), table);
-            var configuration = new CantrolConfiguration(arm, ControlHeadIdentifier.LargeThreeButton, false, ExtraInputsIdentifier.None);
+            // File > New, siren on the top row, no lightbar: the template opened by AssembleSystem(byte[]) saves as the
+            // factory's new configuration of that hardware (its patterns, not Off).
+            var opened = Open((byte[])Resources.GetObject("LargeThreeButton_SirenTopRow_NoLightbar"));
+            var configuration = new CantrolConfiguration(opened.ArmIdentifier, ControlHeadIdentifier.LargeThreeButton, false, ExtraInputsIdentifier.None);
             configuration.AssembleSystem();
 
-            Assert.Equal(Save(configuration.Controller), Save(opened));
+            Assert.Equal(Save(configuration.Controller), Save(opened.Controller));
+        }
+
+        /// <summary>
+        /// ShellWindow's Open: the shell's configuration assembles the file.
+        /// </summary>
+        static CantrolConfiguration Open(byte[] file)
+        {
+            var configuration = new CantrolConfiguration(ArmIdentifier.Unknown, ControlHeadIdentifier.Unknown, false, ExtraInputsIdentifier.None);
+            configuration.AssembleSystem(file);
+            return configuration;
         }
 
         /// <summary>

@@ -13,9 +13,7 @@ using Xunit;
 namespace Alrano.Tests.CenComSapphire
 {
     /// <summary>
-    /// The controller loads with the test-only PresentationCore stand-in. Opening a file goes through
-    /// CenComConfiguration.AssembleSystem(byte[]), whose refusal path needs WPF's Mouse, so the tests open the
-    /// file the way that method assembles it.
+    /// The controller loads with the test-only PresentationCore stand-in.
     /// </summary>
     public class CenComConfigurationTests
     {
@@ -70,19 +68,22 @@ namespace Alrano.Tests.CenComSapphire
         [Fact]
         public void NewConfigurationTemplateSavesAsTheFactoryNewConfiguration()
         {
-            // File > New without a lightbar, with the TA: the template opened as AssembleSystem(byte[]) opens it saves
-            // as the factory's new configuration of that head (its patterns, not Off).
+            // File > New without a lightbar, with the TA: the template opened by AssembleSystem(byte[]) saves as the
+            // factory's new configuration of that head (its patterns, not Off).
             var configuration = new CenComConfiguration(ControlHeadIdentifier.CenComSapphireLargeThreeButtonCc, false);
             configuration.AssembleSystem();
 
             Assert.Equal(Save(configuration.Controller), Save(Open((byte[])Resources.GetObject("LargeThreeButton_NoLightbar_NoExpansion_YesTA"))));
         }
 
+        /// <summary>
+        /// ShellWindow's Open: the shell's configuration assembles the file.
+        /// </summary>
         static CoreController Open(byte[] file)
         {
-            var table = new ConfigurationTable<CenComGuiTable>(file);
-            return CoreControllerAssembler.AssembleCoreController(
-                new CenComControllerFactory((ControlHeadIdentifier)table.GuiTable.ControlHeadStyle, table.GuiTable.Expansion == 0x01), table);
+            var configuration = new CenComConfiguration(ControlHeadIdentifier.IdentifierNull, false);
+            configuration.AssembleSystem(file);
+            return configuration.Controller;
         }
 
         /// <summary>

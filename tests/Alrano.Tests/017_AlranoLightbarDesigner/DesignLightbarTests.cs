@@ -1,5 +1,6 @@
 using System.Linq;
 using Alrano.CanTables;
+using Alrano.CenCom.Sapphire.Model;
 using Alrano.Controllers;
 using Alrano.IO.Enums;
 using Alrano.LightbarDesigner.ViewModels;
@@ -29,10 +30,11 @@ namespace Alrano.Tests.AlranoLightbarDesigner
             new DesignLightbarViewModel(controller.Lightbar) { SelectedLightbarName = "Justice44TA" }.ChooseLightbar();
             Assert.Equal(8, controller.Lightbar.Lightheads.Count);
 
-            // Save, then open as CenComConfiguration.AssembleSystem(byte[]) assembles a file.
+            // Save, then open through CenComConfiguration.AssembleSystem(byte[]), as Sapphire's ShellWindow opens a file.
             controller.SetFlashPatternId();
-            var table = new ConfigurationTable<CenComGuiTable>(controller.Build(ByteOrder.IntelMsb0, true).ToArray());
-            var reopened = CoreControllerAssembler.AssembleCoreController(new CenComControllerFactory(ControlHeadIdentifier.CenComSapphireLargeThreeButtonCc, false), table);
+            var configuration = new CenComConfiguration(ControlHeadIdentifier.IdentifierNull, false);
+            configuration.AssembleSystem(controller.Build(ByteOrder.IntelMsb0, true).ToArray());
+            var reopened = configuration.Controller;
 
             Assert.Equal(controller.Lightbar.Bytes(), reopened.Lightbar.Bytes());
             Assert.Equal(PortMappingTableKey.J144, reopened.Lightbar.PortMappingTableKey);
