@@ -168,11 +168,11 @@ namespace Alrano.CanCom.Constraint
 
         /// <summary>
         /// Moves the constraint up to its grandparent, where it becomes the last child. A
-        /// constraint whose parent has no parent throws a NullReferenceException.
+        /// constraint whose parent has no parent stays where it is.
         /// </summary>
         public void MoveOut()
         {
-            if (this.Parent != null)
+            if (this.Parent != null && this.Parent.Parent != null)
             {
                 // Parent must still point to the old node here. It is reassigned only after the
                 // constraint has been removed from that node.
