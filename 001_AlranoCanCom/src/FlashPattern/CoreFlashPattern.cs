@@ -307,6 +307,8 @@ namespace Alrano.CanCom.FlashPattern
                     case PatternTimerState.Stop:
                         patternTimer.Stop();
                         _state = value;
+                        this.patternElement = 0;
+                        this.patternIndex = 0;
                         // Stopping always raises an Off event so a preview lamp is not left lit at
                         // whatever state the last tick set.
                         FirePatternStateEvent(new PatternStateEventArgs(PatternLampState.Off));
