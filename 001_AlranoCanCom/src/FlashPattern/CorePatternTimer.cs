@@ -26,8 +26,9 @@ namespace Alrano.CanCom.FlashPattern
                 switch(_state)
                 {
                     case PatternTimerState.Start:
-                        // Each Start adds another Tick handler; Stop removes only one, so repeated
-                        // Starts without a Stop make each tick raise the event more than once.
+                        // Start detaches any existing Tick handler before attaching one, so repeated
+                        // Starts leave a single handler and each tick raises the event once.
+                        patternTimer.Tick -= patternTimer_Tick;
                         patternTimer.Tick += new EventHandler(patternTimer_Tick);
                         patternTimer.Start();
                         break;
@@ -35,8 +36,8 @@ namespace Alrano.CanCom.FlashPattern
                         patternTimer.Stop();
                         patternTimer.Tick -= patternTimer_Tick;
                         break;
-                    // Suspend halts ticking but keeps the handler attached, so a later Start adds
-                    // a second one.
+                    // Suspend halts ticking but keeps the handler attached; a later Start replaces
+                    // it rather than adding a second one.
                     case PatternTimerState.Suspend:
                         patternTimer.Stop();
                         break;
