@@ -27,8 +27,8 @@ namespace Alrano.CanCom.FlashPattern
 
             if (definitionFileValue is byte)
             {
-                // A byte is taken as the number of bits, all cleared, not as a bit pattern.
-                bits = new BitArray((int)(byte)definitionFileValue);
+                // A byte is taken as a bit pattern of eight bits, lowest bit first.
+                bits = new BitArray(new byte[] { (byte)definitionFileValue });
             }
             else if (bitString != null)
             {

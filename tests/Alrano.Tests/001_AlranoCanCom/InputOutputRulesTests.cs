@@ -48,7 +48,8 @@ namespace Alrano.Tests.InputOutput
             BitArray bits = PatternDefinition.ConvertToBitArray("1101");
 
             Assert.Equal(new[] { true, true, false, true }, new[] { bits[0], bits[1], bits[2], bits[3] });
-            Assert.Equal(3, PatternDefinition.ConvertToBitArray((byte)3).Length);
+            BitArray byteBits = PatternDefinition.ConvertToBitArray((byte)3);
+            Assert.Equal(new[] { true, true, false }, new[] { byteBits[0], byteBits[1], byteBits[2] });
             Assert.Null(PatternDefinition.ConvertToBitArray(3));
         }
 
