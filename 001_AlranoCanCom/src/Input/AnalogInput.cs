@@ -101,10 +101,14 @@ namespace Alrano.CanCom.Input
                 {
                     // New points go two past the end of the last point's range; a byte overflow
                     // wraps around.
-                    byte tp = (byte)(TripObjects[TripObjects.Count - 1].TripPoint + TripObjects[TripObjects.Count - 1].Range);
-                    tp += 2;
-                    // Reaching 255 marks a wrap, and the whole set is then spread out again below.
-                    if (tp >= 255) {tp = 0;}
+                    byte tp = 0;
+                    if (TripObjects.Count > 0)
+                    {
+                        tp = (byte)(TripObjects[TripObjects.Count - 1].TripPoint + TripObjects[TripObjects.Count - 1].Range);
+                        tp += 2;
+                        // Reaching 255 marks a wrap, and the whole set is then spread out again below.
+                        if (tp >= 255) {tp = 0;}
+                    }
 
                     TripObjects.Add(new TripObject()
                     {
