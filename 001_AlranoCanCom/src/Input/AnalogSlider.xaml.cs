@@ -114,6 +114,8 @@ namespace Alrano.CanCom.Input
             {
                 e.NewValue.TripObjects.CollectionChanged += TripObjects_CollectionChanged;
             }
+
+            RaiseEvent(e);
         }
 
         void TripObjects_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -128,11 +130,11 @@ namespace Alrano.CanCom.Input
                 UpdateUI((TripObject)e.NewItems[0]);
             }
             //removing updates the trip point before the removed one
-            else if (tripObjects != null)
+            else if (tripObjects != null && tripObjects.Count > 0)
             {
                 // Every non-Add action lands here and reads the item before OldStartingIndex.
-                // Removing the first item (index 0) gives index -1 and throws.
-                UpdateUI(tripObjects[e.OldStartingIndex  - 1]);
+                // Removing the first item (index 0) updates the new first item instead.
+                UpdateUI(tripObjects[Math.Max(e.OldStartingIndex  - 1, 0)]);
             }
         }
 
