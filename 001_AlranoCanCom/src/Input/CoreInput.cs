@@ -352,8 +352,8 @@ namespace Alrano.CanCom.Input
         #region CLONING
 
         /// <summary>
-        /// The clone shares the same ActiveState object with the source, while the states list
-        /// holds clones, so ActiveState is not one of the clone's own states.
+        /// The states list holds clones, and ActiveState is the clone's copy of the source's
+        /// active state.
         /// </summary>
         public virtual object Clone()
         {
@@ -367,10 +367,17 @@ namespace Alrano.CanCom.Input
             clonedInput.Priority = this.Priority;
             clonedInput.StateTableOffset = this.StateTableOffset;
             clonedInput.SwitchValues = this.SwitchValues.Clone() as SwitchTypeInfo;
+            clonedInput.SwitchValues.InputModeChangedEvent += clonedInput.SwitchValues_InputModeChangedEvent;
             clonedInput.States.Clear();
             foreach (CoreState state in States)
             {
                 clonedInput.States.Add(state.Clone() as CoreState);
+            }
+
+            int activeIndex = States.IndexOf(this.ActiveState);
+            if (activeIndex >= 0)
+            {
+                clonedInput.ActiveState = clonedInput.States[activeIndex];
             }
 
             return clonedInput;
@@ -390,10 +397,17 @@ namespace Alrano.CanCom.Input
             clonedInput.Priority = this.Priority;
             clonedInput.StateTableOffset = this.StateTableOffset;
             clonedInput.SwitchValues = this.SwitchValues.Clone() as SwitchTypeInfo;
+            clonedInput.SwitchValues.InputModeChangedEvent += clonedInput.SwitchValues_InputModeChangedEvent;
             clonedInput.States.Clear();
             foreach (CoreState state in States)
             {
                 clonedInput.States.Add(state.Clone() as CoreState);
+            }
+
+            int activeIndex = States.IndexOf(this.ActiveState);
+            if (activeIndex >= 0)
+            {
+                clonedInput.ActiveState = clonedInput.States[activeIndex];
             }
 
             return clonedInput;
