@@ -198,6 +198,9 @@ namespace Alrano.CanCom.Input
 			// shared with the source object, not copied.
 			return new InputDisplayProperty {
 				Abbreviation = Abbreviation,
+				CanHaveLabel = CanHaveLabel,
+				EnableAnalogRadioButton = EnableAnalogRadioButton,
+				EnableConnectionType = EnableConnectionType,
 				GuiButtonId = GuiButtonId,
 				IsTextOnly = IsTextOnly,
 				IsVectorImage = IsVectorImage,
