@@ -48,13 +48,13 @@ namespace Alrano.CanCom.Input
             {
                 return _setStateIndex;
             }
-            // Needs Input set first, since it reads Input.States. Clamped to 0 through Count, one
-            // past the last index, so ToString can still fail on that value.
+            // Needs Input set first, since it reads Input.States. Clamped to 0 through the last
+            // state index.
             set
             {
                 int safeVal = (value < 0 ?
-                    0 : (value > Input.States.Count ?
-                    Input.States.Count : value));
+                    0 : (value > Input.States.Count - 1 ?
+                    Math.Max(Input.States.Count - 1, 0) : value));
                 _setStateIndex = safeVal;
                 OnPropertyChanged("SetStateIndex");
             }
