@@ -140,8 +140,7 @@ namespace Alrano.CanCom.Output
             InitializeComponent();
 
             // Handlers are added per instance to static collections; Dispose must remove them or
-            // the page stays referenced. The OutputArrays handler added here is not removed in
-            // Dispose.
+            // the page stays referenced.
             ControlInterfaceBoxHCOutputs.CollectionChanged += ControlInterfaceBoxOutputs_CollectionChanged;
             ControlInterfaceBoxLEDOutputs.CollectionChanged += ControlInterfaceBoxOutputs_CollectionChanged;
             OutputArrays.CollectionChanged += OutputArrays_CollectionChanged;
@@ -569,6 +568,7 @@ namespace Alrano.CanCom.Output
             {
                 ControlInterfaceBoxHCOutputs.CollectionChanged -= ControlInterfaceBoxOutputs_CollectionChanged;
                 ControlInterfaceBoxLEDOutputs.CollectionChanged -= ControlInterfaceBoxOutputs_CollectionChanged;
+                OutputArrays.CollectionChanged -= OutputArrays_CollectionChanged;
                 DragDropHelper.SimulatorItemMovedEvent -= DragDropHelper_SimulatorItemMovedEvent;
             }
         }
