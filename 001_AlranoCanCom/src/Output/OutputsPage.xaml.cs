@@ -635,9 +635,9 @@ namespace Alrano.CanCom.Output
                 {
                     // An entry is matched by ConnectorDesignator together with the pattern's
                     // DisplayName, and only the first match is removed.
-                    SelectedOutputsStack.RemoveAt(SelectedOutputsStack.IndexOf(SelectedOutputsStack.Find(
+                    SelectedOutputsStack.Remove(SelectedOutputsStack.Find(
                     outputToRemove => outputToRemove.ConnectorDesignator == output.ConnectorDesignator &&
-                                      outputToRemove.OutputPattern.DisplayName == output.OutputPattern.DisplayName)));
+                                      outputToRemove.OutputPattern.DisplayName == output.OutputPattern.DisplayName));
                 }
             }
         }
@@ -667,15 +667,15 @@ namespace Alrano.CanCom.Output
                 UserPattern.CopyPropertiesNoConstraints(pattern);
                 UpdateSelectedOutputs(UserPattern, false);
                 
-                // The most recently selected output becomes the active constrained item. With no
-                // selection there is none.
-                ActiveConstrainedItem = SelectedOutputsCount == 0 ?
+                // The most recently selected output becomes the active constrained item. With an
+                // empty stack there is none.
+                ActiveConstrainedItem = SelectedOutputsStack.Count == 0 ?
                     null : SelectedOutputsStack[SelectedOutputsStack.Count - 1].OutputPattern;
 
                 if (ActiveConstrainedItem != null)
                 {
                     ActiveConstrainedItem.ParentLabel =
-                    SelectedOutputsCount == 0 ? string.Empty : SelectedOutputsStack[SelectedOutputsStack.Count - 1].ToString();
+                    SelectedOutputsStack.Count == 0 ? string.Empty : SelectedOutputsStack[SelectedOutputsStack.Count - 1].ToString();
                 }
             }
         }
