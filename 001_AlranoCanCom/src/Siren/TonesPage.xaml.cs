@@ -252,6 +252,7 @@ namespace Alrano.CanCom.Siren
             {
                 // Get our object we are going to add
                 SirenSequence ssItem = lbAvailableTones.SelectedItem as SirenSequence;
+                SirenSequence previousTone = ActiveInput.ActiveState.SirenToneToActivate;
 
                 // If we are still selecting a different tone/clicking the add button than our already selected tone, check to see if 
                 // we need to remove our selected tone to play and its sequence if it is not being used anymore.
@@ -279,6 +280,7 @@ namespace Alrano.CanCom.Siren
                 }
                 else
                 {
+                    ActiveInput.ActiveState.SirenToneToActivate = previousTone;
                     MaxToneCount toneCountMessage = new MaxToneCount();
                     toneCountMessage.ShowDialog();
                 }
