@@ -29,14 +29,14 @@ namespace Alrano.CanCom.State
 	  public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
          string totalPresses = (string)value;
          
-         // A null value maps to 1 state, while an empty string maps to 0. Any other text is parsed
+         // A null value or an empty string maps to 1 state. Any other text is parsed
          // and one is added back, so "2" gives 3. Non-numeric text makes int.Parse throw a
          // FormatException.
          if (totalPresses == null)
             return 1;
 
          if (string.IsNullOrEmpty(totalPresses))
-            return 0;
+            return 1;
 
          int count = 0;
 
