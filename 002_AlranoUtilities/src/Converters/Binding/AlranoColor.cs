@@ -8,7 +8,7 @@ namespace Alrano.Utilities.Converters.Binding
     /// Describe the behavior of a alrano color and convert to other colors
     /// </summary>
     [Serializable]
-    public class AlranoColor : IConvertible, ICloneable
+    public class AlranoColor : IConvertible, ICloneable, INotifyPropertyChanged
     {
         public AlranoColor()
         {
