@@ -32,12 +32,16 @@ namespace Alrano.Utilities.Converters.Binding
             var w = value as AlranoColor;
             if (w != null)
             {
-                // Throws KeyNotFoundException when the colour is a combination such as RedBlue,
+                // Yields null when the colour is a combination such as RedBlue,
                 // because the map holds single colours only.
+                if (!AlranoColor.SystemDrawingColorMap.ContainsKey(w.Color))
+                    return null;
                 return new SolidColorBrush(AlranoColor.SystemDrawingColorMap[w.Color]);
             }
             else if (value is AlranoColor.Colors)
             {
+                if (!AlranoColor.SystemDrawingColorMap.ContainsKey((AlranoColor.Colors)value))
+                    return null;
                 return new SolidColorBrush(AlranoColor.SystemDrawingColorMap[(AlranoColor.Colors)value]);
             }
             // A fresh brush is created on each call, so no brush is shared between bindings.
