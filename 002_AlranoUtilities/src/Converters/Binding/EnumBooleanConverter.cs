@@ -39,6 +39,9 @@ namespace Alrano.Utilities.Converters.Binding
             if (parameterString == null)
                 return DependencyProperty.UnsetValue;
 
+            if (value is bool && (bool)value == false)
+                return global::System.Windows.Data.Binding.DoNothing;
+
             return Enum.Parse(targetType, parameterString);
         }
         #endregion
