@@ -22,7 +22,7 @@ namespace Alrano.Utilities.Converters.Binding
             }
 
             // Source Value is not an Enum
-            if (!Enum.IsDefined(value.GetType(), value))
+            if (!(value is Enum) || !Enum.IsDefined(value.GetType(), value))
             {
                 return DependencyProperty.UnsetValue;
             }
