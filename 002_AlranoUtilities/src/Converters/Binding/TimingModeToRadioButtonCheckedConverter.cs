@@ -24,6 +24,11 @@ namespace Alrano.Utilities.Converters.Binding
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            if (value is bool && !(bool)value)
+            {
+                return System.Windows.Data.Binding.DoNothing;
+            }
+
             targetValue = (int)parameter;
             // Parses the parameter's number as a member of targetType. For example, parameter 2
             // gives the member whose value is 2.
