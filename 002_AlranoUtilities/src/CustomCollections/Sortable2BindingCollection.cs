@@ -99,6 +99,10 @@ namespace Alrano.Utilities.CustomCollections
 
         public void AddAndUpdateOriginalList(T item)
         {
+            if (m_OriginalCollection.Count == 0)
+            {
+                m_OriginalCollection.AddRange(this);
+            }
             m_OriginalCollection.Add(item);
             this.Add(item);
         }
@@ -117,8 +121,8 @@ namespace Alrano.Utilities.CustomCollections
             {
                 var item = this[i];
 
-                // Throws when the property value is null, because Equals is called on that value.
-                if (prop.GetValue(item).Equals(key))			// Found it!
+                // A null property value matches only a null key.
+                if (object.Equals(prop.GetValue(item), key))			// Found it!
                     return i;
             }
 
@@ -223,9 +227,12 @@ namespace Alrano.Utilities.CustomCollections
             {
                 base.Add(temp);
             }
-            // Clearing the snapshot means the next sort or filter will capture the list as it is
-            // at that point.
-            m_OriginalCollection.Clear();
+            // While no filter is active, clearing the snapshot means the next sort or filter will
+            // capture the list as it is at that point.
+            if (m_Filtered)
+                this.UpdateFilter();
+            else
+                m_OriginalCollection.Clear();
             m_SortProperty = null;
             m_SortDescriptions = null;
             m_Sorted = false;
@@ -401,10 +408,13 @@ namespace Alrano.Utilities.CustomCollections
             m_Sorted = false;
             m_SortDescriptions = null;
             m_SortProperty = null;
-            this.Clear();
-            foreach (var temp in m_OriginalCollection)
+            if (m_OriginalCollection.Count > 0)
             {
-                base.Add(temp);
+                this.Clear();
+                foreach (var temp in m_OriginalCollection)
+                {
+                    base.Add(temp);
+                }
             }
             m_OriginalCollection.Clear();
         }
