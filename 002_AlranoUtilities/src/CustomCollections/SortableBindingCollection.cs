@@ -45,9 +45,9 @@ namespace Alrano.Utilities.CustomCollections
             //keep only viewable properties and order them.
             foreach (PropertyDescriptor pd in props)
             {
-                // Looks the property up by display name, so a DisplayName attribute that differs
-                // from the real name gives null here and throws.
-                PropertyInfo pi = typeof(T).GetProperty(pd.DisplayName);
+                // Looks the property up by its real name, so a DisplayName attribute that differs
+                // from the real name does not affect the lookup.
+                PropertyInfo pi = typeof(T).GetProperty(pd.Name);
                 object[] atts = pi.GetCustomAttributes(typeof(BindingListViewableAttribute), false);
                 if (atts.Length > 0)
                     descriptors.Add(pd);
