@@ -134,9 +134,9 @@ namespace Alrano.Utilities.Decompiler
 			string output = string.Empty;
 			foreach (byte by in byteList)
 			{
-				// The flag works the other way round from ToHexString. True keeps byte order;
-				// false prepends each byte, so {0x01, 0x02} gives "0000001000000001".
-				if (switchEndian)
+				// The flag works as in ToHexString. False keeps byte order;
+				// true prepends each byte, so {0x01, 0x02} gives "0000001000000001".
+				if (!switchEndian)
 				{
 					output += Convert.ToString(by, 2).PadLeft(8, '0');
 				}
