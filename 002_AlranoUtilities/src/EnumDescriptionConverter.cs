@@ -60,6 +60,11 @@ namespace Alrano.Utilities
                 for (int i = 0; i < values.Length; ++i)
                 {
                     FieldInfo fi = values.GetValue(i).GetType().GetField(values.GetValue(i).ToString());
+                    if (fi == null)
+                    {
+                        arStr[i] = values.GetValue(i).ToString();
+                        continue;
+                    }
                     DescriptionAttribute[] attributes = (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
 
                     arStr[i] = (attributes.Length > 0) ? attributes[0].Description : values.GetValue(i).ToString();
