@@ -125,6 +125,7 @@ namespace Alrano.Utilities.Forms.TreeView
 		protected TreeNodeBase()
 			: base()
 		{
+			this.treeNodeBaseCollection_ = new TreeNodeBaseCollection(this.TreeView as TreeView2, this);
 		}
 
 		/// <summary>
@@ -149,6 +150,7 @@ namespace Alrano.Utilities.Forms.TreeView
 		protected TreeNodeBase(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
 			: base(info, context)
 		{
+			this.treeNodeBaseCollection_ = new TreeNodeBaseCollection(this.TreeView as TreeView2, this);
 		}
 
 		/// <summary>
@@ -207,8 +209,8 @@ namespace Alrano.Utilities.Forms.TreeView
 		public void Remove()
 		{
 			// The node is first detached through the wrapper collection that owns it, then through
-			// the base TreeNode. This assumes that a node with no TreeNodeBase parent sits in a
-			// TreeView2.
+			// the base TreeNode. A node with no TreeNodeBase parent is detached from its TreeView2,
+			// if it sits in one.
 			if (this.Parent is TreeNodeBase)
 			{
 				TreeNodeBase node = (TreeNodeBase)this.Parent;
@@ -217,7 +219,8 @@ namespace Alrano.Utilities.Forms.TreeView
 			else
 			{
 				TreeView2 tv = this.TreeView as TreeView2;
-				tv.Nodes.Remove(this);
+				if (tv != null)
+					tv.Nodes.Remove(this);
 			}
 
 			base.Remove();
