@@ -205,10 +205,11 @@ namespace Alrano.Utilities.ExtensionMethods
         /// <returns><c>True</c> if the collections have equal elements, <c>False</c> if the collections have different elements</returns>
         public static bool ElementsEqual<T>(this IEnumerable<T> list1, IEnumerable<T> list2)
         {
-            // Order is ignored. {1,2} against {2,1} gives an intersect count of 2, equal to both
-            // counts, so the result is true.
+            // Order is ignored, and each element must occur equally often in both sequences.
+            // {1,2} against {2,1} gives the result true.
             var cnt1 = list1.Count();
-            return ((list1.Intersect(list2).Count() == cnt1) && (cnt1 == list2.Count()));
+            var lookup2 = list2.ToLookup(x => x);
+            return ((cnt1 == list2.Count()) && list1.GroupBy(x => x).All(g => lookup2[g.Key].Count() == g.Count()));
         }
 
         public static void Remove<T>(this IList<T> list, Predicate<T> elementComparison)
@@ -217,7 +218,7 @@ namespace Alrano.Utilities.ExtensionMethods
             // nothing happens when none is found.
             var itemToRemove = list.Find(elementComparison);
 
-            if (itemToRemove != null)
+            if (itemToRemove != null && elementComparison(itemToRemove))
             {
                 list.Remove(itemToRemove);
             }
