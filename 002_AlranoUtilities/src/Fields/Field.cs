@@ -357,6 +357,7 @@ namespace Alrano.Utilities.Fields
         PackFieldMethod(this);
       }
 
+      DeregisterSubFieldEvents(Subfields);
       RegisterSubFieldEvents(Subfields);
     }
 
