@@ -102,12 +102,28 @@ namespace Alrano.Utilities.Forms.TreeView
 
         public void Remove(TreeNodeBase value)
         {
-            // Only this list changes here. InternalNodes is left as is.
+            // The node is taken out of both this list and the owner's InternalNodes.
+            if (this.node_ != null)
+            {
+                this.node_.InternalNodes.Remove(value);
+            }
+            else
+            {
+                this.treeView_.InternalNodes.Remove(value);
+            }
             List.Remove(value);
         }
 
         public void Insert(int index, TreeNodeBase value)
         {
+            if (this.node_ != null)
+            {
+                this.node_.InternalNodes.Insert(index, value);
+            }
+            else
+            {
+                this.treeView_.InternalNodes.Insert(index, value);
+            }
             List.Insert(index, value);
         }
 
