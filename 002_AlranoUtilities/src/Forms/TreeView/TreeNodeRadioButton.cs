@@ -57,14 +57,14 @@ namespace Alrano.Utilities.Forms.TreeView
             TreeNodeRadioButtonGroup parent = this.Parent as TreeNodeRadioButtonGroup;
             // Clicking the already selected radio does nothing, so its state and image are left as
             // they are.
-            if (parent.SelectedItem == this)
+            if (parent != null && parent.SelectedItem == this)
                 return;
 
             base.UpdateCheckState();
 
             int index = -1;
-            // Assumes the node belongs to a TreeView2 inside a TreeNodeRadioButtonGroup; anywhere
-            // else both casts yield null and this throws.
+            // Assumes the node belongs to a TreeView2; anywhere else the cast yields null and
+            // this throws.
             TreeView2 treeHack = this.TreeView as TreeView2;
 
             // Checked radios use the image right after RadioIndex, following the unchecked/checked
@@ -74,7 +74,7 @@ namespace Alrano.Utilities.Forms.TreeView
             this.ImageIndex = index;
             this.SelectedImageIndex = index;
 
-            if (this.Checked)
+            if (this.Checked && parent != null)
             {
                 // Recording this as the group's selection makes the early return above apply on
                 // later clicks.
