@@ -95,7 +95,15 @@ namespace Alrano.Utilities.Forms.TreeView
         /// <param name="value">The TreeNodeRadioButton to insert into this group.</param>
         public void Insert(int index, TreeNodeRadioButton value)
         {
-            // This inserts only into this list and does not touch InternalNodes.
+            // The node is inserted into the inner node list as well as this list.
+            if (node_ == null)
+            {
+                treeView_.InternalNodes.Insert(index, value);
+            }
+            else
+            {
+                node_.InternalNodes.Insert(index, value);
+            }
             this.List.Insert(index, value);
         }
 
