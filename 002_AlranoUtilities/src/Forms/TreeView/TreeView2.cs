@@ -282,6 +282,8 @@ namespace Alrano.Utilities.Forms.TreeView
         {
             // Redraws the images on a colour scheme change; since indices are already set, the
             // existing slots are replaced, not duplicated.
+            if (this.DesignMode || this.ImageList == null)
+                return;
             this.AddImages();
         }
 
