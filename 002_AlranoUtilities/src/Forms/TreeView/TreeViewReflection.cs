@@ -74,7 +74,7 @@ namespace Alrano.Utilities.Forms.TreeView
             this.SelectedObject = selection;
             TreeNodeBase tnb = GenerateSubTree(SelectedObject);
 
-            if (SelectedObject is System.Collections.IEnumerable)
+            if (SelectedObject == null || SelectedObject is System.Collections.IEnumerable)
             {
                 UpdateTree(tnb);
                 return;
