@@ -184,14 +184,14 @@ namespace Alrano.Utilities
             // DefaultDesktopOnly is replaced, not combined, when the culture reads right to left,
             // so right-to-left boxes lose it. The same pattern repeats in every Display method
             // below.
-            MessageBoxOptions options = MessageBoxOptions.DefaultDesktopOnly;
+            MessageBoxOptions options = owner == null ? MessageBoxOptions.DefaultDesktopOnly : 0;
             if (System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft == true)
             {
                 options = MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
             }
 
             // MessageBox.Show does not accept DefaultDesktopOnly together with an owner window, so
-            // callers of these overloads should pass null as the owner.
+            // it is used only when no owner is given.
             return MessageBox.Show(owner, message, caption, MessageBoxButtons.AbortRetryIgnore, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, options);
         }
 
@@ -203,7 +203,7 @@ namespace Alrano.Utilities
         /// <param name="caption">String that is caption for message</param>
         public static void DisplayError(IWin32Window owner, string message, string caption)
         {
-            MessageBoxOptions options = MessageBoxOptions.DefaultDesktopOnly;
+            MessageBoxOptions options = owner == null ? MessageBoxOptions.DefaultDesktopOnly : 0;
             if (System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft == true)
             {
                 options = MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
@@ -220,7 +220,7 @@ namespace Alrano.Utilities
         /// <param name="caption">String that is caption for message</param>
         public static void DisplayWarning(IWin32Window owner, string message, string caption)
         {
-            MessageBoxOptions options = MessageBoxOptions.DefaultDesktopOnly;
+            MessageBoxOptions options = owner == null ? MessageBoxOptions.DefaultDesktopOnly : 0;
             if (System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft == true)
             {
                 options = MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
@@ -237,7 +237,7 @@ namespace Alrano.Utilities
         /// <returns>DialogResult to determine if user selected yes or no</returns>
         public static DialogResult DisplayInfoOkCancel(IWin32Window owner, string message, string caption)
         {
-            MessageBoxOptions options = MessageBoxOptions.DefaultDesktopOnly;
+            MessageBoxOptions options = owner == null ? MessageBoxOptions.DefaultDesktopOnly : 0;
             if (System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft == true)
             {
                 options = MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
@@ -254,7 +254,7 @@ namespace Alrano.Utilities
         /// <param name="caption">String that is caption for message</param>
         public static void DisplayInfoOk(IWin32Window owner, string message, string caption)
         {
-            MessageBoxOptions options = MessageBoxOptions.DefaultDesktopOnly;
+            MessageBoxOptions options = owner == null ? MessageBoxOptions.DefaultDesktopOnly : 0;
             if (System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft == true)
             {
                 options = MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
@@ -272,7 +272,7 @@ namespace Alrano.Utilities
         /// <returns>DialogResult to determine if user selected yes or no</returns>
         public static DialogResult DisplayErrorQuestion(IWin32Window owner, string message, string caption)
         {
-            MessageBoxOptions options = MessageBoxOptions.DefaultDesktopOnly;
+            MessageBoxOptions options = owner == null ? MessageBoxOptions.DefaultDesktopOnly : 0;
             if (System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft == true)
             {
                 options = MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
@@ -289,7 +289,7 @@ namespace Alrano.Utilities
         /// <returns>DialogResult to determine if user selected yes or no</returns>
         public static DialogResult DisplayWarningQuestion(IWin32Window owner, string message, string caption)
         {
-            MessageBoxOptions options = MessageBoxOptions.DefaultDesktopOnly;
+            MessageBoxOptions options = owner == null ? MessageBoxOptions.DefaultDesktopOnly : 0;
             if (System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft == true)
             {
                 options = MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
@@ -306,7 +306,7 @@ namespace Alrano.Utilities
         /// <returns>DialogResult to determine if user selected yes or no</returns>
         public static DialogResult DisplayInfoYesNoQuestion(IWin32Window owner, string message, string caption)
         {
-            MessageBoxOptions options = MessageBoxOptions.DefaultDesktopOnly;
+            MessageBoxOptions options = owner == null ? MessageBoxOptions.DefaultDesktopOnly : 0;
             if (System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft == true)
             {
                 options = MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
@@ -324,7 +324,7 @@ namespace Alrano.Utilities
         /// <returns>DialogResult to determine if user selected yes or no</returns>
         public static DialogResult DisplayQuestionYesNoQuestion(IWin32Window owner, string message, string caption)
         {
-            MessageBoxOptions options = MessageBoxOptions.DefaultDesktopOnly;
+            MessageBoxOptions options = owner == null ? MessageBoxOptions.DefaultDesktopOnly : 0;
             if (System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft == true)
             {
                 options = MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
@@ -342,7 +342,7 @@ namespace Alrano.Utilities
         /// <returns>DialogResult to determine if user selected yes or no</returns>
         public static DialogResult DisplayInfoQuestionWithYesNoCancel(IWin32Window owner, string message, string caption)
         {
-            MessageBoxOptions options = MessageBoxOptions.DefaultDesktopOnly;
+            MessageBoxOptions options = owner == null ? MessageBoxOptions.DefaultDesktopOnly : 0;
             if (System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft == true)
             {
                 options = MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
