@@ -91,6 +91,15 @@ namespace Alrano.Utilities
                 DependencyPropertyDescriptor dpd = DependencyPropertyDescriptor.FromProperty(p, d.GetType());
                 dpd.AddValueChanged(d, BindingTarget_TargetPropertyChanged);
 
+                // The descriptor holds the handler strongly, so it is detached while the element is
+                // out of the visual tree and attached again when it is loaded.
+                fe.Unloaded += (s, e) => dpd.RemoveValueChanged(d, BindingTarget_TargetPropertyChanged);
+                fe.Loaded += (s, e) =>
+                {
+                    dpd.RemoveValueChanged(d, BindingTarget_TargetPropertyChanged);
+                    dpd.AddValueChanged(d, BindingTarget_TargetPropertyChanged);
+                };
+
                 return d.GetValue(p);
             }
             // Without a provide-value target nothing is bound and null is returned.
