@@ -27,7 +27,7 @@ namespace Alrano.Utilities.Undo
 
         public bool AtTop
         {
-            get { return Index == _buffer.Count; }
+            get { return Index == _buffer.Count - 1; }
         }
 
         public bool IsEmpty
@@ -74,8 +74,8 @@ namespace Alrano.Utilities.Undo
             get
             {
                 string retVal = string.Empty;
-                if (_index < _buffer.Count)
-                    retVal = ((IMemento)_buffer[_index]).Action;
+                if (_index + 1 < _buffer.Count)
+                    retVal = ((IMemento)_buffer[_index + 1]).Action;
                 return retVal;
             }
         }
