@@ -21,7 +21,7 @@ namespace Alrano.Utilities.ValidationRules
 			string dateValue = value as string;
 			// Expects MM/DD/YYYY, with the allowed days depending on the month. February accepts
 			// up to 29 in every year, so leap years are not checked.
-			Regex reg = new Regex(@"^((((0[13578])|(1[02]))[/](([0-2][0-9])|(3[01])))|(((0[469])|(11))[/](([0-2][0-9])|(30)))|(02[/][0-2][0-9]))[/]\d{4}$");
+			Regex reg = new Regex(@"^((((0[13578])|(1[02]))[/]((0[1-9])|([12][0-9])|(3[01])))|(((0[469])|(11))[/]((0[1-9])|([12][0-9])|(30)))|(02[/]((0[1-9])|([12][0-9]))))[/]\d{4}$");
 			
 			// An empty string counts as valid.
 			if (0 != dateValue.Length)
