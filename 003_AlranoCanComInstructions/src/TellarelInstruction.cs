@@ -821,10 +821,10 @@ namespace Alrano.CanCom.Instructions
                 instructionClone.Fields.Add(bitmapField);
 
                 Instruction2 allInstructions = instructionClone;
-                // The fields of the base pattern-mask prototype are put in front of the fields set
-                // for this step. That puts Length, Device and Command first, the same order every
-                // prototype uses.
-                allInstructions.Fields.InsertRange(0, basePattern.Fields);
+                // The first three fields of the base pattern-mask prototype are put in front of the
+                // fields set for this step. That puts Length, Device and Command first, the same
+                // order every prototype uses.
+                allInstructions.Fields.InsertRange(0, new ObservableCollection<Field>(basePattern.Fields.Take(3)));
                 instructionGroup.Instructions.Add(allInstructions as TellarelInstruction);
             }
 
