@@ -1040,10 +1040,6 @@ namespace Alrano.CanCom.AmplifierIOModule
         /// </summary>
         public void ExtractAndCreateAsync()
         {
-            // Progress is forwarded only while this handler is attached. It is detached in the
-            // completion callback, so every run that reaches BeginInvoke subscribes once and
-            // unsubscribes once.
-            TellarelUsbCommunication.PacketEvent += ExtractAndCreate_PacketEvent;
             var worker = new ExtractAndCreateWorker(Extract);
             var completedCallback =
                 new AsyncCallback(ExtractAndCreateCompletedCallback);
@@ -1057,6 +1053,10 @@ namespace Alrano.CanCom.AmplifierIOModule
                     // instead of queuing.
                     throw new InvalidOperationException(Properties.Resources.SendARunningErrorMessage);
                 }
+                // Progress is forwarded only while this handler is attached. It is detached in the
+                // completion callback, so every run that reaches BeginInvoke subscribes once and
+                // unsubscribes once.
+                TellarelUsbCommunication.PacketEvent += ExtractAndCreate_PacketEvent;
                 // The operation captures the caller's current synchronization context, such as the
                 // WPF dispatcher. Progress and completion events are later raised on that context,
                 // not on the worker thread. No user state is attached.
@@ -1082,7 +1082,7 @@ namespace Alrano.CanCom.AmplifierIOModule
         protected void ExtractAndCreateCompletedCallback(IAsyncResult result)
         {
             
-            // Default result: no error and not cancelled. It is replaced only when a device
+            // Default result: no error and not cancelled. It is replaced only when an
             // exception is caught.
             AsyncCompletedEventArgs completedEventArgs =
                 new AsyncCompletedEventArgs(null, false, null);
@@ -1102,10 +1102,10 @@ namespace Alrano.CanCom.AmplifierIOModule
                 // raised inside Extract here on the callback thread.
                 bytes = new ReadOnlyCollection<byte>(worker.EndInvoke(result));
             }
-            catch (Utilities.USB.AlranoDeviceException ex)
+            catch (Exception ex)
             {
-                // Only device exceptions become an error result. Any other exception still runs
-                // the finally block and then leaves this callback.
+                // Any exception from Extract becomes an error result, so it does not leave
+                // this callback.
                 completedEventArgs = new AsyncCompletedEventArgs(ex, false, null);
             }
             finally
