@@ -230,9 +230,6 @@ namespace Alrano.CanCom.AmplifierIOModule
 
         public void BuildAndSendAsync()
         {
-            // Transfer progress is forwarded only while a send runs; the completion callback
-            // removes this handler again.
-            TellarelUsbCommunication.PacketEvent += Send_PacketEvent;
             var workerDelegate = new BuildAndSendWorker(BuildAndSend);
             var completedCallback = new AsyncCallback(BuildAndSendCompletedCallback);
             AsyncOperation progressAsyncOperation;
@@ -245,6 +242,9 @@ namespace Alrano.CanCom.AmplifierIOModule
                 {
                     throw new InvalidOperationException(Resources.SendARunningErrorMessage);
                 }
+                // Transfer progress is forwarded only while a send runs; the completion callback
+                // removes this handler again.
+                TellarelUsbCommunication.PacketEvent += Send_PacketEvent;
                 // The operation captures the current synchronization context, normally the UI
                 // dispatcher when called from WPF, so progress and completion handlers run on that
                 // thread rather than on the pool thread.
@@ -263,8 +263,8 @@ namespace Alrano.CanCom.AmplifierIOModule
         // This method is invoked from a thread pool thread.
         protected void BuildAndSendCompletedCallback(IAsyncResult result)
         {
-            // Defaults to success with no error and no cancellation; it is replaced only when a
-            // device exception is caught.
+            // Defaults to success with no error and no cancellation; it is replaced only when an
+            // exception is caught.
             var completedArgs = new AsyncCompletedEventArgs(null, false, null);
             var asyncOp = (AsyncOperation) result.AsyncState;
 
@@ -275,9 +275,9 @@ namespace Alrano.CanCom.AmplifierIOModule
                 // failures surface here.
                 worker.EndInvoke(result);
             }
-            catch (AlranoDeviceException e)
+            catch (Exception e)
             {
-                // Device exceptions are reported to subscribers through the Error property of the
+                // Worker exceptions are reported to subscribers through the Error property of the
                 // completion event rather than being thrown on the pool thread.
                 completedArgs = new AsyncCompletedEventArgs(e, false, null);
             }
