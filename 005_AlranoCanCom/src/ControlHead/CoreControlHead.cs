@@ -279,9 +279,9 @@ namespace Alrano.CanCom.ControlHead
 			coreInputs.Add(CreateGeneralInput5());
 			coreInputs.Add(CreateGeneralInput6());
 			coreInputs.Add(CreateGeneralInput7());
-			// Starts at 7, but CreateGeneralInput7 above already used physical ID 7, so this head
-			// holds two inputs with ID and priority 7, giving 24 entries in all.
-			for (byte i = 7; i <= 22; i++)
+			// Starts at 8, after CreateGeneralInput7 above, so physical IDs stay unique and
+			// contiguous, giving 23 entries in all.
+			for (byte i = 8; i <= 22; i++)
 			{
 				coreInputs.Add(CreateGeneralInputPad(i));
 			}
