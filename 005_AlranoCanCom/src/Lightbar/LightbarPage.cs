@@ -380,6 +380,8 @@ namespace Alrano.CanCom.Lightbar
         {
             ValueToPatternPhaseConverter converter = new ValueToPatternPhaseConverter();
 
+            UserPattern = pattern.Clone() as CoreFlashPattern;
+
             //Find the index of the pattern object matching the DisplayName of the current pattern
             this.cbFlashPatterns.SelectedIndex = FlashPatterns.IndexOf(FlashPatterns.Find(p => p.DisplayName == pattern.DisplayName));
 
@@ -620,18 +622,11 @@ namespace Alrano.CanCom.Lightbar
                 }
                 else
                 {
-                    // The existing bar is cleared only after the new file has parsed and its root
-                    // element matched, so a rejected file leaves the loaded bar in place. Clearing
-                    // raises LightbarRemovedEvent before LightbarAddedEvent is raised for the new
-                    // bar.
-                    btnRemoveLightbar_Click(null, null);
-
-                    LightbarFileName = Path.GetFileName(openFileDialog.FileName);
-                    this.lblImportedLightbarDesc.ToolTip = openFileDialog.FileName;
-
                     ObservableCollection<ImportLightbarOutput> loadlightbar = new ObservableCollection<ImportLightbarOutput>();
                     XmlAttributeCollection attributes = reader.DocumentElement.Attributes;
 
+                    try
+                    {
                     // Length and AutoHighLow are optional here; if either attribute is absent, the
                     // value from the previously loaded bar is kept.
                     foreach (XmlAttribute attr in attributes)
@@ -655,8 +650,7 @@ namespace Alrano.CanCom.Lightbar
                     foreach (XmlNode node in xmlNodeList)
                     {
                         // A missing Rectangle, Angle, Color, LampMapping or duty-cycle attribute,
-                        // or a non-numeric value, throws from here, because this loop has no
-                        // try/catch around it.
+                        // or a non-numeric value, throws from here and the file is rejected below.
                         string rectString = node.Attributes["Rectangle"].Value;
                         // Every character except digits and commas is stripped, so
                         // "{X=10,Y=20,Width=30,Height=40}" becomes "10,20,30,40". Negative signs
@@ -685,6 +679,22 @@ namespace Alrano.CanCom.Lightbar
 
                         loadlightbar.Add(importLightbarOutput);
                     }
+                    }
+                    catch (Exception)
+                    {
+                        InvalidLightbarFile invalidLightbarFile = new InvalidLightbarFile();
+                        invalidLightbarFile.ShowDialog();
+                        return;
+                    }
+
+                    // The existing bar is cleared only after the new file has parsed and its root
+                    // element matched, so a rejected file leaves the loaded bar in place. Clearing
+                    // raises LightbarRemovedEvent before LightbarAddedEvent is raised for the new
+                    // bar.
+                    btnRemoveLightbar_Click(null, null);
+
+                    LightbarFileName = Path.GetFileName(openFileDialog.FileName);
+                    this.lblImportedLightbarDesc.ToolTip = openFileDialog.FileName;
 
                     // The bar is editable only if at least one output has a color other than None;
                     // an empty Output list or an all-None bar stays non-editable and shows the
