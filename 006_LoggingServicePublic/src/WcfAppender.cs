@@ -47,8 +47,6 @@ namespace LoggingService.Public
             // Set ShutdownTimeout initially to 30s
             // Can be changed in the config file by using <ShutdownTimeout value="milliseconds"/>
             ShutdownTimeout = 30000;
-
-            _loggingThread.Start();
         }
 
         #endregion
@@ -179,6 +177,12 @@ namespace LoggingService.Public
         #endregion
 
         #region Override
+
+        public override void ActivateOptions()
+        {
+            base.ActivateOptions();
+            _loggingThread.Start();
+        }
 
         protected override void Append(LoggingEvent loggingEvent)
         {
