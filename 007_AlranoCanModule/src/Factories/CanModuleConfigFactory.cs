@@ -205,7 +205,9 @@ namespace Alrano.CanModule.Factories
                 var candidate = vehicleCanFunctions.FirstOrDefault(i => signal.FunctionName == i.Name);
                 if (candidate == null)
                 {
-                    // A name the vehicle does not define leaves the signal's FunctionOffset unset.
+                    // A name the vehicle does not define gets relative offset 0, as a new signal
+                    // has, so an offset from an earlier build is not shifted a second time.
+                    signal.FunctionOffset = new byte[2];
                     continue;
                 }
                 // The offset is relative to the start of the function table; for example, after
@@ -322,6 +324,7 @@ namespace Alrano.CanModule.Factories
                 var tripPoint = tripPointListCollection.FirstOrDefault(i => candidate.TripPointName == i.Name);
                 if (tripPoint == null)
                 {
+                    candidate.TripPointOffset = new byte[2];
                     continue;
                 }
                 // Offsets are relative to the table start; each list is its points, each the Mid
@@ -355,8 +358,8 @@ namespace Alrano.CanModule.Factories
         {
             foreach (CanSignal signal in inputs.Where(i => !String.IsNullOrWhiteSpace(i.TripPointName)))
             {
-                // Same shift as for functions. It assumes an offset was set, which fails for a
-                // trip point name the vehicle lacks.
+                // Same shift as for functions; a trip point list the vehicle lacks was given
+                // relative offset 0 above.
                 signal.TripPointOffset = BitConverter.GetBytes(
                     (ushort) (BitConverter.ToUInt16(signal.TripPointOffset, 0) + tripPointOffset));
             }
