@@ -245,9 +245,10 @@ namespace Alrano.CanTables
             header.ControlHeadStyle = this.ControlHeadStyle;
             header.Expansion = this.Expansion;
 
-            // The header size stands for the header length here, so the first section starts right
-            // after the header. It must be read before the total is written over it below.
-            header.SoftwareVersionNumberOffset = this.Header.Size;
+            // The header length is taken from the serialised header, so the first section starts
+            // right after the header whatever total size was stored before.
+            int headerLength = header.Bytes(byteOrder).Count();
+            header.SoftwareVersionNumberOffset = headerLength;
             header.InputAbbreviationsOffset = header.SoftwareVersionNumberOffset + this.SoftwareVersionNumber.Count;
             header.InputNamesOffset = header.InputAbbreviationsOffset + this.InputAbbreviations.Count;
             header.InputImageIndexesOffset = header.InputNamesOffset + this.InputNames.Count;
@@ -264,7 +265,7 @@ namespace Alrano.CanTables
             // The total is the header length plus every section, and it must equal the length of
             // the finished table. For example, a 35-byte header with 10 bytes of sections gives
             // 45.
-            header.Size = this.Header.Size +
+            header.Size = headerLength +
                           this.SoftwareVersionNumber.Count +
                           this.InputAbbreviations.Count +
                           this.InputNames.Count +
