@@ -147,7 +147,9 @@ namespace Alrano.CanTables
             header.ArmStyle = ArmStyle;
             header.ControlHeadStyle = ControlHeadStyle;
             header.Expansion = Expansion;
-            header.InputAbbreviationsOffset = Header.Size;
+            guiTable.AddRange(Header.Bytes(byteOrder));
+            header.InputAbbreviationsOffset = guiTable.Count;
+            guiTable.Clear();
             header.InputNamesOffset = header.InputAbbreviationsOffset + InputAbbreviations.Count;
             header.LightbarOffset = header.InputNamesOffset + InputNames.Count;
             header.Size = header.LightbarOffset + LightbarBytes.Count;
