@@ -201,6 +201,8 @@ namespace Alrano.CanTables
             var guiTableBytes = this.GuiTable.Bytes(byteOrder);
             var sirenTableBytes = this.SirenTable.Bytes(byteOrder);
 
+            this.Header.Size = this.Header.Bytes(byteOrder).Count();
+            this.ThirdPartyFileName.Clear();
             this.UpdateCoreHeader(configurationTableBytes.Count, sirenTableBytes.Count, guiTableBytes.Count);
             
             allBytes.AddRange(this.Header.Bytes(byteOrder));
@@ -208,6 +210,7 @@ namespace Alrano.CanTables
             allBytes.AddRange(this.PriorityTable);
             allBytes.AddRange(this.StateTable);
             allBytes.AddRange(this.OperationTable);
+            allBytes.AddRange(this.PatternTable);
             allBytes.AddRange(this.ModuleTable);
             allBytes.AddRange(sirenTableBytes);
             allBytes.AddRange(guiTableBytes);
@@ -352,7 +355,7 @@ namespace Alrano.CanTables
         private void LoadOperationsTableFromBytes()
         {
             this.OperationTable.Clear();
-            this.OperationTable.AddRange(_bytes.GetRange(Header.OperationStart, Header.ModuleListOffset - Header.OperationStart));
+            this.OperationTable.AddRange(_bytes.GetRange(Header.OperationStart, Header.PatternStart - Header.OperationStart));
         }
 
         private void LoadPatternTableFromBytes()
@@ -526,6 +529,7 @@ namespace Alrano.CanTables
                                  this.PriorityTable.Count +
                                  this.StateTable.Count +
                                  this.OperationTable.Count +
+                                 this.PatternTable.Count +
                                  this.ModuleTable.Count +
                                  sirenTableBytesCount +
                                  guiTableBytesCount +
