@@ -23,8 +23,8 @@ namespace Alrano.CanTables
 		/// </summary>
 		public SirenTonesHeader Header { get; set; }
 		/// <summary>
-		/// SirenBytes is appended to by each call to Bytes and never cleared, so a second call on
-		/// the same object builds on the bytes of the first.
+		/// SirenBytes is cleared and rebuilt by each call to Bytes, so it holds the bytes of the
+		/// latest call only.
 		/// </summary>
 		public Collection<byte> SirenBytes { get; private set; }
 		public SirenSequenceCollection SirenSequences { get; private set; }
@@ -168,6 +168,7 @@ namespace Alrano.CanTables
 			Header.SirenToneCount = (byte)(SirenSequences.Count - 1);
 			// Offsets are measured from the start of this table, so the constant tones begin right
 			// after the header, at Header.Size.
+			Header.Size = Header.Bytes(byteOrder).Count;
 			Header.ConstantTonesOffset = Header.Size;
 			// Each constant tone offset takes 2 bytes. With a 16-byte header and 3 constant tones,
 			// for example, the siren tones start at 16 + 6 = 22.
@@ -185,6 +186,7 @@ namespace Alrano.CanTables
 			Collection<byte> constantToneOffsetCollection = uniqueConstantTones.GetConstantToneOffsetCollection(byteOrder, constantTonesAbsoluteStartAddress);
 
 			// Start building the siren table result...
+			SirenBytes.Clear();
 			SirenBytes.AddRange(constantToneOffsetCollection);                                                          // First, our constant tones list...
 			SirenBytes.AddRange(uniqueSirenToneBytes);                                                                   // ...and then our siren tones.
 			Collection<byte> sirenSequenceOffsetList = SirenSequences.GetSirenSequenceOffsetList(sirenTonesAbsoluteStartAddress);
