@@ -116,7 +116,7 @@ namespace Alrano.CanCom
 				this.References[coreIndex].States[stateIndex].InputReferenceObjects.Remove(referenceObject);
 
 				// If the tree is completely empty, remove the core item at the top so the window resizes. 
-				if (this.References[coreIndex].States[stateIndex].InputReferenceObjects.Count == 0)
+				if (this.References[coreIndex].States.All(s => s.InputReferenceObjects.Count == 0))
 					this.References.RemoveAt(coreIndex);
 			}
         }
@@ -143,9 +143,9 @@ namespace Alrano.CanCom
                 FlowDocument flowDocument = new FlowDocument();
                 foreach (CoreFindReference coreFind in this.treeViewItems.Items)
                 {
-                    Paragraph paraHeader = new Paragraph();
                     foreach (Alrano.CanCom.State.CoreState stateRef in coreFind.States)
                     {
+                        Paragraph paraHeader = new Paragraph();
                         paraHeader.Inlines.Add(new Bold(new Run(coreFind.Input + Properties.Resources.colonSpace + stateRef)));
                         List list = new List();
                         foreach (object referenceObj in stateRef.InputReferenceObjects)
