@@ -439,6 +439,7 @@ namespace Alrano.CanCom
         private string _email;
         private string _key;
         private string _version;
+        private bool _updateInProgress;
         #endregion
 
         #region CanComWindowConstants
@@ -454,6 +455,7 @@ namespace Alrano.CanCom
         #region DataMember
 
         private static string _fileOpenDirectory;
+        private static bool _lastWriteSucceeded;
 
         #endregion
         #region Saving
@@ -1407,6 +1409,7 @@ namespace Alrano.CanCom
 
         private void ad_UpdateCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            _updateInProgress = false;
             if (e.Error != null)
             {
                 MessageBox.Show("ERROR: Could not retrieve new version of the application.\n" +
@@ -1469,14 +1472,17 @@ namespace Alrano.CanCom
 
         private void UpdateApplication()
         {
-            if (ApplicationDeployment.IsNetworkDeployed)
+            if (ApplicationDeployment.IsNetworkDeployed && !_updateInProgress)
             {
                 ApplicationDeployment ad = ApplicationDeployment.CurrentDeployment;
-                // The handlers are attached on each call, so repeated clicks add further
-                // subscriptions to the same deployment object.
+                // The handlers are detached before being attached, so repeated clicks do not add
+                // further subscriptions to the same deployment object.
+                ad.UpdateProgressChanged -= ad_CheckForUpdateProgressChanged;
+                ad.UpdateCompleted -= ad_UpdateCompleted;
                 ad.UpdateProgressChanged += ad_CheckForUpdateProgressChanged;
                 ad.UpdateCompleted += ad_UpdateCompleted;
                 ad.UpdateAsync();
+                _updateInProgress = true;
             }
         }
 #endregion
@@ -2475,7 +2481,7 @@ namespace Alrano.CanCom
                     else
                     {
                         Save();
-                        saved = true;
+                        saved = _lastWriteSucceeded;
                     }
 
                     // When closing, the window is closed here after a successful save, and also
@@ -2519,7 +2525,8 @@ namespace Alrano.CanCom
                 WriteDataToFile(ActiveFileNameTooltip, bytes);
                 // Recording the checksum here means the next new/open/close check sees no unsaved
                 // changes.
-                CurrentController.CurrentChecksum = CurrentController.TemporaryChecksum;
+                if (_lastWriteSucceeded)
+                    CurrentController.CurrentChecksum = CurrentController.TemporaryChecksum;
                 _storyboardSaving.Remove();
             }
             else
@@ -2546,6 +2553,8 @@ namespace Alrano.CanCom
                     var bytes = new List<byte>(CurrentController.Build(false));
                     WriteDataToFile(dlg.FileName, bytes);
                     _storyboardSaving.Remove();
+                    if (!_lastWriteSucceeded)
+                        return false;
                     ActiveFileName = Path.GetFileName(dlg.FileName);
                     ActiveFileNameTooltip = dlg.FileName;
                     // Recording the checksum marks the configuration as saved under the new name.
@@ -2560,15 +2569,18 @@ namespace Alrano.CanCom
 
         /// <summary>
         /// FileMode.Create overwrites any existing file. Errors are shown to the user and not
-        /// rethrown, so callers continue as if the write completed.
+        /// rethrown; the outcome is recorded in _lastWriteSucceeded.
         /// </summary>
         private static void WriteDataToFile(string path, List<byte> bytes)
         {
             FileStream file = null;
+            _lastWriteSucceeded = false;
             try
             {
                 file = new FileStream(path, FileMode.Create);
                 file.Write(bytes.ToArray(), 0, bytes.Count);
+                file.Flush();
+                _lastWriteSucceeded = true;
             }
             catch (ArgumentNullException ex)
             {
