@@ -46,6 +46,33 @@ namespace Alrano.Tests.Cantrol
             Assert.Equal(Save(configuration.Controller), Save(opened.Controller));
         }
 
+        [Fact]
+        public void FileWithoutTheExternalSirenOpensWithoutItAfterAFileWithIt()
+        {
+            // ShellWindow opens every file into its one configuration: first a file listing the external siren (48), then one without.
+            var template = (byte[])Resources.GetObject("LargeThreeButton_SirenTopRow_NoLightbar");
+            var configuration = Open(template);
+            configuration.Controller.HasExternalSiren = true;
+            configuration.AssembleSystem(Save(configuration.Controller));
+
+            configuration.AssembleSystem(template);
+
+            Assert.False(configuration.Controller.HasExternalSiren);
+        }
+
+        [Fact]
+        public void NewConfigurationHasNoExternalSirenAfterAFileWithIt()
+        {
+            // File > New without a siren (ShellWindow.HardwareSelectedCommandExecuted) after a file listing the external siren.
+            var configuration = Open((byte[])Resources.GetObject("LargeThreeButton_SirenTopRow_NoLightbar"));
+            configuration.Controller.HasExternalSiren = true;
+            configuration.AssembleSystem(Save(configuration.Controller));
+
+            configuration.AssembleSystem();
+
+            Assert.False(configuration.Controller.HasExternalSiren);
+        }
+
         /// <summary>
         /// ShellWindow's Open: the shell's configuration assembles the file.
         /// </summary>

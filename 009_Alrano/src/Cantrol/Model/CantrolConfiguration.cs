@@ -80,6 +80,8 @@ namespace Alrano.Cantrol.Model
 		public void AssembleSystem()
 		{
 			ControlHead = new CoreControlHead(ControlHeadIdentifier);
+			// A new system starts without the external siren of a file opened earlier.
+			ExternalSiren = 0;
 
 			var coreControllerFactory = new CantrolControllerFactory(ArmIdentifier, ControlHeadIdentifier,
 				ExpansionOutputOption, ExtraInputsIdentifier, ExternalSiren);
@@ -166,8 +168,9 @@ namespace Alrano.Cantrol.Model
 
 			#endregion
 
-			// ExternalSiren is set here only when 48 is listed, and that value is passed to the
-			// factory.
+			// ExternalSiren is 48 when 48 is listed and the default 0 otherwise, and that value is
+			// passed to the factory.
+			ExternalSiren = 0;
 			if (cantrolTable.ModuleTable.Contains(48))
 			{
 				ExternalSiren = 48;
