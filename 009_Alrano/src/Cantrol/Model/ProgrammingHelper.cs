@@ -1952,7 +1952,7 @@ namespace Alrano.Cantrol.Model
 
                 // These patterns are stored as per-output single-byte instructions, so only their
                 // duty-cycle field is rewritten, not a pattern mask.
-                if (((flashPattern != null) && (patternIds.Contains(flashPattern.Id))) || ((lh.FlashPattern != null) && (patternIds.Contains(lh.FlashPattern.Id))))
+                if (((flashPattern != null) && (patternIds.Contains(flashPattern.Id))) || ((lh.FlashPattern != null) && (patternIds.Contains(lh.FlashPattern.Id)) && ((flashPattern != null) || (changeType != PatternChangeType.Pattern))))
                 {
                     // flashPattern must not be null when changeType is Pattern or the output has
                     // no pattern.
