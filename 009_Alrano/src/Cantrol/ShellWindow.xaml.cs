@@ -1338,9 +1338,9 @@ namespace Alrano.Cantrol
             {
                 FlashHeader header = viewModel.AsynchronousCommunication.QueryPatternTableInformation();
                 // A null header makes both comparisons true, so the default table is written.
-                // Otherwise it is written only when the checksum and the size both differ from
-                // these constants. A header that matches either one is left in place.
-                if (header?.Checksum != 0x6D5B && header?.Size != 0x2ECE)
+                // Otherwise it is written when the checksum or the size differs from these
+                // constants. Only a header that matches both is left in place.
+                if (header?.Checksum != 0x6D5B || header?.Size != 0x2ECE)
                 {
                     viewModel.AsynchronousCommunication.WriteFlashPatternTable(Alrano.Cantrol.Properties.Resources.DefaultPatternTable, false, productId);
                     // Same dispatcher-pumping wait as in the upload branch. The configuration
