@@ -1615,9 +1615,9 @@ namespace Alrano.Cantrol.ViewModel
             if (!FlashPatternOverrideIsChecked.HasValue) return;
             foreach (IOutputViewModel selectedLightViewModel in SelectedIOutputs)
             {
-                // The "on" instruction is written for the lightbar's device id, not for the
-                // accessory's, and its value is the inverse of the override flag.
-                ActiveInputViewModel.ActiveStateViewModel.State.UpdateOnInstruction(((CoreController)_configuration.Controller).Lightbar.DeviceId,
+                // The "on" instruction is written for the active accessory's device id, and its
+                // value is the inverse of the override flag.
+                ActiveInputViewModel.ActiveStateViewModel.State.UpdateOnInstruction((byte)(ActiveAccessoryView == AccessoryView.One ? AccessoryOneViewModel : AccessoryTwoViewModel).DeviceId,
                                                                                     !FlashPatternOverrideIsChecked.Value,
                                                                                     new Collection<byte>
                                                                                         {
