@@ -289,18 +289,18 @@ namespace Alrano.Cantrol.ViewModel
             }
             else if (sender == null)
             {
-                // For select-all or deselect-all, the loop returns at the first unselectable or
-                // disabled item. Items after it keep their state.
+                // For select-all or deselect-all, the loop skips each unselectable or
+                // disabled item. Those items keep their state.
                 foreach (var output in IOutputViewModels)
                 {
                     if (output.BitmapIndex == 255)
                     {
-                        return;
+                        continue;
                     }
                     var lv = output as LightheadViewModel;
                     if (lv != null && !lv.IsEnabled)
                     {
-                        return;
+                        continue;
                     }
                     output.IsChecked = value;
                 }
