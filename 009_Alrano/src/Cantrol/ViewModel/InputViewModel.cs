@@ -642,9 +642,24 @@ namespace Alrano.Cantrol.ViewModel
 
         public void UpdateStateList()
         {
-            // This replaces the collection without reattaching StateViewModels_CollectionChanged,
-            // so edits to the new list are not mirrored to the model.
+            // This replaces the collection and moves StateViewModels_CollectionChanged to the new
+            // list, so edits to it are mirrored to the model.
+            var activeIndex = _stateViewModels == null ? -1 : _stateViewModels.IndexOf(_activeStateViewModel);
+
+            if (_stateViewModels != null)
+            {
+                _stateViewModels.CollectionChanged -= StateViewModels_CollectionChanged;
+            }
+
             InitializeStateViewModels();
+            _stateViewModels.CollectionChanged += StateViewModels_CollectionChanged;
+
+            if (activeIndex >= 0 && activeIndex < _stateViewModels.Count)
+            {
+                ActiveStateViewModel = _stateViewModels[activeIndex];
+            }
+
+            OnPropertyChanged("StateViewModels");
         }
 
         protected override void Dispose(bool disposing)
@@ -654,8 +669,7 @@ namespace Alrano.Cantrol.ViewModel
                 if (disposing)
                 {
                     // This must be the same collection instance the handler was attached to.
-                    // UpdateStateList replaces it, and the handler is never moved to the new
-                    // instance.
+                    // UpdateStateList replaces it and moves the handler to the new instance.
                     StateViewModels.CollectionChanged -= StateViewModels_CollectionChanged;
 
                     foreach (var tripPointObjectViewModel in TripPointObjectViewModels)
