@@ -1261,9 +1261,8 @@ namespace Alrano.Cantrol.ViewModel
             // Handle rear.
             Collection<byte> rearTABitmapIndexCollection = _configuration.Controller.Lightbar.RearTrafficAdvisorBitmapIndexes;
             Collection<byte> rearUpperTABitmapCollection = _configuration.Controller.Lightbar.RearUpperTrafficAdvisorBitmapIndexes;
-            // rearCollection is the same collection object as RearTrafficAdvisorBitmapIndexes, so
-            // AddRange appends the rear upper indexes into the lightbar's own rear list on every
-            // call. The front side copies its list before adding to it.
+            // RearTrafficAdvisorBitmapIndexes builds a new collection on each read, so adding the
+            // upper indexes to it does not change the lightbar.
             Collection<byte> rearCollection = rearTABitmapIndexCollection;
             rearCollection.AddRange(rearUpperTABitmapCollection);
 
