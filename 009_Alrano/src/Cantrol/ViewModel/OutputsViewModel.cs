@@ -1193,6 +1193,8 @@ namespace Alrano.Cantrol.ViewModel
             ProgrammingHelper.UpdateActiveOutputType(ref _activeOutputType, SelectedOutputs);
             OnPropertyChanged("ActiveOutputType");
 
+            ProgrammingHelper.UpdatePatternOverrideCheckBoxState(ActiveInputViewModel, ref _flashPatternOverrideIsChecked,
+                                                                 SelectedOutputs);
             OnPropertyChanged("FlashPatternOverrideIsChecked");
         }
 
