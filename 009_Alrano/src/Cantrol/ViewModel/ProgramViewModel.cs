@@ -1070,8 +1070,12 @@ namespace Alrano.Cantrol.ViewModel
 
         internal void UpdateViewModelCollections()
         {
-            // This appends without clearing, so callers must have reset _inputViewModels first.
-            // Handlers from earlier items are not detached here.
+            // Earlier items are detached and removed before the collection is filled again.
+            foreach (InputViewModel oldInputViewModel in _inputViewModels)
+            {
+                oldInputViewModel.PropertyChanged -= inputViewModel_PropertyChanged;
+            }
+            _inputViewModels.Clear();
             foreach (CoreInput input in Configuration.Controller.Inputs)
             {
                 var newInputViewModel = new InputViewModel(this, input);
@@ -1425,6 +1429,8 @@ namespace Alrano.Cantrol.ViewModel
         private void InitializeInputViewModels()
         {
             _inputViewModels = new ObservableCollection<InputViewModel>();
+            // The active input of an earlier system is dropped, so input 0 below is made active.
+            _activeInputViewModel = null;
 
             foreach (CoreInput input in _configuration.Controller.Inputs)
             {
@@ -1454,6 +1460,17 @@ namespace Alrano.Cantrol.ViewModel
 
         private void InitializeModelsAndViewModels()
         {
+            if (CanModuleViewModel != null)
+            {
+                CanModuleViewModel.UpdatedCanModuleConfig -= UpdatedCanModuleConfigHandler;
+            }
+            foreach (ViewModelBase subViewModel in SubViewModels)
+            {
+                subViewModel.Dispose();
+            }
+            SubViewModels.Clear();
+            _currentSubpage = null;
+
             _propertiesViewModel = new PropertiesViewModel(this);
             _buttonsViewModel = new ButtonsViewModel(this);
             _outputsViewModel = new OutputsViewModel(this);
@@ -1826,6 +1843,8 @@ namespace Alrano.Cantrol.ViewModel
             InputViewModels[sendingInput].ActiveStateViewModel = InputViewModels[sendingInput].StateViewModels[1];
             InputViewModels[sendingInput].PropertyChanged += inputViewModel_PropertyChanged;
             InputViewModelsCollectionView.Refresh();
+            ButtonsViewModel.ButtonViewModels[sendingInput].InputViewModel = InputViewModels[sendingInput];
+            ButtonsViewModel.ButtonsCollectionView.Refresh();
             ActiveInputViewModel = InputViewModels[sendingInput];
             OnPropertyChanged("ActiveInputViewModel");
             StatusBarViewModel.StatusBarText = Strings.PasteCompleted;
