@@ -1109,11 +1109,11 @@ namespace Alrano.Cantrol.ViewModel
 				direction = ActiveDirection;
 			}
 
-			if ((ActiveDirection == TADirection.Left) && inverted)
+			if ((direction == TADirection.Left) && inverted)
 			{
 				direction = TADirection.Right;
 			}
-			else if ((ActiveDirection == TADirection.Right) && inverted)
+			else if ((direction == TADirection.Right) && inverted)
 			{
 				direction = TADirection.Left;
 			}
