@@ -82,7 +82,7 @@ namespace Alrano.CenCom.Sapphire
         private static void Executed(object sender, ExecutedRoutedEventArgs args)
         {
             // Used only to root the default page; the keyword path passes the bare help file name.
-            string startupPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+            string startupPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             var dependencyObject = args.OriginalSource as DependencyObject;
             // A null or non-DependencyObject source gives an empty keyword, which selects the
             // default page.
@@ -247,7 +247,11 @@ namespace Alrano.CenCom.Sapphire
                 {
                     return helpKeyword;
                 }
-                visualObject = VisualTreeHelper.GetParent(visualObject);
+                // VisualTreeHelper.GetParent accepts only Visual or Visual3D, so a content element
+                // such as a Hyperlink is walked through its logical parent instead.
+                visualObject = (visualObject is Visual || visualObject is System.Windows.Media.Media3D.Visual3D)
+                    ? VisualTreeHelper.GetParent(visualObject)
+                    : LogicalTreeHelper.GetParent(visualObject);
             }
             return String.Empty;
         }
