@@ -26,6 +26,7 @@ namespace Alrano.CenCom.Sapphire
         #region Fields
         private bool disposed;
         private string currentThemeName = string.Empty;
+        private bool lastSaveAsSucceeded;
         private ShellWindowViewModel viewModel = new ShellWindowViewModel();
         //-----------------------------------------------------------------------------
         #endregion
@@ -236,6 +237,7 @@ namespace Alrano.CenCom.Sapphire
                 this.viewModel.Configuration.Controller.Build(Alrano.IO.Enums.ByteOrder.LittleEndian, true);
                 this.viewModel.NavigateCommand.Execute(Enums.MainNavigationPage.Program);
             }
+            Mouse.OverrideCursor = null;
             FocusManager.SetFocusedElement(this.mainWindow, this.mainWindow);
         } // HardwareSelectedCommandExecuted()
         //-----------------------------------------------------------------------------
@@ -504,8 +506,8 @@ namespace Alrano.CenCom.Sapphire
                 f.Blocks.Add(table);
                 par.Inlines.Add(f);
                 section.Blocks.Add(par);
-                document.Blocks.Add(section);
             }
+            document.Blocks.Add(section);
             return document;
         } // CreateFlowDocument(double)
         //-----------------------------------------------------------------------------
@@ -572,6 +574,7 @@ namespace Alrano.CenCom.Sapphire
         {
             // The bytes are built before the dialog opens, so they reflect the configuration as it
             // was when the command ran.
+            this.lastSaveAsSucceeded = false;
             IList<byte> bytes = this.viewModel.Configuration.Controller.Build(Alrano.IO.Enums.ByteOrder.LittleEndian, true);
             SaveFileDialog saveFileDialog1 = new SaveFileDialog()
             {
@@ -584,6 +587,7 @@ namespace Alrano.CenCom.Sapphire
                 try
                 {
                     GlobalMethods.WriteDataToFile(saveFileDialog1.FileName, new List<byte>(bytes).ToArray());
+                    this.lastSaveAsSucceeded = true;
                     // The active path and name change only after the write succeeds. A failed Save
                     // As keeps the previous target for the next Save.
                     this.viewModel.ActiveFilePath = saveFileDialog1.FileName;
@@ -793,14 +797,14 @@ namespace Alrano.CenCom.Sapphire
             vm.WindowHeader = Strings.UnsavedChanges;
             vm.WindowText = Strings.WouldYouLikeToSaveMessage;
             wnd.ShowDialog();
-            // Yes runs Save As and then lets the caller go on, No goes on without saving, and
-            // Cancel stops the caller. Any other result reaches the final return false and is
-            // treated like Cancel.
+            // Yes runs Save As and lets the caller go on only if the file was written, No goes on
+            // without saving, and Cancel stops the caller. Any other result reaches the final
+            // return false and is treated like Cancel.
             switch (vm.WindowResult)
             {
                 case AlranoDialogWindowResult.Yes:
                     this.SaveFileAsCommandExecuted(null, null);
-                    return true;
+                    return this.lastSaveAsSucceeded;
                 case AlranoDialogWindowResult.No:
                     return true;
                 case AlranoDialogWindowResult.Cancel:
