@@ -412,8 +412,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         }
 
         /// <summary>
-        /// Mirror of UpdateOffIsCheckedCommandExecuted: checking set on clears set off, and the set
-        /// on instruction is written first.
+        /// Mirror of UpdateOffIsCheckedCommandExecuted: checking set on clears set off, and as there
+        /// the set off instruction is written first.
         /// </summary>
         private void UpdateOnIsCheckedCommandExecuted(object param)
         {
@@ -430,8 +430,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 inputViewModel.IsSetOff = false;
             }
 
-            UpdateSetOnInstructions(inputViewModel.IsSetOn, inputViewModel.PhysicalId);
             UpdateSetOffInstructions(inputViewModel.IsSetOff, inputViewModel.PhysicalId);
+            UpdateSetOnInstructions(inputViewModel.IsSetOn, inputViewModel.PhysicalId);
         }
 
         /// <summary>
@@ -522,6 +522,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 // An input with conflicting set on / set off instructions makes this throw out of
                 // the owner's property change.
                 this.ParseSetInstructions();
+                this.OnPropertyChanged("SetHandsFreeActivation");
+                this.OnPropertyChanged("SetHandsFreeStandby");
             }
         }
 
