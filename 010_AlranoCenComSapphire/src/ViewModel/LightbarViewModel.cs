@@ -154,6 +154,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
                 _activeFlashPattern = value;
                 OnPropertyChanged("ActiveFlashPattern");
+                OnPropertyChanged("ActivePhase");
+                OnPropertyChanged("ActiveDelay");
             }
         }
 
@@ -681,6 +683,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
             // Instructions are cleared before the model's lightheads are dropped.
             _configuration.Controller.Lightbar.ClearLightbar();
+            SelectedLightheads.Clear();
             _lightheadViewModels.Clear();
 
             _owner.UpdatePhotocellVisibility();
