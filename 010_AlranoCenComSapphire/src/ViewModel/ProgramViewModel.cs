@@ -296,7 +296,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 			if(!(param is byte))
 				throw new ArgumentException(Strings.Parameter);
 			var physicalId = (byte) param;
-			if(ActiveInputViewModel != null && ActiveInputViewModel.PhysicalId == physicalId)
+			if(ActiveInputViewModel != null && ActiveInputViewModel == InputViewModels[physicalId])
 				return;
 			ActiveInputViewModel = InputViewModels[physicalId];
 		}
@@ -372,6 +372,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 			SubViewModels.Add(_accessoriesViewModel);
 			//setting default loaded subViewModels
 			CurrentSubpage = Subpages[0];
+			SubNavigateCommand.Execute(CurrentSubpage.Page);
 		}
 
 		private void InitializeOutputViewModels()
