@@ -290,6 +290,10 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
         private void AddFrontTAInstructions(TAFlashPattern pattern, bool invert)
         {
+            if (pattern == null)
+            {
+                return;
+            }
             // Without a front traffic advisor nothing is written, but the pattern setter still
             // stores and reports the new value.
             if (!((CoreController)_configuration.Controller).Lightbar.HasFrontTrafficAdvisor)
@@ -782,14 +786,14 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             // instructions are removed first to avoid keeping both.
             RemoveRearTAInstructions();
 
-            AddArmIntegratedTAInstructions(pattern, ActiveArmTALampCount, false);
+            AddArmIntegratedTAInstructions(pattern, ActiveArmTALampCount, ActiveArmInvert);
             AddRearTAInstructions(pattern);
         }
 
         private void UpdateActiveArmTALampCount(int lampCount)
         {
             RemoveArmIntegratedTAInstructions();
-            AddArmIntegratedTAInstructions(ActiveArmRearTAPattern, lampCount, false);
+            AddArmIntegratedTAInstructions(ActiveArmRearTAPattern, lampCount, ActiveArmInvert);
 
             var helperInstructions =
                 ActiveInputViewModel.Input.States[1].Instructions.OfType<GuiTaHelperInstruction>()
@@ -831,7 +835,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         {
             RemoveFrontTAInstructions();
 
-            AddFrontTAInstructions(pattern, false);
+            AddFrontTAInstructions(pattern, ActiveFrontInvert);
         }
 
         /// <summary>
