@@ -323,8 +323,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
             // Any state 1 lightbar pattern on a front TA index counts as the front section being
             // present.
-            if (front.Count() > 0)
-                _enableFront = true;
+            _enableFront = front.Count() > 0;
 
             // This is the GUI command that GUI uses to find the number of lamp-group it controls.
             var helperInstructions = ActiveInputViewModel.Input.States[1].Instructions.OfType<GuiTaHelperInstruction>().Select(instruction => instruction);
