@@ -525,13 +525,19 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                     if (sirenToneIndex.Equals(1))
                     {
                         ActiveInputViewModel.Input.States[1].RemoveToneInstruction(macro);
-                        ActiveInputViewModel.Input.States[1].AddIfInstruction(safeLocation, 0);
+                        if (!safeLocation.Equals(Byte.MaxValue))
+                        {
+                            ActiveInputViewModel.Input.States[1].AddIfInstruction(safeLocation, 0);
+                        }
                         ActiveInputViewModel.Input.States[1].AddOverrideToneInstruction(sirenToneIndex);
                     }
                     else
                     {
                         ActiveInputViewModel.Input.States[1].RemoveOverrideToneInstruction(ActiveInputViewModel.Input.GetMacro());
-                        ActiveInputViewModel.Input.States[1].AddIfInstruction(safeLocation, 0);
+                        if (!safeLocation.Equals(Byte.MaxValue))
+                        {
+                            ActiveInputViewModel.Input.States[1].AddIfInstruction(safeLocation, 0);
+                        }
                         ActiveInputViewModel.Input.States[1].AddToneInstruction(sirenToneIndex);
                     }
                     break;
@@ -576,13 +582,19 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                     // either form.
                     if (toneIndex.Equals(1))
                     {
-                        _configuration.Controller.Inputs[sirenInactiveLocation].States[0].AddSetInstruction(27, 0);
+                        if (!sirenInactiveLocation.Equals(Byte.MaxValue))
+                        {
+                            _configuration.Controller.Inputs[sirenInactiveLocation].States[0].AddSetInstruction(27, 0);
+                        }
                         _configuration.Controller.Inputs[27].States[1].RemoveToneInstruction(_configuration.Controller.Inputs[27].GetMacro());
                         _configuration.Controller.Inputs[27].States[1].UpdateOverrideToneInstruction(toneIndex);
                     }
                     else
                     {
-                        _configuration.Controller.Inputs[sirenInactiveLocation].States[0].RemoveSetInstruction(27, 0);
+                        if (!sirenInactiveLocation.Equals(Byte.MaxValue))
+                        {
+                            _configuration.Controller.Inputs[sirenInactiveLocation].States[0].RemoveSetInstruction(27, 0);
+                        }
                         _configuration.Controller.Inputs[27].States[1].RemoveOverrideToneInstruction(_configuration.Controller.Inputs[27].GetMacro());
                         _configuration.Controller.Inputs[27].States[1].UpdateToneInstruction(toneIndex);
 
