@@ -95,9 +95,9 @@ namespace Alrano.CenCom.Sapphire
 
         private static void Executed(object sender, ExecutedRoutedEventArgs args)
         {
-            // CodeBase is a URI-form path, so the directory derived from it is used only on the
-            // getting-started branch; the keyword branch passes the bare help file name.
-            string currentDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+            // The directory of the assembly file is used only on the getting-started branch; the
+            // keyword branch passes the bare help file name.
+            string currentDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             //check for the properties of the originating object
             DependencyObject visualObject = args.OriginalSource as DependencyObject;
@@ -338,8 +338,10 @@ namespace Alrano.CenCom.Sapphire
                     break;
 
                 // VisualTreeHelper.GetParent accepts only Visual or Visual3D, so a content element
-                // such as a Run can throw here.
-                visualObject = VisualTreeHelper.GetParent(visualObject);
+                // such as a Run is walked through its logical parent instead.
+                visualObject = (visualObject is Visual || visualObject is System.Windows.Media.Media3D.Visual3D)
+                    ? VisualTreeHelper.GetParent(visualObject)
+                    : LogicalTreeHelper.GetParent(visualObject);
             }
 
             // The loop can exit with null from GetKeyword, so this turns null into an empty
