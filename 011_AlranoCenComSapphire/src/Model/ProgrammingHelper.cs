@@ -463,10 +463,10 @@ namespace Alrano.CenCom.Sapphire.Model
 
             foreach (var state in states)
             {
-                var patternMasks = from instruction in state.Instructions.OfType<PatternMaskInstruction>()
-                                   where instruction.DeviceId == iOutputViewModel.DeviceId
-                                   where instruction.IsBitHigh(iOutputViewModel.BitmapIndex)
-                                   select instruction;
+                var patternMasks = (from instruction in state.Instructions.OfType<PatternMaskInstruction>()
+                                    where instruction.DeviceId == iOutputViewModel.DeviceId
+                                    where instruction.IsBitHigh(iOutputViewModel.BitmapIndex)
+                                    select instruction).ToList();
                 // An output may appear in only one pattern mask per state; zero or several means
                 // the configuration is inconsistent.
                 if (patternMasks.Count() != 1)
@@ -474,9 +474,8 @@ namespace Alrano.CenCom.Sapphire.Model
                     throw new ArgumentException(Strings.OutputParameter);
                 }
 
-                // patternMasks is lazy and is re-read after the Remove below. That is safe only
-                // because the return follows the first match; the mask matched again afterwards is
-                // the one this loop re-adds the bit to.
+                // patternMasks is materialised with ToList, so the Remove and Add below do not
+                // change the collection this loop enumerates.
                 foreach (var patternMask in patternMasks)
                 {
                     patternMask.UpdateBitmap(iOutputViewModel.BitmapIndex, false);
@@ -923,8 +922,8 @@ namespace Alrano.CenCom.Sapphire.Model
         }
 
         /// <summary>
-        /// The cast result is used without a null check, so this throws NullReferenceException for
-        /// any output that is not a LightheadViewModel.
+        /// The dual port is added only for a LightheadViewModel; the power mode is set on every
+        /// selected output.
         /// </summary>
         public static void UpdatePowerInstructions(
             InputViewModel activeInputViewModel,
@@ -950,8 +949,8 @@ namespace Alrano.CenCom.Sapphire.Model
                                                               hasLowPowerInstruction,
                                                               selectedIndices);
 
-                lightheadViewModel.PowerMode = powerMode;
-                lightheadViewModel.ThrowAllOnPropertyChanged();
+                outputViewModel.PowerMode = powerMode;
+                outputViewModel.ThrowAllOnPropertyChanged();
             }
         }
 
