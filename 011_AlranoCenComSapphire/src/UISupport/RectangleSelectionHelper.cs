@@ -371,10 +371,10 @@ namespace Alrano.CenCom.Sapphire.UISupport
 				return;
 			}
 
-			// Starts from the current origin, and only an axis being dragged backwards moves it.
+			// Starts from the press point, and only an axis being dragged backwards moves it.
 			// For example, with a press at X=100 and the mouse at X=60, the width is 40 and the
 			// left edge is 60.
-			Point newPoint = adornerRectangle.Location;
+			Point newPoint = mouseDownPosition;
 
 			// check if we are out of bounds and invalidate it
 			if (mousePos.X < 0)
