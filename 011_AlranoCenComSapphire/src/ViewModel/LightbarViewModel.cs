@@ -235,7 +235,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
             // This setter has no equality guard, so assigning the same pattern again still
             // rewrites the instructions. The helper may change _activeDelay and _activePhase
-            // through ref without raising PropertyChanged for them.
+            // through ref, so both are raised below.
             set
             {
                 if (ParkKillActive)
@@ -252,6 +252,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 }
                 _activeFlashPattern = value;
                 OnPropertyChanged("ActiveFlashPattern");
+                OnPropertyChanged("ActivePhase");
+                OnPropertyChanged("ActiveDelay");
                 OnPropertyChanged("EnablePhaseDelayControls");
             }
         }
@@ -532,10 +534,10 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         private bool _hasCustomCruiseIntensity;
         public bool HasCustomCruiseIntensity 
         {
-            // Reading this property also reloads _activeCruiseIntensity from the state and raises
-            // ActiveCruiseIntensity. The backing field is used only by the setter's equality
-            // check.
-            get { return GetCruiseIntensityStatus(); }
+            // Reading this property also reloads _activeCruiseIntensity and the backing field from
+            // the state and raises ActiveCruiseIntensity. The backing field is used only by the
+            // setter's equality check.
+            get { return _hasCustomCruiseIntensity = GetCruiseIntensityStatus(); }
 
             set
             {
@@ -1686,6 +1688,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             }
 
             _configuration.Controller.Lightbar.ClearLightbar();
+            SelectedLightheads.Clear();
             _lightheadViewModels.Clear();
             _owner.UpdatePhotocellVisibility();
 
