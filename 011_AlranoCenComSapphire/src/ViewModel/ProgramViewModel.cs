@@ -838,6 +838,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             SubViewModels.Add(_accessoriesViewModel);
 
             CurrentSubpage = Subpages[0];
+            SubNavigateCommand.Execute(CurrentSubpage.Page);
         }
         private void InitializeOutputViewModels()
         {
@@ -1754,6 +1755,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         {
             _owner.AsynchronousCommunication.ProductId = Configuration.Controller.ProductId;
 
+            _activeInputViewModel = null;
             InitializeInputViewModels();
             InitializeOutputViewModels();
             LightbarViewModel.InitializeLightheadViewModels();
