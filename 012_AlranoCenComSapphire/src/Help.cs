@@ -60,9 +60,9 @@ namespace Alrano.CenCom.Sapphire
 
         private static void Executed(object sender, ExecutedRoutedEventArgs args)
         {
-            // CodeBase is a URI string, so the directory derived from it is only used for the
-            // fallback path.
-            string launchDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+            // CodeBase is a URI string, so it is converted to a local path first; the directory
+            // derived from it is only used for the fallback path.
+            string launchDirectory = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
 
             var source = args.OriginalSource as DependencyObject;
             var keyword = SearchVisualTree(source);
