@@ -143,6 +143,7 @@ namespace Alrano.CenCom.Sapphire
         private EulaWindow _eulaWindow;
         private ICommand _eulaChoiceCommand;
         private ICommand _hardwareSelectedCommand;
+        private bool _saveSucceeded;
         private static Action EmptyDelegate = delegate { };
 
         #endregion Member Variables
@@ -898,6 +899,7 @@ namespace Alrano.CenCom.Sapphire
 
         public void SaveFileAsCommandExecuted(object sender, ExecutedRoutedEventArgs e)
         {
+            _saveSucceeded = false;
             // Get the bytes
             if (Alrano.IO.Output.Lightbar.PatternUploadableBars.Contains(_viewModel.Configuration.Controller.Lightbar.DeviceId) ||
                     _viewModel.Configuration.Controller.Lightbar.DeviceId == 0 && _viewModel.Configuration.Controller.Accessories.Count != 0)
@@ -925,6 +927,7 @@ namespace Alrano.CenCom.Sapphire
                 try
                 {
                     GlobalMethods.WriteDataToFile(dialog.FileName, new List<byte>(bytes).ToArray());
+                    _saveSucceeded = true;
 
                     // The path and name are recorded only after a successful write, so later
                     // Ctrl+S saves go to this file.
@@ -1001,9 +1004,8 @@ namespace Alrano.CenCom.Sapphire
             {
                 var pti = _viewModel.AsynchronousCommunication.QueryPatternTableInformation();
                 // The default table is rewritten unless both its checksum is 27995 and its size is
-                // 11982; a match on either value alone still skips the write, so a table with the
-                // default size but a different checksum is left on the device.
-                if (pti.Checksum != 27995 && pti.Size != 11982)
+                // 11982.
+                if (pti.Checksum != 27995 || pti.Size != 11982)
                 {
                     _viewModel.AsynchronousCommunication.WriteFlashPatternTable(Properties.Resources.DefaultPatternTable, false);
 
@@ -1460,14 +1462,13 @@ namespace Alrano.CenCom.Sapphire
             warningViewModel.WindowText = Strings.WouldYouLikeToSaveMessage;
             
             unsavedDialog.ShowDialog();
-            // Choosing Yes runs Save As, and this still returns true even if that dialog is
-            // cancelled or the write fails, so the caller goes on and the changes can be lost.
+            // Choosing Yes runs Save As and returns true only if the file was written.
             // Closing the dialog any other way counts as Cancel.
             switch(warningViewModel.WindowResult)
             {
                 case AlranoDialogWindowResult.Yes:
                     SaveFileAsCommandExecuted(null, null);
-                    return true;
+                    return _saveSucceeded;
                 case AlranoDialogWindowResult.No:
                     return true;
                 case AlranoDialogWindowResult.Cancel:
