@@ -1203,6 +1203,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// <param name="value"></param>
         private void UpdateSelectedAccessory(AccessoryItemHelper value)
         {
+            ClearAccessorySelectedIOutputs();
             ChangeAccessory(value);
             UpdateAccessoryViewModels();
             ParseInstructions();
