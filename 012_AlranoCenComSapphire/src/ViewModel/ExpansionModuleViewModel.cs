@@ -162,8 +162,12 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
         private void UpdateOnOffProperties(BitArray onMask, BitArray offMask)
         {
-            // OutputsCollectionView is null when there are no accessories, in which case this loop
-            // throws.
+            // OutputsCollectionView is null when there are no accessories, in which case there is
+            // nothing to update.
+            if (OutputsCollectionView == null)
+            {
+                return;
+            }
             foreach (OutputViewModel o in OutputsCollectionView)
             {
                 o.OnIsChecked = onMask[o.BitmapIndex];
