@@ -277,19 +277,19 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             }
             else if (sender == null)
             {
-                // For a null sender the first index-255 or disabled item ends the whole loop, so
-                // items after it keep their previous state.
+                // For a null sender index-255 and disabled items are skipped, so they keep their
+                // previous state.
                 foreach (IOutputViewModel item in IOutputViewModels)
                 {
                     if (item.BitmapIndex == 255)
                     {
-                        return;
+                        continue;
                     }
                     else if (item is LightheadViewModel)
                     {
                         if (!(item as LightheadViewModel).IsEnabled)
                         {
-                            return;
+                            continue;
                         }
                     }
                     item.IsChecked = value;
