@@ -65,6 +65,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         private TaDirectionViewModel _taDirectionViewModel;
         private TaFlashViewModel _taFlashViewModel;
         private ICommand _updateActiveInputCommand;
+        private Macro _macroBeingApplied;
 
         private List<byte> knobSlideSwitchExpansionInputsToInclude = new List<byte>  {
             0x00,
@@ -886,6 +887,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
             // This runs before any new macro is loaded, so a conflicting gunlock macro elsewhere
             // is already back to default when references are recalculated.
+            _macroBeingApplied = activeMacro;
             this.HandleGunlockReplacement();
 
             // No other input holds this macro yet, so this input's referenced instructions are
@@ -1126,7 +1128,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// </summary>
         private void HandleGunlockReplacement()
         {
-            Macro macro = ActiveInputViewModel.Input.GetMacro();
+            Macro macro = _macroBeingApplied;
             if (macro == Macro.GunlockArm || macro == Macro.GunlockHold)
             {
                 byte location = _configuration.Controller.GetMacroLocation(Macro.GunlockColt);
@@ -1175,7 +1177,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
             InitializeModelsAndViewModels();
             // Input 0 is made active, which requires the controller to have at least one input.
-            ActiveInputChanged((byte)0);
+            ActiveInputViewModel = _inputViewModels[0];
         }
 
         /// <summary>
@@ -1183,6 +1185,15 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// </summary>
         private void InitializeModelsAndViewModels()
         {
+            // The sub view models of an earlier system are disposed and removed, and the first
+            // subpage below is shown again.
+            foreach (ViewModelBase subViewModel in SubViewModels)
+            {
+                subViewModel.Dispose();
+            }
+            SubViewModels.Clear();
+            _currentSubpage = null;
+
             _propertiesColumnViewModel = new PropertiesColumnViewModel(this);
 
             _buttonsColumnViewModel = new ButtonsColumnViewModel(this);
