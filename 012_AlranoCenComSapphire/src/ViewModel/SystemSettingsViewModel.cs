@@ -31,9 +31,11 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         private ProgramViewModel _owner;
         private bool _hasSystemBacklightIntensity;
         /// <summary>
-        /// A value of 100 stands for "not set"; on an Edge head the getter turns it into 20.
+        /// Until a value is set or read from input 52, 100 stands for "not set"; on an Edge head
+        /// the getter turns it into 20.
         /// </summary>
         private int _activeSystemBacklightIntensity = 100;
+        private bool _isSystemBacklightIntensityKnown;
         private string _selectedShutdownTime;
 
         /// <summary>
@@ -71,8 +73,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 if (_configuration.Controller.ControlHeadIdentifier == ControlHeadIdentifier.Edge)
                 {
                     // This getter changes the field, so the first read on an Edge head replaces
-                    // 100 with 20.
-                    if (_activeSystemBacklightIntensity == 100)
+                    // an unset 100 with 20.
+                    if (!_isSystemBacklightIntensityKnown && _activeSystemBacklightIntensity == 100)
                     {
                         _activeSystemBacklightIntensity = 20;
                     }
@@ -87,6 +89,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 // state is changed.
                 AddSystemBacklightIntensity(System.Convert.ToByte(value));
                 _activeSystemBacklightIntensity = value;
+                _isSystemBacklightIntensityKnown = true;
                 OnPropertyChanged("ActiveSystemBacklightIntensity");
                 OnPropertyChanged("BacklightOrbOpacity");
             }
@@ -222,6 +225,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 intensity = _configuration.Controller.Inputs[52].States[1].GetBacklightIntensity((byte)_configuration.Controller.ControlHeadDeviceIdentifier);
                 status = true;
                 _activeSystemBacklightIntensity = intensity;
+                _isSystemBacklightIntensityKnown = true;
                 _hasSystemBacklightIntensity = status;
             }
 
