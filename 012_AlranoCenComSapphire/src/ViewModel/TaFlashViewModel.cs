@@ -409,13 +409,9 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 frontTaOutputCollection.AddRange(trafficAdvisor.BitmapCollection);
             }
             // Front is treated as enabled when state one has any lightbar pattern instruction on
-            // an output that a front traffic advisor uses. The field is only ever set to true
-            // here, so a value left over from an earlier input is never cleared.
+            // an output that a front traffic advisor uses, and disabled otherwise.
             IEnumerable<SingleBytePatternInstruction> enableFrontInstruction = ActiveInputViewModel.Input.States[1].Instructions.OfType<SingleBytePatternInstruction>().Where(instruction => instruction.DeviceId == ((CoreController)_configuration.Controller).Lightbar.DeviceId && frontTaOutputCollection.Contains(instruction.OutputNumber));
-            if (enableFrontInstruction.Count() > 0)
-            {
-                _enableFront = true;
-            }
+            _enableFront = enableFrontInstruction.Count() > 0;
 
             IEnumerable<GuiTaHelperInstruction> guiTaHelperInstructionCollection = ActiveInputViewModel.Input.States[1].Instructions.OfType<GuiTaHelperInstruction>().Select(instruction => instruction);
             if (guiTaHelperInstructionCollection.Count() > 0)
