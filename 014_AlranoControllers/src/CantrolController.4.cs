@@ -444,25 +444,29 @@ namespace Alrano.Controllers
             if (!inputsToExclude.Contains(Macro.Handsfree) && !handsfreeMacroId.Equals(byte.MaxValue))
             {
                 Inputs[physicalId].States[state].Instructions.Add(new SetInstruction(14, handsfreeMacroId, 0));
-                Inputs[physicalId].States[state].Instructions.Add(new SetInstruction(14, handsfreeBufferMacroIdByDesc, 0));
+                if (!handsfreeBufferMacroIdByDesc.Equals(byte.MaxValue))
+                    Inputs[physicalId].States[state].Instructions.Add(new SetInstruction(14, handsfreeBufferMacroIdByDesc, 0));
             }
 
             if (!inputsToExclude.Contains(Macro.LyricString) && !lyricMacroId.Equals(byte.MaxValue))
             {
                 Inputs[physicalId].States[state].Instructions.Add(new SetInstruction(14, lyricMacroId, 0));
-                Inputs[physicalId].States[state].Instructions.Add(new SetInstruction(14, lyricMacroIdByDesc, 0));
+                if (!lyricMacroIdByDesc.Equals(byte.MaxValue))
+                    Inputs[physicalId].States[state].Instructions.Add(new SetInstruction(14, lyricMacroIdByDesc, 0));
             }
 
             if (!inputsToExclude.Contains(Macro.Manual) && !manualMacroId.Equals(byte.MaxValue))
             {
-                Inputs[physicalId].States[state].Instructions.Add(new SetInstruction(14, lyricOverrideMacroIdByDesc, 0));
+                if (!lyricOverrideMacroIdByDesc.Equals(byte.MaxValue))
+                    Inputs[physicalId].States[state].Instructions.Add(new SetInstruction(14, lyricOverrideMacroIdByDesc, 0));
                 Inputs[physicalId].States[state].Instructions.Add(new SetInstruction(14, manualMacroId, 0));
             }
 
             if (!inputsToExclude.Contains(Macro.Airhorn) && !airhornMacroId.Equals(byte.MaxValue))
             {
                 Inputs[physicalId].States[state].Instructions.Add(new SetInstruction(14, airhornMacroId, 0));
-                Inputs[physicalId].States[state].Instructions.Add(new SetInstruction(14, airHornOverrideMacroIdByDesc, 0));
+                if (!airHornOverrideMacroIdByDesc.Equals(byte.MaxValue))
+                    Inputs[physicalId].States[state].Instructions.Add(new SetInstruction(14, airHornOverrideMacroIdByDesc, 0));
             }
 
             if (!inputsToExclude.Contains(Macro.SloBuffer) && !sloBufferMacroId.Equals(byte.MaxValue))
@@ -602,13 +606,18 @@ namespace Alrano.Controllers
             Inputs[physicalId].Name = Macro.T1.ToString();
             Inputs[physicalId].Abbreviation = Macro.T1.GetDescription();
             
-            GetMacroLocationByName(Abbreviation.LyricString.GetDescription());
+            var lyricMacroId = GetMacroLocationByName(Abbreviation.LyricString.GetDescription());
             var lyricOverrideMacroId = GetMacroLocationByName(Abbreviation.LyricOverride.GetDescription());
             var airHornOverrideMacroId = GetMacroLocationByName(Abbreviation.AirHornOverride.GetDescription());
             var airhornMacroId = GetMacroLocationByName("Airhorn Tone");
             var manPAId = GetMacroLocationByName("Manual Tone");
 
             Inputs[physicalId].States[1].Instructions.Add(new ToneInstruction(14, 2));
+
+            if (!lyricMacroId.Equals(byte.MaxValue))
+            {
+                Inputs[physicalId].States[1].Instructions.Add(new SetInstruction(14, lyricMacroId, 0));
+            }
 
             if (!lyricOverrideMacroId.Equals(byte.MaxValue))
             {
