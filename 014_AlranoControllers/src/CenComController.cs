@@ -1303,11 +1303,13 @@ namespace Alrano.Controllers {
                         Inputs[radioLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
                     // The siren interrupt, slide switch off and slide switch three locations are
-                    // indexed without a Byte.MaxValue check. If any of these macros is absent, the
-                    // lookup returns 255 and the indexer is used with that value.
-                    Inputs[sirenInterruptLocation].States[1].AddSetInstruction(location, 0, 11);
-                    Inputs[slideSwitchOffLocation].States[1].AddSetInstruction(location, 0, 11);
-                    Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 0, 11);
+                    // skipped when any of these macros is absent and the lookup returns 255.
+                    if (!sirenInterruptLocation.Equals(Byte.MaxValue))
+                        Inputs[sirenInterruptLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!slideSwitchOffLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchOffLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!slideSwitchThreeLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 0, 11);
                     if (!standbyLocation.Equals(Byte.MaxValue)) {
                         Inputs[standbyLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
@@ -1329,11 +1331,14 @@ namespace Alrano.Controllers {
                         Inputs[lightningSensorLocation].States[0].AddSetInstruction(location, 1, 11);
                         Inputs[lightningSensorLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
-                    Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!slideSwitchThreeLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 0, 11);
                     break;
                 case Macro.Manual:
-                    Inputs[sirenInterruptLocation].States[1].AddSetInstruction(location, 0, 11);
-                    Inputs[slideSwitchOffLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!sirenInterruptLocation.Equals(Byte.MaxValue))
+                        Inputs[sirenInterruptLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!slideSwitchOffLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchOffLocation].States[1].AddSetInstruction(location, 0, 11);
                     if (!standbyLocation.Equals(Byte.MaxValue)) {
                         Inputs[standbyLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
@@ -1342,9 +1347,12 @@ namespace Alrano.Controllers {
                     if (!handsFreeLocation.Equals(Byte.MaxValue)) {
                         Inputs[handsFreeLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
-                    Inputs[sirenInterruptLocation].States[1].AddSetInstruction(location, 0, 11);
-                    Inputs[slideSwitchOffLocation].States[1].AddSetInstruction(location, 0, 11);
-                    Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!sirenInterruptLocation.Equals(Byte.MaxValue))
+                        Inputs[sirenInterruptLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!slideSwitchOffLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchOffLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!slideSwitchThreeLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 0, 11);
                     if (!standbyLocation.Equals(Byte.MaxValue)) {
                         Inputs[standbyLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
@@ -1371,7 +1379,8 @@ namespace Alrano.Controllers {
                     if (!radioLocation.Equals(Byte.MaxValue)) {
                         Inputs[radioLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
-                    Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!slideSwitchThreeLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 0, 11);
                     if (!t3Location.Equals(Byte.MaxValue)) {
                         Inputs[t3Location].States[1].AddSetInstruction(location, 0, 11);
                     }
@@ -1397,14 +1406,17 @@ namespace Alrano.Controllers {
                     if (!manualLocation.Equals(Byte.MaxValue)) {
                         Inputs[manualLocation].States[0].AddSetInstruction(27, 0, 11);
                         Inputs[manualLocation].States[1].AddSetInstruction(location, 1, 11);
-                        Inputs[manualLocation].States[1].AddActivateInstruction(23, 11);
+                        Inputs[manualLocation].States[1].AddActivateInstruction(27, 11);
                     }
                     if (!radioLocation.Equals(Byte.MaxValue)) {
                         Inputs[radioLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
-                    Inputs[sirenInterruptLocation].States[1].AddSetInstruction(location, 0, 11);
-                    Inputs[slideSwitchOffLocation].States[1].AddSetInstruction(location, 0, 11);
-                    Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!sirenInterruptLocation.Equals(Byte.MaxValue))
+                        Inputs[sirenInterruptLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!slideSwitchOffLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchOffLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!slideSwitchThreeLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 0, 11);
                     if (!standbyLocation.Equals(Byte.MaxValue)) {
                         Inputs[standbyLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
@@ -1430,11 +1442,14 @@ namespace Alrano.Controllers {
                     if (!radioLocation.Equals(Byte.MaxValue)) {
                         Inputs[radioLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
-                    Inputs[sirenInterruptLocation].States[1].AddSetInstruction(location, 0, 11);
-                    Inputs[slideSwitchOffLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!sirenInterruptLocation.Equals(Byte.MaxValue))
+                        Inputs[sirenInterruptLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!slideSwitchOffLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchOffLocation].States[1].AddSetInstruction(location, 0, 11);
                     // Unlike the other tones, wail is turned on (state 1) by slide switch three
                     // rather than off, matching LoadSlideSwitchThree's Set of input 3 to state 1.
-                    Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 1, 11);
+                    if (!slideSwitchThreeLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 1, 11);
                     if (!standbyLocation.Equals(Byte.MaxValue)) {
                         Inputs[standbyLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
@@ -1460,9 +1475,12 @@ namespace Alrano.Controllers {
                     if (!radioLocation.Equals(Byte.MaxValue)) {
                         Inputs[radioLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
-                    Inputs[sirenInterruptLocation].States[1].AddSetInstruction(location, 0, 11);
-                    Inputs[slideSwitchOffLocation].States[1].AddSetInstruction(location, 0, 11);
-                    Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!sirenInterruptLocation.Equals(Byte.MaxValue))
+                        Inputs[sirenInterruptLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!slideSwitchOffLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchOffLocation].States[1].AddSetInstruction(location, 0, 11);
+                    if (!slideSwitchThreeLocation.Equals(Byte.MaxValue))
+                        Inputs[slideSwitchThreeLocation].States[1].AddSetInstruction(location, 0, 11);
                     if (!standbyLocation.Equals(Byte.MaxValue)) {
                         Inputs[standbyLocation].States[1].AddSetInstruction(location, 0, 11);
                     }
