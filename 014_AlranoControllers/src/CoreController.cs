@@ -216,7 +216,7 @@ namespace Alrano.Controllers
                         {
                             flashPatternCollection.Insert(0, pattern);
                         }
-                        else
+                        else if (pattern != null)
                         {
                             flashPatternCollection.Add(pattern);
                         }
@@ -234,7 +234,7 @@ namespace Alrano.Controllers
                         {
                             flashPatternCollection.Insert(0, pattern);
                         }
-                        else
+                        else if (pattern != null)
                         {
                             flashPatternCollection.Add(pattern);
                         }
