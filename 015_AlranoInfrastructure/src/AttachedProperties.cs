@@ -269,7 +269,7 @@ namespace Alrano.Infrastructure {
             return (string)obj.GetValue(ActiveFileNameProperty);
         }
 
-        public static void SetActiveFileName(DependencyObject obj, bool value) {
+        public static void SetActiveFileName(DependencyObject obj, string value) {
             if (obj == null) {
                 throw new ArgumentNullException(Resources.obj, Resources.nullParameter);
             }
@@ -285,7 +285,7 @@ namespace Alrano.Infrastructure {
             return (string)obj.GetValue(ActiveFilePathProperty);
         }
 
-        public static void SetActiveFilePath(DependencyObject obj, bool value) {
+        public static void SetActiveFilePath(DependencyObject obj, string value) {
             if (obj == null) {
                 throw new ArgumentNullException(Resources.obj, Resources.nullParameter);
             }
