@@ -78,9 +78,9 @@ namespace Alrano.Infrastructure
 		{
 			// The base call runs first, so the item is selected before the command executes.
 			base.OnMouseLeftButtonDown( e );
-			// Only the left button triggers the command. Every press runs it, including a press on
-			// an item already selected.
-			if ( Command != null )
+			// Only the left button triggers the command. Every press runs it while it can execute,
+			// including a press on an item already selected.
+			if ( Command != null && Command.CanExecute( CommandParameter ) )
 			{
 				// The command receives CommandParameter as it is, including null.
 				Command.Execute( CommandParameter );
