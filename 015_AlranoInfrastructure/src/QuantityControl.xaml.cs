@@ -191,6 +191,7 @@ namespace Alrano.Infrastructure
 		///</summary>	
         public QuantityControl()
         {
+            Increment = 0.1;
             InitializeComponent();
         }
 
@@ -314,13 +315,13 @@ namespace Alrano.Infrastructure
 		{
             // Subtracts Increment only while above Minimum. The "0.#" format rounds to one decimal
             // and removes floating-point drift, so 0.3 - 0.1 gives 0.2 rather than
-            // 0.19999999999999998. Increment stays 0 unless set, because the DefaultValue
-            // attribute does not assign it.
+            // 0.19999999999999998. Increment starts at 0.1, set in the constructor, because the
+            // DefaultValue attribute does not assign it.
             string tempValue = string.Format(CultureInfo.CurrentCulture, "{0:0.#}", Quantity > Minimum ? Quantity - Increment : Quantity);
 
             // Formatting and parsing both use the current culture, so comma-decimal cultures
             // round-trip. If the value does not change, no Increased or Decreased event is raised.
-            Quantity = System.Convert.ToDouble(tempValue, CultureInfo.CurrentCulture);
+            Quantity = System.Math.Max(System.Math.Min(Quantity, Minimum), System.Convert.ToDouble(tempValue, CultureInfo.CurrentCulture));
 		}
 
 		///<summary>
@@ -332,7 +333,7 @@ namespace Alrano.Infrastructure
             // down button.
             string tempValue = string.Format(CultureInfo.CurrentCulture, "{0:0.#}", Quantity < Maximum ? Quantity + Increment : Quantity);
 
-            Quantity = System.Convert.ToDouble(tempValue, CultureInfo.CurrentCulture);
+            Quantity = System.Math.Min(System.Math.Max(Quantity, Maximum), System.Convert.ToDouble(tempValue, CultureInfo.CurrentCulture));
 		}
 
 		#endregion //Events
