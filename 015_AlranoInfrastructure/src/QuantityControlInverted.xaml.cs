@@ -89,6 +89,7 @@ namespace Alrano.Infrastructure
 
         public QuantityControlInverted()
         {
+            Increment = 0.1;
             InitializeComponent();
         }
 
@@ -198,15 +199,15 @@ namespace Alrano.Infrastructure
             // Formatting with "0.#" rounds to one decimal, which removes floating-point drift from
             // repeated steps; 0.3 - 0.1 gives 0.19999..., stored as 0.2.
             string formatedString = string.Format(currentCulture, "{0:0.#}", Quantity > Minimum ? Quantity - Increment : Quantity);
-            Quantity = Convert.ToDouble(formatedString, CultureInfo.CurrentCulture);
+            Quantity = Math.Max(Math.Min(Quantity, Minimum), Convert.ToDouble(formatedString, CultureInfo.CurrentCulture));
         }
 
         private void UpBtn_Click(object sender, RoutedEventArgs e)
         {
             CultureInfo currentCulture = CultureInfo.CurrentCulture;
-            // Mirrors the down step; one step can pass Maximum in the same way.
+            // Mirrors the down step; a step that would pass Maximum stops at Maximum.
             string formatedString = string.Format(currentCulture, "{0:0.#}", Quantity < Maximum ? Quantity + Increment : Quantity);
-            Quantity = Convert.ToDouble(formatedString, CultureInfo.CurrentCulture);
+            Quantity = Math.Min(Math.Max(Quantity, Maximum), Convert.ToDouble(formatedString, CultureInfo.CurrentCulture));
         }
     }
 }
