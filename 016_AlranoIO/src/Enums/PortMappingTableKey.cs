@@ -427,7 +427,7 @@ namespace Alrano.IO.Enums
         /// Unique compound mapping for LIWC DSC 48" Center. Configuration of 1 front & 1 rear, 0-23-47
         /// </summary>
         [Description("Config 4: Center section with 1 front and 1 rear light")]
-        LibertyIIWC48DscCConfig1F1R = 147,
+        LibertyIIWC48DscCConfig1F1R = 148,
 
         /// <summary>
         /// Unique compound mapping for LIWC 54" Trio.
