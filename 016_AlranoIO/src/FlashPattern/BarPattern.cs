@@ -124,7 +124,7 @@ namespace Alrano.IO.FlashPattern
                 LoopbackIndex = LoopbackIndex,
                 Name = Name,
                 Phase = Phase,
-                RootPatterns = new System.Collections.ObjectModel.Collection<RootPattern>(RootPatterns),
+                RootPatterns = new System.Collections.ObjectModel.Collection<RootPattern>(new System.Collections.Generic.List<RootPattern>(RootPatterns)),
                 Section = Section,
                 Type = Type,
                 Style = Style
