@@ -153,6 +153,8 @@ namespace Alrano.IO.FlashPattern
                     case PatternTimerState.Stop:
                         _patternTimer.Stop();
                         _state = value;
+                        _patternElement = 0;
+                        _patternIndex = 0;
                         // The event fires after _state becomes Stop, so handlers that read State
                         // see Stop.
                         FirePatternStateEvent(new PatternStateEventArgs(PatternLampState.Off));
@@ -162,6 +164,7 @@ namespace Alrano.IO.FlashPattern
                     // by Start carries on from the same step when the timer restarts.
                     case PatternTimerState.Suspend:
                         _patternTimer.Stop();
+                        _state = value;
                         break;
                 }
             }
