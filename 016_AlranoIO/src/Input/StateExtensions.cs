@@ -854,6 +854,8 @@ namespace Alrano.IO.Input
       IEnumerable<PatternMaskInstruction> instructions = state.Instructions.OfType<PatternMaskInstruction>().Where(instruction => instruction.DeviceId == deviceId && instruction.Pattern == (byte)id);
       if (instructions.Count() > 0)
       {
+        int index = state.Instructions.IndexOf(instructions.ElementAt(0));
+        RemoveRules(state, index);
         state.Instructions.Remove(instructions.ElementAt(0));
       }
     }
@@ -1241,7 +1243,7 @@ namespace Alrano.IO.Input
         }
         else
         {
-          RemoveCruiseOffInstruction(state, deviceId);
+          state.Instructions.Remove(instructions.ElementAt(0));
         }
       }
       else
@@ -1291,7 +1293,7 @@ namespace Alrano.IO.Input
         }
         else
         {
-          RemoveCruiseOnInstruction(state, deviceId);
+          state.Instructions.Remove(instructions.ElementAt(0));
         }
       }
       else
