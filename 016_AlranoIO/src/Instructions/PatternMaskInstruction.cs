@@ -327,14 +327,17 @@ namespace Alrano.IO.Instructions
         /// </returns>
         public override object Clone()
         {
-            // Clone does not copy PatternId, so the copy starts with its default value.
+            // Clone copies PatternId as well, so the copy sends the same pattern byte.
             return new PatternMaskInstruction(
                 this.DeviceId,
                 this.Pattern,
                 this.Delay,
                 this.Phase,
                 this.MaxOnTimeLowPowerDutyCycle,
-                this.Bitmap.Clone() as Collection<byte>);
+                this.Bitmap.Clone() as Collection<byte>)
+            {
+                PatternId = this.PatternId
+            };
         }
 
         /// <summary>
