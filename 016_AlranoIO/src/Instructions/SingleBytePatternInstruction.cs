@@ -153,14 +153,17 @@ namespace Alrano.IO.Instructions
         /// </returns>
         public override object Clone()
         {
-            // PatternId is not passed, so a clone starts with its default PatternId.
+            // PatternId is not a constructor parameter, so it is copied after construction.
             return new SingleBytePatternInstruction(
                 this.DeviceId,
                 this.Delay,
                 this.HighLow,
                 this.OutputNumber,
                 this.Pattern,
-                this.Phase);
+                this.Phase)
+            {
+                PatternId = this.PatternId,
+            };
         }
 
         /// <summary>
