@@ -384,21 +384,23 @@ namespace Alrano.IO.Output
         public object Clone()
         {
             // The Led start is replaced because OutputType is copied below, and its setter reruns
-            // UpdateDutyCycles. The copied LowPowerDutyCycle and SteadyMaximumDutyCycle come later
+            // UpdateDutyCycles. The copied duty cycles come later
             // in the initialiser and so win over those defaults.
             return new CoreOutput(OutputType.Led)
             {
+                OutputType = this.OutputType,
                 Angle = this.Angle,
                 BitmapIndex = this.BitmapIndex,
                 ConnectorDesignator = this.ConnectorDesignator,
                 CruiseMode = this.CruiseMode,
+                CurrentDraw = this.CurrentDraw,
                 Description = this.Description,
+                EceLowPowerDutyCycle = this.EceLowPowerDutyCycle,
                 FlashingMaximumDutyCycle = this.FlashingMaximumDutyCycle,
                 FlashPattern = (this.FlashPattern == null ? null : this.FlashPattern.Clone() as CoreFlashPattern),
                 Height = this.Height,
                 Left = this.Left,
                 LowPowerDutyCycle = this.LowPowerDutyCycle,
-                OutputType = this.OutputType,
                 OwnerConnector = this.OwnerConnector,
                 PowerMode = this.PowerMode,
                 SteadyMaximumDutyCycle = this.SteadyMaximumDutyCycle,
