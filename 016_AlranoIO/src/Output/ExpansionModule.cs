@@ -132,9 +132,9 @@ namespace Alrano.IO.Output
 
     public Collection<byte> GetBitmapIndexCollection(BarLocation position)
     {
-      // The position argument is not used; the result is the serialized bytes with duplicates
-      // removed.
-      var bytes = Bytes().RemoveDuplicates();
+      // The position argument is not used; the result is the outputs' bitmap indices with
+      // duplicates removed.
+      var bytes = Outputs.Select(o => (byte)o.BitmapIndex).Distinct();
 
       return new Collection<byte>(bytes.ToList());
     }
