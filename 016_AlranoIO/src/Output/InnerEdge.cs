@@ -921,7 +921,9 @@ namespace Alrano.IO.Output {
             // adjusted against itself, so the order of Output elements in the file affects
             // positions.
             CoreLighthead priorLighthead = Lightheads.Count > 0 ? Lightheads[Lightheads.Count - 1] : output;
+            if (adjustLightheadLayout) {
                 output.AdjustLayout(output.Angle, output.Left, output.Top, output.Width, output.Height, priorLighthead);
+            }
             _lightheads.Add(output);
         }
 
