@@ -643,7 +643,7 @@ namespace Alrano.LightbarDesigner.UISupport
                 return;
             }
 
-            Point newStartPoint = _uiAdornerRectangle.Location;
+            Point newStartPoint = _startMouseDownPosition;
 
             //mouse is outside the layer
             if (mousePos.X < 0)
