@@ -59,8 +59,8 @@ namespace Alrano.IO.FlashPattern
         }
 
         /// <summary>
-        /// A string of '0' and '1' gives those bits; a byte gives that many cleared bits; anything
-        /// else gives null.
+        /// A string of '0' and '1' gives those bits; a byte gives its eight bits, lowest bit first;
+        /// anything else gives null.
         /// </summary>
         public static BitArray ConvertToBitArray(object definitionFileValue)
         {
@@ -69,7 +69,7 @@ namespace Alrano.IO.FlashPattern
 
             if (definitionFileValue is byte)
             {
-                bits = new BitArray((int)(byte)definitionFileValue);
+                bits = new BitArray(new byte[] { (byte)definitionFileValue });
             }
             else if (bitString != null)
             {
