@@ -82,6 +82,8 @@ namespace Alrano.Utilities.Converters.Binding
                 return string.Empty;
 
             FieldInfo fi = value.GetType().GetField(value.ToString());
+            if (fi == null)
+                return value.ToString();
 
             DescriptionAttribute[] attributes = (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
 
@@ -100,6 +102,8 @@ namespace Alrano.Utilities.Converters.Binding
                 return string.Empty;
 
             FieldInfo fi = value.GetField(name);
+            if (fi == null)
+                return name;
 
             DescriptionAttribute[] attributes = (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
 
