@@ -2409,17 +2409,17 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             }
             else if (sender == null)
             {
-                // With no sender, the loop returns at the first lighthead that is unmapped or
-                // disabled. Lightheads after it keep their checked state.
+                // With no sender, unmapped or disabled lightheads are skipped and keep their
+                // checked state.
                 foreach (LightheadViewModel item in LightheadViewModels)
                 {
                     if (item.BitmapIndex == byte.MaxValue)
                     {
-                        return;
+                        continue;
                     }
                     if (item.IsEnabled.Equals(false))
                     {
-                        return;
+                        continue;
                     }
                     item.IsChecked = value;
                 }
