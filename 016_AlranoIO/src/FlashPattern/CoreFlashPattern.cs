@@ -558,8 +558,7 @@ namespace Alrano.IO.FlashPattern
 
         /// <summary>
         /// Copies the descriptive fields but not timer state; the clone starts stopped at the first
-        /// step. The Collection constructor wraps the given list rather than copying it, so both
-        /// patterns share the same RootPattern list and the same RootPattern objects.
+        /// step. The clone gets its own RootPattern list holding the same RootPattern objects.
         /// </summary>
         public virtual object Clone()
         {
@@ -573,7 +572,7 @@ namespace Alrano.IO.FlashPattern
                 LoopbackIndex = this.LoopbackIndex,
                 Name = this.Name,
                 Phase = this.Phase,
-                RootPatterns = new Collection<RootPattern>(this.RootPatterns),
+                RootPatterns = new Collection<RootPattern>(new List<RootPattern>(this.RootPatterns)),
                 Version = this.Version
             };
         }
