@@ -22,7 +22,7 @@ namespace Alrano.IO.FlashPattern
                 LoopbackIndex = LoopbackIndex,
                 Name = Name,
                 Phase = Phase,
-                RootPatterns = new Collection<RootPattern>(RootPatterns),
+                RootPatterns = new Collection<RootPattern>(new System.Collections.Generic.List<RootPattern>(RootPatterns)),
                 Version = Version
             };
         }
