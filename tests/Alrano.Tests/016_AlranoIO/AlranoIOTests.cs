@@ -67,6 +67,31 @@ namespace Alrano.Tests.AlranoIO
         }
 
         [Fact]
+        public void ClearingTheUnguardedCruiseOffKeepsTheGuardedOneAndItsRule()
+        {
+            var state = new CoreState(1);
+            state.AddIfInstruction(3, 1);
+            state.Instructions.Add(new CruiseOffInstruction(14, Bytes(0x02, 0, 0, 0, 0, 0, 0, 0)));
+            state.Instructions.Add(new CruiseOffInstruction(14, Bytes(0x04, 0, 0, 0, 0, 0, 0, 0)));
+
+            // Output 2 is only in the unguarded instruction, so that one goes.
+            state.UpdateCruiseOffInstruction(14, false, Bytes(2));
+
+            Assert.Equal(new[] { typeof(IfInstruction), typeof(CruiseOffInstruction) }, state.Instructions.Select(instruction => instruction.GetType()));
+            Assert.Equal(0x02, ((CruiseOffInstruction)state.Instructions[1]).Bitmap[0]);
+        }
+
+        [Fact]
+        public void ClonedPatternInstructionsWriteTheSameBytes()
+        {
+            var mask = new PatternMaskInstruction(14, FlashPatternId.On, 2, 1, 4, Bytes(1, 0, 0, 0, 0, 0, 0, 0)) { PatternId = 7 };
+            var single = new SingleBytePatternInstruction(14, 2, 0xA1, 3, 5, 1) { PatternId = 9 };
+
+            Assert.Equal(mask.Bytes(), ((InstructionBase)mask.Clone()).Bytes());
+            Assert.Equal(single.Bytes(), ((InstructionBase)single.Clone()).Bytes());
+        }
+
+        [Fact]
         public void InputTableRowPacksModeActivationAndTimes()
         {
             var input = CoreInput.CreateInput("T1", "Toggle", 3, 3);
@@ -117,6 +142,14 @@ namespace Alrano.Tests.AlranoIO
             Assert.Equal(Phase.OneEighty, BarMapping.GetPhaseByLocation(PortMappingTableKey.InnerEdgeTen, 8));
             Assert.Equal(BarLocation.FrontUpper, BarMapping.GetLightheadLocation(PortMappingTableKey.InnerEdgeDuo, 13));
             Assert.Empty(BarMapping.GetBarMapping(PortMappingTableKey.LibertyIIWC48, BarLocation.Front, true));
+        }
+
+        [Fact]
+        public void ExpansionModuleBitmapIndexesAreItsOutputs()
+        {
+            var module = new ExpansionModule(AccessoryId.ExpansionModuleEightOutputs, DeviceId.Accessory2);
+
+            Assert.Equal(Enumerable.Range(0, 8).Select(i => (byte)i), module.GetBitmapIndexCollection(BarLocation.Front));
         }
 
         [Fact]
