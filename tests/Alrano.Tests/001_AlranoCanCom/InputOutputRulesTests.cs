@@ -88,6 +88,18 @@ namespace Alrano.Tests.InputOutput
         }
 
         [Fact]
+        public void SetStateTargetStaysWithinTheInputsStates()
+        {
+            var target = new CoreInput(3);
+            var interaction = new InputInteraction { Input = target, InputAction = Alrano.Inputs.Enums.InputAction.SetState };
+
+            interaction.SetStateIndex = target.States.Count;
+
+            Assert.Equal(target.States.Count - 1, interaction.SetStateIndex);
+            Assert.EndsWith(target.States[target.States.Count - 1].Name, interaction.ToString());
+        }
+
+        [Fact]
         public void RuledTaGroupIsSkippedWholeWhenItsRuleFails()
         {
             // TA page: the arm arrow of a state under the rule "input 3 is in its state 1". This needs

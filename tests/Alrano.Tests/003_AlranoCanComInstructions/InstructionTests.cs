@@ -45,6 +45,16 @@ namespace Alrano.Tests.AlranoCanComInstructions
             Assert.Equal(bytes.Sum(b => b.Length), group.BytesCount);
         }
 
+        [Fact]
+        public void ArrowStepsCarryOneHeaderAndTheirOwnPhase()
+        {
+            var steps = TellarelInstruction.BuildArrow1().Instructions;
+
+            Assert.All(steps, step => Assert.Equal(new byte[] { 0x0F, 0x10, 0x07 }, Bytes(step).Take(3)));
+            Assert.All(steps, step => Assert.Single(step.Fields, field => field.Name == PropNames.Bitmap));
+            Assert.Equal(new byte[] { 1, 4, 16, 4, 1 }, steps.Select(step => step.Fields.GetField(PropNames.Phase).FieldBytes()[0]));
+        }
+
         [Theory]
         [InlineData("CanComArm", InstructionTypes.ArmPatternMask)]
         [InlineData("TellarelBar", InstructionTypes.LbPatternMask)]
