@@ -1836,6 +1836,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             _configuration.Controller.Lightbar.ClearLightbar();
             // The lightbar is cleared first and then the view models, so the placeholder
             // visibilities raised below reflect an empty lightbar.
+            SelectedLightheads.Clear();
             _lightheadViewModels.Clear();
             _owner.UpdatePhotocellVisibility();
             if (_owner.TaDirectionViewModel.IsNotNull())
