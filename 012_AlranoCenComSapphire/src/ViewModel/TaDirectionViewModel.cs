@@ -216,9 +216,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                     return;
                 if (value == _activeFrontTAPattern)
                     return;
-                // Existing front instructions are removed and re-added with the new pattern,
-                // always non-inverted. The invert state is reapplied only when ActiveFrontInvert
-                // changes.
+                // Existing front instructions are removed and re-added with the new pattern and
+                // the current invert state.
                 UpdateActiveFrontTAPattern(value);
                 _activeFrontTAPattern = value;
                 OnPropertyChanged(_ => ActiveFrontTAPattern);
@@ -1870,8 +1869,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
         /// <summary>
         /// The rear pattern rebuild also clears and re-adds the front split entries, so the split
-        /// input keeps both sides consistent. The arm instructions are re-added without invert,
-        /// while the rear TAs keep _activeArmInvert.
+        /// input keeps both sides consistent. The arm instructions and the rear TAs keep
+        /// _activeArmInvert.
         /// </summary>
         private void UpdateActiveArmRearTAPattern(TAFlashPattern pattern)
         {
@@ -1880,7 +1879,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             RemoveKnobSlideSwitchSplitTAInstructions("rear");
             RemoveKnobSlideSwitchSplitTAInstructions("front");
             RemoveTADisplayInstructionWithoutSingleBytePatternCheck(ActiveInputViewModel.PhysicalId);
-            AddArmIntegratedTAInstructions(pattern, ActiveArmTALampCount, false);
+            AddArmIntegratedTAInstructions(pattern, ActiveArmTALampCount, _activeArmInvert);
             AddRearTAInstructions(pattern, _activeArmInvert);
             AddKnobSlideSwitchSplitTAInstructions(pattern, false, "rear");
             AddKnobSlideSwitchSplitTAInstructions(pattern, false, "front");
@@ -1919,10 +1918,10 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             }
             else
             {
-                // Rebuilds only the arm instructions on the active input, without invert. The rear
-                // TAs are not touched.
+                // Rebuilds only the arm instructions on the active input, keeping its invert. The
+                // rear TAs are not touched.
                 RemoveArmIntegratedTAInstructions();
-                AddArmIntegratedTAInstructions(ActiveArmRearTAPattern, lampCount, false);
+                AddArmIntegratedTAInstructions(ActiveArmRearTAPattern, lampCount, _activeArmInvert);
 
                 var instructions = ActiveInputViewModel.Input.States[1].Instructions.OfType<GuiTaHelperInstruction>().
                     Select(instruction => instruction);
@@ -1954,14 +1953,14 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         }
 
         /// <summary>
-        /// The front pattern is reapplied without invert. The split input is refreshed alongside
-        /// it.
+        /// The front pattern is reapplied with the current invert. The split input is refreshed
+        /// alongside it.
         /// </summary>
         private void UpdateActiveFrontTAPattern(TAFlashPattern pattern)
         {
             RemoveFrontTAInstructions();
             RemoveKnobSlideSwitchSplitTAInstructions("front");
-            AddFrontTAInstructions(pattern, false);
+            AddFrontTAInstructions(pattern, _activeFrontInvert);
             AddKnobSlideSwitchSplitTAInstructions(pattern, false, "front");
         }
 
