@@ -50,9 +50,10 @@ namespace Alrano.Controllers
                 Inputs[physicalId].States[1].Instructions.Add(new SetInstruction(14, slideThree, 0));
             }
 
-            // This set instruction is added without the 0xFF check used for the other slide
-            // locations.
-            Inputs[physicalId].States[1].Instructions.Add(new SetInstruction(14, slideBuffer, 0));
+            if(!slideBuffer.Equals((byte)0xFF))
+            {
+                Inputs[physicalId].States[1].Instructions.Add(new SetInstruction(14, slideBuffer, 0));
+            }
 
             if(!slideAirhorn.Equals((byte)0xFF))
             {
@@ -97,7 +98,10 @@ namespace Alrano.Controllers
                 Inputs[physicalId].States[1].Instructions.Add(new SetInstruction(14, slideThree, 0));
             }
 
-            Inputs[physicalId].States[1].Instructions.Add(new SetInstruction(14, slideBuffer, 0));
+            if(!slideBuffer.Equals((byte)0xFF))
+            {
+                Inputs[physicalId].States[1].Instructions.Add(new SetInstruction(14, slideBuffer, 0));
+            }
 
             if(!slideAirhorn.Equals((byte)0xFF))
             {
@@ -179,7 +183,7 @@ namespace Alrano.Controllers
                 Inputs[slideOffId].States[1].Instructions.Add(new SetInstruction(14, slideAirhorn, 0));
             }
 
-            // Here the buffer is guarded by the 0xFF check, unlike in the knob tone loaders.
+            // Here the buffer is guarded by the 0xFF check, as in the knob tone loaders.
             if(!slideBuffer.Equals((byte)0xFF))
             {
                 Inputs[slideOffId].States[1].Instructions.Add(new SetInstruction(14, slideBuffer, 0));
