@@ -72,6 +72,20 @@ namespace Alrano.Tests.AlranoCanModule
         }
 
         [Fact]
+        public void ASignalWhoseFunctionTheVehicleLacksGetsTheSameOffsetsOnEveryBuild()
+        {
+            // A vehicle entry naming a function and a trip point list the vehicle does not define.
+            var controller = Choose("Vehicle Speed");
+            var speed = controller.SelectedVehicle.CanSignals.Single(s => s.Name == "Vehicle Speed");
+            speed.FunctionName = "Missing";
+            speed.TripPointName = "Missing";
+
+            var first = CanModuleConfigFactory.Build(controller.SelectedCanSignals, controller.SelectedVehicle);
+            var second = CanModuleConfigFactory.Build(controller.SelectedCanSignals, controller.SelectedVehicle);
+            Assert.Equal(Entry(first, 0), Entry(second, 0));
+        }
+
+        [Fact]
         public void TransferThenExtractRestoresTheChoiceAndTheBoxIsInSync()
         {
             var controller = Choose("Brake Pedal", "Vehicle Speed", "Ignition");

@@ -121,6 +121,27 @@ namespace Alrano.Tests.AlranoCanTables
         }
 
         [Fact]
+        public void ConfigurationFileReadBackWritesTheSameBytes()
+        {
+            // A file read from a box or a disk and written again unchanged, here with a TA pattern
+            // table, which the reader keeps apart from the operations.
+            var table = NewTable<CenComGuiTable>(out _);
+            table.GuiTable.InputNames.AddRange(Enumerable.Repeat((byte)'N', 48));
+            table.PatternTable.AddRange(new byte[] { 1, 2, 3, 4 });
+            var bytes = table.Bytes(ByteOrder.LittleEndian).ToArray();
+
+            var read = new ConfigurationTable<CenComGuiTable>(bytes);
+            Assert.Equal(table.OperationTable, read.OperationTable);
+            Assert.Equal(bytes, read.Bytes(ByteOrder.LittleEndian).ToArray());
+            Assert.Equal(bytes, read.Bytes(ByteOrder.LittleEndian).ToArray());
+
+            var cantrol = NewTable<CantrolGuiTable>(out _);
+            cantrol.GuiTable.CustomerInfoBytes.AddRange(new byte[113]);
+            bytes = cantrol.Bytes(ByteOrder.LittleEndian).ToArray();
+            Assert.Equal(bytes, new ConfigurationTable<CantrolGuiTable>(bytes).Bytes(ByteOrder.LittleEndian).ToArray());
+        }
+
+        [Fact]
         public void DefaultCenComSirenTableNumbersTheTonesTheCenComLoadersPlay()
         {
             var sequences = new SirenTable(new Collection<byte>(Alrano.CanTables.Properties.Resources.DefaultCenComSirenTable)).SirenSequences;

@@ -83,6 +83,20 @@ namespace Alrano.Tests.AlranoControllers
             }
         }
 
+        [Fact]
+        public void SirenMacrosApplyAfterTheSlideSwitchInputsWereCleared()
+        {
+            // Program view: the slide switch off and three inputs are cleared, then siren macros
+            // are applied; their references skip the macros that are gone.
+            var controller = (CenComController)CoreControllerAssembler.AssembleCoreController(new CenComControllerFactory(ControlHeadIdentifier.LargeThreeButton, false));
+            controller.ClearInput(19, "Switch20", "SW20");
+            controller.ClearInput(22, "Switch23", "SW23");
+            Assert.Equal(byte.MaxValue, controller.GetMacroLocation(Macro.SlideSwitchOff));
+
+            foreach (var macro in new[] { Macro.AirHorn, Macro.Manual, Macro.Wail, Macro.Yelp })
+                controller.AddNewMacroReferenceInstructions(macro, controller.GetMacroLocation(macro));
+        }
+
         static int Word(List<byte> bytes, int index)
         {
             return bytes[index] + (bytes[index + 1] << 8);
