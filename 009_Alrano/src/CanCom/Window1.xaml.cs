@@ -2122,8 +2122,9 @@ namespace Alrano.CanCom
             {
                 lblStatusInfo.Content = String.Empty;
 
-                // The extract operation passes the bytes read from the device as the event sender.
-                var bytes = new List<byte>(sender as IEnumerable<byte>);
+                // The extract operation passes the bytes read from the device as the event sender;
+                // after any other error there are none.
+                var bytes = sender is IEnumerable<byte> read ? new List<byte>(read) : null;
 
                 if (bytes != null)
                 {
