@@ -397,8 +397,8 @@ namespace Alrano.Cantrol.Model
             try
             {
                 // EndInvoke needs the delegate that began the call, and it is recovered from the
-                // remoting AsyncResult. Any exception thrown in Send is rethrown here; only
-                // DeviceException is caught, but the finally block runs for every exception.
+                // remoting AsyncResult. Any exception thrown in Send is rethrown here and
+                // caught below.
                 TransferWorker tw = (TransferWorker)((System.Runtime.Remoting.Messaging.AsyncResult)result).AsyncDelegate;
                 transmitSuccess = tw.EndInvoke(result);
 
@@ -409,6 +409,11 @@ namespace Alrano.Cantrol.Model
                 // This callback runs on a thread-pool thread, so this status update is made off
                 // the UI thread, not through the posted completion.
                 _statusBarViewModel.UpdateStatusBar(deviceException);
+            }
+            catch (Exception exception)
+            {
+                // Any other exception also becomes the completion error, so it does not leave this callback.
+                result2 = new AsyncCompletedEventArgs(exception, false, null);
             }
             finally
             {
@@ -513,6 +518,11 @@ namespace Alrano.Cantrol.Model
                 result2 = new AsyncCompletedEventArgs(deviceException, false, null);
                 _statusBarViewModel.UpdateStatusBar(deviceException);
             }
+            catch (Exception exception)
+            {
+                // Any other exception also becomes the completion error, so it does not leave this callback.
+                result2 = new AsyncCompletedEventArgs(exception, false, null);
+            }
             finally
             {
                 // IsBusy is cleared before the completion is posted, so QueryCompleted handlers
@@ -608,6 +618,11 @@ namespace Alrano.Cantrol.Model
             {
                 result2 = new AsyncCompletedEventArgs(deviceException, false, null);
                 _statusBarViewModel.UpdateStatusBar(deviceException);
+            }
+            catch (Exception exception)
+            {
+                // Any other exception also becomes the completion error, so it does not leave this callback.
+                result2 = new AsyncCompletedEventArgs(exception, false, null);
             }
             finally
             {
