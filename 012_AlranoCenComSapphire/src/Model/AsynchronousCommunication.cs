@@ -299,6 +299,11 @@ namespace Alrano.CenCom.Sapphire.Model
 				e = new AsyncCompletedEventArgs(exception, false, null);
 				_statusBarViewModel.UpdateStatusBar(exception);
 			}
+			catch (Exception otherException)
+			{
+				// Any other exception also becomes the completion error, so it does not leave this callback.
+				e = new AsyncCompletedEventArgs(otherException, false, null);
+			}
 			finally
 			{
 				// IsBusy is cleared before the completion is posted, so a handler on the UI thread
@@ -387,6 +392,11 @@ namespace Alrano.CenCom.Sapphire.Model
 				e = new AsyncCompletedEventArgs(exception, false, null);
 				_statusBarViewModel.UpdateStatusBar(exception);
 			}
+			catch (Exception otherException)
+			{
+				// Any other exception also becomes the completion error, so it does not leave this callback.
+				e = new AsyncCompletedEventArgs(otherException, false, null);
+			}
 			finally
 			{
 				lock (sync)
@@ -467,6 +477,11 @@ namespace Alrano.CenCom.Sapphire.Model
 			{
 				e = new AsyncCompletedEventArgs(exception, false, null);
 				_statusBarViewModel.UpdateStatusBar(exception);
+			}
+			catch (Exception otherException)
+			{
+				// Any other exception also becomes the completion error, so it does not leave this callback.
+				e = new AsyncCompletedEventArgs(otherException, false, null);
 			}
 			finally
 			{
