@@ -9,7 +9,7 @@ using System.Xml.Serialization;
 
 namespace Alrano.CanCom.Instructions
 {
-    public class TellarelInstruction : Instruction2
+    public class TellarelInstruction : Instruction
     {
         /// <summary>
         /// A new collection is built on every read, so changes made to the returned collection are
@@ -786,7 +786,7 @@ namespace Alrano.CanCom.Instructions
             var instructionGroup = new InstructionGroup {Name = "Arrow1"};
             // The base prototype is cloned here, so later changes to the fields of the returned
             // group never reach InstructionPrototypes.
-            var basePattern = InstructionPrototypes.Instructions.Find(i => i.Name == InstructionNames.PatternMaskParameter).Clone() as Instruction2;
+            var basePattern = InstructionPrototypes.Instructions.Find(i => i.Name == InstructionNames.PatternMaskParameter).Clone() as Instruction;
             // Five steps make five instructions. The phase goes up and then comes back down, and
             // the lit bit moves one place in each step.
             int totalSteps = 5;
@@ -820,7 +820,7 @@ namespace Alrano.CanCom.Instructions
                 instructionClone.Fields.Add(new Field(PropNames.MaxOnTimeLowPowerDutyCycle, new PackField(TellarelInstructionMethods.PackMaxOnTimeLowPowerDutyCycle), new UnpackField(TellarelInstructionMethods.UnpackMaxOnTimeLowPowerDutyCycle), 0xA1, new []{PropNames.MaxOnTime, PropNames.LowPowerDutyCycle}));
                 instructionClone.Fields.Add(bitmapField);
 
-                Instruction2 allInstructions = instructionClone;
+                Instruction allInstructions = instructionClone;
                 // The first three fields of the base pattern-mask prototype are put in front of the
                 // fields set for this step. That puts Length, Device and Command first, the same
                 // order every prototype uses.

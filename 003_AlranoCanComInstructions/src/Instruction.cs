@@ -5,7 +5,7 @@ using Alrano.Utilities.Fields;
 namespace Alrano.CanCom.Instructions
 {
     /// <seealso cref="Alrano.Utilities.Fields.Record" />
-    public abstract class Instruction2 : Record
+    public abstract class Instruction : Record
     {
         /// <summary>
         /// SW-3522: Command numbers need to be displayed in the InstructionList debug control
@@ -38,6 +38,6 @@ namespace Alrano.CanCom.Instructions
                 return base.ToString();
         } //ToString
 
-        protected Instruction2() { }
+        protected Instruction() { }
     }
 }
