@@ -327,7 +327,7 @@ namespace Alrano.CanCom.AmplifierIOModule
             coreHeader.ModuleListOffset = coreHeader.PatternStart + patternList.Count;
             coreHeader.SirenDataOffset = coreHeader.ModuleListOffset + ModuleTable.Count;
             coreHeader.GuiDataOffset = coreHeader.SirenDataOffset + sirenTable.Count;
-            coreHeader.Five4WardFileOffset = coreHeader.GuiDataOffset + fileNameList.Count;
+            coreHeader.FiveForwardFileOffset = coreHeader.GuiDataOffset + fileNameList.Count;
 
             // This order must not change without also changing the offsets computed above.
             builderList.AddRange(priorityTable.ToArray());
@@ -372,7 +372,7 @@ namespace Alrano.CanCom.AmplifierIOModule
 
             // The trailing zero is dropped for the name on disk, so the XML file matches the name
             // stored in the image.
-            Process54Ward(fileName.TrimEnd('\0'));
+            ProcessFiveForward(fileName.TrimEnd('\0'));
             return new ReadOnlyCollection<byte>(builderList);
         }
 
@@ -574,11 +574,11 @@ namespace Alrano.CanCom.AmplifierIOModule
         #region 5 Forward Processing
 
         /// <summary>
-        /// Processes the 5 ward.
+        /// Processes the 5 Forward file.
         /// Do NOT change this code.  It will work UNLESS someone else programs wrong!
         /// </summary>
         /// <param name="fileName">Name of the file.</param>
-        private void Process54Ward(string fileName)
+        private void ProcessFiveForward(string fileName)
         {
             var appDataDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             // The resource path is joined by plain concatenation, so it has to carry its own

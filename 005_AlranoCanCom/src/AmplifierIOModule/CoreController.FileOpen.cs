@@ -149,9 +149,9 @@ namespace Alrano.CanCom.AmplifierIOModule
                     (byteList, guiDataHeader, coreHeader.GuiDataOffset);
 
                 CustomerInfo customerInfo = InitializeCustomerInfo
-                    (byteList, guiDataHeader, coreHeader.GuiDataOffset, coreHeader.Five4WardFileOffset);
+                    (byteList, guiDataHeader, coreHeader.GuiDataOffset, coreHeader.FiveForwardFileOffset);
 
-                InitializeSimulatorPositions(byteList, guiDataHeader, coreHeader.GuiDataOffset, coreHeader.Five4WardFileOffset);
+                InitializeSimulatorPositions(byteList, guiDataHeader, coreHeader.GuiDataOffset, coreHeader.FiveForwardFileOffset);
 
                 List<InputConfig> inputConfigs = InitializeInputConfigurations
                     (byteList, coreHeader.InputConfigStart, coreHeader.InputPriorityStart);
@@ -192,7 +192,7 @@ namespace Alrano.CanCom.AmplifierIOModule
 
                 CoreController megaController = CreateAmplifierIOModule(armType, coreHeader.Checksum);
                 megaController.ConfigurationVersion = InitializeConfigurationVersionNumber(byteList, guiDataHeader, coreHeader.GuiDataOffset);
-                megaController.ConfigurationActivationKey = InitializeActivationKey(byteList, guiDataHeader, coreHeader.GuiDataOffset, coreHeader.Five4WardFileOffset);
+                megaController.ConfigurationActivationKey = InitializeActivationKey(byteList, guiDataHeader, coreHeader.GuiDataOffset, coreHeader.FiveForwardFileOffset);
                
                 UpdateInputsCollectionFromFileOpen(megaController, openArgs);
 
@@ -209,9 +209,9 @@ namespace Alrano.CanCom.AmplifierIOModule
         /// <param name="bytes">List of byte from file open</param>
         /// <param name="guiHeader">Gui Header object</param>
         /// <param name="baseAddress">Gui base offset</param>
-        /// <param name="five4WardFileOffset">File offset for five4word for 4.5.0.5 and newer versions</param>
+        /// <param name="fiveForwardFileOffset">File offset of the 5 Forward file, for 4.5.0.5 and newer versions</param>
         /// <returns>string from the value found at the Activation Key section of the file open</returns>
-        private static string InitializeActivationKey(List<byte> bytes, GuiDataHeader guiHeader, int baseAddress, int five4WardFileOffset)
+        private static string InitializeActivationKey(List<byte> bytes, GuiDataHeader guiHeader, int baseAddress, int fiveForwardFileOffset)
         {
             StringBuilder activationKeyString = new StringBuilder();
             List<byte> activationKeyParts = new List<byte>();
@@ -225,7 +225,7 @@ namespace Alrano.CanCom.AmplifierIOModule
             if (guiHeader.Signature == 61441)
             {
                 activationKeyParts = new List<byte>(bytes.GetRange(guiHeader.ActivationKeyStart + baseAddress,
-                    five4WardFileOffset - (guiHeader.ActivationKeyStart + baseAddress)));
+                    fiveForwardFileOffset - (guiHeader.ActivationKeyStart + baseAddress)));
             }
             // if newer than 4.5.0.5
             else
@@ -296,17 +296,17 @@ namespace Alrano.CanCom.AmplifierIOModule
         /// <param name="bytes">List of byte from file open</param>
         /// <param name="guiHeader">Gui Header object</param>
         /// <param name="baseAddress">Gui base offset</param>
-        /// <param name="five4WardFileOffset">File offset for five4word for 4.5.0.5 and newer versions</param>
+        /// <param name="fiveForwardFileOffset">File offset of the 5 Forward file, for 4.5.0.5 and newer versions</param>
         /// <returns>Customer Information object</returns>
         private static CustomerInfo InitializeCustomerInfo(List<byte> bytes, GuiDataHeader guiHeader, 
-            int baseAddress, int five4WardFileOffset)
+            int baseAddress, int fiveForwardFileOffset)
         {
             CustomerInfo info = new CustomerInfo();
             List<byte> customerInfoParts;
 
             if (guiHeader.Signature == 61440)
             {
-                customerInfoParts = new List<byte>(bytes.GetRange(guiHeader.CustomerInfoStart + baseAddress, five4WardFileOffset - (guiHeader.CustomerInfoStart + baseAddress)));
+                customerInfoParts = new List<byte>(bytes.GetRange(guiHeader.CustomerInfoStart + baseAddress, fiveForwardFileOffset - (guiHeader.CustomerInfoStart + baseAddress)));
             }
             else
             {
@@ -431,7 +431,7 @@ namespace Alrano.CanCom.AmplifierIOModule
                 GuiDataOffset = (bytes[NumbersThatMatter.TWENTYFIVE] << NumbersThatMatter.EIGHT) + 
                     bytes[NumbersThatMatter.TWENTYFOUR],
 
-                Five4WardFileOffset = (bytes[NumbersThatMatter.TWENTYSEVEN] << NumbersThatMatter.EIGHT) + 
+                FiveForwardFileOffset = (bytes[NumbersThatMatter.TWENTYSEVEN] << NumbersThatMatter.EIGHT) + 
                     bytes[NumbersThatMatter.TWENTYSIX]
             };
         }

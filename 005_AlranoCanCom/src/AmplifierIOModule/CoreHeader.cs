@@ -94,7 +94,7 @@ namespace Alrano.CanCom.AmplifierIOModule
             protected internal set;
         }
 
-        public int Five4WardFileOffset
+        public int FiveForwardFileOffset
         {
             get;
             protected internal set;
@@ -135,8 +135,8 @@ namespace Alrano.CanCom.AmplifierIOModule
                                byteOrder == ByteOrder.MsbFirst ? (byte)(this.SirenDataOffset & 0xFF) : (byte)(this.SirenDataOffset >> 8),
                                byteOrder == ByteOrder.MsbFirst ? (byte)(this.GuiDataOffset >> 8) : (byte)(this.GuiDataOffset & 0xFF),
                                byteOrder == ByteOrder.MsbFirst ? (byte)(this.GuiDataOffset & 0xFF) : (byte)(this.GuiDataOffset >> 8),
-                               byteOrder == ByteOrder.MsbFirst ? (byte)(this.Five4WardFileOffset >> 8) : (byte)(this.Five4WardFileOffset & 0xFF),
-                               byteOrder == ByteOrder.MsbFirst ? (byte)(this.Five4WardFileOffset & 0xFF) : (byte)(this.Five4WardFileOffset >> 8)
+                               byteOrder == ByteOrder.MsbFirst ? (byte)(this.FiveForwardFileOffset >> 8) : (byte)(this.FiveForwardFileOffset & 0xFF),
+                               byteOrder == ByteOrder.MsbFirst ? (byte)(this.FiveForwardFileOffset & 0xFF) : (byte)(this.FiveForwardFileOffset >> 8)
             });
         }
 
