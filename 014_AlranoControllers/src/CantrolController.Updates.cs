@@ -136,9 +136,9 @@ namespace Alrano.Controllers
             // Update the instruction values if they are pattern instructions
             var instructions =
                 Inputs.SelectMany(input => input.States, (input, state) => new { input, state }).SelectMany(
-                    @t => @t.state.Instructions, (@t, instruction) => new { @t, instruction }).Where(
-                        @t => @t.instruction is PatternMaskInstruction || @t.instruction is SingleBytePatternInstruction).Select(
-                            @t => @t.instruction).Distinct().ToList();
+                    pair => pair.state.Instructions, (pair, instruction) => new { pair, instruction }).Where(
+                        item => item.instruction is PatternMaskInstruction || item.instruction is SingleBytePatternInstruction).Select(
+                            item => item.instruction).Distinct().ToList();
 
             // If any instruction points past the end of the new list, nothing is changed, so
             // instructions are never left half remapped.
@@ -148,16 +148,16 @@ namespace Alrano.Controllers
                 return;
             }
 
-            foreach (var t in instructions)
+            foreach (var instruction in instructions)
             {
-                var instruction = t as PatternMaskInstruction;
-                var instructionSingle = t as SingleBytePatternInstruction;
+                var patternMask = instruction as PatternMaskInstruction;
+                var instructionSingle = instruction as SingleBytePatternInstruction;
 
-                if (instruction != null)
+                if (patternMask != null)
                 {
                     // Pattern is read as a position in patternList, and the instruction is
                     // rewritten with the pattern ID stored at that position.
-                    instruction.UpdatePattern((short)patternList[instruction.Pattern]);
+                    patternMask.UpdatePattern((short)patternList[patternMask.Pattern]);
                 }
                 else if (instructionSingle != null)
                 {
