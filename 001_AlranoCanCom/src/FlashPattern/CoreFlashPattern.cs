@@ -465,10 +465,10 @@ namespace Alrano.CanCom.FlashPattern
                 do
                 {
                     comparand = handler;
-                    EventHandler<PatternStateEventArgs> value2 =
+                    EventHandler<PatternStateEventArgs> newValue =
                         (EventHandler<PatternStateEventArgs>)Delegate.Combine(comparand, value);
                     handler =
-                        System.Threading.Interlocked.CompareExchange(ref this.patternStateHandler, value2, comparand);
+                        System.Threading.Interlocked.CompareExchange(ref this.patternStateHandler, newValue, comparand);
                 }
                 while (handler != comparand);
             }
@@ -479,10 +479,10 @@ namespace Alrano.CanCom.FlashPattern
                 do
                 {
                     comparand = handler;
-                    EventHandler<PatternStateEventArgs> value2 =
+                    EventHandler<PatternStateEventArgs> newValue =
                         (EventHandler<PatternStateEventArgs>)Delegate.Remove(comparand, value);
                     handler =
-                        System.Threading.Interlocked.CompareExchange(ref this.patternStateHandler, value2, comparand);
+                        System.Threading.Interlocked.CompareExchange(ref this.patternStateHandler, newValue, comparand);
                 }
                 while (handler != comparand);
             }
@@ -651,9 +651,9 @@ namespace Alrano.CanCom.FlashPattern
                 do
                 {
                     comparand = handler;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(comparand, value);
+                    PropertyChangedEventHandler newValue = (PropertyChangedEventHandler)Delegate.Remove(comparand, value);
 
-                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, value2, comparand);
+                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, newValue, comparand);
                 }
                 while (handler != comparand);
             }
