@@ -71,26 +71,26 @@ namespace Alrano.CanCom.State
             CommandBinding commandBinding = new CommandBinding(CopyCommand, CopyCommandExecute, CopyCommandCanExecute);
             CommandBindings.Add(commandBinding);
 
-            KeyGesture KG = new KeyGesture(Key.C, ModifierKeys.Control);
-            InputBinding IB = new InputBinding(CopyCommand, KG);
-            InputBindings.Add(IB);
+            KeyGesture gesture = new KeyGesture(Key.C, ModifierKeys.Control);
+            InputBinding binding = new InputBinding(CopyCommand, gesture);
+            InputBindings.Add(binding);
 
             // Paste command handlers
             commandBinding = new CommandBinding(PasteCommand, PasteCommandExecute, PasteCommandCanExecute);
             CommandBindings.Add(commandBinding);
 
-            KG = new KeyGesture(Key.V, ModifierKeys.Control);
-            IB = new InputBinding(PasteCommand, KG);
-            InputBindings.Add(IB);
+            gesture = new KeyGesture(Key.V, ModifierKeys.Control);
+            binding = new InputBinding(PasteCommand, gesture);
+            InputBindings.Add(binding);
 
 
             // DeselectAll command handlers
             commandBinding = new CommandBinding(DeselectAllCommand, DeselectAllCommandExecute, DeselectAllCanExecute);
             CommandBindings.Add(commandBinding);
 
-            KG = new KeyGesture(Key.D, ModifierKeys.Control);
-            IB = new InputBinding(DeselectAllCommand, KG);
-            InputBindings.Add(IB);
+            gesture = new KeyGesture(Key.D, ModifierKeys.Control);
+            binding = new InputBinding(DeselectAllCommand, gesture);
+            InputBindings.Add(binding);
         }
 
         #endregion
