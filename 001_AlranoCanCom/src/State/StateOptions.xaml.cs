@@ -160,8 +160,8 @@ namespace Alrano.CanCom.State
             // selected state do not change what gets pasted.
             if (stateOrder.ListControl.SelectedIndex == -1)
             {
-                CopyError2 var = new CopyError2();
-                var.ShowDialog();
+                CopyError2 errorWindow = new CopyError2();
+                errorWindow.ShowDialog();
             }
             else
              copyState = ActiveInput.States[stateOrder.ListControl.SelectedIndex].Clone() as CoreState;
@@ -186,8 +186,8 @@ namespace Alrano.CanCom.State
                 // It uses a new clone so that two pastes never share one object.
                 if (stateOrder.ListControl.SelectedIndex == -1)
                 {
-                    CopyError2 var = new CopyError2();
-                    var.ShowDialog();
+                    CopyError2 errorWindow = new CopyError2();
+                    errorWindow.ShowDialog();
                 }
                 else
                     ActiveInput.States[stateOrder.ListControl.SelectedIndex] = copyState.Clone() as CoreState;
