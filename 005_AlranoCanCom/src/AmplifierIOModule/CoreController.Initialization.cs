@@ -563,7 +563,7 @@ namespace Alrano.CanCom.AmplifierIOModule
             //TA Port outputs
             outputHosts.Add(new OutputHost(InitializeCanComTaOutputs()) { HostType = Output.Enums.OutputHostType.TaPortOutputHost });
             //LED 2 outputs
-            outputHosts.Add(new OutputHost(InitializeCanComLedOutputs2()) { HostType = Output.Enums.OutputHostType.Led2OutputHost });
+            outputHosts.Add(new OutputHost(InitializeCanComLedOutputs17To32()) { HostType = Output.Enums.OutputHostType.Led2OutputHost });
             //High Current outputs
             outputHosts.Add(new OutputHost(InitializeCanComHighCurrentOutputs()) { HostType = Output.Enums.OutputHostType.HighCurrentOutputHost });
             return outputHosts;
@@ -660,7 +660,7 @@ namespace Alrano.CanCom.AmplifierIOModule
             return outputs;
         }
 
-        static ObservableCollection<CoreOutput> InitializeCanComLedOutputs2()
+        static ObservableCollection<CoreOutput> InitializeCanComLedOutputs17To32()
         {
             var outputs = new ObservableCollection<CoreOutput>();
             outputs.Add(CreateLedOutput17());
