@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Windows.Media;
 using Alrano.IO.Enums;
-using W = Alrano.IO.Properties;
 
 namespace Alrano.IO.Output
 {
