@@ -966,15 +966,15 @@ namespace Alrano.Cantrol.ViewModel
             IEnumerable<byte> bitmaps = from output in J10Outputs.SourceCollection.OfType<OutputViewModel>() select output.BitmapIndex;
 
             //Find the instructions that affect the TA
-            IEnumerable<SingleBytePatternInstruction> mscSbpis = from instruction in ActiveInputViewModel.ActiveStateViewModel.Instructions.OfType<SingleBytePatternInstruction>()
+            IEnumerable<SingleBytePatternInstruction> taSingleBytePatternInstructions = from instruction in ActiveInputViewModel.ActiveStateViewModel.Instructions.OfType<SingleBytePatternInstruction>()
                                                         where instruction.DeviceId == (byte)SpecialDeviceId.Ta &&
                                                         bitmaps.Contains(instruction.OutputNumber)
                                                         select instruction;
             // Only single-byte pattern instructions addressed to the TA device are applied here,
             // on top of what the general pattern parse set.
-            if (mscSbpis.Count() > 0)
+            if (taSingleBytePatternInstructions.Count() > 0)
             {
-                foreach (SingleBytePatternInstruction instruction in mscSbpis)
+                foreach (SingleBytePatternInstruction instruction in taSingleBytePatternInstructions)
                 {
                     IEnumerable<IOutputViewModel> taOutputViewModels = from outputViewModel in OutputViewModels
                                                                        where outputViewModel.BitmapIndex == instruction.OutputNumber
