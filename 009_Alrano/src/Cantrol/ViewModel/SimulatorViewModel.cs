@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Alrano.CanTables.Headers;
+using Alrano.Cantrol.Enums;
 using Alrano.Cantrol.Interfaces;
 using Alrano.Cantrol.Model;
 using Alrano.Cantrol.Properties;
@@ -20,7 +21,6 @@ using Alrano.IO.Input;
 using Alrano.IO.Output;
 using Alrano.WPF;
 using CoreController = Alrano.Controllers.CoreController;
-using CollectionType = Alrano.Cantrol.Enums.PositionedItemType;
 
 namespace Alrano.Cantrol.ViewModel {
     /// <summary>
@@ -200,7 +200,7 @@ namespace Alrano.Cantrol.ViewModel {
         private void InitializeContainerBasedOutputCollection() {
             OutputCollectionContainerViewModel tempViewModel = new OutputCollectionContainerViewModel {
                 OutputCollection = new ObservableCollection<IOutputViewModel>( TrafficAdvisorOutputs.OfType<IOutputViewModel>() ),
-                ContainerType = CollectionType.TrafficAdvisor,
+                ContainerType = PositionedItemType.TrafficAdvisor,
                 LayoutObject = _owner.Configuration.Controller.TrafficAdvisor
             };
 
@@ -216,7 +216,7 @@ namespace Alrano.Cantrol.ViewModel {
             if ( _owner.LightbarViewModel.LightheadViewModels.Count() != 0 && _owner.LightbarViewModel.DefaultPlaceholderVisibility != Visibility.Visible ) {
                 tempViewModel = new OutputCollectionContainerViewModel {
                     OutputCollection = new ObservableCollection<IOutputViewModel>( _owner.LightbarViewModel.LightheadViewModels.OfType<IOutputViewModel>() ),
-                    ContainerType = CollectionType.Lightbar,
+                    ContainerType = PositionedItemType.Lightbar,
                     LayoutObject = _owner.Configuration.Controller.Lightbar
                 };
 
@@ -274,7 +274,7 @@ namespace Alrano.Cantrol.ViewModel {
             }
             OutputCollectionContainerViewModel tempViewModel = new OutputCollectionContainerViewModel {
                 OutputCollection = new ObservableCollection<IOutputViewModel>( accessoryViewModel.IOutputViewModels ),
-                ContainerType = CollectionType.InnerEdge,
+                ContainerType = PositionedItemType.InnerEdge,
                 LayoutObject = accessoryViewModel.Accessory as InnerEdge
             };
 
