@@ -29,7 +29,6 @@ using IOutputViewModel = Alrano.Cantrol.Interfaces.IOutputViewModel;
 using RelayCommand = Alrano.WPF.RelayCommand;
 using Strings = Alrano.Cantrol.Properties.Strings;
 using ViewModelBase = Alrano.Core.ViewModel.ViewModelBase;
-using Input = Alrano.IO.Enums.GeneralInput;
 
 namespace Alrano.Cantrol.ViewModel
 {
@@ -1512,8 +1511,8 @@ namespace Alrano.Cantrol.ViewModel
             if (_configuration.Controller.Lightbar.AutoHighLow)
             {
                 removePhotocellInstructions = true;
-                _configuration.Controller.ClearInstructions((byte)Input.Photocell);
-                _configuration.Controller.RemoveInstructionsReferencingInput((byte)Input.Photocell);
+                _configuration.Controller.ClearInstructions((byte)GeneralInput.Photocell);
+                _configuration.Controller.RemoveInstructionsReferencingInput((byte)GeneralInput.Photocell);
             }
 
             _configuration.Controller.Lightbar.ClearLightbar();
