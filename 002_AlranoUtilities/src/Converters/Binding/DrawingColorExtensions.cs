@@ -3,7 +3,7 @@ using System;
 
 namespace Alrano.Utilities.Converters.Binding
 {
-    public static class MyExtensions
+    public static class DrawingColorExtensions
     {
         /// <summary>
         /// Formats the packed ARGB value as eight hex digits, e.g. opaque red 0xFFFF0000, with the
