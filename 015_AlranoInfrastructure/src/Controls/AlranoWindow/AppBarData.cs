@@ -1,6 +1,6 @@
 using System;
+using System.Windows;
 using Brushes = System.Windows.Media.Brushes;
-using Rectangle = System.Windows.Rect;
 
 namespace Alrano.Infrastructure.Controls.AlranoWindow
 {
@@ -22,8 +22,8 @@ namespace Alrano.Infrastructure.Controls.AlranoWindow
         {
             get { return _edge; }
         }
-        private Rectangle _rectangle;
-        internal Rectangle Rectangle
+        private Rect _rectangle;
+        internal Rect Rectangle
         {
             get { return _rectangle; }
         }
