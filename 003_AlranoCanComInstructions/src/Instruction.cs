@@ -8,7 +8,7 @@ namespace Alrano.CanCom.Instructions
     public abstract class Instruction : Record
     {
         /// <summary>
-        /// SW-3522: Command numbers need to be displayed in the InstructionList debug control
+        /// Name with its command number, for the InstructionList debug control.
         /// </summary>
         public string DebugName
         {

@@ -341,7 +341,7 @@ namespace Alrano.CanCom.Output
             //reset all of them
             patterns.ForEach(pattern => pattern.State = PatternTimerState.Reset);
 
-            //Ensure that shared patterns are stopped (Bug #1441)
+            //Ensure that shared patterns are stopped
             if (state == PatternTimerState.Stop)
             {
                 // Patterns shared through OutputsMaster may not be reached through the three lists
