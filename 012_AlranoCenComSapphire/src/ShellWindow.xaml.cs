@@ -629,7 +629,7 @@ namespace Alrano.CenCom.Sapphire
             }
 
             // Generate byte message
-            _viewModel.Configuration.Controller.Build(ByteOrder.IntelMsb0, true, false);
+            _viewModel.Configuration.Controller.Build(ByteOrder.LittleEndian, true, false);
 
             // Navigate to the hardware configuration page
             _viewModel.NavigateCommand.Execute(MainNavigationPage.Program);
@@ -868,7 +868,7 @@ namespace Alrano.CenCom.Sapphire
                 }
                 // The bytes are built fresh on every save, so the file always matches the
                 // controller's current state rather than a buffer cached at open time.
-                var bytes = _viewModel.Configuration.Controller.Build(ByteOrder.IntelMsb0, true, true);
+                var bytes = _viewModel.Configuration.Controller.Build(ByteOrder.LittleEndian, true, true);
                 GlobalMethods.WriteDataToFile(_viewModel.ActiveFilePath, new List<byte>(bytes).ToArray());
                 _viewModel.StatusBarViewModel.UpdateStatusBar(Strings.FileSaveSuccessful);
             }
@@ -911,7 +911,7 @@ namespace Alrano.CenCom.Sapphire
             {
                 _viewModel.Configuration.Controller.SetFlashPatternId();
             }
-            var bytes = _viewModel.Configuration.Controller.Build(ByteOrder.IntelMsb0, true, true);
+            var bytes = _viewModel.Configuration.Controller.Build(ByteOrder.LittleEndian, true, true);
 
             // Create a save file dialog
             var dialog = new SaveFileDialog
@@ -1023,7 +1023,7 @@ namespace Alrano.CenCom.Sapphire
             // the bytes carry pattern ids matching the table just written. The second flag is
             // false here while the file-save paths pass true, so the transfer bytes and the saved
             // file bytes are built differently.
-            var bytes = _viewModel.Configuration.Controller.Build(ByteOrder.IntelMsb0, false, true);
+            var bytes = _viewModel.Configuration.Controller.Build(ByteOrder.LittleEndian, false, true);
 
             _viewModel.AsynchronousCommunication.WriteConfiguration(
                 new List<byte>(bytes).ToArray(), true);
@@ -1362,7 +1362,7 @@ namespace Alrano.CenCom.Sapphire
                 // Build is run right after assembly, with the final flag false, so the
                 // controller's derived state and checksum are current before any screen binds to
                 // it or PromptUserToSaveChanges compares checksums.
-                _viewModel.Configuration.Controller.Build(ByteOrder.IntelMsb0, true, false);
+                _viewModel.Configuration.Controller.Build(ByteOrder.LittleEndian, true, false);
 
                 // Navigate to the hardware entry
                 _viewModel.NavigateCommand.Execute(MainNavigationPage.Program);
@@ -1406,7 +1406,7 @@ namespace Alrano.CenCom.Sapphire
                 _viewModel.Configuration.AssembleSystem(bytes);
                 // The same post-assembly build as the byte-array overload, run before the path is
                 // recorded as the active file.
-                _viewModel.Configuration.Controller.Build(ByteOrder.IntelMsb0, true, false);
+                _viewModel.Configuration.Controller.Build(ByteOrder.LittleEndian, true, false);
 
                 // Navigate to the hardware entry
                 _viewModel.NavigateCommand.Execute(MainNavigationPage.Program);
@@ -1440,7 +1440,7 @@ namespace Alrano.CenCom.Sapphire
             // The checksum of the controller's current build is compared with CurrentCrc. When
             // they differ, something changed since that value was recorded and the user is asked
             // to save.
-            var originalChecksum = _viewModel.Configuration.Controller.GetChecksum(ByteOrder.IntelMsb0);
+            var originalChecksum = _viewModel.Configuration.Controller.GetChecksum(ByteOrder.LittleEndian);
             var currentChecksum = _viewModel.Configuration.Controller.CurrentCrc;
 
             // If the original and current checksums are equal, do not prompt the user

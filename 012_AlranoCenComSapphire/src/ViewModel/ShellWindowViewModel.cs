@@ -257,7 +257,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                     {
                         Configuration.AssembleSystem(readData.ToArray());
                         Configuration.Controller.Build(
-                            Alrano.IO.Enums.ByteOrder.Hmi,
+                            Alrano.IO.Enums.ByteOrder.BigEndian,
                             false,
                             false);
                         // Navigation to the programming screen happens only after both assembly

@@ -40,7 +40,7 @@ namespace Alrano.Tests.CenComSapphire
 
             // Transfer (ShellWindow): a bar without an uploaded pattern table numbers patterns by id.
             controller.SetFlashPatternId();
-            var transferred = controller.Build(ByteOrder.IntelMsb0, false, true).ToArray();
+            var transferred = controller.Build(ByteOrder.LittleEndian, false, true).ToArray();
             // A device of its own, so that no other test writes to it meanwhile.
             short productId = UsbManager.Attach(0x1D, "CenCom Sapphire").ProductId;
             byte[] read;
@@ -62,7 +62,7 @@ namespace Alrano.Tests.CenComSapphire
             Assert.Equal((read[3] << 8) + read[2], CumulativeCrc16.CalculateCrc(new List<byte>(read), 6));
             var extracted = Open(read);
             extracted.SetFlashPatternId();
-            Assert.Equal(transferred, extracted.Build(ByteOrder.IntelMsb0, false, true).ToArray());
+            Assert.Equal(transferred, extracted.Build(ByteOrder.LittleEndian, false, true).ToArray());
         }
 
         [Fact]
@@ -96,7 +96,7 @@ namespace Alrano.Tests.CenComSapphire
                 controller.SetFlashPatternId(controller.GetProgrammedFlashPatternCollection());
             else
                 controller.SetFlashPatternId();
-            return controller.Build(ByteOrder.IntelMsb0, true).ToArray();
+            return controller.Build(ByteOrder.LittleEndian, true).ToArray();
         }
     }
 }

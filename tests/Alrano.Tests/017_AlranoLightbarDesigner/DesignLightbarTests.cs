@@ -33,7 +33,7 @@ namespace Alrano.Tests.AlranoLightbarDesigner
             // Save, then open through CenComConfiguration.AssembleSystem(byte[]), as Sapphire's ShellWindow opens a file.
             controller.SetFlashPatternId();
             var configuration = new CenComConfiguration(ControlHeadIdentifier.IdentifierNull, false);
-            configuration.AssembleSystem(controller.Build(ByteOrder.IntelMsb0, true).ToArray());
+            configuration.AssembleSystem(controller.Build(ByteOrder.LittleEndian, true).ToArray());
             var reopened = configuration.Controller;
 
             Assert.Equal(controller.Lightbar.Bytes(), reopened.Lightbar.Bytes());

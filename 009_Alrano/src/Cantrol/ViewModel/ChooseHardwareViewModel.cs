@@ -1499,7 +1499,7 @@ namespace Alrano.Cantrol.ViewModel
 
             // When the file checksum differs from the controller's current one, there are unsaved
             // edits, and the user must confirm with button one before the hardware change goes on.
-            var fileCrc = _configuration.Controller.GetChecksum(ByteOrder.MsbFirst);
+            var fileCrc = _configuration.Controller.GetChecksum(ByteOrder.LittleEndian);
             var currentCrc = _configuration.Controller.CurrentCrc;
 
             if (fileCrc.Equals(currentCrc))
