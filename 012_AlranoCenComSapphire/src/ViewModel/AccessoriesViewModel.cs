@@ -1113,7 +1113,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// </summary>
         private void SimultaneousPhaseCommandExecuted()
         {
-            ActivePhase = Phase.phaseA;
+            ActivePhase = Phase.Simultaneous;
         }
 
         /// <summary>

@@ -81,7 +81,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
         private int _activeCruiseIntensity = 21;
 
-        private Delay _activeDelay = Delay.D256;
+        private Delay _activeDelay = Delay.None;
 
         private PatternMode _patternMode = PatternMode.Normal;
 
@@ -1796,7 +1796,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             // values for the same selection.
             ActiveFlashPattern = null;
             ActivePhase = Phase.Unknown;
-            ActiveDelay = Delay.D256;
+            ActiveDelay = Delay.None;
         }
 
         private void RemoveLightbar(bool removeAllLightbarInstructions)
@@ -2116,7 +2116,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
         private void SimultaneousPhaseCommandExecuted()
         {
-            ActivePhase = Phase.One;
+            ActivePhase = Phase.Simultaneous;
          }
 
         /// <summary>

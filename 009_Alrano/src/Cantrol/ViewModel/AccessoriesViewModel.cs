@@ -1480,9 +1480,9 @@ namespace Alrano.Cantrol.ViewModel
         private void RemoveFlashPatternCommandExecuted()
         {
             // Each assignment goes through its setter and writes instructions, so the selected
-            // outputs are reset to no pattern, Sync phase and Disabled delay.
+            // outputs are reset to no pattern, no phase and Disabled delay.
             ActiveFlashPattern = null;
-            ActivePhase = Phase.Sync;
+            ActivePhase = Phase.None;
             ActiveDelay = Delay.Disabled;
         }
 

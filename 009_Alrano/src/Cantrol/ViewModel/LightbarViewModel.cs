@@ -1675,8 +1675,7 @@ namespace Alrano.Cantrol.ViewModel
 
         private void SimultaneousPhaseCommandExecuted()
         {
-            // In this code, simultaneous maps to the 180-degree phase.
-            ActivePhase = Phase.OneHundredEighty;
+            ActivePhase = Phase.Simultaneous;
         }
 
         private void SynchDelayCommandExecuted()

@@ -31,7 +31,7 @@ namespace Alrano.Cantrol.ViewModel
         private bool _disposed;
         private ProgramViewModel _owner;
         private CruiseMode _activeCruiseMode;
-        private Delay _activeDelay = Delay.Delay128ms;
+        private Delay _activeDelay = Delay.None;
         /// <summary>
         /// This default matches the delay that pattern removal resets to.
         /// </summary>
@@ -1085,10 +1085,10 @@ namespace Alrano.Cantrol.ViewModel
         private void RemoveFlashPatternCommandExecuted()
         {
             // The pattern is cleared first. Phase and delay then go through their setters, which
-            // do nothing if the values are already PhaseA and 128 ms.
+            // do nothing if the values are already None.
             ActiveFlashPattern = null;
-            ActivePhase = Phase.PhaseA;
-            ActiveDelay = Delay.Delay128ms;
+            ActivePhase = Phase.None;
+            ActiveDelay = Delay.None;
         }
 
         bool RemovePowerInstructionsCommandCanExecute()
