@@ -543,9 +543,9 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             if (_configuration.Controller.ControlHeadIdentifier != ControlHeadIdentifier.KnobSlideSwitch5)
                 return;
 
-            // The rear traffic advisors are looked up through TALocation.Left, the same as in
+            // The rear traffic advisors are looked up through TALocation.Rear, the same as in
             // AddRearTAInstructions and RemoveRearTAInstructions.
-            var taLocation = (location.ToLower() == "rear") ? TALocation.Left : TALocation.Front;
+            var taLocation = (location.ToLower() == "rear") ? TALocation.Rear : TALocation.Front;
             var trafficAdvisorCollection = new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(taLocation));
 
             var splitId = _configuration.Controller.GetMacroLocation(Macro.TaSplit);
@@ -724,12 +724,12 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         }
 
         /// <summary>
-        /// Adds the rear TA instructions, looked up through TALocation.Left, to the input at this
+        /// Adds the rear TA instructions to the input at this
         /// index. It does nothing if there are no rear TAs.
         /// </summary>
         public void AddRearTAInstructions(byte location, TAFlashPattern pattern, bool invert)
         {
-            const TALocation taLocation = TALocation.Left;
+            const TALocation taLocation = TALocation.Rear;
             var trafficAdvisorCollection = new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(taLocation));
             if (trafficAdvisorCollection.Count == 0)
                 return;
@@ -847,7 +847,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             var instructionBitmap = TaInstructionHelper.GetBitmap(8, taDirection);
 
             var trafficAdvisor = new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Front));
-            trafficAdvisor.AddRange(new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Left)));
+            trafficAdvisor.AddRange(new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Rear)));
 
             var instructions = new Collection<InstructionBase>();
             _configuration.Controller.Inputs[physicalId].Name = Macro.TaLeft.ToString();
@@ -934,7 +934,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             var instructionBitmap = TaInstructionHelper.GetBitmap(8, TADirection.Left);
 
             var trafficAdvisor = new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Front));
-            trafficAdvisor.AddRange(new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Left)));
+            trafficAdvisor.AddRange(new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Rear)));
 
             var instructions = new Collection<InstructionBase>();
             _configuration.Controller.Inputs[physicalId].Name = Macro.TaRight.ToString();
@@ -1010,7 +1010,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             var instructionBitmap = TaInstructionHelper.GetBitmap(8, TADirection.Left);
 
             var trafficAdvisorCollection = new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Front));
-            trafficAdvisorCollection.AddRange(new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Left)));
+            trafficAdvisorCollection.AddRange(new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Rear)));
 
             var instructions = new Collection<InstructionBase>();
             _configuration.Controller.Inputs[physicalId].Name = Macro.TaSplit.ToString();
@@ -1046,7 +1046,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         public void AddTaSplitSwitch(byte physicalId, TAFlashPattern activeTAPattern)
         {
             var trafficAdvisor = new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Front));
-            trafficAdvisor.AddRange(new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Left)));
+            trafficAdvisor.AddRange(new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Rear)));
 
             var instructions = new Collection<InstructionBase>();
 
@@ -1565,8 +1565,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
             var splitId = _configuration.Controller.GetMacroLocation(Macro.TaSplit);
 
-            // "rear" selects TALocation.Left, and every other string selects front.
-            var taLocation = (location.ToLower() == "rear") ? TALocation.Left : TALocation.Front;
+            // "rear" selects TALocation.Rear, and every other string selects front.
+            var taLocation = (location.ToLower() == "rear") ? TALocation.Rear : TALocation.Front;
             var trafficAdvisorCollection = new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(taLocation));
             if (!splitId.Equals(byte.MaxValue))
             {
@@ -1680,7 +1680,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         private void RemoveRearTAInstructions()
         {
             var innerEdge = _configuration.Controller.Accessories.FirstOrDefault(accessory => accessory is InnerEdge) as InnerEdge;
-            var trafficAdvisorCollection = new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Left));
+            var trafficAdvisorCollection = new Collection<TrafficAdvisor>(GetTrafficAdvisorCollection(TALocation.Rear));
             var stateCollection = ActiveInputViewModel.Input.States.Where(state => state.Index != 0);
             foreach (var trafficAdvisor in trafficAdvisorCollection)
             {
@@ -1981,7 +1981,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                                       };
 
             var innerEdge = _configuration.Controller.Accessories.FirstOrDefault(accessory => accessory is InnerEdge) as InnerEdge;
-            var trafficAdvisorCollection = GetTrafficAdvisorCollection(TALocation.Left);
+            var trafficAdvisorCollection = GetTrafficAdvisorCollection(TALocation.Rear);
             var lightingGroupCollection = _configuration.Controller.Lightbar.Lightheads.
                 Where(lighthead => lighthead.LightingGroup != -1);
 
@@ -2054,7 +2054,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             if (_configuration.ControlHeadIdentifier != ControlHeadIdentifier.KnobSlideSwitch5)
                 return;
 
-            var trafficAdvisorCollection = GetTrafficAdvisorCollection(TALocation.Left);
+            var trafficAdvisorCollection = GetTrafficAdvisorCollection(TALocation.Rear);
             trafficAdvisorCollection.AddRange(GetTrafficAdvisorCollection(TALocation.Front));
 
             var taLeftId = _configuration.Controller.GetMacroLocation(Macro.TaLeft);
@@ -2095,7 +2095,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// </summary>
         public void UpdateNonTaOffPattern(bool value)
         {
-            var trafficAdvisorCollection = GetTrafficAdvisorCollection(TALocation.Left);
+            var trafficAdvisorCollection = GetTrafficAdvisorCollection(TALocation.Rear);
             var macroCollection = new Collection<Macro>
                                       {
                                           Macro.ChevronOn,
