@@ -887,10 +887,10 @@ namespace Alrano.Controllers
                 Inputs[inputIndex].ReportHardActivations = (inputConfiguration.PackedActivation & 0x80) == 0x80;
                 Inputs[inputIndex].HardActivationTarget = (byte)(inputConfiguration.PackedActivation & 0x7F);
 
-                // PackedInputProperties: bits 0 to 3 hold the mode, bit 4 selects level or edge,
+                // PackedInputProperties: bits 0 to 3 hold the mode, bit 4 selects active low,
                 // bit 5 saves the state, bit 6 wraps, and bit 7 enables the input.
                 Inputs[inputIndex].InputMode = (InputMode)(inputConfiguration.PackedInputProperties & 0x0F);
-                Inputs[inputIndex].ActivationType = (inputConfiguration.PackedInputProperties & 0x10) == 0x10 ? ActivationType.Level : ActivationType.Edge;
+                Inputs[inputIndex].ActivationType = (inputConfiguration.PackedInputProperties & 0x10) == 0x10 ? ActivationType.ActiveLow : ActivationType.ActiveHigh;
                 Inputs[inputIndex].SaveState = (inputConfiguration.PackedInputProperties & 0x20) == 0x20;
                 Inputs[inputIndex].Wrapping = (inputConfiguration.PackedInputProperties & 0x40) == 0x40;
                 Inputs[inputIndex].Enabled = (inputConfiguration.PackedInputProperties & 0x80) == 0x80;

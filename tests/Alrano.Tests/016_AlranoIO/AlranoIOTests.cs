@@ -96,7 +96,7 @@ namespace Alrano.Tests.AlranoIO
         {
             var input = CoreInput.CreateInput("T1", "Toggle", 3, 3);
             input.InputMode = InputMode.Toggle;
-            input.ActivationType = ActivationType.Level;
+            input.ActivationType = ActivationType.ActiveLow;
             input.Enabled = true;
             input.Wrapping = false;
             input.DoubleClickTime = 0x0506;
