@@ -329,7 +329,7 @@ namespace Alrano.CanTables
 
             // Increment i by 9 since each input will have a packed input property, packed activation, 
             // number of states, double time (2 bytes), hold time (2 bytes), state table offset (2 bytes) when received from the configuration file
-            for (int i = 0; i < bytes.Count; i += 9)
+            for (int i = 0; i < bytes.Count; i += Alrano.IO.Constants.INPUT_CONFIGURATION_SIZE)
             {
                 var input = new InputConfiguration();
 

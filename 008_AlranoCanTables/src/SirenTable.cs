@@ -137,8 +137,8 @@ namespace Alrano.CanTables
 			// The block is fixed at 30 bytes, which is 15 two-byte indexes. More than 15 named
 			// sequences throws, and fewer are padded with zeros; the loader skips those zero
 			// entries.
-			if (result.Count > 30) throw new OverflowException(Properties.Strings.SirenSequenceIndexBlockSizeError);
-			while (result.Count < 30) result.Add(0);
+			if (result.Count > Alrano.IO.Constants.SIREN_TONE_INDEX_BLOCK_SIZE) throw new OverflowException(Properties.Strings.SirenSequenceIndexBlockSizeError);
+			while (result.Count < Alrano.IO.Constants.SIREN_TONE_INDEX_BLOCK_SIZE) result.Add(0);
 
 			return result;
 		}

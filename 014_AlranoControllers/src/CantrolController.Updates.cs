@@ -105,7 +105,7 @@ namespace Alrano.Controllers
         {
             // The 113-byte layout is fixed: company 30, first name 16, last name 16, phone 16,
             // extension 5, email 30. The fields start at offsets 0, 30, 46, 62, 78 and 83.
-            if (bytes.Count != 113)
+            if (bytes.Count != Constants.CUSTOMER_INFORMATION_BYTE_COUNT)
             {
                 throw new ArgumentOutOfRangeException(Strings.BytesParameter, Strings.CusomterInformationSizeErrorMessage);
             }

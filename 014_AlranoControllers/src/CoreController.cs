@@ -606,7 +606,7 @@ namespace Alrano.Controllers
         public static string GetAbbreviationText(Abbreviation abbreviation)
         {
             string text = abbreviation.ToString();
-            return text.Length > 5 ? text.Substring(0, 5) : text;
+            return text.Length > Constants.MAXIMUM_INPUT_ABBREVIATION_CHARACTERS ? text.Substring(0, Constants.MAXIMUM_INPUT_ABBREVIATION_CHARACTERS) : text;
         }
 
         /// <summary>

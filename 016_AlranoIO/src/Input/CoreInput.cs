@@ -39,7 +39,7 @@ namespace Alrano.IO.Input
                 if (value == _abbreviation) { return; }
 
                 // An abbreviation may have at most 5 characters.
-                if (value.Length > 5)
+                if (value.Length > Constants.MAXIMUM_INPUT_ABBREVIATION_CHARACTERS)
                 {
                     throw new InvalidOperationException(Strings.InputAbbreviationLengthExceeded);
                 }
@@ -113,7 +113,7 @@ namespace Alrano.IO.Input
                 if (value == _name) { return; }
 
                 // A name may have at most 16 characters.
-                if (value.Length > 16)
+                if (value.Length > Constants.MAXIMUM_INPUT_NAME_CHARACTERS)
                 {
                     throw new InvalidOperationException(Strings.InputNameLengthExceeded);
                 }

@@ -407,7 +407,7 @@ namespace Alrano.IO.Instructions
         /// </summary>
         public static Collection<byte> GetBitmap(int lampCount)
         {
-            if (lampCount < 4 || lampCount > 8)
+            if (lampCount < Constants.MINIMUM_LAMP_COUNT || lampCount > Constants.MAXIMUM_LAMP_COUNT)
             {
                 return null;
             }
@@ -454,7 +454,7 @@ namespace Alrano.IO.Instructions
         {
             // The range check runs before the switch, so the fallback return at the end is only
             // reached for a direction none of the cases list.
-            if (lampCount < 4 || lampCount > 8)
+            if (lampCount < Constants.MINIMUM_LAMP_COUNT || lampCount > Constants.MAXIMUM_LAMP_COUNT)
             {
                 throw new ArgumentException(Strings.InvalidLampCountMessage);
             }

@@ -38,7 +38,7 @@ namespace Alrano.IO.Output
                 }
 
                 // Valid range is 0 to 359; 360 throws instead of wrapping to 0.
-                if (value < 0 || value > 359)
+                if (value < Constants.MINIMUM_ANGLE || value > Constants.MAXIMUM_ANGLE)
                 {
                     throw new ArgumentOutOfRangeException(Strings.AngleParameter, Strings.AngleErrorMessage);
                 }
@@ -126,7 +126,7 @@ namespace Alrano.IO.Output
                 }
 
                 // Over 16 characters throws; exactly 16 is kept.
-                if (value.Length > 16)
+                if (value.Length > Constants.MAXIMUM_DESCRIPTION_CHARACTERS)
                 {
                     throw new InvalidOperationException(Strings.OutputDescriptionLengthExceeded);
                 }

@@ -622,7 +622,7 @@ namespace Alrano.IO.Output {
             var advisorCount = from lighthead in Lightheads
                                where lighthead.TALocation == position
                                select lighthead;
-            if (advisorCount.Count() < 4 || advisorCount.Count() > 8) {
+            if (advisorCount.Count() < Constants.MINIMUM_LAMP_COUNT || advisorCount.Count() > Constants.MAXIMUM_LAMP_COUNT) {
                 return false;
             }
             return true;

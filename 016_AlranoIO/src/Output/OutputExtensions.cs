@@ -18,7 +18,7 @@ namespace Alrano.IO.Output {
       Collection<byte> userDescription = new Collection<byte>();
       // PadRight only lengthens, so descriptions under 16 characters get trailing spaces, while
       // longer ones keep every character and give more than 16 bytes.
-      string descriptionString = output.Description.PadRight(16);
+      string descriptionString = output.Description.PadRight(Constants.MAXIMUM_DESCRIPTION_CHARACTERS);
       for (int characterIndex = 0; characterIndex < descriptionString.Length; characterIndex++) {
         char character = descriptionString[characterIndex];
         // The cast keeps only the low 8 bits of each UTF-16 character, so characters above 0xFF
