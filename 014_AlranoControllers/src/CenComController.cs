@@ -1531,7 +1531,7 @@ namespace Alrano.Controllers {
                     // state.Instructions is never changed while the query is still reading it.
                     List<IfInstruction> ifInstructrions =
                         state.Instructions.OfType<IfInstruction>().Where(
-                            instruction => instruction.DeviceId == 11 && instruction.InputNumber == location).ToList();
+                            instruction => instruction.DeviceId == (byte)DeviceId.CenCom && instruction.InputNumber == location).ToList();
                     if (ifInstructrions.Count() > 0) {
                         foreach (IfInstruction instructionToRemove in ifInstructrions) {
                             Int32 indexOfIfInstruction = state.Instructions.IndexOf(instructionToRemove);
@@ -1552,7 +1552,7 @@ namespace Alrano.Controllers {
                     }
                     List<SetInstruction> setInstructrions =
                         state.Instructions.OfType<SetInstruction>().Where(
-                            instruction => instruction.DeviceId == 11 && instruction.InputNumber == location).ToList();
+                            instruction => instruction.DeviceId == (byte)DeviceId.CenCom && instruction.InputNumber == location).ToList();
                     if (setInstructrions.Count() > 0) {
                         foreach (SetInstruction instructionToRemove in setInstructrions) {
                             // Removal goes through RemoveSetInstruction by input and state, not by
@@ -1565,7 +1565,7 @@ namespace Alrano.Controllers {
                     }
                     List<ActivateInstruction> activateInstructions =
                         state.Instructions.OfType<ActivateInstruction>().Where(
-                            instruction => instruction.DeviceId == 11 && instruction.InputNumber == location).ToList();
+                            instruction => instruction.DeviceId == (byte)DeviceId.CenCom && instruction.InputNumber == location).ToList();
                     if (activateInstructions.Count() > 0) {
                         foreach (ActivateInstruction instructionToRemove in activateInstructions) {
                             state.RemoveActivateInstruction(instructionToRemove.InputNumber);
@@ -1601,7 +1601,7 @@ namespace Alrano.Controllers {
                 foreach (CoreState state in input.States) {
                     List<IfInstruction> ifInstructions =
                         state.Instructions.OfType<IfInstruction>().Where(
-                            instruction => instruction.DeviceId == 11 && instruction.InputNumber == oldLocation).ToList();
+                            instruction => instruction.DeviceId == (byte)DeviceId.CenCom && instruction.InputNumber == oldLocation).ToList();
                     if (ifInstructions.Count() > 0) {
                         foreach (IfInstruction instruction in ifInstructions) {
                             // References are retargeted in place, keeping their state numbers, so
@@ -1613,7 +1613,7 @@ namespace Alrano.Controllers {
                     }
                     List<SetInstruction> setInstructions =
                         state.Instructions.OfType<SetInstruction>().Where(
-                            instruction => instruction.DeviceId == 11 && instruction.InputNumber == oldLocation).ToList();
+                            instruction => instruction.DeviceId == (byte)DeviceId.CenCom && instruction.InputNumber == oldLocation).ToList();
                     if (setInstructions.Count() > 0) {
                         foreach (SetInstruction instruction in setInstructions) {
                             instruction.SetParameters(newLocation, instruction.StateNumber);
@@ -1623,7 +1623,7 @@ namespace Alrano.Controllers {
                     }
                     List<ActivateInstruction> activateInstructions =
                         state.Instructions.OfType<ActivateInstruction>().Where(
-                            instruction => instruction.DeviceId == 11 && instruction.InputNumber == oldLocation).ToList();
+                            instruction => instruction.DeviceId == (byte)DeviceId.CenCom && instruction.InputNumber == oldLocation).ToList();
                     if (activateInstructions.Count() > 0) {
                         foreach (ActivateInstruction instruction in activateInstructions) {
                             instruction.SetParameters(newLocation);

@@ -629,13 +629,13 @@ namespace Alrano.Controllers {
 
             switch (deviceId)
             {
-				case 0x18:
+				case (byte)DeviceId.ExpansionModuleOne:
 					return GetExpansionDeviceName(GetAccessory(deviceId).AccessoryId);
-				case 0x19:
+				case (byte)DeviceId.ExpansionModuleTwo:
 					return GetExpansionDeviceName(GetAccessory(deviceId).AccessoryId);
 				// The external siren id is named only when one is present, so the label disappears
 				// once HasExternalSiren is false.
-				case 0x30:
+				case (byte)DeviceId.Siren:
 					if (HasExternalSiren) {
 						return string.Format("[External Siren] Id={0} ", deviceId.ToString("X2"));
 					}

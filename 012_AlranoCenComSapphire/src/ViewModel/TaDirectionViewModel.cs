@@ -1224,7 +1224,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 // Two-wire is read from state 3's device 11 pattern-mask instruction: bit 8 set
                 // means enabled. Zero or several matches leave the current value unchanged.
                 var instructions = ActiveInputViewModel.Input.States[3].Instructions.OfType<PatternMaskInstruction>().
-                    Where(instruction => instruction.DeviceId == 11 && instruction.Pattern == 1);
+                    Where(instruction => instruction.DeviceId == (byte)DeviceId.CenCom && instruction.Pattern == 1);
                 if (instructions.Count() == 1)
                 {
                     TwoWireEnabled = instructions.ElementAt(0).IsBitHigh(8);
@@ -1336,7 +1336,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             else
             {
                 var tempInstructions = input.Input.States[3].Instructions.OfType<PatternMaskInstruction>().
-                    Where(instruction => instruction.DeviceId == 11 && instruction.Pattern == 1);
+                    Where(instruction => instruction.DeviceId == (byte)DeviceId.CenCom && instruction.Pattern == 1);
                 if (tempInstructions.Count() == 1)
                 {
                     TwoWireEnabled = tempInstructions.ElementAt(0).IsBitHigh(8);
@@ -1346,7 +1346,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             // Arm patterns on device 11 take priority. When there are none, any lightbar pattern
             // on this state is used as the rear pattern.
             var instructions = input.Input.States[1].Instructions.OfType<SingleBytePatternInstruction>().
-                Where(instruction => instruction.DeviceId == 11);
+                Where(instruction => instruction.DeviceId == (byte)DeviceId.CenCom);
             if (instructions.Count() == 0)
             {
                 instructions = input.Input.States[1].Instructions.OfType<SingleBytePatternInstruction>().
@@ -1765,7 +1765,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 return null;
             var instructions = _configuration.Controller.Inputs[location].States[1].Instructions.
                 OfType<SingleBytePatternInstruction>().
-                Where(instruction => instruction.DeviceId == 11);
+                Where(instruction => instruction.DeviceId == (byte)DeviceId.CenCom);
             // Arm patterns on device 11 take priority, and the lightbar's patterns are the
             // fallback.
             if (instructions.Count() == 0)
@@ -2028,7 +2028,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             for (var i = 1; i <= 3; i++)
             {
                 var instructions = ActiveInputViewModel.Input.States[i].Instructions.OfType<SingleBytePatternInstruction>().
-                    Where(instruction => instruction.DeviceId == 11);
+                    Where(instruction => instruction.DeviceId == (byte)DeviceId.CenCom);
                 if (instructions.Count() > 0)
                 {
                     foreach (var instruction in instructions)

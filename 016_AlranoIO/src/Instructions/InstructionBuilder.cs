@@ -89,7 +89,7 @@ namespace Alrano.IO.Instructions {
     /// <returns>GoTo instruction.</returns>
     private static GoToInstruction BuildGoToInstruction(Collection<byte> bytes) {
       // Flow-control and TA display instructions accept only device ids 14 and 0x0B and throw on any other.
-      if (bytes[1] != 14 && bytes[1] != 0x0B) {
+      if (bytes[1] != (byte)DeviceId.ArmGui && bytes[1] != (byte)DeviceId.CenCom) {
         throw new ArgumentException(Strings.InvalidDeviceIdMessage);
       }
       var instruction = new GoToInstruction(bytes[3]);
@@ -118,7 +118,7 @@ namespace Alrano.IO.Instructions {
     /// <param name="bytes">Bytes used to build instruction.</param>
     /// <returns>If Instruction.</returns>
     private static IfInstruction BuildIfInstruction(Collection<byte> bytes) {
-      if (bytes[1] != 14 && bytes[1] != 0x0B) {
+      if (bytes[1] != (byte)DeviceId.ArmGui && bytes[1] != (byte)DeviceId.CenCom) {
         throw new ArgumentException(Strings.InvalidDeviceIdMessage);
       }
       // The device id is passed on: 14 for the Cantrol ARM, 0x0B for the CenCom controller.
@@ -132,7 +132,7 @@ namespace Alrano.IO.Instructions {
     /// <param name="bytes">Bytes used to build instruction.</param>
     /// <returns>IfNot Instruction.</returns>
     private static IfNotInstruction BuildIfNotInstruction(Collection<byte> bytes) {
-      if (bytes[1] != 14 && bytes[1] != 0x0B) {
+      if (bytes[1] != (byte)DeviceId.ArmGui && bytes[1] != (byte)DeviceId.CenCom) {
         throw new ArgumentException(Strings.InvalidDeviceIdMessage);
       }
       var instruction = new IfNotInstruction(bytes[3], bytes[4]);
@@ -211,7 +211,7 @@ namespace Alrano.IO.Instructions {
     /// <param name="bytes">Bytes used to build instruction.</param>
     /// <returns>TaDisplay instruction.</returns>
     private static TaDisplayInstruction BuildTaDisplayInstruction(Collection<byte> bytes) {
-      if (bytes[1] != 14 && bytes[1] != 0x0B) {
+      if (bytes[1] != (byte)DeviceId.ArmGui && bytes[1] != (byte)DeviceId.CenCom) {
         throw new ArgumentException(Strings.InvalidDeviceIdMessage);
       }
       var instruction = new TaDisplayInstruction(bytes[3]);

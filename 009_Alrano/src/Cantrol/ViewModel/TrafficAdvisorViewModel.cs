@@ -1303,7 +1303,7 @@ namespace Alrano.Cantrol.ViewModel
             // in ParseInstructions and GetTaFlashPattern.
             var instructions = viewModel.Instructions
                 .OfType<SingleBytePatternInstruction>()
-                .Where(instruction => instruction?.DeviceId == 14)
+                .Where(instruction => instruction?.DeviceId == (byte)SpecialDeviceId.Ta)
                 .ToList();
 
             // Zero when there is nothing to count. Otherwise the result starts at 4 and adds each
@@ -1332,7 +1332,7 @@ namespace Alrano.Cantrol.ViewModel
 
 			var instructions = viewModel.Instructions
 				.OfType<SingleBytePatternInstruction>()
-				.Where(instruction => instruction?.DeviceId == 14)
+				.Where(instruction => instruction?.DeviceId == (byte)SpecialDeviceId.Ta)
 				.ToList();
 
 			if (instructions.Count == 0) return -1;
@@ -1627,7 +1627,7 @@ namespace Alrano.Cantrol.ViewModel
 
 			var armInstructions = ActiveInputViewModel.ActiveStateViewModel.Instructions
 				.OfType<SingleBytePatternInstruction>()
-				.Where(instruction => instruction.DeviceId == 14
+				.Where(instruction => instruction.DeviceId == (byte)SpecialDeviceId.Ta
 					&& armOutputs.Contains(instruction.OutputNumber));
 
 			if (armInstructions.Count() == 0)
@@ -2284,7 +2284,7 @@ namespace Alrano.Cantrol.ViewModel
 				// outputs 0 to 7.
 				instructions = viewModel.Instructions
 					.OfType<SingleBytePatternInstruction>()
-					.Where(instruction => instruction?.DeviceId == 14
+					.Where(instruction => instruction?.DeviceId == (byte)SpecialDeviceId.Ta
 										  && armOutputs.Contains(instruction.OutputNumber))
 					.ToList();
 			}
