@@ -1527,8 +1527,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
                 // Input 55 takes the light sensor instructions when the lightbar has auto
                 // high/low. RemoveLightbar clears the states of the same input.
-                _configuration.Controller.LoadLightbarLightSensor(55);
-                _owner.UpdateBuildLightbarPhotocellInstructionsProperty(55, true);
+                _configuration.Controller.LoadLightbarLightSensor(GeneralInput.Photocell);
+                _owner.UpdateBuildLightbarPhotocellInstructionsProperty(GeneralInput.Photocell, true);
             }
 
             // Without a traffic advisor direction view model, the method returns here. The traffic

@@ -1224,7 +1224,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 // Two-wire is read from state 3's device 11 pattern-mask instruction: bit 8 set
                 // means enabled. Zero or several matches leave the current value unchanged.
                 var instructions = ActiveInputViewModel.Input.States[3].Instructions.OfType<PatternMaskInstruction>().
-                    Where(instruction => instruction.DeviceId == (byte)DeviceId.CenCom && instruction.Pattern == 1);
+                    Where(instruction => instruction.DeviceId == (byte)DeviceId.CenCom && instruction.Pattern == (short)FlashPatternId.On);
                 if (instructions.Count() == 1)
                 {
                     TwoWireEnabled = instructions.ElementAt(0).IsBitHigh(8);
@@ -1336,7 +1336,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             else
             {
                 var tempInstructions = input.Input.States[3].Instructions.OfType<PatternMaskInstruction>().
-                    Where(instruction => instruction.DeviceId == (byte)DeviceId.CenCom && instruction.Pattern == 1);
+                    Where(instruction => instruction.DeviceId == (byte)DeviceId.CenCom && instruction.Pattern == (short)FlashPatternId.On);
                 if (tempInstructions.Count() == 1)
                 {
                     TwoWireEnabled = tempInstructions.ElementAt(0).IsBitHigh(8);

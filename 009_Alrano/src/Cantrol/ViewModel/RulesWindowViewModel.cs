@@ -86,7 +86,7 @@ namespace Alrano.Cantrol.ViewModel
 			if (input.PhysicalId.Equals((byte)49) || input.PhysicalId.Equals((byte)50)) { return false; }
 			// PhysicalId 55 is shown only when the lightbar has AutoHighLow enabled. The check
 			// happens before the control-head lists, so those lists cannot override it.
-			if (input.PhysicalId.Equals((byte)55)) { return _configuration.Controller.Lightbar.AutoHighLow; }
+			if (input.PhysicalId.Equals(GeneralInput.Photocell)) { return _configuration.Controller.Lightbar.AutoHighLow; }
 
 			// Each control head hides its own set of inputs. Any head not listed here shows every
 			// input that made it past the checks above.
