@@ -503,9 +503,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             }
             else
             {
-                // The cast assumes the controller is a CoreController; any other type throws
-                // InvalidCastException.
-                if (((CoreController)_configuration.Controller).IsSlideSwitchInput(ActiveInputViewModel.PhysicalId))
+                if (_configuration.Controller.IsSlideSwitchInput(ActiveInputViewModel.PhysicalId))
                 {   
                     _cancelDirection = ActiveInputViewModel.Input.States[1].HasSetInstruction(trafficLocation, 0);
                 }

@@ -284,7 +284,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                     toneIndex = ActiveInputViewModel.Input.States[1].GetToneInstructionIndex();
                     // Input 25's mode stands for all three override inputs. Passing it through
                     // UpdateManualOverrideMode also writes it back to inputs 26 and 27.
-                    InputMode manualOverrideMode = ((CoreController)_configuration.Controller).Inputs[25].InputMode;
+                    InputMode manualOverrideMode = _configuration.Controller.Inputs[25].InputMode;
                     UpdateManualOverrideMode(manualOverrideMode);
                     _overrideTone = Strings.None;
                     ParseCycleHandsfree();
@@ -313,7 +313,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 }
             }
 
-            _sirenTone = toneIndex.Equals(Byte.MaxValue) ? Strings.None : ((CoreController)_configuration.Controller).SirenSequences[toneIndex].Name;
+            _sirenTone = toneIndex.Equals(Byte.MaxValue) ? Strings.None : _configuration.Controller.SirenSequences[toneIndex].Name;
             // An override mode can only be enabled while an override tone is set.
             _overrideModeEnabled = _overrideTone != Strings.None;
 
@@ -438,7 +438,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                     _configuration.Controller.Inputs[sirenInactiveLocation].States[0].RemoveSetInstruction(27, 0);
                     UpdateManualOverrideMode(InputMode.Momentary);
 
-                    _configuration.Controller.Inputs[25].States[1].RemoveToneInstruction(((CoreController)_configuration.Controller).Inputs[25].GetMacro());
+                    _configuration.Controller.Inputs[25].States[1].RemoveToneInstruction(_configuration.Controller.Inputs[25].GetMacro());
                     _configuration.Controller.Inputs[26].States[1].RemoveToneInstruction(_configuration.Controller.Inputs[26].GetMacro());
                     _configuration.Controller.Inputs[27].States[1].RemoveToneInstruction(_configuration.Controller.Inputs[27].GetMacro());
                     _configuration.Controller.Inputs[27].States[1].RemoveOverrideToneInstruction(_configuration.Controller.Inputs[27].GetMacro());

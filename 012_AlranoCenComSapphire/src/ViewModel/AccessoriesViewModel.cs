@@ -588,7 +588,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
             // Only the first accessory is used. FirstOrDefault gives null when there are none, and
             // a placeholder view model is then built from it.
-            AccessoryViewModel = new IAccessoryViewModel(this, ((CoreController)_configuration.Controller).Accessories.FirstOrDefault());
+            AccessoryViewModel = new IAccessoryViewModel(this, _configuration.Controller.Accessories.FirstOrDefault());
             // Assigned to the field so that the setter's ChangeAccessory does not wipe the
             // accessory that was loaded.
             _selectedAccessory = AvailableAccessories.FirstOrDefault(accessory => accessory.Id == AccessoryViewModel.AccessoryId);
@@ -604,12 +604,12 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             // Any existing accessory's instructions are removed before it is detached, so no
             // instructions remain for a device that is gone. Remove with null is harmless on an
             // empty list.
-            IAccessory accessory = ((CoreController)_configuration.Controller).Accessories.FirstOrDefault();
+            IAccessory accessory = _configuration.Controller.Accessories.FirstOrDefault();
             if (accessory != null)
             {
-                ((CoreController)_configuration.Controller).RemoveDeviceRelatedInstructions((byte)accessory.DeviceId);
+                _configuration.Controller.RemoveDeviceRelatedInstructions((byte)accessory.DeviceId);
             }
-            ((CoreController)_configuration.Controller).Accessories.Remove(accessory);
+            _configuration.Controller.Accessories.Remove(accessory);
 
             // A null helper only clears the current accessory; nothing is added.
             if (accessoryItemHelper == null) return;
@@ -618,11 +618,11 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             {
                 case AccessoryId.FourFiftySignal:
                 case AccessoryId.ExpansionModule:
-                    ((CoreController)_configuration.Controller).Accessories.Add(
+                    _configuration.Controller.Accessories.Add(
                         new ExpansionModule(accessoryItemHelper.Id, DeviceId.Accessory2));
                     break;
                 case AccessoryId.Zx5:
-                    ((CoreController)_configuration.Controller).Accessories.Add(
+                    _configuration.Controller.Accessories.Add(
                         new InnerEdge(accessoryItemHelper.Id, DeviceId.Accessory1));
                     break;
                 case AccessoryId.XlpDuoSedanUpper:
@@ -632,11 +632,11 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                     // rather than loading one from XML.
                     if (accessoryItemHelper.Bytes != null && accessoryItemHelper.Bytes.Count() > 0)
                     {
-                        ((CoreController)_configuration.Controller).Accessories.Add(LoadIAccessory(accessoryItemHelper));
+                        _configuration.Controller.Accessories.Add(LoadIAccessory(accessoryItemHelper));
                     }
                     else
                     {
-                        ((CoreController)_configuration.Controller).Accessories.Add(
+                        _configuration.Controller.Accessories.Add(
                         new InnerEdge(accessoryItemHelper.Id, DeviceId.Accessory1));
                     }
                     break;
@@ -654,10 +654,10 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 case AccessoryId.RtxDuoLowerSuv86:
                 case AccessoryId.RtxDuoUpperSedan6:
                 case AccessoryId.RtxDuoLowerSuv6:
-                    ((CoreController)_configuration.Controller).Accessories.Add(LoadIAccessory(accessoryItemHelper));
+                    _configuration.Controller.Accessories.Add(LoadIAccessory(accessoryItemHelper));
                     // Reads the first accessory, which is the one just added, because the list was
                     // emptied above.
-                    LoadTrafficAdvisor(((CoreController)_configuration.Controller).Accessories.FirstOrDefault());
+                    LoadTrafficAdvisor(_configuration.Controller.Accessories.FirstOrDefault());
                     break;
                 // Ids that are not listed, for example any new AccessoryId member, throw instead
                 // of being ignored silently. None is listed after default and only detaches.
@@ -1029,7 +1029,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// </summary>
         internal void SetDefaultSelectedAccessory(AccessoryView accessoryView, AccessoryId accessoryId)
         {
-            if (((CoreController)_configuration.Controller).Accessories.Count == 0) return;
+            if (_configuration.Controller.Accessories.Count == 0) return;
             ActiveAccessoryView = accessoryView;
             
             IAccessoryViewModel currentAccessoryViewModel = AccessoryViewModel;
@@ -1131,7 +1131,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// </summary>
         private void UpdateAccessoryViewModels()
         {
-            List<IAccessory> iAccessories = new List<IAccessory>(((CoreController)_configuration.Controller).Accessories);
+            List<IAccessory> iAccessories = new List<IAccessory>(_configuration.Controller.Accessories);
 
             if (AccessoryViewModel != null)
             {

@@ -521,41 +521,41 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
             // These flags are read before any change, so each primary tone input gets its set-off
             // of input 54 back only if its own tones are not disabled.
-            bool isToneDisabled1 = ((CoreController)_configuration.Controller).Inputs[pTone1Location].TonesDisabled;
-            bool isToneDisabled2 = ((CoreController)_configuration.Controller).Inputs[pTone2Location].TonesDisabled;
-            bool isToneDisabled3 = ((CoreController)_configuration.Controller).Inputs[pTone3Location].TonesDisabled;
-            bool isToneDisabled4 = ((CoreController)_configuration.Controller).Inputs[pTone4Location].TonesDisabled;
+            bool isToneDisabled1 = _configuration.Controller.Inputs[pTone1Location].TonesDisabled;
+            bool isToneDisabled2 = _configuration.Controller.Inputs[pTone2Location].TonesDisabled;
+            bool isToneDisabled3 = _configuration.Controller.Inputs[pTone3Location].TonesDisabled;
+            bool isToneDisabled4 = _configuration.Controller.Inputs[pTone4Location].TonesDisabled;
 
             // Disabling tones adds a tone instruction to state 1 of input 54 and makes the active
             // state set input 54 to 1; each primary tone input's set-off of 54 is removed and then
             // added again.
             if (value)
             {
-                ((CoreController)_configuration.Controller).Inputs[pTone1Location].States[1].RemoveSetInstruction(54, 0);
-                ((CoreController)_configuration.Controller).Inputs[pTone2Location].States[1].RemoveSetInstruction(54, 0);
-                ((CoreController)_configuration.Controller).Inputs[pTone3Location].States[1].RemoveSetInstruction(54, 0);
-                ((CoreController)_configuration.Controller).Inputs[pTone4Location].States[1].RemoveSetInstruction(54, 0);
+                _configuration.Controller.Inputs[pTone1Location].States[1].RemoveSetInstruction(54, 0);
+                _configuration.Controller.Inputs[pTone2Location].States[1].RemoveSetInstruction(54, 0);
+                _configuration.Controller.Inputs[pTone3Location].States[1].RemoveSetInstruction(54, 0);
+                _configuration.Controller.Inputs[pTone4Location].States[1].RemoveSetInstruction(54, 0);
 
-                ((CoreController)_configuration.Controller).Inputs[54].States[1].AddToneInstruction(0);
+                _configuration.Controller.Inputs[54].States[1].AddToneInstruction(0);
                 ActiveInputViewModel.ActiveStateViewModel.State.AddSetInstruction(54, 1);
                 if (!isToneDisabled1)
                 {
-                    ((CoreController)_configuration.Controller).Inputs[pTone1Location].States[1].AddSetInstruction(54, 0);
+                    _configuration.Controller.Inputs[pTone1Location].States[1].AddSetInstruction(54, 0);
                 }
 
                 if (!isToneDisabled2)
                 {
-                    ((CoreController)_configuration.Controller).Inputs[pTone2Location].States[1].AddSetInstruction(54, 0);
+                    _configuration.Controller.Inputs[pTone2Location].States[1].AddSetInstruction(54, 0);
                 }
 
                 if (!isToneDisabled3)
                 {
-                    ((CoreController)_configuration.Controller).Inputs[pTone3Location].States[1].AddSetInstruction(54, 0);
+                    _configuration.Controller.Inputs[pTone3Location].States[1].AddSetInstruction(54, 0);
                 }
 
                 if (!isToneDisabled4)
                 {
-                    ((CoreController)_configuration.Controller).Inputs[pTone4Location].States[1].AddSetInstruction(54, 0);
+                    _configuration.Controller.Inputs[pTone4Location].States[1].AddSetInstruction(54, 0);
                 }
             }
             else
@@ -566,22 +566,22 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
                 if (!isToneDisabled1)
                 {
-                    ((CoreController)_configuration.Controller).Inputs[pTone1Location].States[1].AddSetInstruction(54, 0);
+                    _configuration.Controller.Inputs[pTone1Location].States[1].AddSetInstruction(54, 0);
                 }
 
                 if (!isToneDisabled2)
                 {
-                    ((CoreController)_configuration.Controller).Inputs[pTone2Location].States[1].AddSetInstruction(54, 0);
+                    _configuration.Controller.Inputs[pTone2Location].States[1].AddSetInstruction(54, 0);
                 }
 
                 if (!isToneDisabled3)
                 {
-                    ((CoreController)_configuration.Controller).Inputs[pTone3Location].States[1].AddSetInstruction(54, 0);
+                    _configuration.Controller.Inputs[pTone3Location].States[1].AddSetInstruction(54, 0);
                 }
 
                 if (!isToneDisabled4)
                 {
-                    ((CoreController)_configuration.Controller).Inputs[pTone4Location].States[1].AddSetInstruction(54, 0);
+                    _configuration.Controller.Inputs[pTone4Location].States[1].AddSetInstruction(54, 0);
                 }
             }
 
@@ -703,7 +703,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
                 // Unchecking the hands-free input clears both hands-free modes, which removes
                 // their input-23 instructions too.
-                bool isHandsFreeInput = ((CoreController)_configuration.Controller).Inputs[inputNumber].GetMacro().Equals(Macro.HandsFree);
+                bool isHandsFreeInput = _configuration.Controller.Inputs[inputNumber].GetMacro().Equals(Macro.HandsFree);
                 if (isHandsFreeInput)
                 {
                     if (hasAllStructures)

@@ -278,7 +278,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             Collection<CoreLighthead> offGroupCollection = trafficAdvisor.OffGroupLightheadCollection;
             // State index 0 is skipped, so only the active states of the input get off-group
             // outputs.
-            IEnumerable<CoreState> inputStates = ((CoreController)_configuration.Controller).Inputs[physicalId].States.Where(state => state.Index != 0);
+            IEnumerable<CoreState> inputStates = _configuration.Controller.Inputs[physicalId].States.Where(state => state.Index != 0);
             foreach (CoreState state in inputStates)
             {
                 state.UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, trafficAdvisor.OffGroupCollection);
@@ -298,7 +298,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             TALocation location = trafficAdvisor.Location;
             bool disableTAFlash = false;
 
-            IEnumerable<TaDisplayInstruction> taDisplayInstruction = ((CoreController)_configuration.Controller).Inputs[inputIndex].States[1].Instructions.OfType<TaDisplayInstruction>().Select(instruction => instruction);
+            IEnumerable<TaDisplayInstruction> taDisplayInstruction = _configuration.Controller.Inputs[inputIndex].States[1].Instructions.OfType<TaDisplayInstruction>().Select(instruction => instruction);
             // The display instructions are added only once per input. If state one already has a
             // TaDisplayInstruction, for example from another advisor in the same loop, states 1 to
             // 3 get no new display instructions.
@@ -311,35 +311,35 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             // outputs.
             if (bitmapCollection.Count > 0)
             {
-                ((CoreController)_configuration.Controller).Inputs[inputIndex].States[1].UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, bitmapCollection);
-                ((CoreController)_configuration.Controller).Inputs[inputIndex].States[1].UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, dualBitmapCollection);
-                ((CoreController)_configuration.Controller).Inputs[inputIndex].States[1].Instructions.AddRange(TaInstructionHelper.GetTaFlashInstructionsForStateOne(trafficAdvisor, location));
+                _configuration.Controller.Inputs[inputIndex].States[1].UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, bitmapCollection);
+                _configuration.Controller.Inputs[inputIndex].States[1].UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, dualBitmapCollection);
+                _configuration.Controller.Inputs[inputIndex].States[1].Instructions.AddRange(TaInstructionHelper.GetTaFlashInstructionsForStateOne(trafficAdvisor, location));
 
                 if (disableTAFlash != true)
                 {
-                    ((CoreController)_configuration.Controller).Inputs[inputIndex].States[1].Instructions.Add(new TaDisplayInstruction(5));
+                    _configuration.Controller.Inputs[inputIndex].States[1].Instructions.Add(new TaDisplayInstruction(5));
                 }
                 // States 2 and 3 are written only when the input has them, so an input with two
                 // states gets only state one. States 0 and 1 are assumed to exist.
-                if (((CoreController)_configuration.Controller).Inputs[inputIndex].States.Count > 2)
+                if (_configuration.Controller.Inputs[inputIndex].States.Count > 2)
                 {
-                    ((CoreController)_configuration.Controller).Inputs[inputIndex].States[2].UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, bitmapCollection);
-                    ((CoreController)_configuration.Controller).Inputs[inputIndex].States[2].UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, dualBitmapCollection);
-                    ((CoreController)_configuration.Controller).Inputs[inputIndex].States[2].Instructions.AddRange(TaInstructionHelper.GetTaFlashInstructionsForStateTwo(trafficAdvisor, location));
+                    _configuration.Controller.Inputs[inputIndex].States[2].UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, bitmapCollection);
+                    _configuration.Controller.Inputs[inputIndex].States[2].UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, dualBitmapCollection);
+                    _configuration.Controller.Inputs[inputIndex].States[2].Instructions.AddRange(TaInstructionHelper.GetTaFlashInstructionsForStateTwo(trafficAdvisor, location));
 
                     if (disableTAFlash != true)
                     {
-                        ((CoreController)_configuration.Controller).Inputs[inputIndex].States[2].Instructions.Add(new TaDisplayInstruction(6));
+                        _configuration.Controller.Inputs[inputIndex].States[2].Instructions.Add(new TaDisplayInstruction(6));
                     }
                 }
-                if (((CoreController)_configuration.Controller).Inputs[inputIndex].States.Count > 3)
+                if (_configuration.Controller.Inputs[inputIndex].States.Count > 3)
                 {
-                    ((CoreController)_configuration.Controller).Inputs[inputIndex].States[3].UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, bitmapCollection);
-                    ((CoreController)_configuration.Controller).Inputs[inputIndex].States[3].UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, dualBitmapCollection);
-                    ((CoreController)_configuration.Controller).Inputs[inputIndex].States[3].Instructions.AddRange(TaInstructionHelper.GetTaFlashInstructionsForStateThree(trafficAdvisor, location));
+                    _configuration.Controller.Inputs[inputIndex].States[3].UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, bitmapCollection);
+                    _configuration.Controller.Inputs[inputIndex].States[3].UpdateOnInstruction(trafficAdvisor.DeviceId, false, true, dualBitmapCollection);
+                    _configuration.Controller.Inputs[inputIndex].States[3].Instructions.AddRange(TaInstructionHelper.GetTaFlashInstructionsForStateThree(trafficAdvisor, location));
                     if (disableTAFlash != true)
                     {
-                        ((CoreController)_configuration.Controller).Inputs[inputIndex].States[3].Instructions.Add(new TaDisplayInstruction(7));
+                        _configuration.Controller.Inputs[inputIndex].States[3].Instructions.Add(new TaDisplayInstruction(7));
                     }
                 }
             }
@@ -347,7 +347,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
         public void GetActiveLampCount(byte input)
         {
-            IEnumerable<GuiTaHelperInstruction> guiTaHelperInstruction = ((CoreController)_configuration.Controller).Inputs[input].States[1].Instructions.OfType<GuiTaHelperInstruction>().Select(instruction => instruction);
+            IEnumerable<GuiTaHelperInstruction> guiTaHelperInstruction = _configuration.Controller.Inputs[input].States[1].Instructions.OfType<GuiTaHelperInstruction>().Select(instruction => instruction);
             if (guiTaHelperInstruction.Count() > 0)
             {
                 if (guiTaHelperInstruction.Count() != 1)
@@ -370,8 +370,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         {
             // Only the first InnerEdge accessory is used. Its advisors are appended after the
             // lightbar's advisors for the same location.
-            InnerEdge innerEdge = ((CoreController)_configuration.Controller).Accessories.FirstOrDefault(accessory => accessory is InnerEdge) as InnerEdge;
-            Collection<TrafficAdvisor> collection = new Collection<TrafficAdvisor>(((CoreController)_configuration.Controller).Lightbar.GetTrafficAdvisorCollection(location));
+            InnerEdge innerEdge = _configuration.Controller.Accessories.FirstOrDefault(accessory => accessory is InnerEdge) as InnerEdge;
+            Collection<TrafficAdvisor> collection = new Collection<TrafficAdvisor>(_configuration.Controller.Lightbar.GetTrafficAdvisorCollection(location));
             if (innerEdge != null)
             {
                 collection.AddRange(innerEdge.GetTrafficAdvisorCollection(location));
@@ -387,7 +387,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             // is used only when state one holds none of them.
             if(trafficAdvisorTypeCollection.Count() == 0)
             {
-                trafficAdvisorTypeCollection = ActiveInputViewModel.Input.States[1].Instructions.OfType<SingleBytePatternInstruction>().Where(instruction => instruction.DeviceId == ((CoreController)_configuration.Controller).Lightbar.DeviceId);
+                trafficAdvisorTypeCollection = ActiveInputViewModel.Input.States[1].Instructions.OfType<SingleBytePatternInstruction>().Where(instruction => instruction.DeviceId == _configuration.Controller.Lightbar.DeviceId);
             }
             if (trafficAdvisorTypeCollection.Count() > 0)
             {
@@ -397,9 +397,9 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 _lightType = (trafficAdvisorTypeCollection.ElementAt(0).HighLow == 164) ? OutputType.High : OutputType.Low;
             }
 
-            InnerEdge innerEdge = ((CoreController)_configuration.Controller).Accessories.FirstOrDefault(accessory => accessory is InnerEdge) as InnerEdge;
+            InnerEdge innerEdge = _configuration.Controller.Accessories.FirstOrDefault(accessory => accessory is InnerEdge) as InnerEdge;
             Collection<byte> frontTaOutputCollection = new Collection<byte>();
-            Collection<TrafficAdvisor> allFrontTrafficAdvisorCollection = new Collection<TrafficAdvisor>(((CoreController)_configuration.Controller).Lightbar.GetTrafficAdvisorCollection(TALocation.Front));
+            Collection<TrafficAdvisor> allFrontTrafficAdvisorCollection = new Collection<TrafficAdvisor>(_configuration.Controller.Lightbar.GetTrafficAdvisorCollection(TALocation.Front));
             if (innerEdge != null)
             {
                 allFrontTrafficAdvisorCollection.AddRange(innerEdge.GetTrafficAdvisorCollection(TALocation.Front));
@@ -410,7 +410,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             }
             // Front is treated as enabled when state one has any lightbar pattern instruction on
             // an output that a front traffic advisor uses, and disabled otherwise.
-            IEnumerable<SingleBytePatternInstruction> enableFrontInstruction = ActiveInputViewModel.Input.States[1].Instructions.OfType<SingleBytePatternInstruction>().Where(instruction => instruction.DeviceId == ((CoreController)_configuration.Controller).Lightbar.DeviceId && frontTaOutputCollection.Contains(instruction.OutputNumber));
+            IEnumerable<SingleBytePatternInstruction> enableFrontInstruction = ActiveInputViewModel.Input.States[1].Instructions.OfType<SingleBytePatternInstruction>().Where(instruction => instruction.DeviceId == _configuration.Controller.Lightbar.DeviceId && frontTaOutputCollection.Contains(instruction.OutputNumber));
             _enableFront = enableFrontInstruction.Count() > 0;
 
             IEnumerable<GuiTaHelperInstruction> guiTaHelperInstructionCollection = ActiveInputViewModel.Input.States[1].Instructions.OfType<GuiTaHelperInstruction>().Select(instruction => instruction);
@@ -549,7 +549,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         private void RemoveTAFlashInstructions(byte physicalId, TrafficAdvisor trafficAdvisor)
         {
             Collection<byte> dualBitmapCollection = trafficAdvisor.DualBitmapCollection;
-            IEnumerable<CoreState> inputStates = ((CoreController)_configuration.Controller).Inputs[physicalId].States.Where(state => state.Index != 0);
+            IEnumerable<CoreState> inputStates = _configuration.Controller.Inputs[physicalId].States.Where(state => state.Index != 0);
             foreach (CoreState state in inputStates)
             {
                 state.UpdateOnInstruction(trafficAdvisor.DeviceId, false, false, trafficAdvisor.BitmapCollection);
@@ -628,7 +628,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             }
 
             Collection<CoreLighthead> offGroupCollection = trafficAdvisor.OffGroupLightheadCollection;
-            IEnumerable<CoreState> inputStates = ((CoreController)_configuration.Controller).Inputs[physicalId].States.Where(state => state.Index != 0);
+            IEnumerable<CoreState> inputStates = _configuration.Controller.Inputs[physicalId].States.Where(state => state.Index != 0);
             foreach (CoreState state in inputStates)
             {
                 // The value given turns the off-group outputs on when true and off when false, in

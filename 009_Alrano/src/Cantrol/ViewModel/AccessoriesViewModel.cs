@@ -649,10 +649,8 @@ namespace Alrano.Cantrol.ViewModel
 
             _configuration = owner.Configuration;
 
-            // The controller is assumed to be a CoreController. Any other controller type throws
-            // an InvalidCastException here.
-            AccessoryOneViewModel = new IAccessoryViewModel(this, ((CoreController)_configuration.Controller).AccessoryOne);
-            AccessoryTwoViewModel = new IAccessoryViewModel(this, ((CoreController)_configuration.Controller).AccessoryTwo);
+            AccessoryOneViewModel = new IAccessoryViewModel(this, _configuration.Controller.AccessoryOne);
+            AccessoryTwoViewModel = new IAccessoryViewModel(this, _configuration.Controller.AccessoryTwo);
 
             // Initialize the display based on actual Core configuration.
             ParseInstructions(AccessoryOneViewModel);
@@ -667,7 +665,7 @@ namespace Alrano.Cantrol.ViewModel
         /// <param name="accessoryItemHelper">The selected <c>AccessoryItemHelper</c>.</param>
         public void ChangeAccessoryOne(AccessoryItemHelper accessoryItemHelper)
         {
-            CoreController controller = (CoreController)_configuration.Controller;
+            CoreController controller = _configuration.Controller;
 
             // Remove the old accessory's instructions before replacing it. Otherwise instructions
             // addressed to its device id would remain in the configuration.
@@ -715,7 +713,7 @@ namespace Alrano.Cantrol.ViewModel
         /// <param name="accessoryItemHelper">The selected <c>AccessoryItemHelper</c>.</param>
         public void ChangeAccessoryTwo(AccessoryItemHelper accessoryItemHelper)
         {
-            CoreController controller = (CoreController)_configuration.Controller;
+            CoreController controller = _configuration.Controller;
 
             if (controller.AccessoryTwo != null)
                 controller.RemoveDeviceRelatedInstructions((byte)controller.AccessoryTwo.DeviceId);
@@ -1019,14 +1017,14 @@ namespace Alrano.Cantrol.ViewModel
                 case AccessoryView.One:
                     // If the fitted accessory's id is not offered in this view's list, the result
                     // is null.
-                    return ((CoreController)_configuration.Controller).AccessoryOne != null
+                    return _configuration.Controller.AccessoryOne != null
                                ? AvailableAccessories.FirstOrDefault(
-                                   accessory => accessory.Id == ((CoreController)_configuration.Controller).AccessoryOne.AccessoryId)
+                                   accessory => accessory.Id == _configuration.Controller.AccessoryOne.AccessoryId)
                                : AvailableAccessories.FirstOrDefault(accessory => accessory.Id == AccessoryId.None);
                 case AccessoryView.Two:
-                    return ((CoreController)_configuration.Controller).AccessoryTwo != null
+                    return _configuration.Controller.AccessoryTwo != null
                                ? AvailableAccessories.FirstOrDefault(
-                                   accessory => accessory.Id == ((CoreController)_configuration.Controller).AccessoryTwo.AccessoryId)
+                                   accessory => accessory.Id == _configuration.Controller.AccessoryTwo.AccessoryId)
                                : AvailableAccessories.FirstOrDefault(accessory => accessory.Id == AccessoryId.None);
                 default:
                     throw new InvalidEnumArgumentException(Strings.InvalidActiveAccessoryViewMessage);
@@ -1576,12 +1574,12 @@ namespace Alrano.Cantrol.ViewModel
                     // The old view model is disposed before it is replaced, which releases its
                     // handlers before a new one binds to the controller's current accessory.
                     if (AccessoryOneViewModel != null) AccessoryOneViewModel.Dispose();
-                    AccessoryOneViewModel = new IAccessoryViewModel(this, ((CoreController)_configuration.Controller).AccessoryOne);
+                    AccessoryOneViewModel = new IAccessoryViewModel(this, _configuration.Controller.AccessoryOne);
                     UpdateOutputTypeVisibility(AccessoryOneViewModel.AccessoryId);
                     break;
                 case AccessoryView.Two:
                     if (AccessoryTwoViewModel != null) AccessoryTwoViewModel.Dispose();
-                    AccessoryTwoViewModel = new IAccessoryViewModel(this, ((CoreController)_configuration.Controller).AccessoryTwo);
+                    AccessoryTwoViewModel = new IAccessoryViewModel(this, _configuration.Controller.AccessoryTwo);
                     UpdateOutputTypeVisibility(AccessoryTwoViewModel.AccessoryId);
                     break;
             }

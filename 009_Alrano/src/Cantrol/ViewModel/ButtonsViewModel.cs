@@ -141,7 +141,7 @@ namespace Alrano.Cantrol.ViewModel
             {
                 // The microphone input is shown only when the lightbar has AutoHighLow set and the
                 // microphone is not the active input.
-                if (((CoreController)_configuration.Controller).Lightbar.AutoHighLow)
+                if (_configuration.Controller.Lightbar.AutoHighLow)
                 {
                     if (buttonViewModel.InputViewModel.PhysicalId.Equals(ActiveInputViewModel.PhysicalId))
                     {

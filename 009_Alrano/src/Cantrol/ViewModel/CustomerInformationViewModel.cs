@@ -49,8 +49,8 @@ namespace Alrano.Cantrol.ViewModel
         public string CreateBySoftwareVersion
         {
             // Read-only. It is read from the owner's current configuration rather than the cached
-            // one, and it needs that controller to be a CoreController or the cast throws.
-            get { return ((CoreController)_owner.Configuration.Controller).SoftwareVersion;}
+            // one.
+            get { return _owner.Configuration.Controller.SoftwareVersion;}
         }
         #endregion CreateBySoftwareVersion
 

@@ -131,7 +131,7 @@ namespace Alrano.Cantrol.ViewModel
             // Slide-switch buffer inputs are dropped. Distinct keeps one entry per input, even
             // when several of its states have instructions.
             InputViewModels = new Collection<InputViewModel>(_owner.InputViewModels
-                     .Where(inputViewModel => !((CoreController)_configuration.Controller).IsSlideSwitchBuffer(inputViewModel.PhysicalId))
+                     .Where(inputViewModel => !_configuration.Controller.IsSlideSwitchBuffer(inputViewModel.PhysicalId))
                      .SelectMany(inputViewModel => inputViewModel.StateViewModels, (inputViewModel, stateViewModel) => new { inputViewModel, stateViewModel })
                      .Where(e => e.stateViewModel.Instructions.Count > 0)
                      .Select(e => e.inputViewModel)

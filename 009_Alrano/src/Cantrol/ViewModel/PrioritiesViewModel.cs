@@ -86,9 +86,7 @@ namespace Alrano.Cantrol.ViewModel
             {
                 if (inputVm.PhysicalId == AutoHighLowPhysicalId)
                 {
-                    // Requires the owner's controller to be a CoreController; the cast throws
-                    // otherwise.
-                    if (((CoreController)_owner.Configuration.Controller).Lightbar.AutoHighLow)
+                    if (_owner.Configuration.Controller.Lightbar.AutoHighLow)
                         _priorityItems.Add(new PriorityItem(inputVm.Name, inputVm.PhysicalId, inputVm.Priority));
                 }
                 else

@@ -243,7 +243,7 @@ namespace Alrano.Cantrol.ViewModel
                         // the program page happens only when all three succeed, so a half-built
                         // configuration is never shown for editing.
                         Configuration.AssembleSystem(bytes.ToArray());
-                        ((CoreController)Configuration.Controller).Build(ByteOrder.BigEndian);
+                        Configuration.Controller.Build(ByteOrder.BigEndian);
                         Configuration.Controller.Upgrade();
                         NavigateCommand.Execute(Alrano.Cantrol.Enums.MainNavigationPage.Program);
                     }

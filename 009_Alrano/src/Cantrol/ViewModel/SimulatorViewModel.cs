@@ -20,7 +20,6 @@ using Alrano.IO.FlashPattern;
 using Alrano.IO.Input;
 using Alrano.IO.Output;
 using Alrano.WPF;
-using CoreController = Alrano.Controllers.CoreController;
 
 namespace Alrano.Cantrol.ViewModel {
     /// <summary>
