@@ -85,13 +85,13 @@ namespace Alrano.CanCom.Output
 			// Vertical heads become 30x27 if narrower than 32, otherwise 51x31.
 			if (Rotation == 90 || Rotation == 270) {
 				if (rectangle.Size.Width < 32) {
-					if (rectangle.Location.X > (int)100) {
+					if (rectangle.Location.X > 100) {
 						this.LayoutRectangle = new Rectangle (new System.Drawing.Point (rectangle.Location.X, rectangle.Location.Y), new Size (30, 27));
 					} else {
 						this.LayoutRectangle = new Rectangle (new System.Drawing.Point (rectangle.Location.X, rectangle.Location.Y), new Size (30, 27));
 					}
 				} else {
-					if (rectangle.Location.X > (int)100) {
+					if (rectangle.Location.X > 100) {
 
 						this.LayoutRectangle = new Rectangle (new System.Drawing.Point (rectangle.Location.X, rectangle.Location.Y), new Size (51, 31));
 					} else {
@@ -138,7 +138,7 @@ namespace Alrano.CanCom.Output
 			// ModWidth and ModHeight of 23.
 			ModHeight = this.LayoutRectangle.Size.Height - 7;
 
-			if (this.LayoutRectangle.Size.Width <= (int)30) {
+			if (this.LayoutRectangle.Size.Width <= 30) {
 				ModWidth = this.LayoutRectangle.Size.Width - 7;
 				ModHeight = ModWidth;
 			} else {
@@ -156,13 +156,13 @@ namespace Alrano.CanCom.Output
 			this.LayoutRectangle = rectangle;
 			if (Rotation == 90 || Rotation == 270) {
 				if (rectangle.Size.Width < 32) {
-					if (rectangle.Location.X > (int)100) {
+					if (rectangle.Location.X > 100) {
 						this.LayoutRectangle = new Rectangle (new System.Drawing.Point (rectangle.Location.X + 15, rectangle.Location.Y), new Size (30, 27));
 					} else {
 						this.LayoutRectangle = new Rectangle (new System.Drawing.Point (rectangle.Location.X - 15, rectangle.Location.Y), new Size (30, 27));
 					}
 				} else {
-					if (rectangle.Location.X > (int)100) {
+					if (rectangle.Location.X > 100) {
 						
 						this.LayoutRectangle = new Rectangle (new System.Drawing.Point (rectangle.Location.X - 10, 12 + rectangle.Location.Y), new Size (51, 31));
 					} else {
@@ -207,7 +207,7 @@ namespace Alrano.CanCom.Output
 			
 			ModHeight = this.LayoutRectangle.Size.Height - 7;
 			
-			if (this.LayoutRectangle.Size.Width <= (int)30) {
+			if (this.LayoutRectangle.Size.Width <= 30) {
 				ModWidth = this.LayoutRectangle.Size.Width - 7;
 				ModHeight = ModWidth;
 			} else {
