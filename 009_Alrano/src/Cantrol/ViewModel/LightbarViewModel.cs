@@ -1511,8 +1511,8 @@ namespace Alrano.Cantrol.ViewModel
             if (_configuration.Controller.Lightbar.AutoHighLow)
             {
                 removePhotocellInstructions = true;
-                _configuration.Controller.ClearInstructions((byte)GeneralInput.Photocell);
-                _configuration.Controller.RemoveInstructionsReferencingInput((byte)GeneralInput.Photocell);
+                _configuration.Controller.ClearInstructions(GeneralInput.Photocell);
+                _configuration.Controller.RemoveInstructionsReferencingInput(GeneralInput.Photocell);
             }
 
             _configuration.Controller.Lightbar.ClearLightbar();
