@@ -134,7 +134,7 @@ namespace Alrano.IO.Output
     {
       // The position argument is not used; the result is the outputs' bitmap indices with
       // duplicates removed.
-      var bytes = Outputs.Select(o => (byte)o.BitmapIndex).Distinct();
+      var bytes = Outputs.Select(o => o.BitmapIndex).Distinct();
 
       return new Collection<byte>(bytes.ToList());
     }

@@ -192,7 +192,7 @@ namespace Alrano.IO.Output {
                 retval.Add((byte)(Convert.ToInt32(light.Angle) & 0xff));
                 retval.Add((byte)(Convert.ToInt32(light.Angle) >> 8));
                 retval.Add((byte)light.Color);
-                retval.Add((byte)light.BitmapIndex);
+                retval.Add(light.BitmapIndex);
                 retval.Add(light.FlashingMaximumDutyCycle);
                 retval.Add(light.SteadyMaximumDutyCycle);
                 retval.Add(light.LowPowerDutyCycle);
