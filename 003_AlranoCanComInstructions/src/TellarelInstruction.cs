@@ -820,12 +820,11 @@ namespace Alrano.CanCom.Instructions
                 instructionClone.Fields.Add(new Field(PropNames.MaxOnTimeLowPowerDutyCycle, new PackField(TellarelInstructionMethods.PackMaxOnTimeLowPowerDutyCycle), new UnpackField(TellarelInstructionMethods.UnpackMaxOnTimeLowPowerDutyCycle), 0xA1, new []{PropNames.MaxOnTime, PropNames.LowPowerDutyCycle}));
                 instructionClone.Fields.Add(bitmapField);
 
-                Instruction allInstructions = instructionClone;
                 // The first three fields of the base pattern-mask prototype are put in front of the
                 // fields set for this step. That puts Length, Device and Command first, the same
                 // order every prototype uses.
-                allInstructions.Fields.InsertRange(0, new ObservableCollection<Field>(basePattern.Fields.Take(3)));
-                instructionGroup.Instructions.Add(allInstructions as TellarelInstruction);
+                instructionClone.Fields.InsertRange(0, new ObservableCollection<Field>(basePattern.Fields.Take(3)));
+                instructionGroup.Instructions.Add(instructionClone);
             }
 
             return instructionGroup;
