@@ -362,8 +362,7 @@ using Alrano.Utilities.ExtensionMethods;
                 });
                 if (found.Count() > 0)
                 {
-                    SirenSequence ret = found.ElementAt(0);
-                    return ret;
+                    return found.ElementAt(0);
                 }
             }
 
@@ -380,8 +379,7 @@ using Alrano.Utilities.ExtensionMethods;
             {
                 uniqueIndexString = node.InnerText.Trim();
                 uniqueIndexString = uniqueIndexString.ToUpper(CultureInfo.CurrentCulture).Replace("0X", string.Empty);
-                ObservableCollection<byte> coll = new ObservableCollection<byte>(GlobalFunctions.HexStringToByteArray(uniqueIndexString));
-                return coll;
+                return new ObservableCollection<byte>(GlobalFunctions.HexStringToByteArray(uniqueIndexString));
             }
             return new ObservableCollection<byte>(new byte[2]);
         }

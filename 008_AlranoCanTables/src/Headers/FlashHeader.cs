@@ -92,8 +92,7 @@ namespace Alrano.CanTables.Headers
 			// the 8 bytes from SequencePointersStart onward. This relies on those three words
 			// being written first.
 			truncatedList.RemoveRange(0, 6);	// don't include the signature, checksum, or size
-			Collection<byte> result = new Collection<byte>(truncatedList);
-			return result;
+			return new Collection<byte>(truncatedList);
 		}
 }
 }

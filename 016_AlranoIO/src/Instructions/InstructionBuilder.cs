@@ -92,8 +92,7 @@ namespace Alrano.IO.Instructions {
       if (bytes[1] != (byte)DeviceId.ArmGui && bytes[1] != (byte)DeviceId.CenCom) {
         throw new ArgumentException(Strings.InvalidDeviceIdMessage);
       }
-      var instruction = new GoToInstruction(bytes[3]);
-      return instruction;
+      return new GoToInstruction(bytes[3]);
     }
     /// <summary>
     /// Builds the GuiTaHelperInstruction.
@@ -214,8 +213,7 @@ namespace Alrano.IO.Instructions {
       if (bytes[1] != (byte)DeviceId.ArmGui && bytes[1] != (byte)DeviceId.CenCom) {
         throw new ArgumentException(Strings.InvalidDeviceIdMessage);
       }
-      var instruction = new TaDisplayInstruction(bytes[3]);
-      return instruction;
+      return new TaDisplayInstruction(bytes[3]);
     }
     /// <summary>
     /// Builds the Tone Instruction.
@@ -327,8 +325,7 @@ namespace Alrano.IO.Instructions {
     private static Dictionary<InstructionIdentifier, Instruction> InitializeInstructionDictionary() {
       // Each entry is keyed by (opcode, line length). The lengths must match the indexes the Build
       // methods read, or those methods index past the line.
-      Dictionary<InstructionIdentifier, Instruction> dictionary = new Dictionary<InstructionIdentifier, Instruction>(new InstructionEqualityComparer()) { { new InstructionIdentifier(131, 0x04), Instruction.Activate }, { new InstructionIdentifier(0x0A, 0x05), Instruction.ActivityTone }, { new InstructionIdentifier(0x0C, 0x04), Instruction.BacklightIntensity }, { new InstructionIdentifier(0x08, 0x04), Instruction.CruiseIntensity }, { new InstructionIdentifier(0x04, 0x0B), Instruction.CruiseOff }, { new InstructionIdentifier(0x05, 0x0B), Instruction.CruiseOn }, { new InstructionIdentifier(0x87, 0x04), Instruction.Deactivate }, { new InstructionIdentifier(0x86, 0x04), Instruction.GoTo }, { new InstructionIdentifier(128, 0x05), Instruction.GuiTaPageHelper }, { new InstructionIdentifier(0x03, 0x0B), Instruction.HighPower }, { new InstructionIdentifier(0x84, 0x05), Instruction.If }, { new InstructionIdentifier(0x85, 0x05), Instruction.IfNot }, { new InstructionIdentifier(0x0B, 0x04), Instruction.IndicatorIntensity }, { new InstructionIdentifier(0x02, 0x0B), Instruction.LowPower }, { new InstructionIdentifier(0x00, 0x0B), Instruction.Off }, { new InstructionIdentifier(0x01, 0x0B), Instruction.On }, { new InstructionIdentifier(0x12, 0x04), Instruction.OverrideTone }, { new InstructionIdentifier(0x07, 0x0F), Instruction.PatternMask }, { new InstructionIdentifier(130, 0x05), Instruction.Set }, { new InstructionIdentifier(0x06, 0x08), Instruction.SingleBytePattern }, { new InstructionIdentifier(0x18, 0x04), Instruction.TaDisplay }, { new InstructionIdentifier(0x00, 0x03), Instruction.Terminator }, { new InstructionIdentifier(0x00, 0x00), Instruction.TerminatorOld }, { new InstructionIdentifier(0x10, 0x04), Instruction.Tone } };
-      return dictionary;
+      return new Dictionary<InstructionIdentifier, Instruction>(new InstructionEqualityComparer()) { { new InstructionIdentifier(131, 0x04), Instruction.Activate }, { new InstructionIdentifier(0x0A, 0x05), Instruction.ActivityTone }, { new InstructionIdentifier(0x0C, 0x04), Instruction.BacklightIntensity }, { new InstructionIdentifier(0x08, 0x04), Instruction.CruiseIntensity }, { new InstructionIdentifier(0x04, 0x0B), Instruction.CruiseOff }, { new InstructionIdentifier(0x05, 0x0B), Instruction.CruiseOn }, { new InstructionIdentifier(0x87, 0x04), Instruction.Deactivate }, { new InstructionIdentifier(0x86, 0x04), Instruction.GoTo }, { new InstructionIdentifier(128, 0x05), Instruction.GuiTaPageHelper }, { new InstructionIdentifier(0x03, 0x0B), Instruction.HighPower }, { new InstructionIdentifier(0x84, 0x05), Instruction.If }, { new InstructionIdentifier(0x85, 0x05), Instruction.IfNot }, { new InstructionIdentifier(0x0B, 0x04), Instruction.IndicatorIntensity }, { new InstructionIdentifier(0x02, 0x0B), Instruction.LowPower }, { new InstructionIdentifier(0x00, 0x0B), Instruction.Off }, { new InstructionIdentifier(0x01, 0x0B), Instruction.On }, { new InstructionIdentifier(0x12, 0x04), Instruction.OverrideTone }, { new InstructionIdentifier(0x07, 0x0F), Instruction.PatternMask }, { new InstructionIdentifier(130, 0x05), Instruction.Set }, { new InstructionIdentifier(0x06, 0x08), Instruction.SingleBytePattern }, { new InstructionIdentifier(0x18, 0x04), Instruction.TaDisplay }, { new InstructionIdentifier(0x00, 0x03), Instruction.Terminator }, { new InstructionIdentifier(0x00, 0x00), Instruction.TerminatorOld }, { new InstructionIdentifier(0x10, 0x04), Instruction.Tone } };
     }
   }
 }
