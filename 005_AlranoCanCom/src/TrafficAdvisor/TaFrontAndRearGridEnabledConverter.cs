@@ -20,7 +20,6 @@ namespace Alrano.CanCom.TrafficAdvisor
         {
             ObservableCollection<ImportLightbarOutput> importLightbarOutputs = new ObservableCollection<ImportLightbarOutput>();
             string taPosition = String.Empty;
-            bool enabled;
             IEnumerable<ImportLightbarOutput> query;
 
             // A null collection or missing position leaves the grid disabled rather than throwing.
@@ -40,14 +39,12 @@ namespace Alrano.CanCom.TrafficAdvisor
                     query = from lamps in importLightbarOutputs where lamps.IsRearTA select lamps;
                     // Four is the smallest set that enables the grid; three matching lamps give
                     // false.
-                    enabled = query.Count() >= 4 ? true : false;
-                    return enabled;
+                    return query.Count() >= 4;
                 }
                 else
                 {
                     query = from lamps in importLightbarOutputs where lamps.IsFrontTA select lamps;
-                    enabled = query.Count() >= 4 ? true : false;
-                    return enabled;
+                    return query.Count() >= 4;
                 }
             }
             else
@@ -57,14 +54,12 @@ namespace Alrano.CanCom.TrafficAdvisor
                     // When not locked, lamps set to Off do not count, so four flagged lamps with
                     // one Off give false.
                     query = from lamps in importLightbarOutputs where lamps.IsRearTA && lamps.Color.Color != AlranoColor.Colors.Off select lamps;
-                    enabled = query.Count() >= 4 ? true : false;
-                    return enabled;
+                    return query.Count() >= 4;
                 }
                 else
                 {
                     query = from lamps in importLightbarOutputs where lamps.IsFrontTA && lamps.Color.Color != AlranoColor.Colors.Off select lamps;
-                    enabled = query.Count() >= 4 ? true : false;
-                    return enabled;
+                    return query.Count() >= 4;
                 }
             }
         }
