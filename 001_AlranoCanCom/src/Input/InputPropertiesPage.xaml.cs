@@ -75,7 +75,7 @@ namespace Alrano.CanCom.Input
                 ActiveInput.DisplayProperty.GuiButtonId = GuiButtonLabeler.RetrieveGuiButtonId(temp);
                 // A tag containing "_IMG" names a vector image; the marker is stripped below so
                 // the rest is the resource key, or the label text itself.
-                ActiveInput.DisplayProperty.IsVectorImage = temp.Contains("_IMG") ? true : false;
+                ActiveInput.DisplayProperty.IsVectorImage = temp.Contains("_IMG");
                 temp = temp.Contains("_IMG") ? temp.Replace("_IMG", string.Empty) : temp;
 
                 if (ActiveInput.DisplayProperty.IsVectorImage)

@@ -223,7 +223,7 @@ namespace Alrano.CanCom.AmplifierIOModule
             // Bytes 0 and 1 form a little-endian 16-bit length: 0x20, 0x03 gives 0x0320, which is
             // 800.
             _lightbarLength = (lightbarData[1] << 8) + lightbarData[0];
-            _autoHighLow = (lightbarData[2] == 0) ? false : true;
+            _autoHighLow = lightbarData[2] != 0;
             var groupLength = (byte)lightbarData[3];
             // The four-byte header is removed from the caller's list, and each record is removed
             // below as it is read. After the first call the list is consumed, so later calls for
@@ -417,7 +417,7 @@ namespace Alrano.CanCom.AmplifierIOModule
             string guiButtonTagName = GuiButtonLabeler.RetrieveGuiButtonTagName(buttonId);
             // An "_IMG" marker in the tag name selects a vector image. The marker is stripped to
             // form the resource key.
-            coreInput.DisplayProperty.IsVectorImage = guiButtonTagName.Contains("_IMG") ? true : false;
+            coreInput.DisplayProperty.IsVectorImage = guiButtonTagName.Contains("_IMG");
             if (coreInput.DisplayProperty.IsVectorImage)              
             {
                 guiButtonTagName = guiButtonTagName.Contains("_IMG") ?  guiButtonTagName.Replace("_IMG", string.Empty) : guiButtonTagName;
@@ -439,7 +439,7 @@ namespace Alrano.CanCom.AmplifierIOModule
                 coreInput.DisplayProperty.IsTextOnly = true;
                 coreInput.DisplayProperty.SelectedLabelText = guiButtonTagName;
                 // An empty tag leaves LabelChosen false so a default label can still be picked.
-                coreInput.DisplayProperty.LabelChosen = (guiButtonTagName == String.Empty) ? false : true; //let user choose default label
+                coreInput.DisplayProperty.LabelChosen = guiButtonTagName != String.Empty; //let user choose default label
             }
         }
         #endregion //Private Methods

@@ -2054,7 +2054,7 @@ namespace Alrano.CanCom
         private void pasteInputCommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             //If Input isn't null
-            e.CanExecute = (CoreController.CopyInput != null) ? true : false;
+            e.CanExecute = CoreController.CopyInput != null;
         }
 
         private void pasteInputCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e)

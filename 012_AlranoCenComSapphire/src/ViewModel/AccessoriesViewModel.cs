@@ -871,11 +871,11 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                              // The light is disabled only when TA patterns exist and the view is
                              // Pattern; in every other case it is enabled again, which undoes a
                              // lock left by an earlier view.
-                             lightheadViewModel.IsEnabled = (hasTaPatterns && value ? false : true);
+                             lightheadViewModel.IsEnabled = !(hasTaPatterns && value);
                              IEnumerable<LightheadViewModel> grouppedLightsToLock = lightheads.Where(light => light.LightingGroup == lightheadViewModel.LightingGroup && light.BitmapIndex != lightheadViewModel.BitmapIndex && light.LightingGroup != -1);
                              foreach (LightheadViewModel grouppedLight in grouppedLightsToLock)
                              {
-                                 grouppedLight.IsEnabled = (value == true ? false : true);
+                                 grouppedLight.IsEnabled = !value;
                              }
                          }
                     }

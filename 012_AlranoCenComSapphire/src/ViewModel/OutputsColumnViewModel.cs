@@ -267,8 +267,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             // previous check state.
             foreach (OutputViewModel ovm in OutputsCollectionView)
             {
-                ovm.OnIsChecked = onMask[ovm.BitmapIndex] ? true : false;
-                ovm.OffIsChecked = offMask[ovm.BitmapIndex] ? true : false;
+                ovm.OnIsChecked = onMask[ovm.BitmapIndex];
+                ovm.OffIsChecked = offMask[ovm.BitmapIndex];
             }
         }
 

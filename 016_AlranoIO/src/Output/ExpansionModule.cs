@@ -188,7 +188,7 @@ namespace Alrano.IO.Output
         // A lamp count other than 8, 6 or 4 is stored as null, and GetTrafficAdvisorCollection
         // then returns null for it.
         TaLampCount = SupportedLampCounts?.Contains(laneCount) == true ? laneCount : (byte?)null;
-        TaInvertStatus = 1 == bytes[1] ? true : false;
+        TaInvertStatus = 1 == bytes[1];
       }
       else
       {

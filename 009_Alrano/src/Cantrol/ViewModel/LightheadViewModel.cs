@@ -493,7 +493,7 @@ namespace Alrano.Cantrol.ViewModel
             _driversSideCable = driversSideCable;
             // A lighthead whose colour is LightheadColors.NULL starts disabled; this is only
             // evaluated here, so later colour edits do not re-enable it.
-            IsEnabled = _lighthead.Color == LightheadColors.NULL ? false : true;
+            IsEnabled = _lighthead.Color != LightheadColors.NULL;
 
             LightheadBorderColor = Brushes.Black;
             // A transparent lighthead would be invisible against the black border, so it gets a

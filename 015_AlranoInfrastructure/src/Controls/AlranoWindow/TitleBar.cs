@@ -57,7 +57,7 @@ namespace Alrano.Infrastructure.Controls.AlranoWindow
             if (window != null)
             {
                 window.WindowState = window.WindowState == WindowState.Maximized ? window.WindowState = WindowState.Normal : window.WindowState = WindowState.Maximized;
-                maximizeButton.IsChecked = (window.WindowState == WindowState.Normal) ? true : false;
+                maximizeButton.IsChecked = window.WindowState == WindowState.Normal;
             }
         }
 
