@@ -206,7 +206,7 @@ namespace Alrano.CanCom.AmplifierIOModule
                 {
                     Text = "Push to talk",
                     Abbreviation = "PTT",
-                    ShowOnUI = (controlHeadEventArgs.ControlHeadIdentifier != ControlHeadIdentifier.V700) ? true : false,
+                    ShowOnUI = controlHeadEventArgs.ControlHeadIdentifier != ControlHeadIdentifier.V700,
                     CanHaveLabel = false,
                 },
                 SwitchValues = new SwitchTypeInfo

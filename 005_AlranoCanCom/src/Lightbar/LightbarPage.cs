@@ -639,7 +639,7 @@ namespace Alrano.CanCom.Lightbar
                         {
                             // Any nonzero AutoHighLow value counts as true, so "2" behaves like
                             // "1".
-                            this.Lightbar.AutoHighLow = int.Parse(reader.DocumentElement.Attributes["AutoHighLow"].Value) == 0 ? false : true;
+                            this.Lightbar.AutoHighLow = int.Parse(reader.DocumentElement.Attributes["AutoHighLow"].Value) != 0;
                         }
                     }
                     

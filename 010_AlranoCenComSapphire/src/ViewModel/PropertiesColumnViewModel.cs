@@ -410,7 +410,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 case InputIndices.ParkKill:
                 case InputIndices.ParkKill1:
                     // ParkKill inputs are editable only while their macro is Blank.
-                    return ActiveInputViewModel.Input.GetMacro()!=Macro.Blank ? false : true;                
+                    return ActiveInputViewModel.Input.GetMacro()==Macro.Blank;                
 
                 default:
                     // Inputs carrying one of these macros are locked. Gunlock1 is not listed, so

@@ -106,7 +106,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             _driversSideCable = driversSideCable;
 
             // A lighthead with no color starts out disabled.
-            IsEnabled = (_lighthead.Color == LightheadColors.None) ? false : true;
+            IsEnabled = _lighthead.Color != LightheadColors.None;
 
             LightheadBorderColor = Brushes.Black;
 

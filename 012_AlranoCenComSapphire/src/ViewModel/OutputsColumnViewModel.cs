@@ -248,8 +248,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 // Turn-on for a brake output is blocked under MasterToggle, or when a two-wire
                 // TrafficAdvisor is active. Turn-off is blocked only in the two-wire
                 // TrafficAdvisor case.
-                brake.EnableTurnOn = input == (Macro)CenCom48Macro.TrafficAdvisor && _owner.TaDirectionViewModel.TwoWireEnabled || ActiveInputViewModel.PhysicalId.Equals((byte)CenCom48Macro.MasterToggle) ? false : true;
-                brake.EnableTurnOff = input == (Macro)CenCom48Macro.TrafficAdvisor && _owner.TaDirectionViewModel.TwoWireEnabled ? false : true;
+                brake.EnableTurnOn = !(input == (Macro)CenCom48Macro.TrafficAdvisor && _owner.TaDirectionViewModel.TwoWireEnabled || ActiveInputViewModel.PhysicalId.Equals((byte)CenCom48Macro.MasterToggle));
+                brake.EnableTurnOff = !(input == (Macro)CenCom48Macro.TrafficAdvisor && _owner.TaDirectionViewModel.TwoWireEnabled);
             }
 
             // The view is refreshed so that the rows pick up the changed enable flags.

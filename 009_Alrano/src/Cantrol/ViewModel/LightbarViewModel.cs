@@ -961,7 +961,7 @@ namespace Alrano.Cantrol.ViewModel
             lightbarInformation.DeviceId = (lightbarAttributes.GetNamedItem("DeviceId") != null) ?
                                            (byte)int.Parse(lightbarAttributes["DeviceId"].Value, CultureInfo.InvariantCulture) : (byte)0x10;
             lightbarInformation.AutoHighLow = ((lightbarAttributes.GetNamedItem("AutoHighLow") != null) &&
-                                               int.Parse(lightbarAttributes["AutoHighLow"].Value, CultureInfo.InvariantCulture) != 0) ? true : false;
+                                               int.Parse(lightbarAttributes["AutoHighLow"].Value, CultureInfo.InvariantCulture) != 0);
 
             foreach (XmlNode lightNode in lightbarData.GetElementsByTagName("Output"))
             {
