@@ -65,7 +65,6 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         private TaDirectionViewModel _taDirectionViewModel;
         private TaFlashViewModel _taFlashViewModel;
         private ICommand _updateActiveInputCommand;
-        private Macro _macroBeingApplied;
 
         private List<byte> knobSlideSwitchExpansionInputsToInclude = new List<byte>  {
             0x00,
@@ -887,8 +886,7 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
             // This runs before any new macro is loaded, so a conflicting gunlock macro elsewhere
             // is already back to default when references are recalculated.
-            _macroBeingApplied = activeMacro;
-            this.HandleGunlockReplacement();
+            this.HandleGunlockReplacement(activeMacro);
 
             // No other input holds this macro yet, so this input's referenced instructions are
             // cleared and the macro is loaded here. The rest of the system then gets references
@@ -1126,9 +1124,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
         /// <summary>
         /// Resets a conflicting gunlock macro to the default when a different gunlock macro is assigned to the active input.
         /// </summary>
-        private void HandleGunlockReplacement()
+        private void HandleGunlockReplacement(Macro macro)
         {
-            Macro macro = _macroBeingApplied;
             if (macro == Macro.GunlockArm || macro == Macro.GunlockHold)
             {
                 byte location = _configuration.Controller.GetMacroLocation(Macro.GunlockColt);
