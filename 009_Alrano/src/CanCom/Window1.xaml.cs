@@ -455,7 +455,6 @@ namespace Alrano.CanCom
         #region DataMember
 
         private static string _fileOpenDirectory;
-        private static bool _lastWriteSucceeded;
 
         #endregion
         #region Saving
@@ -2481,8 +2480,7 @@ namespace Alrano.CanCom
                     }
                     else
                     {
-                        Save();
-                        saved = _lastWriteSucceeded;
+                        saved = Save();
                     }
 
                     // When closing, the window is closed here after a successful save, and also
@@ -2514,24 +2512,25 @@ namespace Alrano.CanCom
         }
 
         /// <summary>
-        /// Saves the CanCom .cancom file.
+        /// Saves the CanCom .cancom file, and tells whether it was written.
         /// </summary>
-        public void Save()
+        public bool Save()
         {
             HideOrbFlyoutMenu();
             if (ActiveFileNameTooltip != null)
             {
                 _storyboardSaving.Begin();
                 var bytes = new List<byte>(CurrentController.Build(false));
-                WriteDataToFile(ActiveFileNameTooltip, bytes);
+                bool written = WriteDataToFile(ActiveFileNameTooltip, bytes);
                 // Recording the checksum here means the next new/open/close check sees no unsaved
                 // changes.
-                if (_lastWriteSucceeded)
+                if (written)
                     CurrentController.CurrentChecksum = CurrentController.TemporaryChecksum;
                 _storyboardSaving.Remove();
+                return written;
             }
             else
-                SaveAs();
+                return SaveAs();
         }
 
         /// <summary>
@@ -2552,9 +2551,9 @@ namespace Alrano.CanCom
                     #endregion
                     _storyboardSaving.Begin();
                     var bytes = new List<byte>(CurrentController.Build(false));
-                    WriteDataToFile(dlg.FileName, bytes);
+                    bool written = WriteDataToFile(dlg.FileName, bytes);
                     _storyboardSaving.Remove();
-                    if (!_lastWriteSucceeded)
+                    if (!written)
                         return false;
                     ActiveFileName = Path.GetFileName(dlg.FileName);
                     ActiveFileNameTooltip = dlg.FileName;
@@ -2570,18 +2569,17 @@ namespace Alrano.CanCom
 
         /// <summary>
         /// FileMode.Create overwrites any existing file. Errors are shown to the user and not
-        /// rethrown; the outcome is recorded in _lastWriteSucceeded.
+        /// rethrown; the result tells whether the file was written.
         /// </summary>
-        private static void WriteDataToFile(string path, List<byte> bytes)
+        private static bool WriteDataToFile(string path, List<byte> bytes)
         {
             FileStream file = null;
-            _lastWriteSucceeded = false;
             try
             {
                 file = new FileStream(path, FileMode.Create);
                 file.Write(bytes.ToArray(), 0, bytes.Count);
                 file.Flush();
-                _lastWriteSucceeded = true;
+                return true;
             }
             catch (ArgumentNullException ex)
             {
@@ -2628,6 +2626,7 @@ namespace Alrano.CanCom
                 if (file != null)
                     file.Close();
             }
+            return false;
         }
 
         private void btnPrintCustomerInfo_Click(object sender, RoutedEventArgs e)
