@@ -328,17 +328,17 @@ namespace Alrano.Utilities.Decompiler
       // we only want this if the class was constructed with HEX...
       if (!string.IsNullOrEmpty(HexValue))
       {
-        // With hex present, a little-endian value returns its stored order when forceBigEndian is
-        // set and the reversed order otherwise; a big-endian value always returns stored order.
+        // With hex present, as with the bytes below, only a little-endian value asked for
+        // big-endian output is reversed; any other case returns the stored order.
         if (IsLittleEndian)
         {
           if (forceBigEndian)
           {
-            return SoapHexBinary.Parse(this.HexValueLittleEndian).Value;
+            return SoapHexBinary.Parse(this.HexValueBigEndian).Value;
           }
         }
 
-        return SoapHexBinary.Parse(this.HexValueBigEndian).Value;
+        return SoapHexBinary.Parse(this.HexValue).Value;
       }
 
       if (IsLittleEndian)

@@ -102,5 +102,13 @@ namespace Alrano.Tests.AlranoUtilities
         {
             Assert.Equal(notHex, text.IsNotHex());
         }
+
+        [Fact]
+        public void LittleEndianValueFromHexGivesItsBytesInStoredOrderUnlessForcedBigEndian()
+        {
+            var value = new ConfigValue("1234", true, 2);
+            Assert.Equal(new byte[] { 0x12, 0x34 }, value.ToByteArray(false));
+            Assert.Equal(new byte[] { 0x34, 0x12 }, value.ToByteArray(true));
+        }
     }
 }
