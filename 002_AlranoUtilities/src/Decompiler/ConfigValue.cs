@@ -32,8 +32,7 @@ namespace Alrano.Utilities.Decompiler
     /// <param name="value"></param>
     internal ConfigValue(Collection<byte> value)
     {
-      // The collection is kept as given, not copied, so Clone shares it with the source and Equals
-      // can match the two by reference.
+      // The collection is kept as given, not copied, so Clone shares it with the source.
       _byteValue = value;
       ByteCount = -1;
     }
@@ -367,16 +366,16 @@ namespace Alrano.Utilities.Decompiler
 
       return ((obj2 != null) &&
               (HexValue == obj2.HexValue) &&
-              (ByteValue == obj2.ByteValue) &&
+              (ByteValue == obj2.ByteValue || (ByteValue != null && obj2.ByteValue != null &&
+               System.Linq.Enumerable.SequenceEqual(ByteValue, obj2.ByteValue))) &&
               (ByteCount == obj2.ByteCount) &&
               (Name == obj2.Name) && (IsLittleEndian == obj2.IsLittleEndian));
     }
 
     public override int GetHashCode()
     {
-      // The hash is per instance, so equal values can hash differently; dictionaries and sets
-      // won't treat them as the same key.
-      return base.GetHashCode();
+      // Built from the hex and byte count that Equals compares, so equal values hash alike.
+      return (HexValue ?? string.Empty).GetHashCode() ^ ByteCount;
     }
 
     #endregion

@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using Alrano.Protocols.Usb;
@@ -109,6 +110,15 @@ namespace Alrano.Tests.AlranoUtilities
             var value = new ConfigValue("1234", true, 2);
             Assert.Equal(new byte[] { 0x12, 0x34 }, value.ToByteArray(false));
             Assert.Equal(new byte[] { 0x34, 0x12 }, value.ToByteArray(true));
+        }
+
+        [Fact]
+        public void ValuesBuiltFromTheSameBytesAreEqualAndHashAlike()
+        {
+            var value = new ConfigValue(new Collection<byte> { 0x12, 0x34 }, false, 2);
+            var same = new ConfigValue(new Collection<byte> { 0x12, 0x34 }, false, 2);
+            Assert.Equal(value, same);
+            Assert.Equal(value.GetHashCode(), same.GetHashCode());
         }
     }
 }
