@@ -1320,7 +1320,7 @@ namespace Alrano.Utilities
                     // The start address is combined with OR rather than added. This gives the
                     // expected address only when the low bits of startingAddress are zero over the
                     // range of x << 5.
-                    s19File.AppendLine(GlobalFunctions.BufferToS19String(data, ((x << 5)) | startingAddress, 32));
+                    s19File.AppendLine(GlobalFunctions.BufferToS19String(data, ((x << 5)) | startingAddress, x << 5, 32));
                 }
 
                 // create the left over line.
@@ -1329,7 +1329,7 @@ namespace Alrano.Utilities
                     // x is left equal to max after the loop, so the final partial record starts
                     // right after the last full one. For example, maxAddress 0x45 gives two
                     // 32-byte records and one of 5 bytes.
-                    s19File.AppendLine(GlobalFunctions.BufferToS19String(data, ((x << 5)) | startingAddress, (maxAddress & 0x1F)));
+                    s19File.AppendLine(GlobalFunctions.BufferToS19String(data, ((x << 5)) | startingAddress, x << 5, (maxAddress & 0x1F)));
                 }
 
                 // This terminator record is fixed and is always appended, even when no data
@@ -1374,9 +1374,10 @@ namespace Alrano.Utilities
         /// </summary>
         /// <param name="data">The data.</param>
         /// <param name="address">The address.</param>
+        /// <param name="offset">The index in data of the record's first byte.</param>
         /// <param name="count">The count.</param>
         /// <returns></returns>
-        public static string BufferToS19String(Collection<byte> data, int address, int count)
+        public static string BufferToS19String(Collection<byte> data, int address, int offset, int count)
         {
             int checksum = 0;
 
@@ -1408,12 +1409,8 @@ namespace Alrano.Utilities
 
             for (int i = 0; i < count; i++)
             {
-                // Data is indexed by the low 12 bits of the address, not by address minus
-                // startingAddress, so the start address is expected to have zero low 12 bits and
-                // each record reads at most 4096 bytes in. For example, address 0x1020 reads
-                // data[0x020] onward.
-                road.Append(data[(address & 0x0FFF) + i].ToString("X2", System.Globalization.CultureInfo.CurrentCulture));
-                checksum += data[(address & 0x0FFF) + i];
+                road.Append(data[offset + i].ToString("X2", System.Globalization.CultureInfo.CurrentCulture));
+                checksum += data[offset + i];
             }
 
             // This is the ones' complement of the low byte of the sum. For example, a sum of 0x1A3

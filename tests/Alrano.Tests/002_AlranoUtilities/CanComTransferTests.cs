@@ -120,5 +120,14 @@ namespace Alrano.Tests.AlranoUtilities
             Assert.Equal(value, same);
             Assert.Equal(value.GetHashCode(), same.GetHashCode());
         }
+
+        [Fact]
+        public void S19RecordPast4096BytesHoldsTheBytesAtItsAddress()
+        {
+            var data = new Collection<byte>(Enumerable.Range(0, 0x1020).Select(i => (byte)(i >> 8)).ToList());
+            Assert.True(Alrano.Utilities.GlobalFunctions.BuildToS19(data, 0x1020));
+            var lines = Encoding.Unicode.GetString(data.ToArray()).Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
+            Assert.StartsWith("S1231000" + string.Concat(Enumerable.Repeat("10", 32)), lines[0x80]);
+        }
     }
 }
