@@ -356,10 +356,11 @@ namespace Alrano.Protocols.Usb
                     IOBuffer[j] = i < arrayBuffer.Count ? arrayBuffer[i++] : (byte)0x00;
                 }
 
-                // Write packet to TellaRel
+                // Write packet to TellaRel; the reply replaces IOBuffer, so a retry sends this copy
+                var packet = (byte[])IOBuffer.Clone();
                 do
                 {
-                    usb.WriteData(IOBuffer);                                  // Write the packet to the TELLAREL
+                    usb.WriteData(packet);                                    // Write the packet to the TELLAREL
                     IOBuffer = usb.ReadData();              // Read returned packet         
 
                     // Check Packet for sequence number and status
@@ -372,8 +373,8 @@ namespace Alrano.Protocols.Usb
                     }
                     else
                     {
-                        errorCount = 0;
-                        fail = true;
+                        errorCount++;
+                        fail = errorCount >= 3;
                     }
                 } while (fail == false && errorCount < 3);
 
