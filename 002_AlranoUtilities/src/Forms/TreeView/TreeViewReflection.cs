@@ -152,14 +152,17 @@ namespace Alrano.Utilities.Forms.TreeView
                         // nodes.
                         if (property.CanRead && att.GetLength(0) != 0 || property is IEnumerable)
                         {
-                            // A new node is created for each marked property, so only the node
-                            // built for the last one is returned.
-                            node = new TreeNodeDefault(att[0].Category);
-                            node.Tag = o;
+                            // One node, labelled by the first marked property, takes the subtrees
+                            // of all of them.
+                            if (node == null)
+                            {
+                                node = new TreeNodeDefault(att[0].Category);
+                                node.Tag = o;
+                            }
                             object value = property.GetValue(o, null);
                             TreeNodeBase child = GenerateSubTree(value);
-                            // A collection-valued property replaces the property node with the
-                            // collection subtree and stops scanning further properties.
+                            // A collection-valued property replaces the node built so far with
+                            // the collection subtree and stops scanning further properties.
                             if (value is IEnumerable)
                             {
                                 node = child;
