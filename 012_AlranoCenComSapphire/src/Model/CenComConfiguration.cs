@@ -74,16 +74,17 @@ namespace Alrano.CenCom.Sapphire.Model
         {
             if (value == null || value.Length == 0) { throw new ArgumentException("File size can not be zero"); }
 
-            // Dispose releases the previous controller and head; the flag is then cleared so this
-            // instance can be reused and disposed again.
-            this.Dispose();
-            this.disposed = false;
-
             // Must run before the table is parsed, so a file from newer software stops the load
             // with a dialog and an exception.
             this.CheckIfFileWasCreatedInNewerVersionOfSoftware(value);
 
             ConfigurationTable<CenComGuiTable> configurationTable = new ConfigurationTable<CenComGuiTable>(value);
+
+            // Dispose releases the previous controller and head only once the file has been
+            // accepted and parsed, so a refused or unreadable file leaves them in place; the flag
+            // is then cleared so this instance can be reused and disposed again.
+            this.Dispose();
+            this.disposed = false;
 
             CenComGuiTable guiTable = configurationTable.GuiTable;
 

@@ -76,6 +76,19 @@ namespace Alrano.Tests.CenComSapphire
             Assert.Equal(Save(configuration.Controller), Save(Open((byte[])Resources.GetObject("LargeThreeButton_NoLightbar_NoExpansion_YesTA"))));
         }
 
+        [Fact]
+        public void FileThatFailsToParseLeavesThePreviousControllerInPlace()
+        {
+            // Extract (ShellWindowViewModel.AsynchronousCommunication_ReadCompleted) assembles into the shell's
+            // configuration; a file cut short of its tables throws, and the configuration already open stays.
+            var configuration = new CenComConfiguration(ControlHeadIdentifier.CenComSapphireLargeThreeButtonCc, false);
+            configuration.AssembleSystem();
+            var controller = configuration.Controller;
+
+            Assert.ThrowsAny<System.Exception>(() => configuration.AssembleSystem(Save(controller).Take(64).ToArray()));
+            Assert.Same(controller, configuration.Controller);
+        }
+
         /// <summary>
         /// ShellWindow's Open: the shell's configuration assembles the file.
         /// </summary>

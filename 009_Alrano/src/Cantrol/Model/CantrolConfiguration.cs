@@ -93,18 +93,17 @@ namespace Alrano.Cantrol.Model
 
 		public void AssembleSystem(byte[] value)
 		{
-			// if there is already a gui set up, clean it up.
-			Dispose();
-			// Dispose leaves the flag true; resetting it lets a later Dispose release the
-			// controller built below.
-			disposed = false;
-
-			// Runs after Dispose, so on refusal the previous controller is already gone and the
-			// head is UnAssembled.
+			// Runs before Dispose, so on refusal the previous controller and head stay in place.
 			CheckIfFileWasCreatedInNewerVersionOfSoftware(value);
 
 			// create a cantrol table
 			var cantrolTable = new ConfigurationTable<CantrolGuiTable>(value);
+
+			// if there is already a gui set up, clean it up, now that the file has been read.
+			Dispose();
+			// Dispose leaves the flag true; resetting it lets a later Dispose release the
+			// controller built below.
+			disposed = false;
 
 			var guiTable = cantrolTable.GuiTable;
 			// set the arm and control head from the gui table.
