@@ -904,11 +904,11 @@ namespace Alrano.CenCom.Sapphire.ViewModel
             _configuration.Controller.Inputs[physicalId].States[1].UpdateTADisplay(TADirection.Left);
 
             // When a TaRight input exists, this appends a conditional that checks TaRight against
-            // 1, followed by a set instruction.
+            // 1, followed by a set instruction that writes 1 to the TaSplit input.
             if (!taRightId.Equals(byte.MaxValue))
             {
                 _configuration.Controller.Inputs[physicalId].States[1].Instructions.Add(new IfInstruction(taRightId, 1, 11));
-                _configuration.Controller.Inputs[physicalId].States[1].Instructions.Add(new SetInstruction(11, 41, 1));
+                _configuration.Controller.Inputs[physicalId].States[1].Instructions.Add(new SetInstruction(11, taSplitId, 1));
             }
 
             if (ActiveArmTALampCount > 0)

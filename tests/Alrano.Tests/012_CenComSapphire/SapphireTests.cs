@@ -1,8 +1,13 @@
+using System.Linq;
+using System.Reflection;
 using System.Resources;
+using System.Runtime.Serialization;
 using Alrano.CanTables;
 using Alrano.CanTables.Headers;
 using Alrano.CenCom.Sapphire.Model;
+using Alrano.CenCom.Sapphire.ViewModel;
 using Alrano.IO.Enums;
+using Alrano.IO.Instructions;
 using Alrano.WPF;
 using Xunit;
 
@@ -45,6 +50,25 @@ namespace Alrano.Tests.CenComSapphire
         public void AccessoryDescriptionNamesTheModuleOfLedModulesOnly(AccessoryId accessory, DeviceId deviceId, string suffix)
         {
             Assert.Equal(accessory.GetDescription() + suffix, new AccessoryItemHelper(accessory, deviceId).Description);
+        }
+
+        [Fact]
+        public void TaLeftInterlockTurnsOnTheTaSplitInput()
+        {
+            // The lightbar page rebuilds TaLeft beside the TaRight and TaSplit inputs (LightbarViewModel). The owner
+            // page needs PresentationFramework, so it is made without its constructor; the builder reads only the configuration.
+            var configuration = new CenComConfiguration(ControlHeadIdentifier.CenComSapphireLargeThreeButtonCc, false);
+            configuration.AssembleSystem();
+            configuration.Controller.Inputs[4].Abbreviation = Macro.TaRight.GetDescription();
+            configuration.Controller.Inputs[5].Abbreviation = Macro.TaSplit.GetDescription();
+            var owner = (ProgramViewModel)FormatterServices.GetUninitializedObject(typeof(ProgramViewModel));
+            typeof(ProgramViewModel).GetField("_configuration", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, configuration);
+
+            new TaDirectionViewModel(owner).AddTaDirectionLeft(3, null);
+
+            // With TaRight on, TaLeft turns TaSplit on, as TaRight does with TaLeft.
+            var interlock = configuration.Controller.Inputs[3].States[1].Instructions.OfType<SetInstruction>().Last();
+            Assert.Equal(5, interlock.InputNumber);
         }
     }
 }
