@@ -583,10 +583,10 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                         _configuration.Controller.Inputs[splitId].States[1].UpdateTADisplay(TADirection.Both);
                     }
 
-                    // This returns from the whole method, not just from this iteration, so any TA
-                    // left in the collection is skipped.
+                    // An empty off group skips only the off patterns of this TA; the loop goes on
+                    // with the next one.
                     if (offGroup.Count == 0)
-                        return;
+                        continue;
                     AddOffPatternsToLightingGroups(splitId, offGroup);
                 }
             }

@@ -7,6 +7,8 @@ using Alrano.CanTables.Headers;
 using Alrano.CenCom.Sapphire.Model;
 using Alrano.CenCom.Sapphire.ViewModel;
 using Alrano.IO.Enums;
+using Alrano.IO.FlashPattern;
+using Alrano.IO.Input;
 using Alrano.IO.Instructions;
 using Alrano.WPF;
 using Xunit;
@@ -69,6 +71,26 @@ namespace Alrano.Tests.CenComSapphire
             // With TaRight on, TaLeft turns TaSplit on, as TaRight does with TaLeft.
             var interlock = configuration.Controller.Inputs[3].States[1].Instructions.OfType<SetInstruction>().Last();
             Assert.Equal(5, interlock.InputNumber);
+        }
+
+        [Fact]
+        public void SplitStateDrivesEveryRearTrafficAdvisorOfABarWithoutOffGroup()
+        {
+            // A knob and slide switch bar with a lower and an upper rear TA, no lighting groups, and a TaSplit input.
+            var configuration = new CenComConfiguration(ControlHeadIdentifier.IdentifierNull, false);
+            configuration.AssembleSystem((byte[])Resources.GetObject("KnobSlideSwitch_YesLightbar_YesExpansion_YesTA"));
+            var lightheads = configuration.Controller.Lightbar.Lightheads;
+            for (var i = 0; i < 8; i++)
+                lightheads[i].TALocation = i < 4 ? TALocation.Rear : TALocation.RearUpper;
+            configuration.Controller.Inputs[5].Abbreviation = Macro.TaSplit.GetDescription();
+            var owner = (ProgramViewModel)FormatterServices.GetUninitializedObject(typeof(ProgramViewModel));
+            typeof(ProgramViewModel).GetField("_configuration", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, configuration);
+
+            new TaDirectionViewModel(owner).AddKnobSlideSwitchSplitTAInstructions(PatternReader.TAPatterns[0], false, "rear");
+
+            var trafficAdvisors = configuration.Controller.Lightbar.GetTrafficAdvisorCollection(TALocation.Rear);
+            Assert.Equal(2, trafficAdvisors.Count);
+            Assert.All(trafficAdvisors, ta => Assert.True(configuration.Controller.Inputs[5].States[1].HasSingleBytePatternInstruction(ta.DeviceId, ta.BitmapCollection)));
         }
     }
 }
