@@ -881,8 +881,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
 
                 _configuration.Controller.Inputs[physicalId].States[1].Instructions.AddRange(instructions);
             }
-            // Lightbar.RearOffGroup is used directly, not copied, so the AddRange below adds the
-            // front group into the lightbar's own rear collection.
+            // Lightbar.RearOffGroup builds a new collection on each read, so the AddRange below
+            // adds the front group to this call's copy only, not to the lightbar.
             var offGroup = _configuration.Controller.Lightbar.RearOffGroup;
             var frontOffGroup = _configuration.Controller.Lightbar.FrontOffGroup;
             if (HasFrontTrafficAdvisor && frontOffGroup.Count > 0)
@@ -964,8 +964,8 @@ namespace Alrano.CenCom.Sapphire.ViewModel
                 _configuration.Controller.Inputs[physicalId].States[1].Instructions.AddRange(instructions);
             }
 
-            // As in the left version, the front off group is added into the lightbar's own
-            // RearOffGroup collection.
+            // As in the left version, the front off group is added to this call's copy of
+            // RearOffGroup only.
             var offGroup = _configuration.Controller.Lightbar.RearOffGroup;
             var frontOffGroup = _configuration.Controller.Lightbar.FrontOffGroup;
             if (HasFrontTrafficAdvisor && frontOffGroup.Count > 0)
