@@ -248,10 +248,6 @@ namespace Alrano.CenCom.Sapphire.Model
 		/// </summary>
 		public void TransferAsync(WriteOperation writeOperation, byte[] data, Boolean performReset)
 		{
-			//Start Headers to listen for the packet transmit and progress events
-			UsbManager.ProgressChangedEvent += USB_TransferProgressChangedEvent;
-			UsbManager.PacketTransmitEvent += USB_PacketTransmitEvent;
-
 			var worker = new TransferWorker(Send);
 			var completedCallback = new AsyncCallback(TransferCompletedCallback);
 
@@ -261,6 +257,10 @@ namespace Alrano.CenCom.Sapphire.Model
 				{
 					throw new InvalidOperationException(Properties.Strings.TransferInProgress);
 				}
+
+				//Start Headers to listen for the packet transmit and progress events
+				UsbManager.ProgressChangedEvent += USB_TransferProgressChangedEvent;
+				UsbManager.PacketTransmitEvent += USB_PacketTransmitEvent;
 
 				//Create a new AsyncOperation that will allow this instance to send a messages to a different thread
 				ProgressAsyncOperation = AsyncOperationManager.CreateOperation(null);
@@ -345,10 +345,6 @@ namespace Alrano.CenCom.Sapphire.Model
 		/// </summary>
 		public void QueryAsync(QueryOperation queryOperation)
 		{
-			//Start Headers to listen for the packet transmit and progress events.
-			UsbManager.ProgressChangedEvent += USB_TransferProgressChangedEvent;
-			UsbManager.PacketTransmitEvent += USB_PacketTransmitEvent;
-
 			var worker = new QueryWorker(Query);
 			var completedCallback = new AsyncCallback(QueryCompletedCallback);
 
@@ -358,6 +354,10 @@ namespace Alrano.CenCom.Sapphire.Model
 				{
 					throw new InvalidOperationException(Properties.Strings.TransferInProgress);
 				}
+
+				//Start Headers to listen for the packet transmit and progress events.
+				UsbManager.ProgressChangedEvent += USB_TransferProgressChangedEvent;
+				UsbManager.PacketTransmitEvent += USB_PacketTransmitEvent;
 
 				//Create a new AsyncOperation that will allow this instance to send a message to a different thread.
 				ProgressAsyncOperation = AsyncOperationManager.CreateOperation(null);
@@ -433,10 +433,6 @@ namespace Alrano.CenCom.Sapphire.Model
 		/// </summary>
 		public void ReadAsync(ReadOperation readOperation)
 		{
-			//Start Headers to listen for the packet transmit and progress events.
-			UsbManager.ProgressChangedEvent += USB_TransferProgressChangedEvent;
-			UsbManager.PacketTransmitEvent += USB_PacketTransmitEvent;
-
 			var worker = new ReadWorker(Read);
 			var completedCallback = new AsyncCallback(ReadCompletedCallback);
 
@@ -446,6 +442,10 @@ namespace Alrano.CenCom.Sapphire.Model
 				{
 					throw new InvalidOperationException(Properties.Strings.ReadInProgress);
 				}
+
+				//Start Headers to listen for the packet transmit and progress events.
+				UsbManager.ProgressChangedEvent += USB_TransferProgressChangedEvent;
+				UsbManager.PacketTransmitEvent += USB_PacketTransmitEvent;
 
 				//Create a new AsyncOperation that will allow this instance to send a message to a different thread.
 				ProgressAsyncOperation = AsyncOperationManager.CreateOperation(null);

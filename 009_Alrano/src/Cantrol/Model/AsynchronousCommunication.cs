@@ -350,13 +350,6 @@ namespace Alrano.Cantrol.Model
         /// </param>
         public void TransferAsync(WriteOperation writeOperation, byte[] data, bool performReset)
         {
-            //Setup the ProgressChanged event for the USB interface.
-            UsbManager.ProgressChangedEvent += USB_TransferProgressChangedEvent;
-            // ProgressChangedEvent and PacketTransmitEvent are reached through the UsbManager
-            // type, so they are static. They stay attached only while an operation runs, and the
-            // completion callback removes them.
-            UsbManager.PacketTransmitEvent += USB_PacketTransmitEvent;
-
             TransferWorker tw = Send;
             AsyncCallback cb = TransferCompletedCallback;
 
@@ -368,6 +361,13 @@ namespace Alrano.Cantrol.Model
             {
                 if (IsBusy)
                     throw new InvalidOperationException(Cantrol.Properties.Strings.TransferInProgress);
+
+                //Setup the ProgressChanged event for the USB interface.
+                UsbManager.ProgressChangedEvent += USB_TransferProgressChangedEvent;
+                // ProgressChangedEvent and PacketTransmitEvent are reached through the UsbManager
+                // type, so they are static. They are attached only after the busy check, stay
+                // attached only while an operation runs, and the completion callback removes them.
+                UsbManager.PacketTransmitEvent += USB_PacketTransmitEvent;
 
                 // CreateOperation captures the SynchronizationContext of the calling thread. Every
                 // Post and PostOperationCompleted for this operation runs there, so this method
@@ -471,12 +471,6 @@ namespace Alrano.Cantrol.Model
         /// </param>
         public void QueryAsync(QueryOperation queryOperation)
         {
-            //Setup the ProgressChanged event for the USB interface.
-            UsbManager.ProgressChangedEvent += USB_TransferProgressChangedEvent;
-            // As in TransferAsync, these handlers stay attached on the static UsbManager events
-            // until QueryCompletedCallback detaches them.
-            UsbManager.PacketTransmitEvent += USB_PacketTransmitEvent;
-
             QueryWorker qw = Query;
             AsyncCallback cb = QueryCompletedCallback;
 
@@ -486,6 +480,12 @@ namespace Alrano.Cantrol.Model
             {
                 if (IsBusy)
                     throw new InvalidOperationException(Cantrol.Properties.Strings.TransferInProgress);
+
+                //Setup the ProgressChanged event for the USB interface.
+                UsbManager.ProgressChangedEvent += USB_TransferProgressChangedEvent;
+                // As in TransferAsync, these handlers stay attached on the static UsbManager events
+                // until QueryCompletedCallback detaches them.
+                UsbManager.PacketTransmitEvent += USB_PacketTransmitEvent;
 
                 AsyncOperation ao = AsyncOperationManager.CreateOperation(null);
                 this.ProgressAsyncOperation = ao;
@@ -570,12 +570,6 @@ namespace Alrano.Cantrol.Model
         /// </summary>
         public void ReadAsync(ReadOperation readOperation)
         {
-            //Setup the ProgressChanged event for the USB interface.
-            UsbManager.ProgressChangedEvent += USB_TransferProgressChangedEvent;
-            // As in TransferAsync, these handlers stay attached until ReadCompletedCallback
-            // detaches them.
-            UsbManager.PacketTransmitEvent += USB_PacketTransmitEvent;
-
             ReadWorker rw = Read;
             AsyncCallback cb = ReadCompletedCallback;
 
@@ -586,6 +580,12 @@ namespace Alrano.Cantrol.Model
             {
                 if (IsBusy)
                     throw new InvalidOperationException(Cantrol.Properties.Strings.ReadInProgress);
+
+                //Setup the ProgressChanged event for the USB interface.
+                UsbManager.ProgressChangedEvent += USB_TransferProgressChangedEvent;
+                // As in TransferAsync, these handlers stay attached until ReadCompletedCallback
+                // detaches them.
+                UsbManager.PacketTransmitEvent += USB_PacketTransmitEvent;
 
                 AsyncOperation ao = AsyncOperationManager.CreateOperation(null);
                 this.ProgressAsyncOperation = ao;
