@@ -458,12 +458,12 @@ namespace Alrano.CenCom.Sapphire.ViewModel
               this.AccessoryTwoViewModel.Dispose();
           }
 
-          // When no device is configured as Accessory2, view Two is built from the Accessory1
-          // device instead, so the second tab can show the single fitted module.
+          // When no device is configured as Accessory2, view Two is built with no accessory, as in
+          // the constructor, so its edits never reach the Accessory1 device.
           IAccessory accessory = accessories.Find((IAccessory ac) => ac.DeviceId == DeviceId.Accessory2);
           if (accessory == null)
           {
-             this.AccessoryTwoViewModel = new IAccessoryViewModel(this, accessories.Find((IAccessory acc) => acc.DeviceId == DeviceId.Accessory1));
+             this.AccessoryTwoViewModel = new IAccessoryViewModel(this, null);
           }
           else
           {
