@@ -226,9 +226,8 @@ namespace Alrano.CanCom.Input
         /// </summary>
         internal static void ProcessOutputMasks(this CoreInput input, CoreState state)
         {
-            // Outputs whose pattern is None are skipped. Each later output overwrites
-            // processOutputsOn, so the last output decides the flag while masks set earlier stay
-            // set.
+            // Outputs whose pattern is None are skipped. Any output with a pattern id raises
+            // processOutputsOn, and an output without one leaves the flag and the masks as they are.
             List<CoreOutput> activeOutputs = (from patternedOutput in state.ArmPatternCommandOutputs where patternedOutput.OutputPattern.DisplayName != Properties.Resources.None select patternedOutput).ToList();
             foreach (CoreOutput output in activeOutputs)
             {
@@ -240,8 +239,6 @@ namespace Alrano.CanCom.Input
                         input.outputOnMasks.Set((int)output.BitmapIndex, true);
                         input.processOutputsOn = true;
                     }
-                    else
-                        input.processOutputsOn = false;
                 }
             }
         }

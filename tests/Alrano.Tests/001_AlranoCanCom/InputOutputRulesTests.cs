@@ -4,9 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Alrano.CanCom.Constraint;
 using Alrano.CanCom.FlashPattern;
+using Alrano.CanCom.FlashPattern.Enums;
 using Alrano.CanCom.Input;
 using Alrano.CanCom.Input.Enums;
 using Alrano.CanCom.Instructions;
+using Alrano.CanCom.Output;
 using Alrano.CanCom.State;
 using Alrano.Utilities.Fields;
 using TAOperatingMode = Alrano.Utilities.Enums.TAOperatingMode;
@@ -129,6 +131,20 @@ namespace Alrano.Tests.InputOutput
             // The TA page comment that closes it carries the lamp count in its high nibble.
             Assert.Equal(TellarelInstruction.MakePrototypeComment(InstructionNames.GuiTaPageHelper, comment[3]).Fields.CumulativeBytes(), comment);
             Assert.Equal(6, comment[3] >> 4);
+        }
+
+        [Fact]
+        public void ArmOnCommandKeepsOutputsSetBeforeOneWithoutAPatternId()
+        {
+            // Output 1 flashes; output 2, later in the list, has a named pattern with no firmware id.
+            var input = new CoreInput(3);
+            var state = input.States[1];
+            state.LedOutput1To16Patterns.Add(new CoreOutput { BitmapIndex = 0, OutputPattern = new CoreFlashPattern { DisplayName = "On", FlashPatternId = FlashPatternTellarelId.On } });
+            state.LedOutput1To16Patterns.Add(new CoreOutput { BitmapIndex = 1, OutputPattern = new CoreFlashPattern { DisplayName = "Custom" } });
+
+            var on = TellarelInstruction.MakePrototypeTellarelOnCommand(DeviceNames.CanComArm, new byte[] { 1, 0, 0, 0, 0, 0, 0, 0 }).Fields.CumulativeBytes().ToArray();
+
+            Assert.Contains(Instructions(input.GetOperations(1)), instruction => instruction.SequenceEqual(on));
         }
 
         static List<byte[]> Instructions(byte[] bytes)
