@@ -784,8 +784,9 @@ namespace Alrano.CanCom.State
                 if (taPattern.DisplayName != null && taPattern.DisplayName != Resources.None)
                 {
                     // The id and firmware name are refreshed from the pattern library before the
-                    // check below. A stale FlashPatternId therefore cannot slip through, and a
-                    // display name with no match changes nothing here.
+                    // check below. A stale FlashPatternId therefore cannot slip through for a
+                    // pattern the library holds, and a display name with no match changes nothing
+                    // here.
                     taPattern = UpdateTaPatternIdAndFirmwareName(taPattern);
                 }
 
@@ -891,8 +892,8 @@ namespace Alrano.CanCom.State
         public static TAFlashPattern FetchTAFlashPattern(string displayName, Int32 lampCount, TAOperatingMode operation)
         {
             // Find returns null when nothing matches, so this initial instance is discarded and
-            // the method can return null. UpdateTaPatternIdAndFirmwareName reads from the result
-            // without checking it.
+            // the method can return null. UpdateTaPatternIdAndFirmwareName then leaves its
+            // pattern unchanged.
             TAFlashPattern taPattern = new TAFlashPattern();
 
             if (operation == TAOperatingMode.ArmArrowInHorizontal)
@@ -1161,8 +1162,12 @@ namespace Alrano.CanCom.State
 
             // The pattern passed in is changed in place and then returned; no copy is made.
             foundPattern = FetchTAFlashPattern(taPattern.DisplayName, taPattern.LampCount, taPattern.Operation);
-            // foundPattern is null when FetchTAFlashPattern finds no match, so these lines need a
-            // matching library entry.
+            // foundPattern is null when FetchTAFlashPattern finds no match; the pattern is then
+            // returned unchanged.
+            if (foundPattern == null)
+            {
+                return taPattern;
+            }
             taPattern.FirmwareName = foundPattern.FirmwareName;
             taPattern.FlashPatternId = foundPattern.FlashPatternId;
 

@@ -147,6 +147,23 @@ namespace Alrano.Tests.InputOutput
             Assert.Contains(Instructions(input.GetOperations(1)), instruction => instruction.SequenceEqual(on));
         }
 
+        [Fact]
+        public void LightbarTaWithNoSelectedLampsKeepsItsPattern()
+        {
+            // The rear bar's TA names a library pattern, but no rear lamp is selected, so the
+            // library has no entry for its lamp count of 0.
+            var state = new CoreState();
+            state.ArmTAFlashPattern.Operation = TAOperatingMode.Left;
+            state.RearLightbarTAFlashPattern.DisplayName = "Two Lamp Sequence";
+            state.RearLightbarTAFlashPattern.LampCount = 6;
+
+            var bytes = state.AddTaCommandBytes();
+
+            Assert.NotEmpty(bytes);
+            Assert.Equal(StateExtensions.FetchTAFlashPattern("Two Lamp Sequence", 6, TAOperatingMode.Left).FlashPatternId,
+                state.RearLightbarTAFlashPattern.FlashPatternId);
+        }
+
         static List<byte[]> Instructions(byte[] bytes)
         {
             var instructions = new List<byte[]>();
