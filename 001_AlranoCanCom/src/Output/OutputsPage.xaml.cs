@@ -732,9 +732,10 @@ namespace Alrano.CanCom.Output
             }
             else if (e.RemovedItems.Count > 1)
 			{
-                // Removing several items at once empties the stack and resets the controls. The
-                // stack cannot be matched item by item here.
-                SelectedOutputsStack.Clear();
+                // Removing several items at once takes each of them off the stack and resets the
+                // controls; the output just added and other lists' selections stay on the stack.
+                foreach (CoreOutput removedOutput in e.RemovedItems)
+                    UpdateSelectedOutputsStack(removedOutput, false);
                 UserPattern = new CoreFlashPattern();
                 RestoreDefaultOutputSettings();
             }
