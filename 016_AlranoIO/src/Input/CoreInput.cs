@@ -263,24 +263,26 @@ namespace Alrano.IO.Input
 
 		public object Clone()
 		{
-			CoreInput input = new CoreInput
-			{
-				Abbreviation = Abbreviation,
-				ActivationType = ActivationType,
-				DoubleClickTime = DoubleClickTime,
-				Enabled = Enabled,
-				HardActivationTarget = HardActivationTarget,
-				HoldTime = HoldTime,
-				ImageLabelIndex = ImageLabelIndex,
-				InputMode = InputMode,
-				MaxStateCount = MaxStateCount,
-				Name = Name,
-				PhysicalId = PhysicalId,
-				Priority = Priority,
-				ReportHardActivations = ReportHardActivations,
-				SaveState = SaveState,
-				Wrapping = Wrapping
-			};
+			// An AnalogInput is cloned as an AnalogInput. Average and Update are set first, so the
+			// HoldTime and DoubleClickTime copied below still match the source.
+			AnalogInput analogSource = this as AnalogInput;
+			CoreInput input = analogSource != null ? new AnalogInput { Average = analogSource.Average, Update = analogSource.Update } : new CoreInput();
+			input.Abbreviation = Abbreviation;
+			input.ActivationType = ActivationType;
+			input.DoubleClickTime = DoubleClickTime;
+			input.Enabled = Enabled;
+			input.TonesDisabled = TonesDisabled;
+			input.HardActivationTarget = HardActivationTarget;
+			input.HoldTime = HoldTime;
+			input.ImageLabelIndex = ImageLabelIndex;
+			input.InputMode = InputMode;
+			input.MaxStateCount = MaxStateCount;
+			input.Name = Name;
+			input.PhysicalId = PhysicalId;
+			input.Priority = Priority;
+			input.ReportHardActivations = ReportHardActivations;
+			input.SaveState = SaveState;
+			input.Wrapping = Wrapping;
 
 			// A new CoreInput starts with two default states. Clearing them leaves only clones of
 			// the source states, in the same order.
@@ -289,6 +291,19 @@ namespace Alrano.IO.Input
 			foreach (CoreState customState in States)
 			{
 				input.States.Add(customState.Clone() as CoreState);
+			}
+
+			if (analogSource != null)
+			{
+				// Each state added above also added a default trip point; clones of the source's
+				// trip points replace them.
+				ObservableCollection<TripPointObject> tripPoints = ((AnalogInput)input).TripPointObjects;
+				tripPoints.Clear();
+
+				foreach (TripPointObject tripPoint in analogSource.TripPointObjects)
+				{
+					tripPoints.Add(tripPoint.Clone() as TripPointObject);
+				}
 			}
 
 			return input;

@@ -203,5 +203,22 @@ namespace Alrano.Tests.AlranoIO
             Assert.Equal("10000000", root.Elements[0].MaskBits);
         }
 
+        [Fact]
+        public void ClonedAnalogInputKeepsItsAverageUpdateAndTripPoints()
+        {
+            var analog = CoreInput.CreateAnalogInput("AN1", "Analog", 3, 3);
+            analog.Average = 20;
+            analog.Update = 5;
+            analog.States.Add(new CoreState(2));
+            analog.TripPointObjects[1].Range = 4;
+
+            var clone = Assert.IsType<AnalogInput>(analog.Clone());
+
+            Assert.Equal(20, clone.Average);
+            Assert.Equal(5, clone.Update);
+            Assert.Equal(analog.TripPointObjects.Select(trip => new { trip.TripPoint, trip.Range }), clone.TripPointObjects.Select(trip => new { trip.TripPoint, trip.Range }));
+            Assert.NotSame(analog.TripPointObjects[1], clone.TripPointObjects[1]);
+        }
+
     }
 }
