@@ -38,8 +38,10 @@ namespace Alrano.Infrastructure
         {
             object[] v = new object[2];
             v[0] = value as object;
-            // IndexOf returns -1 for an unknown name, which the byte cast turns into 255.
-            v[1] = (byte)OutputNames.Names.IndexOf(value.ToString());
+            // A name not yet in the list leaves the index unchanged; Convert then stores the new
+            // name at that index.
+            int index = OutputNames.Names.IndexOf(value.ToString());
+            v[1] = index < 0 ? Binding.DoNothing : (byte)index;
 
             return v;
         }
