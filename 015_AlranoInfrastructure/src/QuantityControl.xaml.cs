@@ -245,7 +245,7 @@ namespace Alrano.Infrastructure
                 {
                     e.Handled = false;
                 }
-                else if (double.TryParse(strNewText, out tempInput))
+                else if (double.TryParse(strNewText, NumberStyles.Float, CultureInfo.InvariantCulture, out tempInput))
                 {
                     e.Handled = false;
                 }
@@ -261,11 +261,12 @@ namespace Alrano.Infrastructure
                 // If the user gets here and selectedText exist, then replace that text
                 string fullText = qtyTextBox.SelectedText.Length == 0 ? qtyTextBox.Text.Insert(qtyTextBox.CaretIndex, e.Text) : qtyTextBox.Text.Remove(qtyTextBox.SelectionStart, qtyTextBox.SelectionLength).Insert(qtyTextBox.SelectionStart, e.Text);
 
-                // TryParse uses the current culture. "1." parses, but a lone "." or "-" does not,
-                // so neither can start an entry.
-                if (double.TryParse(fullText, out tempInput))
+                // The text is read with the invariant culture, so "." is the decimal point under any
+                // culture and a comma is refused. "1." parses, but a lone "." or "-" does not, so
+                // neither can start an entry.
+                if (double.TryParse(fullText, NumberStyles.Float, CultureInfo.InvariantCulture, out tempInput))
                 {
-                    double fullTextValue = System.Convert.ToDouble(fullText, CultureInfo.CurrentCulture);
+                    double fullTextValue = System.Convert.ToDouble(fullText, CultureInfo.InvariantCulture);
 
                     // Anything above Maximum is blocked, whatever else it passes.
                     if (fullTextValue > Maximum)

@@ -115,7 +115,8 @@ namespace Alrano.Infrastructure
         /// <summary>
         /// Filters each typed chunk before it reaches the box: a first decimal point or a parsable
         /// number passes, anything else is rejected. The result is then checked against Maximum and
-        /// decimal places.
+        /// decimal places. Numbers are read with the invariant culture, so "." is the decimal point
+        /// under any culture.
         /// </summary>
         private void QTY_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
@@ -132,7 +133,7 @@ namespace Alrano.Infrastructure
                 {
                     e.Handled = false;
                 }
-                else if (double.TryParse(decimalString, out decimalValue))
+                else if (double.TryParse(decimalString, NumberStyles.Float, CultureInfo.InvariantCulture, out decimalValue))
                 {
                     e.Handled = false;
                 }
@@ -150,9 +151,9 @@ namespace Alrano.Infrastructure
                 string newTextDisplayBoxContents = theTextBox.SelectedText.Length == 0 ?
                     theTextBox.Text.Insert(theTextBox.CaretIndex, e.Text) : theTextBox.Text.Remove(theTextBox.SelectionStart, theTextBox.SelectionLength).Insert(theTextBox.SelectionStart, e.Text);
 
-                if (double.TryParse(newTextDisplayBoxContents, out decimalValue))
+                if (double.TryParse(newTextDisplayBoxContents, NumberStyles.Float, CultureInfo.InvariantCulture, out decimalValue))
                 {
-                    double d = Convert.ToDouble(newTextDisplayBoxContents, CultureInfo.CurrentCulture);
+                    double d = Convert.ToDouble(newTextDisplayBoxContents, CultureInfo.InvariantCulture);
                     if (d > Maximum)
                     {
                         e.Handled = true;
