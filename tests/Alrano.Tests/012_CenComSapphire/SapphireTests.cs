@@ -57,16 +57,13 @@ namespace Alrano.Tests.CenComSapphire
         [Fact]
         public void TaLeftInterlockTurnsOnTheTaSplitInput()
         {
-            // The lightbar page rebuilds TaLeft beside the TaRight and TaSplit inputs (LightbarViewModel). The owner
-            // page needs PresentationFramework, so it is made without its constructor; the builder reads only the configuration.
+            // The lightbar page rebuilds TaLeft beside the TaRight and TaSplit inputs (LightbarViewModel).
             var configuration = new CenComConfiguration(ControlHeadIdentifier.CenComSapphireLargeThreeButtonCc, false);
             configuration.AssembleSystem();
             configuration.Controller.Inputs[4].Abbreviation = Macro.TaRight.GetDescription();
             configuration.Controller.Inputs[5].Abbreviation = Macro.TaSplit.GetDescription();
-            var owner = (ProgramViewModel)FormatterServices.GetUninitializedObject(typeof(ProgramViewModel));
-            typeof(ProgramViewModel).GetField("_configuration", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, configuration);
 
-            new TaDirectionViewModel(owner).AddTaDirectionLeft(3, null);
+            new TaDirectionViewModel(Owner(configuration)).AddTaDirectionLeft(3, null);
 
             // With TaRight on, TaLeft turns TaSplit on, as TaRight does with TaLeft.
             var interlock = configuration.Controller.Inputs[3].States[1].Instructions.OfType<SetInstruction>().Last();
@@ -83,14 +80,22 @@ namespace Alrano.Tests.CenComSapphire
             for (var i = 0; i < 8; i++)
                 lightheads[i].TALocation = i < 4 ? TALocation.Rear : TALocation.RearUpper;
             configuration.Controller.Inputs[5].Abbreviation = Macro.TaSplit.GetDescription();
-            var owner = (ProgramViewModel)FormatterServices.GetUninitializedObject(typeof(ProgramViewModel));
-            typeof(ProgramViewModel).GetField("_configuration", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, configuration);
 
-            new TaDirectionViewModel(owner).AddKnobSlideSwitchSplitTAInstructions(PatternReader.TAPatterns[0], false, "rear");
+            new TaDirectionViewModel(Owner(configuration)).AddKnobSlideSwitchSplitTAInstructions(PatternReader.TAPatterns[0], false, "rear");
 
             var trafficAdvisors = configuration.Controller.Lightbar.GetTrafficAdvisorCollection(TALocation.Rear);
             Assert.Equal(2, trafficAdvisors.Count);
             Assert.All(trafficAdvisors, ta => Assert.True(configuration.Controller.Inputs[5].States[1].HasSingleBytePatternInstruction(ta.DeviceId, ta.BitmapCollection)));
+        }
+
+        /// <summary>
+        /// The lightbar page's owner, made without its constructor (which needs PresentationFramework); the TA builders read only its configuration.
+        /// </summary>
+        static ProgramViewModel Owner(CenComConfiguration configuration)
+        {
+            var owner = (ProgramViewModel)FormatterServices.GetUninitializedObject(typeof(ProgramViewModel));
+            typeof(ProgramViewModel).GetField("_configuration", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, configuration);
+            return owner;
         }
     }
 }
