@@ -161,7 +161,7 @@ namespace Alrano.Utilities.Decompiler
     {
       get
       {
-        return DecompilerFunctions.HexStringToInt32(ToHexString(false));
+        return DecompilerFunctions.HexStringToInt32(ToHexString(true));
       }
     }
 

@@ -134,7 +134,7 @@ namespace Alrano.Utilities.Fields
         // length gives null.
         if (Bytes.Count == 2)
         {
-          return AsConfigValue.ToInt32(false);
+          return AsConfigValue.ToInt32(true);
         }
         else if (Bytes.Count == 1)
         {

@@ -110,6 +110,8 @@ namespace Alrano.Tests.AlranoUtilities
             var value = new ConfigValue("1234", true, 2);
             Assert.Equal(new byte[] { 0x12, 0x34 }, value.ToByteArray(false));
             Assert.Equal(new byte[] { 0x34, 0x12 }, value.ToByteArray(true));
+            Assert.Equal(0x3412, value.ValueInt32);
+            Assert.Equal(0x3412, new Alrano.Utilities.Fields.Field("Delay", 2, true, 0x12, 0x34).AsInt32);
         }
 
         [Fact]
