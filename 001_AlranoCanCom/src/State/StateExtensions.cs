@@ -1076,9 +1076,9 @@ namespace Alrano.CanCom.State
                     {
                         case TAOperatingMode.ArmArrowInHorizontal:
                         case TAOperatingMode.LightbarTopDownVertical:
-                            // Here Reverse resolves to the LINQ sequence reverse, which returns a
-                            // new sequence and leaves the original untouched. The caller then
-                            // reads Count from the returned collection.
+                            // Here Reverse resolves to the Collection<T> Reverse of Alrano.Utilities,
+                            // which returns a new reversed collection and leaves the original
+                            // untouched. The caller then reads Count from the returned collection.
                             return taPattern.InvertTAPattern ? collectionBitmapByte.Reverse() : collectionBitmapByte;
                         case TAOperatingMode.ArmArrowOutHorizontal:
                             return taPattern.InvertTAPattern ? collectionBitmapByte : collectionBitmapByte.Reverse();
